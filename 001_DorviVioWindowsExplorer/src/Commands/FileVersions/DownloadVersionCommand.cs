@@ -1,0 +1,31 @@
+using System.Threading.Tasks;
+using DorviVio.Windows.Explorer.Commands.Main;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+
+namespace DorviVio.Windows.Explorer.Commands.FileVersions
+{
+    /// <summary>
+    /// Downloads a chosen file version through the same dialog, overwrite check and queueing flow
+    /// as a plain file download.
+    /// </summary>
+    public class DownloadVersionCommand : DownloadFilesCommand
+    {
+        public DownloadVersionCommand(
+            Sync.Interfaces.IFileActivityHandler fileActivityHandler,
+            Interfaces.IWaitableViewModel viewModel,
+            FileActivityAction postAction = FileActivityAction.None)
+            : base(fileActivityHandler, viewModel, postAction)
+        {
+        }
+
+        /// <summary>
+        /// Only re-declared to attach this type's own metric and logging aspects; the behaviour is
+        /// the base command's.
+        /// </summary>
+        [Metric, MethodAction, LogTime, LogException(Category = LogCategories.Lifecycle)]
+        public override async Task ExecuteAsync(object parameter)
+        {
+            await base.ExecuteAsync(parameter);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using Autofac;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Common.EsWorkflows;
+using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.Explorer.Resources;
+using DorviVio.Windows.Explorer.ViewModel.CreateShare;
+using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
+using DorviVio.Windows.Explorer.Windows;
+using DorviVio.Windows.FileActivity.Interfaces;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
+using System.Windows;
+
+namespace DorviVio.Windows.Explorer.Commands.SharedFiles
+{
+    /// <summary>
+    /// Holds the settings used when adding or editing a share: window mode, owner flag and the
+    /// scope and application it was built with.
+    /// </summary>
+    public class EditShareCommand : WaitableFilesViewModelCommand
+    {
+        /// <summary>
+        /// These strings are read from application resources on each access, so they follow the
+        /// current resource dictionary.
+        /// </summary>
+        static string sWarningShareApprovalRequest => Application.Current.Resources["WarningShareApprovalRequest"] as string;
+
+        static string sStringShare => Application.Current.Resources["StringShare"] as string;
+
+        static string sStringApprovalWorkflow => Application.Current.Resources["StringApprovalWorkflow"] as string;
+        public bool IsDontSetOwner { get; set; }
+        public CreateShareWindowMode Mode { get; set; }
+
+        private ILifetimeScope _resolver;
+        private IApplication _application;
+
+        private IMainWindowState _parent;
+
+        public EditShareCommand(ILifetimeScope resolver, IApplication application, IWaitableFilesViewModel viewModel, CreateShareWindowMode mode) : base(viewModel)
+        {
+            _resolver = resolver;
+            _application = application;
+            // Null when the view model does not implement IMainWindowState.
+            _parent = viewModel as IMainWindowState;
+            Mode = mode;
+        }
+    }
+}

@@ -1,0 +1,142 @@
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Explorer.Resources;
+using GalsaRio.Common;
+using GalsaRio.Common.Helpers;
+using GalsaRio.Log;
+using GalsaRio.PostSharp.Aspects;
+using PostSharp.Patterns.Diagnostics;
+using System;
+using System.Linq;
+using System.Windows;
+
+namespace DorviVio.Windows.Explorer.Handlers
+{
+    /// <summary>
+    /// Class to handle custom command prompt parameters.
+    /// </summary>
+    public class CommandLineParametersHandler : CommandLineParametersHelper
+    {
+        /// <summary>
+        /// Parse calls Shutdown on this field when the link is rejected, so it must be assigned
+        /// before Parse runs.
+        /// </summary>
+        private Application _application;
+
+        public bool IsHide { get; private set; }
+
+        public string InstanceName { get; private set; }
+
+        public bool HasUrlToOpen
+        {
+            get
+            {
+                return !string.IsNullOrEmpty(UrlToOpen);
+            }
+        }
+
+        public string UrlToOpen { get; private set; }
+
+        public bool UpdateSerial { get; private set; }
+
+        [LazyLoad]
+        public string InstanceTitle => GetInstanceTitle();
+
+        private void ApplyProfilePath(string profilePath)
+        {
+            string configPath = System.IO.Path.Combine(profilePath, "Config");
+            // The trailing backslash is added only when missing, so a profile path already ending
+            // in one does not produce a doubled separator.
+            if (!configPath.EndsWith("\\"))
+            {
+                configPath += "\\";
+            }
+            Constants.ConfigPath = configPath;
+
+            // Save logs in sub-folder.
+            Logger.SetCustomLogPath(System.IO.Path.Combine(profilePath, "Logs"));
+
+            Constants.ProfilePath = profilePath;
+            // Spaces become underscores, so a profile folder "My Team" gives the instance name
+            // "My_Team"; a later instance option can still overwrite it.
+            InstanceName = System.IO.Path.GetFileName(profilePath).Replace(" ", "_");
+        }
+
+        private void ApplyConfigPath(string configPath)
+        {
+            if (!configPath.EndsWith("\\"))
+            {
+                configPath += "\\";
+            }
+            Constants.ConfigPath = configPath;
+        }
+
+        private void ApplyLogPath(string logPath)
+        {
+            Logger.SetCustomLogPath(logPath);
+        }
+
+        public override void Parse(string[] args)
+        {
+            base.Parse(args);
+
+            // Errors may be null when nothing failed; the list copy lets Find be used.
+            var errors = Errors?.ToList();
+
+            if (errors != null)
+            {
+                // Verify the specific error of the "Url" parameter
+                var urlArgError = errors.Find(e => (e as CommandLineParameterValueValidationException)?.Descriptor?.Name == "Url") as CommandLineParameterValueValidationException;
+                if (urlArgError != null)
+                {
+                    // Show message and close the application.
+                    MessageBox.Show(string.Format(LocaleStrings.Instance.StringErrorDorviVioUrlIsNotValid, urlArgError.Descriptor.Value),
+                        MessageBoxEs.Title, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    _application.Shutdown();
+                }
+            }
+        }
+
+        private void OnProfile(CommandLineParameterDescriptor p)
+        {
+            ApplyProfilePath(p.Value);
+        }
+
+        private void OnConfig(CommandLineParameterDescriptor p)
+        {
+            ApplyConfigPath(p.Value);
+        }
+
+        private void OnLog(CommandLineParameterDescriptor p)
+        {
+            ApplyLogPath(p.Value);
+        }
+
+        private void OnInstance(CommandLineParameterDescriptor p)
+        {
+            InstanceName = p.Value;
+        }
+
+        private void OnHide(CommandLineParameterDescriptor p)
+        {
+            // Presence of the flag alone sets it; the parameter value is ignored.
+            IsHide = true;
+        }
+
+        private void OnUrl(CommandLineParameterDescriptor p)
+        {
+            UrlToOpen = p.Value;
+        }
+
+        private void OnUpdateSerial(CommandLineParameterDescriptor p)
+        {
+            UpdateSerial = true;
+        }
+
+        private string GetInstanceTitle()
+        {
+            // With no instance name the title is the bare product text; otherwise the name is
+            // appended in brackets.
+            return $"Sample Files{(string.IsNullOrEmpty(InstanceName) ? "" : $" ({InstanceName})")}";
+        }
+    }
+}

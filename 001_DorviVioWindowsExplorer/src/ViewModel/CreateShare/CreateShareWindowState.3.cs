@@ -1,0 +1,267 @@
+using Autofac;
+using DorviVio.Windows.Explorer.Messages.CreateShare;
+using DorviVio.Windows.Explorer.Providers;
+using DorviVio.Windows.Explorer.Resources;
+using DorviVio.Windows.Explorer.Views;
+using DorviVio.Windows.Common.Messages;
+using MvvmLight.Messaging;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DorviVio.Windows.FileActivity.ViewModel;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
+using DorviVio.Windows.FileActivity.Messages;
+using DorviVio.Windows.Common.EsShare2;
+using GalsaRio.Core;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Common.Wpf;
+using DorviVio.Windows.Explorer.ViewModel;
+using DorviVio.Windows.LocalStore.Models;
+using DorviVio.Desktop.Core.Utils;
+using DorviVio.Windows.LocalStore;
+using DorviVio.Windows.Explorer.Extensions;
+using System.Windows;
+using DorviVio.Desktop.UI.Support;
+using System.Timers;
+using DorviVio.Windows.Explorer.Interfaces;
+using System.ComponentModel;
+using PostSharp.Patterns.Model;
+using DorviVio.Desktop.ApiClient.Extensions;
+using DorviVio.Windows.Explorer.ViewModel.Request;
+using PostSharp.Patterns.Diagnostics;
+using PostSharp.Aspects;
+using PostSharp.Patterns.DynamicAdvising;
+using DorviVio.Windows.Common.Exceptions;
+
+namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
+{
+    public partial class CreateShareWindowState : IWaitableViewModel, ICancelableViewModel, ICancelableEditViewModel, INotifyDataErrorInfo
+    {
+        private void AutoCompleteTimer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            QueryRecipients(_autoCompleteQuery);
+        }
+
+        protected virtual void Initialize()
+        {
+            SelectedUser = new UserItem(OTPRegexps) { RecipientType = RecipientType.GroupOrUser };
+        }
+
+        private void DebugSettingsChangedMessageHandler(DebugSettingsChangedMessage message)
+        {
+            IsShowShareFiles = message.Debug.IsShowShareFiles;
+        }
+
+        protected virtual async Task InitializePolicy()
+        {
+            var task1 = Task.Run(() =>
+            {
+                var str = (App.Current as App)?.Container.Resolve<IShareClient>().SharePolicy.GetMaxExpireMessage(LocaleStrings.Instance.ValidToNotLimitWord);
+                // Both limits are taken from the clock when the policy loads, e.g. MaxExpireDays =
+                // 30 loaded at 10:00 on the 1st gives a cap of 10:00 on the 31st.
+                defaultExpireAt = DateTime.Now + _shareOptions.Policy.DefaultExpire;
+                maxExpireAt = DateTime.Now.Add(TimeSpan.FromDays(_shareOptions.Policy.MaxExpireDays));
+            });
+
+            await task1;
+        }
+
+        protected virtual void Loaded(object parameter)
+        {
+            if (Mode == CreateShareWindowMode.Edit && Recipients.Count > 0)
+                SelectedRecipientIndex = 0;
+
+            Messenger.Default.Register<DebugSettingsChangedMessage>(this, DebugSettingsChangedMessageHandler);
+
+            // Starts in an error state, so the form counts as invalid until validation runs.
+            hasErrors = true;
+        }
+
+        protected virtual void Unloaded(object parameter)
+        {
+            Messenger.Default.Unregister<DebugSettingsChangedMessage>(this);
+        }
+
+        protected virtual void CheckShareOptions()
+        {
+            // A share with no expiry still gets a concrete date, the policy default, so the date
+            // picker has a value inside the allowed range.
+            if (_shareOptions.IsNoExpiry)
+                _shareOptions.ExpireAt = defaultExpireAt;
+
+            // The lower bound is "now" at the time of the check, so past dates can't be chosen;
+            // the upper bound comes from the policy loaded earlier.
+            _shareOptions.MinExpireAt = DateTime.Now;
+            _shareOptions.MaxExpireAt = maxExpireAt;
+        }
+
+        protected virtual void CheckRecipients()
+        {
+            // Same limits as the share options, applied per recipient, because each recipient
+            // carries its own expiry.
+            foreach (var item in Recipients)
+            {
+                if (item.Options.IsNoExpiry)
+                    item.Options.ExpireAt = defaultExpireAt;
+
+                item.Options.MinExpireAt = DateTime.Now;
+                item.Options.MaxExpireAt = maxExpireAt;
+            }
+
+            if (Mode == CreateShareWindowMode.Edit && Recipients.Count > 0)
+            {
+                // -1 means nothing is selected; fall back to the first recipient so the reselect
+                // below always lands on a valid entry.
+                var index = SelectedRecipientIndex == -1 ? 0 : SelectedRecipientIndex;
+
+                // Resetting to -1 and back forces a change notification for the same index, so the
+                // selected recipient's options reload after their expiry limits were just
+                // rewritten.
+                SelectedRecipientIndex = -1;
+                SelectedRecipientIndex = index;
+
+                // With exactly one recipient in edit mode, it is also pushed through the selection
+                // handler as if the user had picked it.
+                if (Recipients.Count == 1)
+                    SelectedUsersChangedExecute(Recipients[0]);
+            }
+        }
+
+        protected virtual async void CheckLoadSharedFileInfo()
+        {
+            // File info is only loaded for a single recipient on a single shared item.
+            if (Recipients.Count == 1 && _shareOptions.Count == 1)
+            {
+                var shareItem = _shareOptions.FirstOrDefault();
+                await LoadSharedFileInfo(shareItem.Target.DownloadCommand.StorageItem);
+            }
+        }
+
+        private async Task LoadSharedFileInfo(StorageItem storageItem)
+        {
+            //1. get LocalPerson
+            var dirId = storageItem.Parent != null ? storageItem.Parent
+                : storageItem.StorageType == StorageType.Folder ? storageItem.UniqueId : Guid.Empty;
+            var subjectId = storageItem.StorageType != StorageType.User ? (Guid?)storageItem.UniqueId : null;
+            var sourceOrSubjectIds = Recipients.Select(s => s._fmUniqueId).ToList();
+
+            var req = new LocalPersonsReq
+            {
+                SourceFileId = storageItem._fileTag,
+                DirId = dirId,
+                SubjectFileId = subjectId
+            };
+            var h = await storageItem._driveTag.GetLocalPersons(this, req);
+
+            var countSources = h.Persons?.Count(s => sourceOrSubjectIds.Contains(s.SourceEntityId));
+            var countSubjects = h.Persons?.Count(s => sourceOrSubjectIds.Contains(s.SubjectEntityId));
+        }
+
+        protected virtual ShareUserAutoCompleteProvider CreateAutoCompleteProvider()
+        {
+            // Newer servers get the provider that also searches groups; external groups are
+            // included only when external sharing is on and supported.
+            if (_apiVersionProvider.IsVersion_8_1_1())
+            {
+                return new ShareUserGroupAutoCompleteProvider(DriveId)
+                {
+                    IncludeInternal = IsInternalSharingEnabled,
+                    IncludeExternal = IsExternalSharingEnabled,
+                    IncludeGroups = true,
+                    IncludeExternalGroups = IsExternalSharingEnabled && IsSupportExternalGroups
+                };
+            }
+
+            return new ShareUserAutoCompleteProvider()
+            {
+                IsOnlyExternal = !IsInternalSharingEnabled,
+                IsOnlyInternal = !IsExternalSharingEnabled
+            };
+        }
+
+        /// <summary>
+        /// async void: called from the timer, so exceptions here aren't observed by the caller.
+        /// </summary>
+        private async void QueryRecipients(string query)
+        {
+            SearchResult result;
+
+            if (_apiVersionProvider.IsVersion_8_1_1())
+            {
+                var provider801 = new ShareUserGroupAutoCompleteProvider(DriveId)
+                {
+                    IncludeInternal = IsInternalSharingEnabled,
+                    IncludeExternal = IsExternalSharingEnabled,
+                    IncludeGroups = true,
+                    IncludeExternalGroups = IsExternalSharingEnabled && IsSupportExternalGroups
+                };
+                result = await ReqestHelper.SafeRequest(DataContext, provider801.Find, query);
+            }
+            else
+            {
+                var provider = new ShareUserAutoCompleteProvider() { IsOnlyExternal = !IsInternalSharingEnabled, IsOnlyInternal = !IsExternalSharingEnabled };
+                result = await ReqestHelper.SafeRequest(DataContext, provider.Find, query);
+            }
+
+            if (result.NullableItems != null)
+            {
+                foreach (var item in result.NullableItems.ToList())
+                {
+                    // Drops candidates already added as recipients and every plain User result, so
+                    // only other recipient types are offered by the search.
+                    if (Recipients.Any(m => m == item) || (item as UserItem).RecipientType == RecipientType.User)
+                        result.Items.Remove(item);
+                }
+            }
+
+            // Ensures the append below never hits a null list when the search returned nothing.
+            if (result.NullableItems == null)
+                result.NullableItems = new List<BaseItem>();
+
+            // Current recipients are appended after filtering, so they stay in the result list the
+            // control is bound to and are never shown as missing.
+            foreach (var item in Recipients)
+            {
+                result.NullableItems.Add(item);
+            }
+
+            SearchResult = result;
+        }
+
+        protected virtual bool CheckNewRecipient(UserItem newRecipient)
+        {
+            if (string.IsNullOrEmpty(newRecipient.FullName))
+            {
+                View.ShowDialog(LocaleStrings.Instance.NameNotEntered);
+                return false;
+            }
+
+            // Groups skip the e-mail check; every other new recipient needs a valid e-mail.
+            if (!newRecipient.IsGroup && !newRecipient.CheckEmail())
+            {
+                View.ShowMessageBox(LocaleStrings.Instance.EmailNotEntered);
+                return false;
+            }
+
+            // A mobile number is required only for an external, non-group recipient on a
+            // one-time-password share.
+            if (ShareOptions.IsOtp && newRecipient.IsExternal && !newRecipient.IsGroup && !newRecipient.CheckMobile())
+            {
+                View.ShowMessageBox(LocaleStrings.Instance.RecipientHasNoMobile);
+                return false;
+            }
+
+            // Any validation errors already raised for the Mobile property also block adding the
+            // recipient, and all of them are shown together.
+            var errors = newRecipient.GetErrors("Mobile").Cast<string>();
+            if (errors.Count() > 0)
+            {
+                View.ShowMessageBox(string.Join("\\n", errors));
+                return false;
+            }
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using PostSharp.Patterns.Model;
+using DorviVio.Windows.Common.Data;
+
+namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
+{
+    /// <summary>
+    /// PostSharp raises PropertyChanged when User, Options or RecipientsCache is reassigned;
+    /// changes made inside the cached list itself are not announced.
+    /// </summary>
+    [NotifyPropertyChanged]
+    public class ShareRecipientItem
+    {
+        /// <summary>
+        /// The user.
+        /// </summary>
+        public UserItem User { get; set; }
+
+        /// <summary>
+        /// The share recipient options.
+        /// </summary>
+        public ShareOptionsItem Options { get; set; }
+
+        /// <summary>
+        /// Gets the recipients cache.
+        /// </summary>
+        /// <value>The recipients cache.</value>
+        public List<UserToShareExtended> RecipientsCache { get; set; }
+    }
+}

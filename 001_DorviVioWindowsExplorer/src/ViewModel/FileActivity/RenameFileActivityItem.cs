@@ -1,0 +1,15 @@
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using PostSharp.Patterns.Model;
+
+namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
+{
+    /// <summary>
+    /// PostSharp weaves change notification into this class, so assigning NewName refreshes bound
+    /// views.
+    /// </summary>
+    [NotifyPropertyChanged]
+    public class RenameFileActivityItem : FileActivityItem
+    {
+        public string NewName { get; set; }
+    }
+}

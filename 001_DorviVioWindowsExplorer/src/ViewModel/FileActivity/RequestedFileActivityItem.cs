@@ -1,0 +1,16 @@
+using DorviVio.Windows.Explorer.ViewModel.Notifications;
+using DorviVio.Windows.FileActivity.Logic;
+using PostSharp.Patterns.Model;
+using DorviVio.Windows.Explorer.ViewModel.FileActivity.Parameters;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
+
+namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
+{
+    /// <summary>
+    /// Adds no members of its own. It exists as a separate type so requested items can be told
+    /// apart from other shared items.
+    /// </summary>
+    public class RequestedFileActivityItem : SharedFileActivityItem
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using PostSharp.Patterns.Model;
+
+namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
+{
+    [NotifyPropertyChanged]
+    public class SharedFileActivityItem : FileActivityItem
+    {
+        /// <summary>
+        /// Replacing SharedItem raises a change notification; changes inside the item rely on its
+        /// own notifications.
+        /// </summary>
+        public SharedFileItem SharedItem { get; set; }
+    }
+
+    /// <summary>
+    /// Without the attribute, this class raises no notification when ShareId changes.
+    /// </summary>
+    public class SharedFileDownloadInfo : FileDownloadInfo
+    {
+        public string ShareId { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using DorviVio.Desktop.Core.Common;
+using PostSharp.Patterns.Model;
+using System;
+using System.ComponentModel;
+
+namespace DorviVio.Windows.Explorer.ViewModel.Main
+{
+    [NotifyPropertyChanged]
+    public sealed class FilesSortMode : SortModeBase
+    {
+        public FilesSortModeType Type { get; set; }
+        public override ListSortDirection? SortDirection { get; set; }
+
+
+        public FilesSortMode()
+        {
+            Type = FilesSortModeType.ByName;
+            SortDirection = ListSortDirection.Ascending;
+        }
+    }
+}

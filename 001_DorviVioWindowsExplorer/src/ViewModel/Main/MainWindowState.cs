@@ -1,0 +1,485 @@
+using DorviVio.Desktop.ApiClient;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Common.Constants;
+using DorviVio.Windows.Common.Exceptions;
+using DorviVio.Windows.Common.Interfaces;
+using DorviVio.Windows.Common.Interfaces.ApiClient;
+using DorviVio.Windows.Common.Main;
+using DorviVio.Windows.Common.Messaging;
+using DorviVio.Windows.Common.Messaging.MessageData;
+using DorviVio.Windows.Common.Models;
+using DorviVio.Windows.Common.Models.Entity;
+using DorviVio.Windows.Common.Security;
+using DorviVio.Windows.Common.Services;
+using DorviVio.Windows.Explorer.Commands;
+using DorviVio.Windows.Explorer.Commands.FileActivity;
+using DorviVio.Windows.Explorer.Commands.Main;
+using DorviVio.Windows.Explorer.Commands.SharedFiles;
+using DorviVio.Windows.Explorer.Core;
+using DorviVio.Windows.Explorer.Download;
+using DorviVio.Windows.Explorer.Factories;
+using DorviVio.Windows.Explorer.Handlers;
+using DorviVio.Windows.Explorer.Helpers;
+using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.Explorer.Messages;
+using DorviVio.Windows.Explorer.Tasks.Clipboard;
+using DorviVio.Windows.Explorer.Tasks.SharedFiles;
+using DorviVio.Windows.Explorer.Upload;
+using DorviVio.Windows.Explorer.UserControls;
+using DorviVio.Windows.Explorer.UserControls.FileActivity;
+using DorviVio.Windows.Explorer.UserControls.Main;
+using DorviVio.Windows.Explorer.UserControls.Main.PathControl;
+using DorviVio.Windows.Explorer.ViewModel.Common;
+using DorviVio.Windows.Explorer.ViewModel.FileActivity;
+using DorviVio.Windows.Explorer.ViewModel.Main.BackStack;
+using DorviVio.Windows.Explorer.ViewModel.Main.Sorting;
+using DorviVio.Windows.Explorer.ViewModel.Main.View;
+using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
+using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
+using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
+using DorviVio.Windows.FileActivity;
+using DorviVio.Windows.FileActivity.Interfaces;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
+using DorviVio.Windows.LocalStore;
+using DorviVio.Windows.Preview;
+using DorviVio.Windows.Preview.Interfaces;
+using DorviVio.Windows.Preview.Services;
+using DorviVio.Windows.Preview.Services.Preview_Explorer;
+using DorviVio.Windows.ShellEx;
+using DorviVio.Windows.Sync;
+using DorviVio.Windows.Sync.Exceptions;
+using DorviVio.Windows.Sync.Services;
+using DorviVio.Windows.Sync.Services.SyncExpected;
+using GongSolutions.Wpf.DragDrop;
+using GongSolutions.Wpf.DragDrop.Utilities;
+using GalsaRio.Common;
+using GalsaRio.Common.Extensions;
+using GalsaRio.Common.Utils;
+using GalsaRio.Core;
+using Microsoft.WindowsAPICodePack.Shell;
+using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
+using MvvmLight.Messaging;
+using PostSharp.Patterns.Model;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace DorviVio.Windows.Explorer.ViewModel.Main
+{
+    [NotifyPropertyChanged]
+    public partial class MainWindowState : IWaitableFilesViewModel, IWaitableViewModel, IDropTarget, IIsOnlineProvider, IMainWindowState, ISortableViewModel
+    {
+        /// <summary>
+        /// Delay in milliseconds (3000 = 3 seconds) used by the shared cache refresh logic.
+        /// </summary>
+        private const int RefreshCacheDelay = 3000;
+
+        #region Internal Fields Fields
+
+        /// <summary>
+        /// Lazy roots of the shared area, with separate incoming and outgoing folders under one
+        /// shared root. They are public so other parts of the view model can reach the same
+        /// instances.
+        /// </summary>
+        public Lazy<SharedRootItem> sSharedRoot;
+        public Lazy<SharedFolderItem> sSharedInFolderItem;
+        public Lazy<SharedFolderItem> sSharedOutFolderItem;
+
+        /// <summary>
+        /// Lazy roots of the quick-access area: the root plus its favourites, history, watches and
+        /// checked-out folders. Each is created on first use.
+        /// </summary>
+        Lazy<RootItem> sQuickAccessRoot;
+        Lazy<FolderItem> sFavouritesFolder;
+        Lazy<FolderItem> sHistoryFolder;
+        Lazy<FolderItem> sWatchesFolder;
+        Lazy<FolderItem> sCheckedOutFolder;
+
+        UpdatesManagerService _updatesManager;
+        ClipboardHandler _clipboardHandler;
+        IDbContextHelper _dbContextHelper;
+        CommonService commonService;
+        SyncCommonService _syncCommonService;
+        StorageListHandler _storageListHandler;
+        PasteCommand _pasteCommand;
+        CopyCutCommand _copyCommand;
+        CopyCutCommand _cutCommand;
+        UploadFileHelper _uploadFileHelper;
+        FilesCacheService _filesCacheService;
+        LoadContentHelper _loadContentHelper;
+        IMessenger _messenger;
+
+        SharedFilesLoaderFactory _sharedFilesLoaderFactory;
+        ILoginStatusProvider _loginStatusProvider;
+        ISharedPathApi _sharedPathApi;
+
+        /// <summary>
+        /// Tri-state flag. null means pending changes have not been determined yet, which differs
+        /// from a known false.
+        /// </summary>
+        bool? hasPendingChanges = null;
+        /// <summary>
+        /// Re-entrancy guards for selection and folder-change handling. They stop a handler that
+        /// raises further change events from processing itself again.
+        /// </summary>
+        bool isSelectedFilesChangedProcessing = false;
+        bool isSelectedFolderChangeProcessing = false;
+
+        FolderAutoRefresh folderAutoRefresh;
+        public TaskFactory thumbnailsTaskFactory;
+        public FileSystemMonitor fileSystemMonitor;
+
+        string appTitle;
+        FolderItem initialPath;
+        string urlToOpen;
+
+        #endregion Internal Fields Fields
+
+        #region Public Properties
+
+        /// <summary>
+        /// The display strings are computed properties rather than cached fields, so each read
+        /// reflects the current language of Strings.Current.
+        /// </summary>
+        static string sAppTitle => Strings.Current.AppTitle;
+        /// <summary>
+        /// RootPath is null while Interactor is null.
+        /// </summary>
+        public string RootPath => Interactor?.GetRootPath();
+
+        static string sStringShared => Strings.Current.FileActivity_TreeFolderShared;
+        static string sStringSharedIn => Strings.Current.FileActivity_TreeFolderIn;
+        static string sStringSharedOut => Strings.Current.FileActivity_TreeFolderOut;
+
+        static string sStringSearchAllDrives => Strings.Current.Main_Searchbox_AllDrives;
+        static string sStringSearchCurrentFolder => Strings.Current.Main_Searchbox_CurrentFolder;
+
+        static string sStringQuickAccess => Strings.Current.FileActivity_TreeFolderQuickAccess;
+        static string sStringFavourites => Strings.Current.Main_QuickAccess_Favourites;
+        static string sStringHistory => Strings.Current.Main_QuickAccess_History;
+        static string sStringWatches => Strings.Current.Main_QuickAccess_Watches;
+
+        protected static string sStringCreateWorkflow => Strings.Current.Main_Menu_New_Workflow;
+        static string sStringWatch => Strings.Current.Main_Menu_New_Watch;
+        static string sStringCheckedOut => Strings.Current.Main_QuickAccess_CheckedOut;
+
+        /// <summary>
+        /// The auto-properties below are set from outside. The computed selection and permission
+        /// properties read them, so they must be kept consistent with one another. For example,
+        /// IsSingleFolderSelected should imply IsSingleFileOrFolderSelected.
+        /// </summary>
+        public bool ShowViewOnlyPermissionNotification { get; set; }
+
+        public bool IsInsideFolder { get; set; }
+
+        public bool IsAnyFileSelected { get; set; }
+
+        public bool IsOnlyFilesSelected { get; set; }
+
+        public bool IsAnyFileOrFolderSelected { get; set; }
+
+        public bool IsSingleFileOrFolderSelected { get; set; }
+
+        public bool IsSingleFolderSelected { get; set; }
+
+        /// <summary>
+        /// Derived from the two stored flags. It is true when something is selected but the
+        /// selection is not files only, so a mixed selection counts as having a folder. When
+        /// nothing is selected it is always false, whatever IsOnlyFilesSelected holds.
+        /// </summary>
+        public bool IsAnyFolderSelected
+        {
+            get
+            {
+                if (!IsAnyFileOrFolderSelected)
+                {
+                    return false;
+                }
+                return !IsOnlyFilesSelected;
+            }
+        }
+
+        /// <summary>
+        /// It is true when exactly one item is selected and that item is not a folder. It relies on
+        /// IsSingleFolderSelected being false whenever the single item is a file.
+        /// </summary>
+        public bool IsSingleFileSelected
+        {
+            get
+            {
+                if (!IsSingleFileOrFolderSelected)
+                {
+                    return false;
+                }
+                return !IsSingleFolderSelected;
+            }
+        }
+
+        /// <summary>
+        /// It is true when at least one folder is selected and no file is. With one folder and one
+        /// file selected, IsAnyFolderSelected is true but IsAnyFileSelected is also true, so this
+        /// returns false.
+        /// </summary>
+        public bool IsOnlyFoldersSelected
+        {
+            get
+            {
+                if (!IsAnyFolderSelected)
+                {
+                    return false;
+                }
+                return !IsAnyFileSelected;
+            }
+        }
+
+        /// <summary>
+        /// Copy has two routes. In the shared-in area it defers entirely to SharedFilesState, so it
+        /// may be allowed there even though IsStorageMode is false. Otherwise it needs storage
+        /// mode, read access, a non-empty selection and no edit in progress.
+        /// </summary>
+        public bool IsCanCopy
+        {
+            get
+            {
+                // A null SharedFilesState counts as "cannot copy" through the null-coalescing
+                // false, so this branch never throws before the shared state exists.
+                if (IsSharedInMode && (SharedFilesState?.IsCanCopy ?? false))
+                {
+                    return true;
+                }
+
+                return IsStorageMode && IsHasReadAccess && IsAnyFileOrFolderSelected && IsNotEditing;
+            }
+        }
+
+        /// <summary>
+        /// Copy-path depends only on being inside a folder, not on any selection or access right.
+        /// It can therefore be enabled while nothing is selected.
+        /// </summary>
+        public bool IsCanCopyPath
+        {
+            get
+            {
+                return IsStorageMode && IsInsideFolder && IsNotEditing;
+            }
+        }
+
+        /// <summary>
+        /// Cut removes items from their source, so it needs write access where copy needs only read
+        /// access. Unlike copy, it has no shared-in route.
+        /// </summary>
+        public bool IsCanCut
+        {
+            get
+            {
+                return IsStorageMode && IsHasWriteAccess && IsAnyFileOrFolderSelected && IsNotEditing;
+            }
+        }
+
+        /// <summary>
+        /// Paste checks the current folder, not the selection. The user must be inside a folder
+        /// with write access, the clipboard must hold something, and no edit may be running. Backup
+        /// drives always refuse paste, even when write access is reported.
+        /// </summary>
+        public bool IsCanPaste
+        {
+            get
+            {
+                // Clipboard here is a member of this class rather than System.Windows.Clipboard.
+                // Unlike the other checks, this one does not require IsStorageMode.
+                return IsInsideFolder && Clipboard.IsNotEmpty && IsHasWriteAccess && IsNotEditing && !IsCurrentBackupDrive;
+            }
+        }
+        #endregion Public Properties
+
+        bool isLoadingContent;
+        bool isRefreshing;
+        bool isNavigating;
+        bool isSearchActive;
+        bool isSortAscending;
+        bool isDragInProgress;
+        bool isSelectAllEnabled;
+        bool isPasteInProgress;
+        bool isUploadInProgress;
+        bool isContextMenuOpen;
+        bool isKeyboardNavigation;
+        bool isTitleDirty;
+        bool isShowHidden;
+        bool isFullScreen;
+        bool isBusy;
+        bool isLoaded;
+        bool isOffline;
+        bool isDebugMode;
+        bool isNotificationShown;
+        bool isFolderWatching;
+        bool isRecycleBinVisible;
+        bool isFavouritesVisible;
+        bool isHistoryVisible;
+        bool folderLoaded;
+        bool isCheckedOutVisible;
+        bool isSharedVisible;
+        bool isStorageVisible;
+        bool isSearchVisible;
+        bool dragging;
+        bool isTaskbarVisible;
+        /// <summary>
+        /// Nullable so that null can mean no override, as distinct from an explicit true or false.
+        /// </summary>
+        bool? hasWriteAccessOverride;
+        bool isSyncEnabled;
+        string currentPath;
+        string lastFolderPath;
+        bool detailsView;
+        bool isCopyRequested;
+        bool isCutRequested;
+        bool isPasteRequested;
+        bool isDeleteRequested;
+        bool isRenameRequested;
+        bool isNewFolderRequested;
+        bool compact;
+        bool isUploadRequested;
+        bool editing;
+        bool isShareRequested;
+        bool copying;
+        bool isHelpRequested;
+        bool deleting;
+        bool isLogoutRequested;
+        bool canHistoryBack;
+        bool canHistoryForward;
+        bool canHistoryList;
+        bool filtered;
+        bool grouped;
+        bool checkingAccess;
+        bool autoRefresh;
+        int selectedIndex;
+        int activeLoadCount;
+        bool isMultiSelect;
+        bool connected;
+        ViewMode currentViewMode;
+        bool isBusy2;
+        int searchResultCount;
+        List<SearchModeItem> searchModeItems;
+        int pageCount;
+        bool isCanNavigateBack;
+        bool isCanNavigateForward;
+        bool isCanGoUp;
+        bool isCanRefresh;
+        bool isCanCreateFolder;
+        bool isCanDelete;
+        bool isCanRename;
+        bool isCanShare;
+        List<string> recentSearches;
+        List<NewDocumentItem> newDocumentItems;
+        FilesViewMode filesViewMode;
+        FilesSortMode filesSortMode;
+        ObservableCollection<RootItem> rootItems;
+        ObservableCollection<StorageItem> storageItems2;
+        IList<object> selectedFileItems;
+        IList<object> checkedItems;
+        object dropTargetItem;
+        FolderItem currentFolder;
+        FolderItem currentFolder2;
+        FolderItem previousFolder;
+
+        ViewModel.SharedFiles.SharedFilesUCState sharedFilesState;
+        QuickAccess.FavouritesUCState favouritesState;
+        QuickAccess.HistoryUCState historyState;
+        QuickAccess.WatchesUCState watchesState;
+        QuickAccess.CheckedOutFilesUCState checkedOutFilesState;
+        RecycleBin.RecycleBinUCState recycleBinState;
+
+        ObservableCollection<FileActivityItem> fileActivityItems;
+        StatusInfo statusInfo;
+        int itemCount;
+        ObservableCollection<HistoryItem> historyItems;
+        string statusText;
+        TaskbarItem taskbarItem;
+        List<CancellationTokenSource> cancelTokenSources;
+
+        MainWindowDebugState debugState;
+
+        ICommand navigateBackCommand;
+        ICommand copyCommand;
+        ICommand navigateUpCommand;
+        ICommand deleteCommand;
+        ICommand newFolderCommand;
+        ICommand newFileCommand;
+        ICommand deleteCommand2;
+        ICommand navigateBackCommand2;
+        ICommand navigateForwardCommand;
+        ICommand newFolderCommand2;
+        ICommand downloadCommand;
+        ICommand sendCommand;
+        ICommand receiveCommand;
+        ICommand clearSelectionCommand;
+        ICommand openCommand;
+        ICommand openInNewWindowCommand;
+        ICommand clearHistoryCommand;
+        ICommand groupCommand;
+        ICommand filterCommand;
+        ICommand exitCommand;
+        ICommand toggleOnlineCommand;
+        ICommand showHiddenCommand;
+        ICommand filterCommand2;
+        ICommand settingsCommand;
+        ICommand commandSlot01;
+        ICommand commandSlot02;
+        ICommand commandSlot03;
+        ICommand commandSlot04;
+        ICommand commandSlot05;
+        ICommand commandSlot06;
+        ICommand checkOutCommand;
+        ICommand checkInCommand;
+        ICommand commandSlot09;
+        ICommand commandSlot10;
+        ICommand commandSlot11;
+        ICommand commandSlot12;
+        ICommand commandSlot13;
+        ICommand commandSlot14;
+        ICommand commandSlot15;
+        ICommand commandSlot16;
+        ICommand commandSlot17;
+        ICommand commandSlot18;
+        ICommand commandSlot19;
+        ICommand commandSlot20;
+        ICommand clearHistoryCommand2;
+        ICommand commandSlot22;
+        ICommand commandSlot23;
+        ICommand commandSlot24;
+        ICommand commandSlot25;
+        ICommand commandSlot26;
+        ICommand commandSlot27;
+        ICommand archiveCommand;
+        ICommand commandSlot29;
+        EditShareCommand editShareCommand;
+        EditShareCommand editShareLinkCommand;
+        ICommand commandSlot30;
+        ICommand collapseAllCommand;
+        ICommand pinCommand;
+        ICommand thirdCommand;
+        ICommand fourthCommand;
+        ICommand fifthCommand;
+        ICommand openTerminalCommand;
+        ICommand openLocationCommand;
+        ICommand eighthCommand;
+        ICommand compressCommand;
+        ICommand extractCommand;
+        ICommand eleventhCommand;
+        ICommand decryptCommand;
+        ICommand lockCommand;
+        ICommand fourteenthCommand;
+        ICommand fifteenthCommand;
+        ICommand reloadCommand;
+        ICommand closePaneCommand;
+
+        IView view;
+    }
+}

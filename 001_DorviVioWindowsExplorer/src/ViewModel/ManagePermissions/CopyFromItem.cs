@@ -1,0 +1,16 @@
+namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
+{
+    using PostSharp.Patterns.Model;
+    using System;
+
+    /// <summary>
+    /// PostSharp weaves change notification into every auto-property setter here.
+    /// </summary>
+    [NotifyPropertyChanged]
+    public class CopyFromItem
+    {
+        public Guid DriveId { get; set; }
+        public string Name { get; set; }
+        public string Url { get; set; }
+    }
+}

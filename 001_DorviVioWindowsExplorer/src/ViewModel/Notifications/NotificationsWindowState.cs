@@ -1,0 +1,107 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using DorviVio.Windows.Common.Messages;
+using DorviVio.Windows.Explorer.Messages;
+using GalsaRio.Common.Wpf.Commands;
+using MvvmLight.Messaging;
+using PostSharp.Patterns.Model;
+
+namespace DorviVio.Windows.Explorer.ViewModel.Notifications
+{
+    [NotifyPropertyChanged]
+    public class NotificationsWindowState
+    {
+        private IMessenger _messenger;
+        private bool _isLoadingFiles;
+        private ObservableCollection<NotificationItem> _notifications;
+        private ICommand _clearAllCommand;
+
+        /// <summary>
+        /// IsLoading and IsNotLoading both derive from IsLoadingFiles, so the panel flags always
+        /// agree.
+        /// </summary>
+        public bool IsLoading => IsLoadingFiles;
+
+        public bool IsNotLoading => !IsLoadingFiles;
+
+        public bool IsLoadingFiles
+        {
+            get
+            {
+                return _isLoadingFiles;
+            }
+            set
+            {
+                _isLoadingFiles = value;
+            }
+        }
+
+
+        public ObservableCollection<NotificationItem> Notifications
+        {
+            get
+            {
+                return _notifications;
+            }
+            private set
+            {
+                _notifications = value;
+            }
+        }
+
+        public ICommand ClearAllCommand  => _clearAllCommand;
+
+        /// <summary>
+        /// Async void means a failure in LoadNotifications is not returned to the caller.
+        /// </summary>
+        public async void Initialize()
+        {
+            await LoadNotifications();
+        }
+
+        public Task LoadNotifications()
+        {
+            return Task.CompletedTask;
+        }
+
+        private void ClearAll()
+        {
+            Notifications.Clear();
+            // After clearing, the count is zero and Information is sent as the level, since no
+            // notice remains to take a maximum from.
+            _messenger.Send(new NotificationsStatusMessage(Notifications.Count, NotificationLevel.Information));        }
+
+        protected NotificationsWindowState(IMessenger messenger)
+        {
+            _messenger = messenger;
+
+            Notifications = new ObservableCollection<NotificationItem>();
+            _clearAllCommand = new DelegateCommand(ClearAll);
+
+            messenger.Register<NotificationMessage>(this, NotificationMessageHandler);
+        }
+
+        private void NotificationMessageHandler(NotificationMessage message)
+        {
+            // A null message is ignored, and no status message is sent for it.
+            if (message != null)
+            {
+                // Inserting at index 0 keeps the newest notice at the top of the panel.
+                Notifications.Insert(0, new NotificationItem
+                {
+                    Level = message.Level,
+                    Message = message.MessageText,
+                    When = message.When
+                });
+
+                // Max runs only after an insert, so the list is never empty here and Max cannot
+                // throw; the status carries the most severe level among all current notices, e.g.
+                // levels Information and Error give Error.
+                _messenger.Send(new NotificationsStatusMessage(Notifications.Count, Notifications.Max(n => n.Level)));
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
+{
+    /// <summary>
+    /// Define status used within FileActivityItem
+    /// </summary>
+    public enum FileActivityStatus
+    {
+        InQueue = 0,
+        Failed = 1,
+        Cancelled = 2,
+        Completed = 3,
+        Expired = 4,
+        Processing = 5,
+        Retrying = 6,
+        Uploading = 7,
+        Downloading = 8,
+        Scanning = 9,
+        Finishing = 10,
+        Waiting = 11,
+        Warning = 12,
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.Linq;
+using PostSharp.Patterns.Model;
+
+namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
+{
+    [NotifyPropertyChanged]
+    public class MultiItemsFileActivityItem : FileActivityItem
+    {
+        #region Properties
+
+        public List<Main.StorageItem> StorageItems { get; set; }
+
+        #endregion
+
+        #region Methods
+        public string GetStorageItemsTitle()
+        {
+            // Throws if StorageItems is null; an empty list gives an empty string.
+            return string.Join(", ", StorageItems.ConvertAll(f => f.Title));
+        }
+
+        public long GetStorageItemsTotalSize()
+        {
+            // An empty list sums to 0; a null list throws.
+            return StorageItems.Sum(f => f.Size);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,75 @@
+using System.Threading.Tasks;
+using System.Windows;
+using DorviVio.Desktop.Core.UI;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Common.LocalContent;
+using DorviVio.Windows.Common.Messages;
+using DorviVio.Windows.Common.UI;
+using DorviVio.Windows.Common.UI.Messages;
+using MvvmLight.Messaging;
+using PostSharp.Patterns.Model;
+using GalsaRio.Log.PostSharp;
+using GalsaRio.Log;
+
+namespace DorviVio.Windows.FileActivity.ViewModel.Main
+{
+    /// <summary>
+    /// Recycle bin root is never synced, shared or given an overlay, so these members are fixed
+    /// overrides of FolderItem behavior.
+    /// </summary>
+    [NotifyPropertyChanged]
+    public class RecycleBinRootItem :
+        FolderItem
+    {
+        #region Fields
+
+        private const string TITLE = "Recycle Bin";
+
+        #endregion
+
+        #region Constructors
+
+
+
+
+
+
+        #endregion
+
+        #region Properties
+        public override bool IsCanShareFolder => false;
+
+        public override bool IsCanShowPermissions => false;
+
+        public override bool IsCanShareOrShowPermissions => false;
+
+        public bool IsRecycleBinRoot => true;
+        #endregion
+
+        #region Methods
+        public override Task UpdateOverlayIcon(bool recursive = false)
+        {
+            // Returns an already completed task, so callers awaiting the overlay refresh resume at
+            // once and no icon work runs.
+            return Task.Delay(0);
+        }
+
+        protected override IconInfo GetOverlayIcon()
+        {
+            // Code '\0' means the icon info carries no glyph, so no overlay is drawn.
+            return new IconInfo { Code = '\0' };
+        }
+
+        protected override void UpdateIsSynced()
+        {
+            // Both flags are always false here, so sync-now is never offered.
+            IsSynced = false;
+            IsCanSyncNow = false;
+        }
+
+        #endregion
+
+        #region Methods
+        #endregion
+    }
+}

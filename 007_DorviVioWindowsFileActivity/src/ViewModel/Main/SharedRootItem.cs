@@ -1,0 +1,35 @@
+using PostSharp.Patterns.Model;
+
+namespace DorviVio.Windows.FileActivity.ViewModel.Main
+{
+    /// <summary>
+    /// Tree root that records whether incoming and outgoing shares are shown.
+    /// </summary>
+    [NotifyPropertyChanged]
+    public class SharedRootItem : RootItem
+    {
+        #region Fields
+        private bool _showSharedIn;
+        private bool _showSharedOut;
+
+        #endregion
+
+        #region Constructors
+        #endregion
+
+        #region Properties
+        public bool ShowSharedIn
+        {
+            get => _showSharedIn;
+            // Plain field write; change notification for these flags comes only from the
+            // NotifyPropertyChanged aspect.
+            set => _showSharedIn = value;
+        }
+        public bool ShowSharedOut
+        {
+            get => _showSharedOut;
+            set => _showSharedOut = value;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+using PostSharp.Patterns.Diagnostics;
+using PostSharp.Patterns.Model;
+
+namespace DorviVio.Windows.FileActivity.ViewModel.Main
+{
+    /// <summary>
+    /// Empty holder whose added properties raise change notification through the attribute.
+    /// </summary>
+    [NotifyPropertyChanged]
+    public class StoragePreviewImage
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Threading.Tasks;
+
+namespace DorviVio.Desktop.ApiClient.Interface {
+	/// <summary>
+	/// Reports the server's API version.
+	/// </summary>
+	public interface IApiClient {
+		Task<Version> GetVersion();
+	}
+}

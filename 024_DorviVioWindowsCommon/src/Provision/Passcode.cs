@@ -1,0 +1,14 @@
+namespace DorviVio.Windows.Common.Provision
+{
+    /// <summary>
+    /// The passcode rule from the policy.
+    /// </summary>
+    public class Passcode
+    {
+        public bool Enabled;
+
+        public int Length;
+
+        public string Value;
+    }
+}

@@ -1,0 +1,29 @@
+namespace DorviVio.Windows.Common.ResultHandlers
+{
+    public class CreateFolderResultHandler : Soap.SoapResultHandler
+    {
+        public override SoapResults.SoapResult HandleResult(object serverResponse)
+        {
+            // EventIdSoapResult carries both the event id and the background operation id of the
+            // folder operation.
+            var result = new SoapResults.EventIdSoapResult();
+
+            var csResult = serverResponse as EsStorage.CreateFolderResult;
+            if (csResult.ResultCode == 0)
+            {
+                // A missing background operation id becomes Guid.Empty, so callers test for
+                // Guid.Empty rather than null.
+                result.BackgroundOperationId = (csResult.BackgroundOperationId ?? System.Guid.Empty);
+                result.EventId = csResult.EventId;
+            }
+            else
+            {
+                result.ErrorCode = csResult.ResultCode;
+                result.ErrorMessage = csResult.ErrorMessage;
+                result.ErrorDetails = csResult.ErrorDetails;
+            }
+
+            return result;
+        }
+    }
+}
