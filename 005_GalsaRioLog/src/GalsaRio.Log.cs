@@ -112,6 +112,14 @@ namespace GalsaRio.Log
 
         private static ILoggerFactory fLoggerFactory = null;
 
+        /// <summary>
+        /// The factory of Microsoft.Extensions.Logging loggers, routed to NLog; created on first use.
+        /// </summary>
+        public static ILoggerFactory LoggerFactory
+        {
+            get { return fLoggerFactory ?? (fLoggerFactory = new NLogLoggerFactory()); }
+        }
+
         private static NLog.Logger fLog = null;
 
         /// <summary>
