@@ -55,7 +55,7 @@ namespace DorviVio.Desktop.Services.Provider
 
         public virtual RSAKeyFormat KeyFormat
         {
-            get { return RSAKeyFormat.Pem; }
+            get { return RSAKeyFormat.PEM; }
         }
 
 
@@ -89,10 +89,10 @@ namespace DorviVio.Desktop.Services.Provider
             return Encoding.UTF8.GetString(plainBytes, 0, plainBytes.Length);
         }
 
-        public virtual byte[] Encrypt(string publicKey, string data, RSAKeyFormat keyFormat = RSAKeyFormat.CspBlob)
+        public virtual byte[] Encrypt(string publicKey, string data, RSAKeyFormat keyFormat = RSAKeyFormat.CSP)
         {
             RSACryptoServiceProvider rsa;
-            if (keyFormat == RSAKeyFormat.CspBlob)
+            if (keyFormat == RSAKeyFormat.CSP)
             {
                 var publicKeyBytes = Convert.FromBase64String(publicKey);
                 rsa = new RSACryptoServiceProvider(_cryptoSettings.KeySize);

@@ -19,6 +19,40 @@ namespace DorviVio.Desktop.Services.Provider
         private string _deviceName;
         private string _deviceSystem;
 
+        /// <summary>
+        /// "D", the processor id and the system drive serial, as DeviceIdHelper (GalsaRio.Common)
+        /// forms the device serial; without a processor id (virtual machine) the VM serial stands in.
+        /// </summary>
+        public string DeviceId
+        {
+            get
+            {
+                if (_deviceId == null)
+                {
+                    var processorId = new DeviceIdBuilder()
+                        .OnWindows(windows => windows.AddProcessorId())
+                        .UseFormatter(new DeviceIdFormatter())
+                        .ToString();
+                    if (string.IsNullOrEmpty(processorId.Trim('0')))
+                    {
+                        processorId = VM_SERIAL;
+                    }
+
+                    var systemDriveSerial = new DeviceIdBuilder()
+                        .OnWindows(windows => windows.AddSystemDriveSerialNumber())
+                        .UseFormatter(new DeviceIdFormatter())
+                        .ToString();
+
+                    _deviceId = "D" + processorId + systemDriveSerial;
+                    if (_isUseExtendedSerial)
+                    {
+                        _deviceId += "_" + DeviceName;
+                    }
+                }
+                return _deviceId;
+            }
+        }
+
         public string DeviceType
         {
             get

@@ -3,7 +3,7 @@ using DorviVio.Desktop.Core.Message;
 using DorviVio.Desktop.Core.Model;
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Windows.Forms;
 
@@ -29,14 +29,14 @@ namespace DorviVio.Desktop.Services.Provider
         private void SystemEvents_SessionEnding(object sender, SessionEndingEventArgs e)
         {
             _logger.LogDebug("Reason - {0}", e.Reason.ToString());
-            Status = DevicePowerStatus.Closing;
+            Status = DevicePowerStatus.SessionEnding;
             _messenger.Send<DevicePowerStatusMessage>(new DevicePowerStatusMessage(Status));
         }
 
         private void SystemEvents_SessionEnded(object sender, SessionEndedEventArgs e)
         {
             _logger.LogDebug("Reason - {0}", e.Reason.ToString());
-            Status = DevicePowerStatus.Closing;
+            Status = DevicePowerStatus.SessionEnded;
             _messenger.Send<DevicePowerStatusMessage>(new DevicePowerStatusMessage(Status));
         }
 
@@ -61,7 +61,7 @@ namespace DorviVio.Desktop.Services.Provider
                 finally
                 {
                     _logger.LogDebug("System going to suspend. ready. Time - {0}", DateTime.Now);
-                    Status = DevicePowerStatus.Availaible;
+                    Status = DevicePowerStatus.Operating;
                 }
             }
             else
@@ -81,7 +81,7 @@ namespace DorviVio.Desktop.Services.Provider
                 }
                 finally
                 {
-                    Status = DevicePowerStatus.Availaible;
+                    Status = DevicePowerStatus.Operating;
                     _logger.LogDebug("System is resuming, finished. Time - {0}", DateTime.Now);
                     _messenger.Send<DevicePowerStatusMessage>(new DevicePowerStatusMessage(Status));
                 }

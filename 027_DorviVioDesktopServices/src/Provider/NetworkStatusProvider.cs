@@ -3,7 +3,7 @@ using DorviVio.Desktop.Core.Message;
 using DorviVio.Desktop.Core.Model;
 using DorviVio.Desktop.Services.Helper;
 using Microsoft.Extensions.Logging;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -84,7 +84,7 @@ namespace DorviVio.Desktop.Services.Provider
                 _logger.LogDebug("TlsProtocolConfigured: {0}", _tlsProtocolConfigured);
 
                 //if configured is auto, check supported default is TLS12.
-                await CheckTlsProtocolConnection(_tlsProtocolConfigured == TlsProtocolMode.Auto ? TlsProtocolMode.Tls12 : _tlsProtocolConfigured, url);
+                await CheckTlsProtocolConnection(_tlsProtocolConfigured == TlsProtocolMode.Auto ? TlsProtocolMode.TLS12 : _tlsProtocolConfigured, url);
                 _tlsProtocolUrl = url;
                 _tlsProtocolUse = _tlsProtocolConfigured;
             }
@@ -95,10 +95,10 @@ namespace DorviVio.Desktop.Services.Provider
                 {
                     try
                     {
-                        _logger.LogDebug("Try TLSProtocol: {0}", TlsProtocolMode.Tls);
-                        await CheckTlsProtocolConnection(TlsProtocolMode.Tls, url);
+                        _logger.LogDebug("Try TLSProtocol: {0}", TlsProtocolMode.TLS10);
+                        await CheckTlsProtocolConnection(TlsProtocolMode.TLS10, url);
                         _tlsProtocolUrl = url;
-                        _tlsProtocolUse = TlsProtocolMode.Tls;
+                        _tlsProtocolUse = TlsProtocolMode.TLS10;
                     }
                     catch
                     {
@@ -121,7 +121,7 @@ namespace DorviVio.Desktop.Services.Provider
                     try
                     {
                         //try reverse setting.
-                        TlsProtocolMode tlsProtocolUse = _tlsProtocolConfigured == TlsProtocolMode.Tls ? TlsProtocolMode.Tls12 : TlsProtocolMode.Tls;
+                        TlsProtocolMode tlsProtocolUse = _tlsProtocolConfigured == TlsProtocolMode.TLS10 ? TlsProtocolMode.TLS12 : TlsProtocolMode.TLS10;
                         _logger.LogDebug("Try TLSProtocol: {0}", tlsProtocolUse);
                         await CheckTlsProtocolConnection(tlsProtocolUse, url);
                         _tlsProtocolUrl = url;
@@ -221,11 +221,11 @@ namespace DorviVio.Desktop.Services.Provider
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             }
-            else if (tlsProtocol == TlsProtocolMode.Tls)
+            else if (tlsProtocol == TlsProtocolMode.TLS10)
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
             }
-            else if (tlsProtocol == TlsProtocolMode.Tls12)
+            else if (tlsProtocol == TlsProtocolMode.TLS12)
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             }
