@@ -91,7 +91,7 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument
             else Logger.Debug($"File NOT exists - {FilePath} !");
         }
 
-        protected PreviewDocumentViewModel(string filePath, string documentName)
+        public PreviewDocumentViewModel(string filePath, string documentName)
         {
             FilePath = filePath;
             // TitlePrefix is virtual and is read here, before a derived constructor body runs, so

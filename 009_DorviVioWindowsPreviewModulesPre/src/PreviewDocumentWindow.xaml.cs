@@ -12,7 +12,6 @@ using DorviVio.Windows.Preview.Modules.PreviewDocument.Helpers;
 using DorviVio.Windows.Preview.Modules.PreviewDocument.Utils;
 using GalsaRio.Common;
 using GalsaRio.Log;
-using GalsaRio.Log.Interface;
 
 namespace DorviVio.Windows.Preview.Modules.PreviewDocument
 {

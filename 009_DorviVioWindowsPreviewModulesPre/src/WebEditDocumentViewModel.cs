@@ -25,6 +25,10 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument
 
         public Guid? OperationGuid { get; set; }
 
+        public WebEditDocumentViewModel(string filePath, string documentName) : base(filePath, documentName)
+        {
+        }
+
         /// <summary>
         /// This does nothing once a DocumentUri exists, so calling it again after a success has no
         /// effect.

@@ -1,6 +1,6 @@
 using GalsaRio.Common.Messages;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Net.NetworkInformation;
 

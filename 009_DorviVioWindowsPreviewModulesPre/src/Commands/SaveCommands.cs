@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using System.Windows.Input;
 using System.IO;
 using GalsaRio.Log;
-using GalsaRio.Log.Interface;
 
 namespace DorviVio.Windows.Preview.Modules.PreviewDocument.Commands
 {

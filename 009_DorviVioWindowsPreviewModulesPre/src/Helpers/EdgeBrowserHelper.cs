@@ -1,7 +1,6 @@
 using DorviVio.Windows.Preview.Common;
 using DorviVio.Windows.Preview.Modules.PreviewDocument.Utils.WebView2;
 using GalsaRio.Log;
-using GalsaRio.Log.Interface;
 using Microsoft.Web.WebView2.Core;
 using System;
 using System.Threading.Tasks;

@@ -1,7 +1,6 @@
 using DorviVio.Windows.Preview.Common;
 using GalsaRio.Common.WinApi;
 using GalsaRio.Log;
-using GalsaRio.Log.Interface;
 using Microsoft.Web.WebView2.Core;
 #region Usings
 	using System;

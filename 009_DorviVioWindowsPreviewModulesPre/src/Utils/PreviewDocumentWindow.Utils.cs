@@ -1,7 +1,6 @@
 using DorviVio.Windows.Preview.Common;
 using DorviVio.Windows.Preview.Common.Configuration;
 using GalsaRio.Log;
-using GalsaRio.Log.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
