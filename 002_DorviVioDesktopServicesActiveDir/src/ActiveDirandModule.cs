@@ -8,7 +8,7 @@ using DorviVio.Desktop.Core.Interface;
 using DorviVio.Desktop.Core.Model;
 using GalsaRio.Common;
 using Microsoft.Extensions.Logging;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Desktop.Services.ActiveDirectory
 {
@@ -57,21 +57,21 @@ namespace DorviVio.Desktop.Services.ActiveDirectory
 
 		public AdConnectionStatus IsConnectionAlive()
 		{
-			AdConnectionStatus result = AdConnectionStatus.Lost;
+			AdConnectionStatus result = AdConnectionStatus.Error;
 			try
 			{
 				Domain domain = Domain.GetCurrentDomain();
 				_logger.LogDebug("AD connected - {0}", domain.Name);
-				result = AdConnectionStatus.Alive;
+				result = AdConnectionStatus.Success;
 			}
 			catch (Exception ex)
 			{
 				_logger.LogError("AD connection error - {0}: {1}", ex.GetType().Name, ex.Message);
-				// Authentication failures map to AccessDenied; every other failure, including no
-				// reachable domain, counts as Lost.
+				// Authentication failures map to InvalidUserOrPassword; every other failure, including no
+				// reachable domain, counts as Error.
 				result = ex is AuthenticationException
-					? AdConnectionStatus.AccessDenied
-					: AdConnectionStatus.Lost;
+					? AdConnectionStatus.InvalidUserOrPassword
+					: AdConnectionStatus.Error;
 			}
 			return result;
 		}
@@ -127,7 +127,7 @@ namespace DorviVio.Desktop.Services.ActiveDirectory
 
 		public void Receive(AuthApiStateChangedMessage message)
 		{
-			if (message is not null && message.Status == ApiClient.Model.Api.ApiConnectionStatus.Online)
+			if (message is not null && message.Status == ApiClient.Model.Api.ApiConnectionStatus.LoggedIn)
 			{
 				SaveCurrentLoginInfo();
 			}

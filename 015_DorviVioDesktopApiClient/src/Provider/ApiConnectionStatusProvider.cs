@@ -2,7 +2,7 @@ using DorviVio.Desktop.ApiClient.Interface;
 using DorviVio.Desktop.ApiClient.Message;
 using DorviVio.Desktop.ApiClient.Model.Api;
 using DorviVio.Desktop.ApiClient.Model.Auth;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Extensions.Logging;
 
 namespace DorviVio.Desktop.ApiClient.Provider {

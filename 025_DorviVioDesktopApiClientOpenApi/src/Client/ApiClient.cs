@@ -1,3 +1,4 @@
+using DorviVio.Desktop.ApiClient.OpenApi.Exception;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -131,7 +132,7 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
             {
                 // On failure TryParse sets version to null, so the 0.0 default holds only when
                 // this line is skipped.
-                Version.TryParse(result.Version, out version);
+                System.Version.TryParse(result.Version, out version);
             }
             return version;
         }

@@ -10,7 +10,7 @@ using DorviVio.Desktop.ApiClient.OpenApi.Extension;
 using DorviVio.Desktop.ApiClient.OpenApi.Model;
 using DorviVio.Desktop.Core.Helper;
 using DorviVio.Desktop.Core.Interface;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Credentials = DorviVio.Desktop.ApiClient.OpenApi.Model.Credentials;
 
 namespace DorviVio.Desktop.ApiClient.OpenApi.Client;
@@ -44,12 +44,12 @@ public class AuthApiClient : IAuthApiClient
 
     /// <summary>
     /// Signs in by refreshing the stored tokens when a refresh token exists, otherwise by a fresh
-    /// secure login, then loads the profile. Sends Connecting first, then exactly one of Connected
-    /// or Disconnected. Any failure is rethrown to the caller after Disconnected is sent.
+    /// secure login, then loads the profile. Sends LoggingIn first, then exactly one of LoggedIn
+    /// or LoggedOut. Any failure is rethrown to the caller after LoggedOut is sent.
     /// </summary>
     public async Task Authenticate(bool forceLogout = false)
     {
-        _messenger.Send(new AuthApiStateChangedMessage(null, ApiConnectionStatus.Connecting, LoginStatus.Unknown));
+        _messenger.Send(new AuthApiStateChangedMessage(null, ApiConnectionStatus.LoggingIn, LoginStatus.Unknown));
         var success = false;
         ProfileModel profile = null;
         try
@@ -100,35 +100,35 @@ public class AuthApiClient : IAuthApiClient
             {
                 var esResult = esResultException.Result;
                 if (esResult.ResultCode == -101)
-                    loginStatus = LoginStatus.LimitReached;
+                    loginStatus = LoginStatus.InvalidUsernameOrPassword;
                 else if (esResult.ResultCode == -100)
-                    loginStatus = LoginStatus.AlreadyLoggedIn;
+                    loginStatus = LoginStatus.InvalidUsername;
                 else if (esResult.ResultCode == -104)
-                    loginStatus = LoginStatus.InvalidCredentials;
+                    loginStatus = LoginStatus.InvalidPassword;
                 else if (esResult.ResultCode == -102)
-                    loginStatus = LoginStatus.NoCredentials;
+                    loginStatus = LoginStatus.UserLocked;
                 else if (esResult.ResultCode == -106)
-                    loginStatus = LoginStatus.NoUser;
+                    loginStatus = LoginStatus.UserAccountDisabled;
                 else if (esResult.ResultCode == -113)
-                    loginStatus = LoginStatus.UserNotActive;
+                    loginStatus = LoginStatus.UserDeviceLocked;
                 else if (esResult.ResultCode == -103)
-                    loginStatus = LoginStatus.NoAgreement;
+                    loginStatus = LoginStatus.UserMustChangePassword;
                 else if (esResult.ResultCode == -107)
-                    loginStatus = LoginStatus.AgeLimit;
+                    loginStatus = LoginStatus.UserAccountPasswordExpired;
                 else if (esResult.ResultCode == -115)
-                    loginStatus = LoginStatus.MigrationUser;
+                    loginStatus = LoginStatus.UserLoggedInFromAnotherDevice;
             }
 
-            _messenger.Send(new AuthApiStateChangedMessage(null, ApiConnectionStatus.Disconnected, loginStatus));
+            _messenger.Send(new AuthApiStateChangedMessage(null, ApiConnectionStatus.LoggedOut, loginStatus));
             throw;
         }
         finally
         {
-            // Connected is sent from finally only after the profile has loaded, so a failed
-            // profile fetch reports Disconnected instead.
+            // LoggedIn is sent from finally only after the profile has loaded, so a failed
+            // profile fetch reports LoggedOut instead.
             if (success)
             {
-                _messenger.Send(new AuthApiStateChangedMessage(profile, ApiConnectionStatus.Connected,
+                _messenger.Send(new AuthApiStateChangedMessage(profile, ApiConnectionStatus.LoggedIn,
                     LoginStatus.Success));
             }
         }

@@ -1,3 +1,4 @@
+using DorviVio.Desktop.ApiClient.OpenApi.Exception;
 namespace DorviVio.Desktop.ApiClient.OpenApi.Client
 {
     using System = global::System;
@@ -112,6 +113,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                     var url_ = urlBuilder_.ToString();
                     request_.RequestUri = new global::System.Uri(url_, global::System.UriKind.RelativeOrAbsolute);
 
+                    PrepareRequest(client_, request_, url_, cancellationToken);
+
                     var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
                     var disposeResponse_ = true;
                     try
@@ -125,6 +128,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                                 headers_[item_.Key] = item_.Value;
                         }
                     
+                        ProcessResponse(client_, response_, cancellationToken);
+
                         var status_ = (int)response_.StatusCode;
                         if (status_ == 200)
                         {
@@ -192,6 +197,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                     var url_ = urlBuilder_.ToString();
                     request_.RequestUri = new global::System.Uri(url_, global::System.UriKind.RelativeOrAbsolute);
 
+                    PrepareRequest(client_, request_, url_, cancellationToken);
+
                     var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
                     var disposeResponse_ = true;
                     try
@@ -205,6 +212,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                                 headers_[item_.Key] = item_.Value;
                         }
                     
+                        ProcessResponse(client_, response_, cancellationToken);
+
                         var status_ = (int)response_.StatusCode;
                         if (status_ == 200)
                         {
@@ -283,6 +292,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                     var url_ = urlBuilder_.ToString();
                     request_.RequestUri = new global::System.Uri(url_, global::System.UriKind.RelativeOrAbsolute);
 
+                    PrepareRequest(client_, request_, url_, cancellationToken);
+
                     var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
                     var disposeResponse_ = true;
                     try
@@ -296,6 +307,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                                 headers_[item_.Key] = item_.Value;
                         }
                     
+                        ProcessResponse(client_, response_, cancellationToken);
+
                         var status_ = (int)response_.StatusCode;
                         if (status_ == 200)
                         {
@@ -374,6 +387,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                     var url_ = urlBuilder_.ToString();
                     request_.RequestUri = new global::System.Uri(url_, global::System.UriKind.RelativeOrAbsolute);
 
+                    PrepareRequest(client_, request_, url_, cancellationToken);
+
                     var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
                     var disposeResponse_ = true;
                     try
@@ -387,6 +402,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                                 headers_[item_.Key] = item_.Value;
                         }
                     
+                        ProcessResponse(client_, response_, cancellationToken);
+
                         var status_ = (int)response_.StatusCode;
                         if (status_ == 200)
                         {
@@ -462,6 +479,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                     var url_ = urlBuilder_.ToString();
                     request_.RequestUri = new global::System.Uri(url_, global::System.UriKind.RelativeOrAbsolute);
 
+                    PrepareRequest(client_, request_, url_, cancellationToken);
+
                     var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
                     var disposeResponse_ = true;
                     try
@@ -475,6 +494,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                                 headers_[item_.Key] = item_.Value;
                         }
                     
+                        ProcessResponse(client_, response_, cancellationToken);
+
                         var status_ = (int)response_.StatusCode;
                         if (status_ == 200)
                         {
@@ -564,6 +585,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                     var url_ = urlBuilder_.ToString();
                     request_.RequestUri = new global::System.Uri(url_, global::System.UriKind.RelativeOrAbsolute);
 
+                    PrepareRequest(client_, request_, url_, cancellationToken);
+
                     var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
                     var disposeResponse_ = true;
                     try
@@ -577,6 +600,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                                 headers_[item_.Key] = item_.Value;
                         }
                     
+                        ProcessResponse(client_, response_, cancellationToken);
+
                         var status_ = (int)response_.StatusCode;
                         if (status_ == 200)
                         {
@@ -655,6 +680,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                     var url_ = urlBuilder_.ToString();
                     request_.RequestUri = new global::System.Uri(url_, global::System.UriKind.RelativeOrAbsolute);
 
+                    PrepareRequest(client_, request_, url_, cancellationToken);
+
                     var response_ = await client_.SendAsync(request_, global::System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
                     var disposeResponse_ = true;
                     try
@@ -668,6 +695,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                                 headers_[item_.Key] = item_.Value;
                         }
                     
+                        ProcessResponse(client_, response_, cancellationToken);
+
                         var status_ = (int)response_.StatusCode;
                         if (status_ == 200)
                         {

@@ -6,6 +6,8 @@ using DorviVio.Desktop.ApiClient.OpenApi.Extension;
 
 namespace DorviVio.Desktop.ApiClient.OpenApi.Client
 {
+    using Model = DorviVio.Desktop.ApiClient.Model;
+
     /// <summary>
     /// Adapts the generated client's user endpoints to IUserApiClient, mapping responses into the
     /// desktop models.

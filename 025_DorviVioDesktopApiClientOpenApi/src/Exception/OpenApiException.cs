@@ -5,7 +5,7 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Exception
 {
 
     /// <summary>Open API exception.</summary>
-    public class OpenApiException : ApiException
+    public partial class OpenApiException : ApiException
     {
         /// <summary>Initializes a new instance of the <see cref="OpenApiException" /> class.</summary>
         /// <param name="message">The message.</param>

@@ -39,7 +39,7 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Extension
                 ModifiedBy = driveItem.ModifiedBy,
                 MonitorReferenceId = driveItem.MonitorReferenceId,
                 Name = driveItem.Name,
-                PreviewSupport = driveItem.FileViewSupportStatus,
+                PreviewSupport = (DocumentItemModelPreviewSupport)driveItem.FileViewSupportStatus,
                 Size = driveItem.Size,
                 Tags = driveItem.Tags?.ToList()?.ConvertAll(t => new DocumentTagModel()
                 {

@@ -45,7 +45,7 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Extension
             return new SettingsProfileModel()
             {
                 AccountName = model.AccountName,
-                AccountType = model.AccountType,
+                AccountType = (SettingsProfileAccountType)model.AccountType,
                 CompanyName = model.CompanyName,
                 Email = model.Email,
                 FullName = model.FullName,
@@ -53,7 +53,7 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Extension
                 IsPasswordExpirationEnabled = model.IsPasswordExpirationEnabled,
                 Mobile = model.Mobile,
                 PasswordExpirationDays = (int)model.PasswordExpirationDays,
-                Status = model.Status
+                Status = (SettingsProfileStatus)model.Status
             };
         }
 
@@ -364,7 +364,7 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Extension
                 DefaultDuration = sharePolicy.DefaultDuration,
                 IsOtpRequired = sharePolicy.OtpRequired,
                 IsNotificationsEnabled = sharePolicy.NotificationsEnabled,
-                NotificationsDefault = sharePolicy.NotificationsDefault,
+                NotificationsDefault = (DriveSharePolicyNotificationsDefault)sharePolicy.NotificationsDefault,
                 DownloadAttempts = sharePolicy.DownloadAttempts
             };
         }

@@ -9,7 +9,8 @@ namespace DorviVio.Desktop.ApiClient.Model.Api {
 		LoggedOut,
 		LoggingIn,
 		LoggedIn,
-		AdError
+		AdError,
+		OtherIssue
 	}
 
 	/// <summary>

@@ -31,6 +31,27 @@ namespace DorviVio.Desktop.ApiClient.Model.Auth
 
         AdError = 3,
         LoginBlocked = 4,
-        TlsProtocolError = 5
+        TlsProtocolError = 5,
+
+        // Further states the desktop side maps onto its SOAP login states
+        UninitializedApplication,
+        UserAccountPasswordExpiresInXDays,
+        InvalidLicense,
+        SharedDriveRevoked,
+        AdUnGoverned,
+        Denied,
+        DrivesUnasigned,
+        AccdisabledInfinitely,
+        UserNotFound,
+        Accdisabled,
+        Licensed,
+        ExhaustedAttempts,
+        InvalidEmailFormat,
+        MaxNumberConnections,
+        TermDocusign,
+        OtpRequired,
+        PasswordExpired,
+        AccountLocked,
+        Failed_DeviceEnrolment
     }
 }
