@@ -1,4 +1,3 @@
-using DorviVio.Windows.ClientAPI;
 using GalsaRio.Log;
 using System;
 using System.Collections.Generic;
@@ -1295,7 +1294,7 @@ namespace DorviVio.Windows.LocalStore
                     // A renamed entry whose OldName lies under the renamed folder has OldName
                     // moved along as well. An entry that is renamed directly records its current
                     // name as OldName.
-                    if (r.Action == ESFileAction.Renamed && !String.IsNullOrEmpty(r.OldName) && r.OldName.StartsWith(oldName + "\\"))
+                    if (r.Action == ESFiles.FILE_RENAME && !String.IsNullOrEmpty(r.OldName) && r.OldName.StartsWith(oldName + "\\"))
                     {
                         r.OldName = newName + r.OldName.Substring(oldName.Length);
                     }

@@ -5,7 +5,7 @@ using System.Data.Entity.Infrastructure;
 using System.Text.RegularExpressions;
 using System.Data.Entity.Core;
 using DorviVio.Windows.LocalStore.Messaging;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.LocalStore.Exceptions;
 using GalsaRio.Log;
 using System.IO;
@@ -545,7 +545,7 @@ namespace DorviVio.Windows.LocalStore
                     // being renamed, gets its OldName moved under the new folder too. Otherwise
                     // its recorded origin would point at a path that no longer exists. Only the
                     // renamed item itself, matched exactly, records its current name as OldName.
-                    if (f.Action == (int)FileCacheActions.ChangeName && !string.IsNullOrEmpty(f.OldName) && f.OldName.StartsWith(oldName + "\\"))
+                    if (f.Action == ESFiles.FILE_RENAME && !string.IsNullOrEmpty(f.OldName) && f.OldName.StartsWith(oldName + "\\"))
                     {
                         f.OldName = newName + f.OldName.Substring(oldName.Length);
                     }

@@ -1,3 +1,4 @@
+using Autofac;
 using System.Data.Common;
 using System.Data.Entity;
 using System.Runtime.CompilerServices;
