@@ -1,5 +1,5 @@
 using Autofac;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using DorviVio.Desktop.UI.Support.Message;
 using DorviVio.Desktop.UI.Support.Provider;
 using DorviVio.Desktop.UI.Support.WindowController;
 using Microsoft.Extensions.Logging;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -96,9 +96,9 @@ namespace DorviVio.Desktop.UI.Support.Service
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
-            (sender as Window).Closed -= Window_Closed;
+            (sender as System.Windows.Window).Closed -= Window_Closed;
             
-            var driveId = (sender as Window).Tag?.ToString();
+            var driveId = (sender as System.Windows.Window).Tag?.ToString();
             if(!string.IsNullOrEmpty(driveId))
             {
                 syncTraceWindows.Remove(driveId);

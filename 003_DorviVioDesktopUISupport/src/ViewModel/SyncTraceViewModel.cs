@@ -8,7 +8,7 @@ using System.Windows;
 namespace DorviVio.Desktop.UI.Support.ViewModel
 {
     #region SyncTraceViewModel
-    public class SyncTraceViewModel
+    public partial class SyncTraceViewModel
         : ObservableObject
     {
         private readonly SyncTraceDataProvider _dataProvider;

@@ -8,7 +8,7 @@ namespace GalsaRio.Common.Wpf.Converters
 	/// </summary>
 	public enum IntToBooleanConverterMode
 	{
-		Default = 0,
+		Bigger = 0,
 		ByValue = 1,
 		ByMinValue = 2,
 		IncludeZero = 3

@@ -1,3 +1,4 @@
+using DorviVio.Desktop.UI.Core;
 using GalsaRio.Log;
 using System;
 using System.Threading;

@@ -2,6 +2,7 @@ using GalsaRio.Common.Logging;
 using GalsaRio.PostSharp.Aspects;
 using PostSharp.Aspects.Dependencies;
 using PostSharp.Extensibility;
+using PostSharp.Patterns.Diagnostics;
 using PostSharp.Serialization;
 using System.Globalization;
 using System.Reflection;
@@ -17,6 +18,8 @@ namespace GalsaRio.Common.Wpf.Validators
     [Log]
     public class UsernameValidator : ValidationRule
     {
+        private static readonly Microsoft.Extensions.Logging.ILogger<UsernameValidator> Logger = GalsaRio.Log.Logger.GetLogger<UsernameValidator>();
+
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             if (Logger.IsEnabled(Microsoft.Extensions.Logging.LogLevel.Debug))
