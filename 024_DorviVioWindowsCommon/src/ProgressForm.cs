@@ -241,7 +241,7 @@ namespace DorviVio.Windows.Common
         /// <summary>
         /// Goes through FormClosing, which asks the user to confirm before cancelling.
         /// </summary>
-        private void CancelButton_Click(object sender, EventArgs e)
+        private void CancelButton_Click(object sender, System.EventArgs e)
         {
             Close();
         }

@@ -13,7 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Extensions.Logging;
 using DorviVio.Desktop.ApiClient.OpenApi.Model;
 using GalsaRio.Common.Services;

@@ -1,7 +1,6 @@
 using DorviVio.Windows.Common.Config_v0;
 using DorviVio.Windows.Common.Config_v1;
 using DorviVio.Windows.Common.Config_v3;
-using DorviVio.Windows.Common.Extensions;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
 using GalsaRio.Common.Config;

@@ -13,7 +13,7 @@ namespace DorviVio.Windows.Common.Config
     /// </summary>
     public class UserSettings
     {
-        public List<OtpFormat> OTPFormats;
+        public List<Provision.OtpFormat> OTPFormats;
         private string fApiVersion = "0.0";
         private bool fDesktopSync = true;
         /// <summary>

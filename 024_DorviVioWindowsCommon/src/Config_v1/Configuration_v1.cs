@@ -1,5 +1,4 @@
 using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Common.Extensions;
 using GalsaRio.Common.Config;
 using System;
 using System.Collections.Generic;

@@ -261,7 +261,7 @@ namespace DorviVio.Windows.Common.Config_v2
     [XmlRoot("SiteFoldersList")]
     public class SiteFoldersList_v2
     {
-        public static readonly string ConfigPath = Constants.ConfigPath;
+        public static readonly string ConfigPath = GalsaRio.Common.Constants.ConfigPath;
         public static readonly string FileName = "SiteFolders.xml";
         public static readonly object oLock = new object();
         private static SiteFoldersList_v2 mInstanсe = null;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DorviVio.Windows.Common.EsStorage;
-using Tag = DorviVio.Windows.Common.EsStorage.Tag;
 using System.Linq;
 using System.Xml.Serialization;
 

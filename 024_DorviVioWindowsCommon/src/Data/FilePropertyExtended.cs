@@ -240,17 +240,17 @@ namespace DorviVio.Windows.Common.Data
             // The base field and this class's property use different ViewSupportStatus enums, so
             // both are filled. Any status other than NotSupported or ConvertAndView becomes
             // ViewAsIs.
-            viewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus.NotSupported
+            viewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._0
                                     ? ShareViewSupportStatus.NotSupported
                                     : (item.FileViewSupportStatus ==
-                                       BaseDriveItemPreviewModelFileViewSupportStatus.ConvertAndView
+                                       BaseDriveItemPreviewModelFileViewSupportStatus._1
                                            ? ShareViewSupportStatus.ConvertAndView
                                            : ShareViewSupportStatus.ViewAsIs);
 
-            ViewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus.NotSupported
+            ViewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._0
                                     ? ViewSupportStatus.NotSupported
                                     : (item.FileViewSupportStatus ==
-                                       BaseDriveItemPreviewModelFileViewSupportStatus.ConvertAndView
+                                       BaseDriveItemPreviewModelFileViewSupportStatus._1
                                            ? ViewSupportStatus.ConvertAndView
                                            : ViewSupportStatus.ViewAsIs);
         }
@@ -275,10 +275,10 @@ namespace DorviVio.Windows.Common.Data
             SavePath = string.Empty;
             Redownload = false;
 
-            viewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus.NotSupported
+            viewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._0
                                     ? ShareViewSupportStatus.NotSupported
                                     : (item.FileViewSupportStatus ==
-                                       BaseDriveItemPreviewModelFileViewSupportStatus.ConvertAndView
+                                       BaseDriveItemPreviewModelFileViewSupportStatus._1
                                            ? ShareViewSupportStatus.ConvertAndView
                                            : ShareViewSupportStatus.ViewAsIs);
         }
@@ -329,10 +329,10 @@ namespace DorviVio.Windows.Common.Data
                                            ? NotificationState.Pending
                                            : NotificationState.Sent);
 
-            ViewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus.NotSupported
+            ViewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._0
                                     ? ViewSupportStatus.NotSupported
                                     : (item.FileViewSupportStatus ==
-                                       BaseDriveItemPreviewModelFileViewSupportStatus.ConvertAndView
+                                       BaseDriveItemPreviewModelFileViewSupportStatus._1
                                            ? ViewSupportStatus.ConvertAndView
                                            : ViewSupportStatus.ViewAsIs);
             // VirtualUser counts as external in isExternal above but as Registered here.

@@ -1,4 +1,5 @@
 using DorviVio.Windows.Common.EsMobile;
+using StorageProperties = DorviVio.Windows.Common.Config.StorageProperties;
 
 namespace DorviVio.Windows.Common.Data
 {

@@ -24,7 +24,7 @@ namespace DorviVio.Windows.Common.Provision
         public bool WhiteList;
         [XmlArrayItem("OtpFormat")]
         public List<OtpFormat> OTPFormats;
-        public DorviVio.Windows.Common.EsShare2.PolicyNotificationState Notifications;
+        public global::DorviVio.Windows.Common.EsShare2.PolicyNotificationState Notifications;
 
 
         /// <summary>

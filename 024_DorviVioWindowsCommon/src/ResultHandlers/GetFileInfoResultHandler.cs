@@ -6,6 +6,7 @@ using System.Net;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Data;
 using GalsaRio.Common.Utils;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
 
 namespace DorviVio.Windows.Common.ResultHandlers
 {

@@ -48,7 +48,7 @@ namespace DorviVio.Windows.Common.ResultHandlers
 		/// </summary>
 		string fRelativePath = "";
 
-		public GetFilesResultHandler(string storageName, string storageUrl, System.Version wsVersion, string relativePath, bool checkEOFL, bool isResString)
+		public GetFilesResultHandler(string storageName, string storageUrl, System.Version wsVersion, string relativePath, bool checkEOFL, bool isResString = false)
 		{
 			fStorageName = storageName;
 			fStorageUrl = storageUrl;

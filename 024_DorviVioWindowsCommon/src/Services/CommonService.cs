@@ -1,5 +1,5 @@
 using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Common.Enum;
+using DorviVio.Windows.Common.Enums;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.WinApi;
 using GalsaRio.Common;

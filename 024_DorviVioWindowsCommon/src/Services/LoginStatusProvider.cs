@@ -3,7 +3,7 @@ using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Model;
 using DorviVio.Windows.Common.Soap;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -36,7 +36,7 @@ namespace DorviVio.Windows.Common.Soap
         {
             if (cancellationToken.IsCancellationRequested)
             {
-                return new ProcessOperationResult(wasCanceled: true);
+                return new ProcessOperationResult(isFinished: true);
             }
 
             DateTime? operationStatusWaitingStartTime = null;
@@ -61,7 +61,7 @@ namespace DorviVio.Windows.Common.Soap
                             // request is sent again.
                             throw new FileOperationWaitingTimeoutException(timeoutOperationStatus, LocaleStrings.Instance.ErrorOperationActiveTimeout);
                         }
-                        return new ProcessOperationResult(wasCanceled: false);
+                        return new ProcessOperationResult(isFinished: false);
                     }
                     catch (Exception cancelOpEx)
                     {
@@ -165,7 +165,7 @@ namespace DorviVio.Windows.Common.Soap
             }
             // Reached when the state is none of the known ones, for example Completed with an
             // unhandled branch falling through without a continue.
-            return new ProcessOperationResult(wasCanceled: false);
+            return new ProcessOperationResult(isFinished: false);
         }
     }
 }

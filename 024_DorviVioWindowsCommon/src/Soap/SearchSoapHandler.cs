@@ -7,6 +7,7 @@ using GalsaRio.Common.Services;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
 
 namespace DorviVio.Windows.Common.Soap
 {

@@ -35,6 +35,35 @@ namespace DorviVio.Windows.Common.Soap
 
         SharedDriveRevoked = -634,
 
-        TlsProtocolError = -633
+        TlsProtocolError = -633,
+
+        // Client-side states of the SSO check and of the v13 login, which has no number of the v12
+        // service for them.
+        NoLogonServer = -84,
+        NoKerberosTicket = -83,
+        UninitializedApplication = -82,
+        AdUnGoverned = -81,
+        Denied = -80,
+        DrivesUnasigned = -79,
+        AccdisabledInfinitely = -78,
+        UserNotFound = -77,
+        ACC_LICENSED = -76,
+        ExhaustedAttempts = -75,
+        InvalidEmailFormat = -74,
+        MaxNumberConnections = -73,
+        TermDocusign = -72,
+        OtpRequired = -71,
+
+        // Other names of the states above, as the v13 mappings spell them.
+        UnKnownError = Unknown,
+        SS_SUCCESS_LOGIN = Success,
+        SS_ERROR_NETWORK_ERROR = NetworkError,
+        SS_ERROR_PASSWORD_EXPIRED = UserAccountPasswordExpired,
+        PasswordExpired = UserAccountPasswordExpired,
+        SS_ERROR_MUST_CHANGE_PASSWORD = UserMustChangePassword,
+        SS_ERROR_ACCOUNT_DISABLED = UserAccountDisabled,
+        Accdisabled = UserAccountDisabled,
+        SS_ERROR_ACCOUNT_LOCKED = UserLocked,
+        AccountLocked = UserLocked,
     }
 }

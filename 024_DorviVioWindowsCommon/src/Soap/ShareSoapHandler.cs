@@ -3,7 +3,6 @@ using DorviVio.Windows.Common.EsShare;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.EventArgs;
 using DorviVio.Windows.Common.Exceptions;
-using DorviVio.Windows.Common.Extensions;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Model;
 using DorviVio.Windows.Common.Provision;
@@ -25,10 +24,14 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Services.Protocols;
+using ESResult = DorviVio.Windows.Common.EsShare2.ESResult;
+using NotificationState = DorviVio.Windows.Common.EsShare2.NotificationState;
+using ShareMode = DorviVio.Windows.Common.EsShare2.ShareMode;
+using ShareRecipientType = DorviVio.Windows.Common.EsShare2.ShareRecipientType;
 
 namespace DorviVio.Windows.Common.Soap
 {
-  public class ShareSoapHandler : DorviVioSoapHandler, IUserApi, IShareApi, IFileRequestApi, IManageApi, ICheckedOutApi, IOperationsApi, IAuthApi
+  public partial class ShareSoapHandler : DorviVioSoapHandler, IUserApi, IShareApi, IFileRequestApi, IManageApi, ICheckedOutApi, IOperationsApi, IAuthApi
   {
     public string SsoFqdnUsername => fADConnectionValidator.FqdnUsername;
     public delegate void OnLoginResultEventHandler(LoginEventArgs e);

@@ -151,7 +151,7 @@ namespace DorviVio.Windows.Common.Soap
 			if (!options.IsEsOptions())
 			{
 				var str = options != null ? options.ToString() : "<null>";
-				return str.TrimXml();
+				return TypeExtensions.TrimXml(str);
 			}
 
 			if (options is IList)

@@ -12,7 +12,7 @@ namespace DorviVio.Windows.Common.Soap
         /// Auto is zero, so an unset proxy type falls back to Auto.
         /// </summary>
         Auto = 0,
-        UseDirectConnection = 1,
+        UseSystemProxy = 1,
         UseCustomProxy = 2
     }
 }

@@ -24,6 +24,13 @@ using System.Web;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using System.Collections.Concurrent;
 using DorviVio.Windows.Common.Interfaces;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
+using GetFilesResult = DorviVio.Windows.Common.Data.GetFilesResult;
+using ESOptions = DorviVio.Windows.Common.EsStorage.ESOptions;
+using CommonStorageOptions = DorviVio.Windows.Common.EsStorage.CommonStorageOptions;
+using LoginStorageOptions = DorviVio.Windows.Common.EsStorage.LoginStorageOptions;
+using ZipFilesOptions = DorviVio.Windows.Common.EsStorage.ZipFilesOptions;
+using RBFileInfo = DorviVio.Windows.Common.Data.RBFileInfo;
 
 namespace DorviVio.Windows.Common.Soap
 {
@@ -155,7 +162,7 @@ namespace DorviVio.Windows.Common.Soap
         private Dictionary<string, object> oLoginLocks = new Dictionary<string, object>();
         private ShareSoapHandler fShareSoapHandler;
 
-        public DorviVioMobile SoapClient => (DorviVioMobile)GetSoapClient(METHOD_LOGIN);
+        public DorviVioMobile SoapClient => (DorviVioMobile)GetSoapClient(METHOD_LOGIN, null, null);
 
         public static StorageSoapHandler Instance { get; private set; }
 
@@ -916,7 +923,7 @@ namespace DorviVio.Windows.Common.Soap
                     string pass = null;
                     string encryptedCreds = null;
                     string storUrl = null;
-                    if (storageInfo.IsAlterAuth || storageInfo.Access == StorageAccessType.Access1)
+                    if (storageInfo.IsAlterAuth || storageInfo.Access == Provision.StorageAccess.NoAccess)
                     {
                         user = credentials.UserName;
                         pass = credentials.Password;

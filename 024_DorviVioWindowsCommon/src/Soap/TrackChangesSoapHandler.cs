@@ -2,7 +2,6 @@ using DorviVio.Windows.Common.Data;
 using DorviVio.Windows.Common.EsTrackChanges;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
-using DorviVio.Windows.Common.Protogen;
 using DorviVio.Windows.Common.ResultHandlers;
 using DorviVio.Windows.Common.SoapResults;
 using GalsaRio.Common.Services;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using GalsaRio.Common.Services;
-using GalsaRio.Common.Serialization;
 using GalsaRio.Log;
 using GalsaRio.Common.Utils;
 
@@ -12,13 +11,11 @@ using DorviVio.Desktop.ApiClient;
 
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.EsUpdates;
-using DorviVio.Windows.Common.Settings;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Common.ResultHandlers;
 using DorviVio.Windows.Common.Data;
 using DorviVio.Windows.Common.EsStorage;
-using static DorviVio.Windows.Common.Soap.SoapManager;
 
 namespace DorviVio.Windows.Common.Soap
 {
@@ -111,7 +108,7 @@ namespace DorviVio.Windows.Common.Soap
                 {
                     // A no-method error that names this exact operation marks the server as
                     // lacking channels, so null is returned instead of throwing.
-                    fNoVersionChannels = (sr?.ErrorCode == SoapManager.EXCEPTION_CODE_NO_METHOD_ERROR && sr?.ErrorMessage != null && 
+                    fNoVersionChannels = (sr?.ErrorCode == SoapHandler.EXCEPTION_CODE_NO_METHOD_ERROR && sr?.ErrorMessage != null && 
                         sr?.ErrorMessage?.Contains($"http://tempuri.org/{METHOD_GET_VERSION_CHANNELS}") == true);
 
                     if (!fNoVersionChannels)

@@ -5,6 +5,7 @@ using DorviVio.Windows.Common.EsWorkflows;
 using DorviVio.Windows.Common.ResultHandlers;
 using DorviVio.Windows.Common.SoapResults;
 using GalsaRio.Common.Services;
+using WorkflowApproverInfo = DorviVio.Windows.Common.EsShare2.WorkflowApproverInfo;
 
 namespace DorviVio.Windows.Common.Soap
     {

@@ -12,6 +12,7 @@ using DorviVio.Windows.Common.SoapResults;
 using YesNoResult = DorviVio.Desktop.ApiClient.OpenApi.Client.YesNoResult;
 using DocumentTag = DorviVio.Windows.Common.EsShare2.DocumentTag;
 using ViewSupportStatus = DorviVio.Windows.Common.EsShare2.ViewSupportStatus;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
 
 namespace DorviVio.Windows.Common.Soap13
 {

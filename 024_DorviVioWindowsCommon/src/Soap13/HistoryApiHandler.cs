@@ -6,6 +6,7 @@ using DorviVio.Windows.Common.EsHistory;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.SoapResults;
+using GetHistoryResult = DorviVio.Desktop.ApiClient.OpenApi.Client.GetHistoryResult;
 
 namespace DorviVio.Windows.Common.Soap13
 {
@@ -103,9 +104,9 @@ namespace DorviVio.Windows.Common.Soap13
                             Name = element.Name,
                         },
                         LastAccessedAt = element.LastAccessedAt.DateTime,
-                        ViewSupportStatus = element.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus.Supported
+                        ViewSupportStatus = element.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._2
                         ? ViewSupportStatus.Supported
-                        : (element.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus.Unsupported
+                        : (element.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._0
                         ? ViewSupportStatus.Unsupported
                         : ViewSupportStatus.Unknown),
                         fileSize = element.Size,

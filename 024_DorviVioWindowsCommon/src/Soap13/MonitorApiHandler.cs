@@ -84,7 +84,7 @@ namespace DorviVio.Windows.Common.Soap13
                             .Weekly,
                 TrackType = monitorItem.TrackType == TrackChangesType.EverythingIsImportant
                     ? global::DorviVio.Desktop.ApiClient.OpenApi.Client.BaseMonitorActionModelTrackType
-                        .EverythingIsImportant
+                        .AnyChange
                     : monitorItem.TrackType == TrackChangesType.SomeoneElseChange
                         ? global::DorviVio.Desktop.ApiClient.OpenApi.Client.BaseMonitorActionModelTrackType
                             .SomeoneElseChange
@@ -95,7 +95,7 @@ namespace DorviVio.Windows.Common.Soap13
                                 ? global::DorviVio.Desktop.ApiClient.OpenApi.Client.BaseMonitorActionModelTrackType
                                     .SomeoneElseChangeMyFile
                                 : global::DorviVio.Desktop.ApiClient.OpenApi.Client.BaseMonitorActionModelTrackType
-                                    .MyFileChange,
+                                    .SomeoneElseChangeMyModFile,
                 MonitorItemIds = ids
             });
             return mRes.GetSoapResult(result => result.Result = mRes.Result);
@@ -139,7 +139,7 @@ namespace DorviVio.Windows.Common.Soap13
                             .Weekly,
                 TrackType = changesType == TrackChangesType.EverythingIsImportant
                     ? global::DorviVio.Desktop.ApiClient.OpenApi.Client.BaseMonitorActionModelTrackType
-                        .EverythingIsImportant
+                        .AnyChange
                     : changesType == TrackChangesType.SomeoneElseChange
                         ? global::DorviVio.Desktop.ApiClient.OpenApi.Client.BaseMonitorActionModelTrackType
                             .SomeoneElseChange
@@ -150,7 +150,7 @@ namespace DorviVio.Windows.Common.Soap13
                                 ? global::DorviVio.Desktop.ApiClient.OpenApi.Client.BaseMonitorActionModelTrackType
                                     .SomeoneElseChangeMyFile
                                 : global::DorviVio.Desktop.ApiClient.OpenApi.Client.BaseMonitorActionModelTrackType
-                                    .MyFileChange
+                                    .SomeoneElseChangeMyModFile
             });
             // Each created monitor is converted with the same helper as the get calls, so drive
             // info, location and tags are filled consistently.
@@ -182,7 +182,7 @@ namespace DorviVio.Windows.Common.Soap13
                 // The zero value of TrackChangesField sorts by creation time. Because a case label
                 // compares values, another member that shares the zero value would also land here.
                 case default(TrackChangesField):
-                    field = Field.Created;
+                    field = Field.Date;
                     break;
                 case TrackChangesField.Name:
                     field = Field.Name;
@@ -191,13 +191,13 @@ namespace DorviVio.Windows.Common.Soap13
                     field = Field.Drive;
                     break;
                 case TrackChangesField.Location:
-                    field = Field.Url;
+                    field = Field.Location;
                     break;
                 case TrackChangesField.Action:
                     field = Field.Action;
                     break;
                 case TrackChangesField.User:
-                    field = Field.Username;
+                    field = Field.User;
                     break;
                 // Fields without a mapping pass a null sort field to the service.
                 default:
@@ -343,7 +343,7 @@ namespace DorviVio.Windows.Common.Soap13
                     }
                 }).ToArray(),
                 TrackType = mItem.TrackType == global::DorviVio.Desktop.ApiClient.OpenApi.Client
-                    .MonitorItemModelTrackType.EverythingIsImportant
+                    .MonitorItemModelTrackType.AnyChange
                     ? TrackChangesType.EverythingIsImportant
                     : mItem.TrackType == global::DorviVio.Desktop.ApiClient.OpenApi.Client.MonitorItemModelTrackType
                         .SomeoneElseChange

@@ -1,5 +1,4 @@
 using DorviVio.Desktop.ApiClient.OpenApi.Client;
-using DorviVio.Windows.Common.ApiClient;
 using DorviVio.Windows.Common.Data;
 using DorviVio.Windows.Common.EsStorage;
 using DorviVio.Windows.Common.Interfaces;
@@ -9,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using RBFileInfo = DorviVio.Windows.Common.Data.RBFileInfo;
 
 namespace DorviVio.Windows.Common.Soap13
 {

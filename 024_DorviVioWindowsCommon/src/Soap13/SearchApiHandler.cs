@@ -1,5 +1,4 @@
 using DorviVio.Desktop.ApiClient.OpenApi.Client;
-using DorviVio.Windows.Common.ApiClient;
 using DorviVio.Windows.Common.Data;
 using DorviVio.Windows.Common.EsStorage;
 using DorviVio.Windows.Common.Interfaces;
@@ -8,6 +7,7 @@ using DorviVio.Windows.Common.SoapResults;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
 
 namespace DorviVio.Windows.Common.Soap13
 {
@@ -87,9 +87,9 @@ namespace DorviVio.Windows.Common.Soap13
                         ServerCreationTime = item.Created.ToUnixTimeSeconds(),
                         ServerSize = item.Size,
                         ServerTime = item.Modified.ToUnixTimeSeconds(),
-                        ViewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus.FullySupported ?
+                        ViewSupportStatus = item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._2 ?
                             ViewSupportStatus.FullySupported :
-                            item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus.PartlySupported ?
+                            item.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._1 ?
                                 ViewSupportStatus.PartlySupported :
                                 ViewSupportStatus.NotSupported,
                         IsFolder = item.IsDirectory,

@@ -16,7 +16,14 @@ using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.SoapResults;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
+using DrivePolicy = DorviVio.Windows.Common.Provision.DrivePolicy;
+using RequestForFileUpload = DorviVio.Windows.Common.Provision.RequestForFileUpload;
+using UserStorageProperties = DorviVio.Windows.Common.Provision.UserStorageProperties;
+using ExternalRecipient = DorviVio.Windows.Common.EsShare.ExternalRecipient;
+using NotificationState = DorviVio.Windows.Common.EsShare2.NotificationState;
+using GetDocumentTagsResult = DorviVio.Desktop.ApiClient.OpenApi.Client.GetDocumentTagsResult;
+using YesNoResult = DorviVio.Desktop.ApiClient.OpenApi.Client.YesNoResult;
 
 namespace DorviVio.Windows.Common.Soap13
 {
@@ -27,7 +34,7 @@ namespace DorviVio.Windows.Common.Soap13
     /// </summary>
     public class ShareSoapHandler : IUserApi, IShareApi, IFileRequestApi, IManageApi, IAuthApi
     {
-        private readonly ApiClient.OpenApi.Client.ApiClient _apiClient;        
+        private readonly DorviVio.Desktop.ApiClient.OpenApi.Client.ApiClient _apiClient;        
         private readonly IUserApiClient _userApiClient;
         private readonly IAuthApiClient _authApiClient;
         private readonly IApiConnectionStatusProvider _apiConnectionStatusProvider;
@@ -39,7 +46,7 @@ namespace DorviVio.Windows.Common.Soap13
             IAuthApiClient authApiClient,
             IApiConnectionStatusProvider apiConnectionStatusProvider,
             ICredentialsStore credentialsStore,
-            ApiClient.OpenApi.Client.ApiClient apiClient,
+            DorviVio.Desktop.ApiClient.OpenApi.Client.ApiClient apiClient,
             IMessenger messenger,
             Interfaces.IApiDrivesProvider apiDrivesProvider)            
         {
@@ -70,7 +77,7 @@ namespace DorviVio.Windows.Common.Soap13
                 Result = new ShareAccountStatus
                 {
                     LoginStatus = userProfile.Status == SettingsProfileStatus.Normal ? Soap.ShareLoginStatus.SS_ERROR_NETWORK_ERROR :
-                    userProfile.Status == SettingsProfileStatus.Expired ? Soap.ShareLoginStatus.SS_ERROR_PASSWORD_EXPIRED :
+                    userProfile.Status == SettingsProfileStatus.PasswordExpired ? Soap.ShareLoginStatus.SS_ERROR_PASSWORD_EXPIRED :
                     userProfile.Status == SettingsProfileStatus.MustChangePassword ? Soap.ShareLoginStatus.SS_ERROR_MUST_CHANGE_PASSWORD :
                     userProfile.Status == SettingsProfileStatus.Disabled ? Soap.ShareLoginStatus.SS_ERROR_ACCOUNT_DISABLED :
                     userProfile.Status == SettingsProfileStatus.Locked ? Soap.ShareLoginStatus.SS_ERROR_ACCOUNT_LOCKED :
@@ -117,9 +124,9 @@ namespace DorviVio.Windows.Common.Soap13
                     RequestForFileUpload = new RequestForFileUpload(),
                     ShareFROTPLabel = settings.Share.OtpLabel ?? settings.FileRequest.OtpLabel,
                     ShareTermsAndConditions = settings.Share.TermsAndConditions,
-                    TLSProtocolForClientApps = settings.Connection.TlsProtocol == SettingsTlsProtocol.Tls10 ? TLSProtocolForClientAppsType.Tls10 :
-                        settings.Connection.TlsProtocol == SettingsTlsProtocol.Tls11 ? TLSProtocolForClientAppsType.Tls11 :
-                        TLSProtocolForClientAppsType.Tls12,
+                    TLSProtocolForClientApps = settings.Connection.TlsProtocol == SettingsTlsProtocol.TLS10 ? TLSProtocolForClientAppsType.TLS10 :
+                        settings.Connection.TlsProtocol == SettingsTlsProtocol.Auto ? TLSProtocolForClientAppsType.Auto :
+                        TLSProtocolForClientAppsType.TLS12,
                     UploadFileNotification = new UploadFileNotification(),
                     Storages = new SettingsStorages
                     {
@@ -140,8 +147,8 @@ namespace DorviVio.Windows.Common.Soap13
                     Path = "",
                     Type = StorageType.Unknown,
                     Permissions = drive.Permissions.ToList().ConvertAll<StoragePermissionType>(
-                        p => p == DrivePermissions.Admin? StoragePermissionType.Edit :
-                        p == DrivePermissions.DownloadAccount ? StoragePermissionType.Download :
+                        p => p == DrivePermissions.Edit? StoragePermissionType.Edit :
+                        p == DrivePermissions.Download ? StoragePermissionType.Download :
                         p == DrivePermissions.Owner ? StoragePermissionType.Owner :
                         p == DrivePermissions.Delete ? StoragePermissionType.Delete :
                         p == DrivePermissions.Write ? StoragePermissionType.Write :
@@ -190,8 +197,8 @@ namespace DorviVio.Windows.Common.Soap13
                         ExpireRequired = drive.Policy.Share.IsExpireRequired,
                         InternalSharing = drive.Policy.Share.IsInternalEnabled,
                         ExternalSharing = drive.Policy.Share.IsExternalEnabled,
-                        Notifications = drive.Policy.Share.NotificationsDefault == DriveSharePolicyNotificationsDefault.DoNotSend? PolicyNotificationState.DoNotSend :
-                        drive.Policy.Share.NotificationsDefault == DriveSharePolicyNotificationsDefault.SendOneTime? PolicyNotificationState.SendOneTime : PolicyNotificationState.AlwaysSend,
+                        Notifications = drive.Policy.Share.NotificationsDefault == DriveSharePolicyNotificationsDefault.Off? PolicyNotificationState.DoNotSend :
+                        drive.Policy.Share.NotificationsDefault == DriveSharePolicyNotificationsDefault.Summary? PolicyNotificationState.SendOneTime : PolicyNotificationState.AlwaysSend,
                         OTPRequired = drive.Policy.Share.IsOtpRequired,
                         OTPFormats = new List<Provision.OtpFormat>(),
                         ExternalShareDownloadAttempts = drive.Policy.Share.DownloadAttempts,
@@ -205,8 +212,8 @@ namespace DorviVio.Windows.Common.Soap13
                             FileSize = drive.Policy.FileRequest.FileSize,
                             FileSizeMeasure = "",
                             FileSizeRequired = drive.Policy.FileRequest.IsFileSizeRequired,
-                            Notifications = drive.Policy.FileRequest.NotificationsDefault == DriveUploadRequestPolicyNotificationsDefault.DoNotSend ? PolicyNotificationState.DoNotSend :
-                        drive.Policy.FileRequest.NotificationsDefault == DriveUploadRequestPolicyNotificationsDefault.SendOneTime ? PolicyNotificationState.SendOneTime : PolicyNotificationState.AlwaysSend,
+                            Notifications = drive.Policy.FileRequest.NotificationsDefault == DriveUploadRequestPolicyNotificationsDefault.Off ? PolicyNotificationState.DoNotSend :
+                        drive.Policy.FileRequest.NotificationsDefault == DriveUploadRequestPolicyNotificationsDefault.Summary ? PolicyNotificationState.SendOneTime : PolicyNotificationState.AlwaysSend,
                             NumberOfUpload = drive.Policy.FileRequest.UploadAttempts,
                             NumberOfUploadRequired = drive.Policy.FileRequest.IsUploadAttemptsRequired,
                             OtpRequired = drive.Policy.FileRequest.IsOtpRequired,
@@ -409,11 +416,11 @@ namespace DorviVio.Windows.Common.Soap13
                     for (var i = 0; i < permissions.Length; i++)
                     {
                         var permission = recipient.Permissions.ElementAt(i);
-                        permissions[i] = permission == ApiClient.OpenApi.Client.permissions.Admin? StoragePermissionType.Edit :
-                            permission == ApiClient.OpenApi.Client.permissions.Delete ? StoragePermissionType.Delete :
-                            permission == ApiClient.OpenApi.Client.permissions.Read ? StoragePermissionType.Read :
-                            permission == ApiClient.OpenApi.Client.permissions.Write ? StoragePermissionType.Write :
-                            permission == ApiClient.OpenApi.Client.permissions.Owner ? StoragePermissionType.Owner :
+                        permissions[i] = permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Edit? StoragePermissionType.Edit :
+                            permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Delete ? StoragePermissionType.Delete :
+                            permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Read ? StoragePermissionType.Read :
+                            permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Write ? StoragePermissionType.Write :
+                            permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Owner ? StoragePermissionType.Owner :
                             StoragePermissionType.Viewer;
                     }
 
@@ -426,7 +433,7 @@ namespace DorviVio.Windows.Common.Soap13
                         DriveId = drive.DriveId,
                         IsUnderApproval = recipient.IsUnderApproval,
                         RecipientName = recipient.Name,
-                        RecipientType = recipient.Type == ApiClient.OpenApi.Client.RecipientModelType.User ? SharedStorageRecipientType.InternalUser : recipient.Type == ApiClient.OpenApi.Client.RecipientModelType.ExternalUser ? SharedStorageRecipientType.ExternalUser : recipient.Type == ApiClient.OpenApi.Client.RecipientModelType.Group ? SharedStorageRecipientType.Group : SharedStorageRecipientType.ExternalGroup,
+                        RecipientType = recipient.Type == DorviVio.Desktop.ApiClient.OpenApi.Client.RecipientModelType.User ? SharedStorageRecipientType.InternalUser : recipient.Type == DorviVio.Desktop.ApiClient.OpenApi.Client.RecipientModelType.ExternalUser ? SharedStorageRecipientType.ExternalUser : recipient.Type == DorviVio.Desktop.ApiClient.OpenApi.Client.RecipientModelType.Group ? SharedStorageRecipientType.Group : SharedStorageRecipientType.ExternalGroup,
                         SharedStorageId = recipient.PermissionId,
                         RecipientEmail = recipient.Email,
                         RecipientMobile = recipient.Mobile,
@@ -510,11 +517,11 @@ namespace DorviVio.Windows.Common.Soap13
                         for (var i = 0; i < permissions.Length; i++)
                         {
                             var permission = recipient.Permissions.ElementAt(i);
-                            permissions[i] = permission == ApiClient.OpenApi.Client.permissions.Admin? StoragePermissionType.Edit :
-                                permission == ApiClient.OpenApi.Client.permissions.Delete ? StoragePermissionType.Delete :
-                                permission == ApiClient.OpenApi.Client.permissions.Read ? StoragePermissionType.Read :
-                                permission == ApiClient.OpenApi.Client.permissions.Write ? StoragePermissionType.Write :
-                                permission == ApiClient.OpenApi.Client.permissions.Owner ? StoragePermissionType.Owner :
+                            permissions[i] = permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Edit? StoragePermissionType.Edit :
+                                permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Delete ? StoragePermissionType.Delete :
+                                permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Read ? StoragePermissionType.Read :
+                                permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Write ? StoragePermissionType.Write :
+                                permission == DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Owner ? StoragePermissionType.Owner :
                                 StoragePermissionType.Viewer;
                         }
 
@@ -525,7 +532,7 @@ namespace DorviVio.Windows.Common.Soap13
                             DriveId = drive.DriveId,
                             IsUnderApproval = recipient.IsUnderApproval,
                             RecipientName = recipient.Name,
-                            RecipientType = recipient.Type == ApiClient.OpenApi.Client.RecipientModelType.User ? SharedStorageRecipientType.InternalUser : recipient.Type == ApiClient.OpenApi.Client.RecipientModelType.ExternalUser ? SharedStorageRecipientType.ExternalUser : recipient.Type == ApiClient.OpenApi.Client.RecipientModelType.Group ? SharedStorageRecipientType.Group : SharedStorageRecipientType.ExternalGroup,
+                            RecipientType = recipient.Type == DorviVio.Desktop.ApiClient.OpenApi.Client.RecipientModelType.User ? SharedStorageRecipientType.InternalUser : recipient.Type == DorviVio.Desktop.ApiClient.OpenApi.Client.RecipientModelType.ExternalUser ? SharedStorageRecipientType.ExternalUser : recipient.Type == DorviVio.Desktop.ApiClient.OpenApi.Client.RecipientModelType.Group ? SharedStorageRecipientType.Group : SharedStorageRecipientType.ExternalGroup,
                             SharedStorageId = recipient.PermissionId,
                             RecipientEmail = recipient.Email,
                             RecipientMobile = recipient.Mobile,
@@ -604,7 +611,7 @@ namespace DorviVio.Windows.Common.Soap13
                     ExpireDate = validityUtc,
                     IsOTPEnabled = isOtpRequired,
                     NoExpiry = noExpiry,
-                    NotificationState = notificationState == NotificationState.DoNotSend ? ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.DoNotSend : notificationState == NotificationState.SendOneTime ? ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.SendOneTime : ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.AlwaysSend,
+                    NotificationState = notificationState == NotificationState.DoNotSend ? DorviVio.Desktop.ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.DoNotSend : notificationState == NotificationState.SendOneTime ? DorviVio.Desktop.ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.SendOneTime : DorviVio.Desktop.ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.AlwaysSend,
                     NumberOfDownload = numberOfDownloads,
                     ShareMode = isViewOnly ? NewShareOptionsModelShareMode.View : NewShareOptionsModelShareMode.Share,
                     Message = message,
@@ -632,7 +639,7 @@ namespace DorviVio.Windows.Common.Soap13
                     ExpireDate = si.ExpireDate,
                     IsOTPEnabled = si.OtpRequired,
                     NoExpiry = si.NoExpiry,
-                    NotificationState = si.Notifications == NotificationState.DoNotSend ? ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.DoNotSend : si.Notifications == NotificationState.SendOneTime ? ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.SendOneTime : ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.AlwaysSend,
+                    NotificationState = si.Notifications == NotificationState.DoNotSend ? DorviVio.Desktop.ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.DoNotSend : si.Notifications == NotificationState.SendOneTime ? DorviVio.Desktop.ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.SendOneTime : DorviVio.Desktop.ApiClient.OpenApi.Client.ShareOptionsModelNotificationState.AlwaysSend,
                     NumberOfDownload = si.NumberOfDownload ?? -1,
                     ShareId = si.ShareId,
                     Recipient = new UpdateRecipientModel
@@ -666,15 +673,15 @@ namespace DorviVio.Windows.Common.Soap13
         {
             // Each flag adds one recipient type to the filter; with every flag false the list is
             // sent empty.
-            var lrt = new List<ApiClient.OpenApi.Client.Anonymous>();
+            var lrt = new List<DorviVio.Desktop.ApiClient.OpenApi.Client.Anonymous>();
             if (includeExternalUsers)
-                lrt.Add(ApiClient.OpenApi.Client.Anonymous.ExternalUser);
+                lrt.Add(DorviVio.Desktop.ApiClient.OpenApi.Client.Anonymous.ExternalUser);
             if (includeInternalUsers)
-                lrt.Add(ApiClient.OpenApi.Client.Anonymous.User);
+                lrt.Add(DorviVio.Desktop.ApiClient.OpenApi.Client.Anonymous.User);
             if (includeGroups)
-                lrt.Add(ApiClient.OpenApi.Client.Anonymous.Group);
+                lrt.Add(DorviVio.Desktop.ApiClient.OpenApi.Client.Anonymous.Group);
             if (includeExternalGroups)
-                lrt.Add(ApiClient.OpenApi.Client.Anonymous.ExternalGroup);
+                lrt.Add(DorviVio.Desktop.ApiClient.OpenApi.Client.Anonymous.ExternalGroup);
 
             var rRes = await _apiClient.RecipientsGetAsync(driveId, filterQuery, lrt);
             return rRes.GetSoapResult<GetUsersToShareSoapResult>((result) =>
@@ -706,7 +713,7 @@ namespace DorviVio.Windows.Common.Soap13
                 IsOTPEnabled = isOtpRequired,
                 Message = message,
                 NoExpiry = noExpiry,
-                NotificationState = notificationState == NotificationState.DoNotSend ? ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.DoNotSend : notificationState == NotificationState.SendOneTime ? ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.SendOneTime : ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.AlwaysSend,
+                NotificationState = notificationState == NotificationState.DoNotSend ? DorviVio.Desktop.ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.DoNotSend : notificationState == NotificationState.SendOneTime ? DorviVio.Desktop.ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.SendOneTime : DorviVio.Desktop.ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.AlwaysSend,
                 NumberOfUpload = uploadNumber,
                 Session = session,
                 Recipients = extRecs.Select(r => new RecipientModel
@@ -714,7 +721,7 @@ namespace DorviVio.Windows.Common.Soap13
                     Email = r.Email,
                     Mobile = r.Mobile,
                     Name = r.Fullname,
-                    Type = r.RecipientType == RecipientType.User ? RecipientModelType.ExternalUser : RecipientModelType.ExternalGroup,
+                    Type = r.RecipientType == EsShare.ShareRecipientType.Specific ? RecipientModelType.ExternalUser : RecipientModelType.ExternalGroup,
                     Id = r.RecipientId
                 }),
             };
@@ -746,7 +753,7 @@ namespace DorviVio.Windows.Common.Soap13
                 ExpireAt = validity,
                 NoExpiry = noExpiry,
                 IsOTPEnabled = isOtpRequired,
-                NotificationState = notificationState == NotificationState.DoNotSend ? ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.DoNotSend : notificationState == NotificationState.SendOneTime ? ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.SendOneTime : ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.AlwaysSend,
+                NotificationState = notificationState == NotificationState.DoNotSend ? DorviVio.Desktop.ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.DoNotSend : notificationState == NotificationState.SendOneTime ? DorviVio.Desktop.ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.SendOneTime : DorviVio.Desktop.ApiClient.OpenApi.Client.UploadRequestOptionsModelNotificationState.AlwaysSend,
                 Session = session,
                 RequestToUpdate = recs.Select(r => new UploadRequestToUpdateModel
                 {
@@ -757,7 +764,7 @@ namespace DorviVio.Windows.Common.Soap13
                         Id = r.RecipientId,
                         Mobile = r.Mobile,
                         Name = r.Fullname,
-                        Type = r.RecipientType == RecipientType.User ? RecipientModelType.ExternalUser : RecipientModelType.ExternalGroup
+                        Type = r.RecipientType == EsShare.ShareRecipientType.Specific ? RecipientModelType.ExternalUser : RecipientModelType.ExternalGroup
                     }
                 })
             };
@@ -809,13 +816,13 @@ namespace DorviVio.Windows.Common.Soap13
                     Type = r.RecipientType == SharedStorageRecipientType.InternalUser ? RecipientModelType.User :
                            r.RecipientType == SharedStorageRecipientType.ExternalUser ? RecipientModelType.ExternalUser :
                            r.RecipientType == SharedStorageRecipientType.Group ? RecipientModelType.Group : RecipientModelType.ExternalGroup,
-                    Permissions = r.Permissions.Select(p => p == StoragePermissionType.Delete ? ApiClient.OpenApi.Client.permissions.Delete :
-                        p == StoragePermissionType.Edit ? ApiClient.OpenApi.Client.permissions.Admin :
-                        p == StoragePermissionType.Download ? ApiClient.OpenApi.Client.permissions.Download :
-                        p == StoragePermissionType.Owner ? ApiClient.OpenApi.Client.permissions.Owner :
-                        p == StoragePermissionType.Write ? ApiClient.OpenApi.Client.permissions.Write :
-                        p == StoragePermissionType.Read ? ApiClient.OpenApi.Client.permissions.Read :
-                        ApiClient.OpenApi.Client.permissions.Read)
+                    Permissions = r.Permissions.Select(p => p == StoragePermissionType.Delete ? DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Delete :
+                        p == StoragePermissionType.Edit ? DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Edit :
+                        p == StoragePermissionType.Download ? DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Download :
+                        p == StoragePermissionType.Owner ? DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Owner :
+                        p == StoragePermissionType.Write ? DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Write :
+                        p == StoragePermissionType.Read ? DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Read :
+                        DorviVio.Desktop.ApiClient.OpenApi.Client.permissions.Read)
                 })
             };
             var mfRes = await _apiClient.ManagedFoldersUpdateAsync(driveId, serverPath, msm);

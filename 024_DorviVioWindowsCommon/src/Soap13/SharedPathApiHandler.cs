@@ -1,5 +1,4 @@
 using DorviVio.Desktop.ApiClient.OpenApi.Client;
-using DorviVio.Windows.Common.ApiClient;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.SoapResults;

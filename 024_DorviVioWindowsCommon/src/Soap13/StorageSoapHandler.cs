@@ -22,6 +22,9 @@ using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Common.Utils;
 using FileResult = DorviVio.Desktop.ApiClient.OpenApi.Client.FileResult;
 using FileSlice = System.Tuple<int, string>;
+using GetFilesResult = DorviVio.Windows.Common.Data.GetFilesResult;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
+using StorageVersionInfo = DorviVio.Windows.Common.EsMobile.StorageVersionInfo;
 
 namespace DorviVio.Windows.Common.Soap13
 {
@@ -116,8 +119,8 @@ namespace DorviVio.Windows.Common.Soap13
 
                         FRFolderStatus = f.FileRequestFolderStatus switch
                         {
-                            FileRequestFolderStatus._0 => UploadRequestStatus.Active,
-                            FileRequestFolderStatus._1 => UploadRequestStatus.Purging,
+                            FileRequestFolderStatus.Active => UploadRequestStatus.Active,
+                            FileRequestFolderStatus.Purging => UploadRequestStatus.Purging,
                             _ => null,
                         },
 
@@ -141,8 +144,8 @@ namespace DorviVio.Windows.Common.Soap13
                         TrackChangesReferenceId = f.MonitorReferenceId,
                         ViewSupportStatus = f.PreviewSupport switch
                         {
-                            DocumentItemModelPreviewSupport._0 => ViewSupportStatus.Full,
-                            DocumentItemModelPreviewSupport._1 => ViewSupportStatus.Limited,
+                            DocumentItemModelPreviewSupport.Supported => ViewSupportStatus.Full,
+                            DocumentItemModelPreviewSupport.SizeLimitReached => ViewSupportStatus.Limited,
                             _ => ViewSupportStatus.None,
                         },
                         WorkflowPermissionReferenceId = f.WorkflowPermissionApprovalId,

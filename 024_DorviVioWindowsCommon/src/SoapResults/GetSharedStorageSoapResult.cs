@@ -7,6 +7,8 @@ using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.Config;
+using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
+using UserStorageProperties = DorviVio.Windows.Common.Provision.UserStorageProperties;
 
 namespace DorviVio.Windows.Common.SoapResults
 {

@@ -4,9 +4,7 @@ using System.Net;
 using System.Text;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
-using GalsaRio.Common.Serialization;
 using GalsaRio.Common.Utils;
-using DorviVio.Windows.Common.Serialization;
 
 using GalsaRio.Log;
 

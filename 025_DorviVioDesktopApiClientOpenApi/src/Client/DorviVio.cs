@@ -27,6 +27,22 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
         [System.Runtime.Serialization.EnumMember(Value = @"Deleted")]
         Deleted = 6,
 
+        // States the desktop side names in its operation status mapping.
+        [System.Runtime.Serialization.EnumMember(Value = @"Pending")]
+        Pending = 7,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"Running")]
+        Running = 8,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"Ok")]
+        Ok = 9,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"NeedUserInput")]
+        NeedUserInput = 10,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"BlockedInErp")]
+        BlockedInErp = 11,
+
     }
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.2.0.0 (NJsonSchema v11.1.0.0 (Newtonsoft.Json v13.0.0.0))")]
@@ -77,6 +93,52 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
 
         [System.Runtime.Serialization.EnumMember(Value = @"CalculateFolderSize")]
         CalculateFolderSize = 14,
+
+        // Types the desktop side names in its operation status mapping.
+        [System.Runtime.Serialization.EnumMember(Value = @"FileCopy")]
+        FileCopy = 15,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"FileMove")]
+        FileMove = 16,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"DirMove")]
+        DirMove = 17,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"VersionRollback")]
+        VersionRollback = 18,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"RecoverTag")]
+        RecoverTag = 19,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"LongPath")]
+        LongPath = 20,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"LongPathDownload")]
+        LongPathDownload = 21,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"ThirdPartyFileUpload")]
+        ThirdPartyFileUpload = 22,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"GmailFileUpload")]
+        GmailFileUpload = 23,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TweetMine")]
+        TweetMine = 24,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"DownloadToSavedFolder")]
+        DownloadToSavedFolder = 25,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"Unknown")]
+        Unknown = 26,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"FileUpload")]
+        FileUpload = 27,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"ImportPart2Forward")]
+        ImportPart2Forward = 28,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"BgAction")]
+        BgAction = 29,
 
     }
 

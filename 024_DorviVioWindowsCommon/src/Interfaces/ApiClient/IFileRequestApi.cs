@@ -4,6 +4,8 @@ using DorviVio.Windows.Common.SoapResults;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ExternalRecipient = DorviVio.Windows.Common.EsShare.ExternalRecipient;
+using NotificationState = DorviVio.Windows.Common.EsShare2.NotificationState;
 
 namespace DorviVio.Windows.Common.Interfaces.ApiClient
 {

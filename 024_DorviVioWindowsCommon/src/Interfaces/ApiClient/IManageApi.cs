@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using DorviVio.Windows.Common.EsMonitor;
 using DorviVio.Windows.Common.EsShare;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.EsTrackChanges;

@@ -1,4 +1,3 @@
-using DorviVio.Windows.Common.EsMonitor;
 using DorviVio.Windows.Common.EsTrackChanges;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.SoapResults;

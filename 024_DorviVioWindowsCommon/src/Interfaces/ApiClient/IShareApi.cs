@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using DorviVio.Windows.Common.EsShare;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.SoapResults;
+using ShareFileInfo = DorviVio.Windows.Common.EsShare.ShareFileInfo;
+using NotificationState = DorviVio.Windows.Common.EsShare2.NotificationState;
 
 namespace DorviVio.Windows.Common.Interfaces.ApiClient
 {

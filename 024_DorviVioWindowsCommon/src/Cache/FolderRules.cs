@@ -1,0 +1,11 @@
+namespace DorviVio.Windows.Common.Cache
+{
+    /// <summary>
+    /// Sync rule of a folder: everything below it is synced, or nothing is.
+    /// </summary>
+    public enum FolderRules
+    {
+        syncNone,
+        syncAll,
+    }
+}
