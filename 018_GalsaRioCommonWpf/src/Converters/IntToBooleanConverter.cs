@@ -66,7 +66,7 @@ namespace GalsaRio.Common.Wpf.Converters
 
                 // The comparison is strict, so with MinValue 3 an input of 3 gives false, or true
                 // when IsNegative is set.
-                return IsNegative ? num < minVal : num > minVal;
+                return IsNegative ? num <= minVal : num > minVal;
             }
 
             // Any mode not handled here (IncludeZero, for example) gives just IsNegative.
