@@ -33,7 +33,7 @@ namespace DorviVio.Desktop.Services.ActiveDirectory
 		}
 
 		/// <summary>
-		/// Empty until SaveCurrentLoginInfo succeeds after the auth API reports Online, so callers
+		/// Empty until SaveCurrentLoginInfo succeeds after the auth API reports LoggedIn, so callers
 		/// can see null before that.
 		/// </summary>
 		public string? CurrentDomainUsername => fCurrentDomainUsername;
@@ -105,7 +105,7 @@ namespace DorviVio.Desktop.Services.ActiveDirectory
 
 		private void SaveCurrentLoginInfo()
 		{
-			// Runs once: after a username is stored, later Online messages do not refresh it.
+			// Runs once: after a username is stored, later LoggedIn messages do not refresh it.
 			if(IsJoined() && string.IsNullOrEmpty(CurrentDomainUsername))
 			{
 				try

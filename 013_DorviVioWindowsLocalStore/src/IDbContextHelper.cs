@@ -1,12 +1,10 @@
 namespace DorviVio.Windows.LocalStore
 {
     /// <summary>
-    /// Hands out database contexts of the local store: a new one, or the one kept for a thread.
+    /// Hands out the database context of the local store kept for a thread.
     /// </summary>
     public interface IDbContextHelper
     {
-        T GetDbContext<T>() where T : FileCacheDbContext;
-
         T GetDbContext<T>(int threadId) where T : FileCacheDbContext;
     }
 }

@@ -1,10 +1,8 @@
 // Stand-in for the DeviceId.Windows.Wmi package (not served): AddProcessorId and
 // AddSystemDriveSerialNumber. On Windows both read WMI (Win32_Processor.ProcessorId; the
-// Win32_DiskDrive.SerialNumber of the disk holding the system drive). Elsewhere there is no WMI:
-// the processor id is null and the system drive gives the installation's /etc/machine-id.
-// A value that cannot be read is null, as in the package.
+// Win32_DiskDrive.SerialNumber of the disk holding the system drive). A value that cannot be read
+// is null, as in the package.
 using System;
-using System.IO;
 using System.Management;
 
 namespace DeviceId.Windows.Wmi
@@ -21,9 +19,6 @@ namespace DeviceId.Windows.Wmi
         {
             return builder.AddComponent("SystemDriveSerialNumber", new WmiDeviceIdComponent(() =>
             {
-                if (!IsWindows)
-                    return File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : null;
-
                 var systemDrive = Environment.GetEnvironmentVariable("SystemDrive");
                 var partition = QueryFirst($"ASSOCIATORS OF {{Win32_LogicalDisk.DeviceID='{systemDrive}'}} WHERE ResultClass=Win32_DiskPartition", "DeviceID");
                 return partition == null ? null
@@ -31,13 +26,8 @@ namespace DeviceId.Windows.Wmi
             }));
         }
 
-        private static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
-
         private static string QueryFirst(string query, string property)
         {
-            if (!IsWindows)
-                return null;
-
             using (var searcher = new ManagementObjectSearcher(query))
             using (var items = searcher.Get())
             {

@@ -1,6 +1,5 @@
 // Stand-in for the DeviceId.Windows package (not served): OnWindows and the WindowsDeviceIdBuilder
-// it hands to its callback. The package runs the callback only on Windows; this one runs it on any
-// system and leaves it to each component to read what the system it runs on can give.
+// it hands to its callback, which runs only on Windows, as in the package.
 using System;
 using DeviceId.Windows;
 
@@ -10,7 +9,8 @@ namespace DeviceId
     {
         public static DeviceIdBuilder OnWindows(this DeviceIdBuilder builder, Action<WindowsDeviceIdBuilder> windowsBuilderConfiguration)
         {
-            windowsBuilderConfiguration(new WindowsDeviceIdBuilder(builder));
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                windowsBuilderConfiguration(new WindowsDeviceIdBuilder(builder));
             return builder;
         }
     }

@@ -15,20 +15,10 @@ namespace PetaPoco
         public string Value { get; private set; }
     }
 
-    /// <summary>Marks a property as a column; without a name the property name is the column name.</summary>
+    /// <summary>Marks a property as a column of the same name.</summary>
     [AttributeUsage(AttributeTargets.Property)]
     public class ColumnAttribute : Attribute
     {
-        public ColumnAttribute()
-        {
-        }
-
-        public ColumnAttribute(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; set; }
     }
 
     /// <summary>Leaves a property out of the mapping.</summary>

@@ -1,8 +1,8 @@
 // Stand-in for PetaPoco (not served): IDatabase, ITransaction and Database with the calls the code
 // makes. SQL is run as given, "@0", "@1", ... are bound to the arguments as parameters, and rows are
-// mapped to a class's public properties by name (TableName, Column, Ignore and ValueConverter
-// attributes are honoured). A statement that does not start with SELECT gets "SELECT <columns> FROM
-// <table>" put before it, as PetaPoco does. Save inserts when the Id is 0 (reading the new Id back
+// mapped to a class's public properties by name (TableName, Ignore and ValueConverter attributes
+// are honoured). A statement that does not start with SELECT gets "SELECT <columns> FROM <table>"
+// put before it, as PetaPoco does. Save inserts when the Id is 0 (reading the new Id back
 // with SQLite's last_insert_rowid()) and updates otherwise.
 using System;
 using System.Collections.Generic;
@@ -34,8 +34,7 @@ namespace PetaPoco
 
     public class Database : IDatabase
     {
-        private static readonly Regex rxSelect = new Regex(@"\A\s*(SELECT|EXECUTE|CALL|WITH|SET|DECLARE)\s", RegexOptions.IgnoreCase);
-        private static readonly Regex rxFrom = new Regex(@"\A\s*FROM\s", RegexOptions.IgnoreCase);
+        private static readonly Regex rxSelect = new Regex(@"\A\s*SELECT\s", RegexOptions.IgnoreCase);
 
         private readonly string _connectionString;
         private readonly DbProviderFactory _factory;
@@ -56,7 +55,7 @@ namespace PetaPoco
             if (!rxSelect.IsMatch(sql))
             {
                 var cols = string.Join(", ", poco.Columns.Select(c => c.Name));
-                sql = rxFrom.IsMatch(sql) ? $"SELECT {cols} {sql}" : $"SELECT {cols} FROM {poco.TableName} {sql}";
+                sql = $"SELECT {cols} FROM {poco.TableName} {sql}";
             }
 
             var result = new List<T>();
@@ -278,7 +277,7 @@ namespace PetaPoco
                                 .Where(p => p.CanRead && p.CanWrite && p.GetCustomAttribute<IgnoreAttribute>() == null)
                                 .Select(p => new PocoColumn
                                 {
-                                    Name = p.GetCustomAttribute<ColumnAttribute>()?.Name ?? p.Name,
+                                    Name = p.Name,
                                     Property = p,
                                     Converter = p.GetCustomAttribute<ValueConverterAttribute>(true)
                                 })

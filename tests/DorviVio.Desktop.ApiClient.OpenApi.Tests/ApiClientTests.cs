@@ -173,7 +173,6 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Tests
             var error = await Assert.ThrowsAsync<OpenApiException<ESResult>>(() => _container.Resolve<IAuthApiClient>().Authenticate());
 
             Assert.Equal(-104, error.ResultCode);
-            Assert.Equal(400, error.StatusCode);
             Assert.Equal("Wrong password", error.Message);
             Assert.Equal(ApiConnectionStatus.LoggedOut, _states.Last().Status);
             Assert.Equal(LoginStatus.InvalidPassword, _states.Last().LoginStatus);

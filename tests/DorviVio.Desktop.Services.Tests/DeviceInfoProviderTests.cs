@@ -1,4 +1,3 @@
-using System;
 using DorviVio.Desktop.Services.Provider;
 using Xunit;
 
@@ -7,14 +6,10 @@ namespace DorviVio.Desktop.Services.Tests
     public class DeviceInfoProviderTests
     {
         [Fact]
-        public void DeviceId_IsStableSerial_AndDeviceNameIsMachineName()
+        public void DeviceId_WithoutProcessorId_IsTheVmSerial()
         {
-            var deviceId = new DeviceInfoProvider().DeviceId;
-
-            Assert.StartsWith("D", deviceId);
-            Assert.True(deviceId.Length > 1);
-            Assert.Equal(deviceId, new DeviceInfoProvider().DeviceId);
-            Assert.Equal(Environment.MachineName, new DeviceInfoProvider().DeviceName);
+            // Off Windows no WMI component is added, so neither a processor id nor a drive serial is read.
+            Assert.Equal("DVM1234567890", new DeviceInfoProvider().DeviceId);
         }
     }
 }

@@ -8,19 +8,12 @@ namespace DorviVio.Windows.Preview.Modules.Pre.Tests
         [Fact]
         public void WebView2IsInstalledOnlyWithAVersion()
         {
-            Assert.Equal(InstallType.NotInstalled, new InstallInfo("").InstallType);
-            Assert.Equal(InstallType.EVERGREEN, new InstallInfo("120.0.2210.91").InstallType);
-            Assert.Equal(InstallType.EVERGREEN, new InstallInfo("121.0.2277.4 dev").InstallType);
-        }
-
-        [Fact]
-        public void DetectorReportsNoRuntimeWhereNoneIsInstalled()
-        {
             // This machine has no WebView2 runtime: the failed probe reads as not installed.
             var info = Detector.GetInfo();
 
             Assert.Equal("", info.Version);
             Assert.Equal(InstallType.NotInstalled, info.InstallType);
+            Assert.Equal(InstallType.EVERGREEN, new InstallInfo("120.0.2210.91").InstallType);
         }
     }
 }

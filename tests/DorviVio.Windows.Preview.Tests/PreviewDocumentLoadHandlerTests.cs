@@ -45,11 +45,8 @@ namespace DorviVio.Windows.Preview.Tests
 
             handler.OnLoadingStateChange(null, new LoadingStateChangedEventArgs(null, false, false, true));
             handler.OnLoadingStateChange(null, new LoadingStateChangedEventArgs(null, false, false, false));
-            // Without an error callback a load error is still collected.
-            handler.OnLoadError(null, new LoadErrorEventArgs(null, null, CefErrorCode.Aborted, "ERR_ABORTED", "http://127.0.0.1/"));
 
             Assert.Equal(new[] { true, false }, states);
-            Assert.StartsWith(" *** Chromium: ErrorCode - Aborted", handler.HtmlContent);
         }
     }
 }

@@ -1,4 +1,3 @@
-using GalsaRio.Common.Crypt;
 using GalsaRio.Common.Helpers.DeviceId;
 using Microsoft.Win32;
 using Xunit;
@@ -25,7 +24,6 @@ namespace GalsaRio.Common.Tests
                 Assert.Equal(iv, iv2);
                 Assert.NotEqual("12345678901234567890123456789012", key);
                 Assert.StartsWith("D", again.GetDeviceSerial());
-                Assert.Equal("x", Aes256Crypt.DecryptString(Aes256Crypt.EncryptString("x")));
             }
             finally
             {

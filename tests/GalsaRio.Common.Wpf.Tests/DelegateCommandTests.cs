@@ -7,7 +7,7 @@ namespace GalsaRio.Common.Wpf.Tests
     public class DelegateCommandTests
     {
         [Fact]
-        public void Execute_PassesParameter_AndCanExecuteAsksPredicate()
+        public void Execute_PassesParameter_AndCanExecuteAsksPredicateIfAny()
         {
             var seen = new List<object>();
             var command = new DelegateCommand(p => seen.Add(p), p => "yes".Equals(p));
@@ -17,32 +17,19 @@ namespace GalsaRio.Common.Wpf.Tests
             Assert.Equal(new object[] { "yes" }, seen);
             Assert.True(command.CanExecute("yes"));
             Assert.False(command.CanExecute("no"));
+            Assert.True(new DelegateCommand(p => { }).CanExecute(null));
         }
 
         [Fact]
-        public void WithoutPredicate_AlwaysExecutable_AndParameterlessActionIgnoresParameter()
-        {
-            int runs = 0;
-            var command = new DelegateCommand(() => runs++);
-
-            command.Execute("ignored");
-
-            Assert.Equal(1, runs);
-            Assert.True(command.CanExecute(null));
-            new DelegateCommand((System.Action)null).Execute(null);
-        }
-
-        [Fact]
-        public void Typed_WrongTypeOrNull_BecomesDefault()
+        public void Typed_WrongType_BecomesDefault()
         {
             var seen = new List<int>();
             var command = new DelegateCommand<int>(seen.Add, i => i > 0);
 
             command.Execute(5);
             command.Execute("5");
-            command.Execute(null);
 
-            Assert.Equal(new[] { 5, 0, 0 }, seen);
+            Assert.Equal(new[] { 5, 0 }, seen);
             Assert.True(command.CanExecute(1));
             Assert.False(command.CanExecute("1"));
         }

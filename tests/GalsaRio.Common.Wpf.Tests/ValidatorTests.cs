@@ -19,20 +19,14 @@ namespace GalsaRio.Common.Wpf.Tests
         }
 
         [Fact]
-        public void Regex_ValueMustMatch_NoPatternMatchesAll_ErrorMessageReported()
+        public void Regex_ValueMustMatch_NoPatternMatchesAll_ErrorMessageReported_IsNegativeFailsOnMatch()
         {
             var v = new RegexValidator { Regex = @"^\d+$", ErrorMessage = "digits" };
             Assert.True(v.Validate(123, null).IsValid);
             Assert.Equal("digits", v.Validate("12a", null).ErrorContent);
             Assert.True(new RegexValidator().Validate("any text", null).IsValid);
-        }
-
-        [Fact]
-        public void Regex_IsNegative_FailsOnMatch()
-        {
-            var v = new RegexValidator { Regex = "admin", IsNegative = true };
-            Assert.False(v.Validate("admin", null).IsValid);
-            Assert.True(v.Validate("user", null).IsValid);
+            v.IsNegative = true;
+            Assert.Equal(new[] { false, true }, new[] { v.Validate("12", null).IsValid, v.Validate("12a", null).IsValid });
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace GalsaRio.Common.Wpf.Wcf
 	/// </summary>
 	public class WcfNetPipeHost
 	{
-		public const string BASE_ADDRESS = "net.pipe://localhost";
+		private const string BASE_ADDRESS = "net.pipe://localhost";
 
 		private readonly Type serviceType;
 		private readonly Type contractType;

@@ -268,7 +268,6 @@ public enum TrackChangesField
 public enum TrackChangesSortType
 {
     Asc,
-    Desc,
 }
 
 [GeneratedCode("System.Xml", "4.8.9032.0"), Serializable, XmlType(Namespace="http://tempuri.org/")]

@@ -99,18 +99,12 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
     {
     }
 
-    public class SharedOutZipItemInfoModel
+    public class SharedOutZipItemInfoModel : SharedZipItemInfoModel
     {
-        public int ShareId { get; set; }
-
-        public IEnumerable<string> Items { get; set; }
     }
 
-    public class SharedInZipItemInfoModel
+    public class SharedInZipItemInfoModel : SharedZipItemInfoModel
     {
-        public int ShareId { get; set; }
-
-        public IEnumerable<string> Items { get; set; }
     }
 
     public class ZipSharedInItemsModel

@@ -9,23 +9,9 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Exception
     /// </summary>
     public partial class OpenApiException
     {
-        public int StatusCode { get; private set; }
-
-        public string Response { get; private set; }
-
-        public IReadOnlyDictionary<string, IEnumerable<string>> Headers { get; private set; }
-
         public OpenApiException(string message, int statusCode, string response, IReadOnlyDictionary<string, IEnumerable<string>> headers, System.Exception innerException)
-            : this(message, statusCode, statusCode, response, headers, innerException)
+            : base(statusCode, message, innerException)
         {
-        }
-
-        protected OpenApiException(string message, int resultCode, int statusCode, string response, IReadOnlyDictionary<string, IEnumerable<string>> headers, System.Exception innerException)
-            : base(resultCode, message, innerException)
-        {
-            StatusCode = statusCode;
-            Response = response;
-            Headers = headers;
         }
     }
 
@@ -35,7 +21,7 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Exception
         public TResult Result { get; private set; }
 
         public OpenApiException(string message, int statusCode, string response, IReadOnlyDictionary<string, IEnumerable<string>> headers, TResult result, System.Exception innerException)
-            : base(message, (result as ESResult)?.ResultCode ?? statusCode, statusCode, response, headers, innerException)
+            : base(message, (result as ESResult)?.ResultCode ?? statusCode, response, headers, innerException)
         {
             Result = result;
         }

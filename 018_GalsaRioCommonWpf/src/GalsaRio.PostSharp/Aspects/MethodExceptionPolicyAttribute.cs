@@ -20,14 +20,9 @@ namespace GalsaRio.PostSharp.Aspects
     [Serializable]
     public class MethodExceptionPolicyAttribute : MulticastAttribute
     {
-        public ExceptionStrategy Strategy { get; set; }
-
         public MethodExceptionPolicyAttribute() { }
 
-        public MethodExceptionPolicyAttribute(ExceptionStrategy strategy)
-        {
-            Strategy = strategy;
-        }
+        public MethodExceptionPolicyAttribute(ExceptionStrategy strategy) { }
 
         protected virtual string GetExceptionMessage(Exception ex)
         {

@@ -1,8 +1,3 @@
-using DorviVio.Windows.Common.Data;
-using DorviVio.Windows.Common.SoapResults;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-
 namespace DorviVio.Windows.Common.Interfaces.ApiClient
 {
     /// <summary>
@@ -10,8 +5,5 @@ namespace DorviVio.Windows.Common.Interfaces.ApiClient
     /// </summary>
     public interface IAuthApi
     {
-        Task<SoapResult<IEnumerable<OAuthProviderInfoEx>>> GetOAuthConfig();
-
-        Task<OauthLoginInfo> GetOAuthLogin(OAuthProviderInfoEx oauthProviderInfo);
     }
 }

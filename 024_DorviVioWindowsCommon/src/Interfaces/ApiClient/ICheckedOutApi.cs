@@ -1,8 +1,3 @@
-using DorviVio.Windows.Common.EsShare2;
-using DorviVio.Windows.Common.SoapResults;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-
 namespace DorviVio.Windows.Common.Interfaces.ApiClient
 {
     /// <summary>
@@ -10,6 +5,5 @@ namespace DorviVio.Windows.Common.Interfaces.ApiClient
     /// </summary>
     public interface ICheckedOutApi
     {
-        Task<SoapResult<IEnumerable<CheckedOutUserFileInfo>>> GetCheckedOutItems();
     }
 }
