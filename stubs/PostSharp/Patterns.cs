@@ -17,5 +17,15 @@ namespace PostSharp.Patterns.Diagnostics
     [AttributeUsage(System.AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class LogAttribute : MulticastAttribute
     {
+        public LogLevel Level { get; set; }
+
+        public int Source { get; set; }
+    }
+
+    public enum LogLevel
+    {
+        Debug,
+        Information,
+        Error,
     }
 }

@@ -1,3 +1,4 @@
+// Stand-in for the maker's aspect library on PostSharp (not served): nothing is woven, the attribute only marks the method.
 using System;
 using System.Windows;
 using PostSharp.Extensibility;
