@@ -254,7 +254,7 @@ namespace DorviVio.Windows.ContextMenuEx
                 {
                     // Sync targets exclude read-only, unknown and unprovisioned storages, backup
                     // storages, and storages whose policy disables desktop sync.
-                    List<StorageSettings> syncableSites = FullAccessSites.Where(s => s.Access != Common.Provision.StorageAccess.Read && s.Access != Common.Provision.StorageAccess.Unknown && !(s.Access == Common.Provision.StorageAccess.NotProvisioned))
+                    List<StorageSettings> syncableSites = FullAccessSites.Where(s => s.Access != Common.Provision.StorageAccess.Reader && s.Access != Common.Provision.StorageAccess.NotApplicable && !(s.Access == Common.Provision.StorageAccess.NoAccess))
                                 .Where(s => !s.IsUserBackup).Where(s => s.PolicySettings.DesktopSync).ToList();
                     if (syncableSites.Count > 0)
                     {
