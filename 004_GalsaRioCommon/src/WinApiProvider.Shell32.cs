@@ -9,6 +9,24 @@ namespace GalsaRio.Common
     public static partial class WinApiProvider
     {
         /// <summary>
+        /// SHFILEINFO, filled by <see cref="SHGetFileInfo"/>: icon, display name and type name.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        public struct SHFILEINFO
+        {
+            public System.IntPtr hIcon;
+            public int iIcon;
+            public uint dwAttributes;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            public string szDisplayName;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
+            public string szTypeName;
+        }
+
+        [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+        public static extern System.IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbFileInfo, uint uFlags);
+
+        /// <summary>
         /// SHFOLDERCUSTOMSETTINGS; dwSize is filled by <see cref="SHGetSetFolderCustomSettings"/>.
         /// </summary>
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]

@@ -4,11 +4,15 @@ using System;
 
 namespace PostSharp.Extensibility
 {
-    /// <summary>Base of the stand-in aspect attributes: the multicast member the code sets.</summary>
+    /// <summary>Base of the stand-in aspect attributes: the multicast members the code sets.</summary>
     [AttributeUsage(System.AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public abstract class MulticastAttribute : Attribute
     {
         public bool AttributeExclude { get; set; }
+
+        public string AttributeTargetMembers { get; set; }
+
+        public int AttributePriority { get; set; }
     }
 }
 

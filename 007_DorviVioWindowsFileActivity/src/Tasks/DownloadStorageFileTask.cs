@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
+using Constants = GalsaRio.Common.Constants;
 
 namespace DorviVio.Windows.FileActivity.Tasks
 {

@@ -12,6 +12,7 @@ using PostSharp.Patterns.Diagnostics;
 using System;
 using System.IO;
 using System.Threading;
+using LocaleStrings = DorviVio.Windows.FileActivity.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.FileActivity.Tasks
 {

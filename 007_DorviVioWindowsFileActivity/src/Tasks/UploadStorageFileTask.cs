@@ -24,7 +24,7 @@ using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
 using Microsoft.Extensions.Logging;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,6 +37,8 @@ using System.Windows;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.Utils;
 using DorviVio.Windows.FileActivity.Tasks.Models;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
+using Constants = DorviVio.Windows.Common.Constants;
 
 namespace DorviVio.Windows.FileActivity.Tasks
 {
@@ -181,7 +183,7 @@ namespace DorviVio.Windows.FileActivity.Tasks
             {
                 // On a space overflow, any partial uploads left on this storage are offered to the
                 // user through a message, and then the error is still rethrown.
-                if (fe.ErrorCase == UploadFileResultErrorCase.dbR_SPACE_OVERFLOW)
+                if (fe.ErrorCase == UploadFileResultErrorCase.NoFreeSpace)
                 {
                     var sInfo = Item.StorageItem.Root.StorageInfo;
                     var st = sInfo.Name;
@@ -1244,7 +1246,7 @@ namespace DorviVio.Windows.FileActivity.Tasks
                                     throw new FileUploadException("File checked out: " + descr)
                                     {
                                         ResultCode = -830,
-                                        ErrorCase = UploadFileResultErrorCase.dbR_SERVER_OBJECT_ALREADY_CHECKED_OUT_BY_ME
+                                        ErrorCase = UploadFileResultErrorCase.FileCheckedOut
                                     };
                                 }
 

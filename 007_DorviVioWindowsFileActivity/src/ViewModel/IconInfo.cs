@@ -1,4 +1,3 @@
-using GalsaRio.Core;
 using PostSharp.Patterns.Model;
 using System;
 using System.Windows;

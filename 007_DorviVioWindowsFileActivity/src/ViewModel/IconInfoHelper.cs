@@ -1,6 +1,5 @@
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.Messages;
-using GalsaRio.Core;
 using PostSharp.Patterns.Model;
 using System;
 using System.Windows;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using DorviVio.Windows.BLL;
 using DorviVio.Windows.Common;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
@@ -73,7 +72,7 @@ public partial class FileActivityItem
     /// <summary>
     /// A new instance is built on every read.
     /// </summary>
-    public FileActivityStatusData StatusData => new(Status);
+    public FileActivityStatusData StatusData => CreateStatusData();
 
     /* -------------------------------------------------------------------- */
 
@@ -202,7 +201,7 @@ public partial class FileActivityItem
 
             if (IsAllChildItemsFinished())
             {
-                this.AllChildItemsFinishedHandler?.Invoke(this);
+                this.AllChildItemsFinished?.Invoke(this);
             }
         }
         catch (Exception)
@@ -220,7 +219,7 @@ public partial class FileActivityItem
 
             if (IsAllChildItemsFinished())
             {
-                this.AllChildItemsFinishedHandler?.Invoke(this);
+                this.AllChildItemsFinished?.Invoke(this);
             }
         }
         catch (Exception)
@@ -237,11 +236,11 @@ public partial class FileActivityItem
         {
             // The item's own finish is raised first, then the aggregate event, and the aggregate
             // event only fires when no descendant is still unfinished.
-            this.FinishedHandler?.Invoke(this);
+            this.Finished?.Invoke(this);
 
             if (IsAllChildItemsFinished())
             {
-                this.AllChildItemsFinishedHandler?.Invoke(this);
+                this.AllChildItemsFinished?.Invoke(this);
             }
         }
         catch (Exception)
@@ -261,7 +260,7 @@ public partial class FileActivityItem
             // decides the outcome.
             if (IsProgress)
             {
-                this.CancelRequestedHandler?.Invoke(this);
+                this.CancelRequested?.Invoke(this);
             }
             else
             {

@@ -25,8 +25,8 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 		private int ProgressPercentStore = 0;
 		private DateTime StartedAt = DateTime.MinValue;
 		private DateTime FinishedAt = DateTime.MinValue;
-		private Queue<FileActivityAction> fActions = null;
-		private Queue<FileActivityAction> fProcessedActions = null;
+		private Queue<FileActivityAction> fActions = new Queue<FileActivityAction>();
+		private Queue<FileActivityAction> fProcessedActions = new Queue<FileActivityAction>();
 		private IconInfo Icon = null;
 		private Exception LastError = null;
 		private string ErrorText = null;

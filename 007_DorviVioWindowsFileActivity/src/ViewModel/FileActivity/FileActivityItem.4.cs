@@ -9,6 +9,13 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 	{
 		#region Constructor
 
+		/// <summary>
+		/// An item not tied to one storage item (StorageItem stays null).
+		/// </summary>
+		public FileActivityItem() : this(null)
+		{
+		}
+
 		public FileActivityItem(StorageItem storageItem)
 		{
 			StorageItem = storageItem;
@@ -20,5 +27,11 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Raised by NotifyPropertyChangedServices.SignalPropertyChanged (Status, ProgressPercent,
+		/// Action...); nothing is woven, so plain property sets raise nothing.
+		/// </summary>
+		public event PropertyChangedEventHandler PropertyChanged;
 	}
 }

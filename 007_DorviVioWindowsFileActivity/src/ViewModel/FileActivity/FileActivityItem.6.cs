@@ -1,13 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
-using DorviVio.Windows.Common.Msg;
-using DorviVio.Windows.FileActivity.Model;
-using DorviVio.Windows.FileActivity.Repository;
-using DorviVio.Windows.FileActivity.UndoOperations;
-using DorviVio.Windows.FileActivity.View.Common;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
-using DorviVio.Windows.FileActivity.ViewModel.FileActivity.State;
-using DorviVio.Windows.FileActivity.ViewModel.FileActivity.State.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
 
@@ -15,6 +9,18 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 {
     public partial class FileActivityItem
     {
+        /// <summary>
+        /// The child items AddChildItem hooks up; ChildItems wraps this list read-only.
+        /// </summary>
+        private List<FileActivityItem> _childItems = new List<FileActivityItem>();
+
+        // Read and written by the accessor helpers of FileActivityItem.3.cs.
+        private string DisplayName;
+        private string Description;
+        private FileActivityItemParameters ItemParameters;
+        private DateTime? StartedAt2;
+        private DateTime? CompletedAt;
+        private CustomActionItem customActionItem;
     }
 
     public class FileActivityStatusDescription

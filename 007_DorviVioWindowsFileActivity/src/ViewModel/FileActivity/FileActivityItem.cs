@@ -5,7 +5,6 @@ using DorviVio.Windows.FileActivity.Exceptions.FileActivity;
 using DorviVio.Windows.FileActivity.Interfaces;
 using PostSharp.Patterns.Model;
 using System.Windows;
-using DorviVio.Windows.Common.Models;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 
@@ -14,15 +13,15 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity {
     public partial class FileActivityItem {
         private FileActivityStatus fStatus;
         private int fProgressPercent;
-        private static string sSourceUser { get; }
-        private static string sSourceSync { get; }
-        private static string sSourceFSW { get; }
-        private static DorviVio.Windows.Common.Models.FileActivityActionIconInfo[] sActionIcons { get; }
-        private static System.Windows.Style sFontAwesomeStyle { get; }
+        private static string sSourceUser => LoadSourceUserText();
+        private static string sSourceSync => LoadSourceSyncText();
+        private static string sSourceFSW => LoadSourceFswText();
+        private static FileActivityActionIconInfo[] sActionIcons => LoadActionIcons();
+        private static System.Windows.Style sFontAwesomeStyle => LoadFontAwesomeStyle();
         public DorviVio.Windows.FileActivity.Interfaces.IIsOnlineProvider IsOnlineProvider { get; set; }
-        private static System.Collections.Generic.Dictionary<DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityAction, string> sActionDescriptions { get; }
-        private static System.Collections.Generic.Dictionary<DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityStatus, string> sStatusDescriptions { get; }
-        private static System.Collections.Generic.Dictionary<System.Type, DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityTaskDescription> sTaskDescriptions { get; }
+        private static System.Collections.Generic.Dictionary<DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityAction, string> sActionDescriptions => LoadActionDescriptions();
+        private static System.Collections.Generic.Dictionary<DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityStatus, string> sStatusDescriptions => LoadStatusDescriptions();
+        private static System.Collections.Generic.Dictionary<System.Type, DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityTaskDescription> sTaskDescriptions => LoadTaskDescriptions();
         public event System.Action<DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityItem> Finished;
         public event System.Action<DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityItem> AllChildItemsFinished;
         public event System.Action<DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityItem> CancelRequested;
@@ -54,7 +53,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity {
             }
         }
         [IgnoreAutoChangeNotification]
-        public virtual string StatusDescription { get; }
+        public virtual string StatusDescription => GetStatusDescription();
         public DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityFailureKind FailureKind { get; set; }
         public int FailedAttempts { get; set; }
         public System.DateTime LastFailedAttemptTime { get; set; }
@@ -102,14 +101,14 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity {
             }
         }
         [IgnoreAutoChangeNotification]
-        public virtual string ActionDescription { get; }
+        public virtual string ActionDescription => BuildActionDescription();
         [IgnoreAutoChangeNotification]
-        public virtual string ActionName { get; }
-        public DorviVio.Windows.Common.Models.IconInfo ActionIcon { get; protected set; }
+        public virtual string ActionName => GetActionName();
+        public IconInfo ActionIcon { get; protected set; }
         public System.Exception Error { get; set; }
         public string ErrorMessage { get; set; }
         public string WarningMessage { get; set; }
-        public string StatusMessage { get; }
+        public string StatusMessage => GetDisplayMessage();
         public string LocalPath { get; set; }
         public DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters.FileActivityItemParameters Parameters { get; set; }
         public System.Nullable<System.DateTime> StartTime { get; set; }

@@ -9,7 +9,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
     /// raising is needed.
     /// </summary>
     [NotifyPropertyChanged]
-    public class MultiFileFileActivityItem : FileActivityItem
+    public partial class MultiFileFileActivityItem : FileActivityItem
     {
         private List<StorageItem> files;
         /// <summary>
@@ -19,6 +19,11 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 
         public MultiFileFileActivityItem() : base()
         {
+        }
+
+        public MultiFileFileActivityItem(List<StorageItem> files) : this()
+        {
+            this.files = files;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
     /// </summary>
     [NotifyPropertyChanged]
     [RaiseProperyChanged]
-    public class MultiItemsFileActivityItem : FileActivityItem
+    public partial class MultiItemsFileActivityItem : FileActivityItem
     {
 
     }

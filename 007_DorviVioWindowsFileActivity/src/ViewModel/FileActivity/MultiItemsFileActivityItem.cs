@@ -5,8 +5,13 @@ using PostSharp.Patterns.Model;
 namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 {
     [NotifyPropertyChanged]
-    public class MultiItemsFileActivityItem : FileActivityItem
+    public partial class MultiItemsFileActivityItem : FileActivityItem
     {
+        public MultiItemsFileActivityItem(List<Main.StorageItem> storageItems) : base()
+        {
+            StorageItems = storageItems;
+        }
+
         #region Properties
 
         public List<Main.StorageItem> StorageItems { get; set; }

@@ -23,6 +23,10 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
             get { return Application.Current.Resources["FileTypeIcons"] as FileTypeIconInfo[]; }
         }
 
+        public FileItem(string title) : base(title)
+        {
+        }
+
         #region Public Data Members
 
         public override string Title

@@ -16,6 +16,12 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     [NotifyPropertyChanged]
     public partial class FolderItem : StorageItem
     {
+        public FolderItem(string title) : base(title)
+        {
+            Folders = new ObservableCollection<FolderItem>();
+            Files = new ObservableCollection<FileItem>();
+        }
+
         #region Public Properties
         public bool IsCanSyncNow { get; set; }
         public bool IsLoaded { get; set; }

@@ -8,7 +8,7 @@ using GalsaRio.Common.Messages;
 using GalsaRio.Log;
 using PostSharp.Patterns;
 using PostSharp.Patterns.Model;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
 {

@@ -11,6 +11,11 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     [NotifyPropertyChanged]
     public class RecycleBinItem : FileItem
     {
+        public RecycleBinItem(string title, bool isFolder) : base(title)
+        {
+            IsFolder = isFolder;
+        }
+
         #region Properties
 
         public int Id { get; set; }

@@ -1,14 +1,9 @@
 using System.Threading.Tasks;
 using System.Windows;
-using DorviVio.Desktop.Core.UI;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.LocalContent;
 using DorviVio.Windows.Common.Messages;
-using DorviVio.Windows.Common.UI;
-using DorviVio.Windows.Common.UI.Messages;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
-using GalsaRio.Log.PostSharp;
 using GalsaRio.Log;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
@@ -29,10 +24,9 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
 
         #region Constructors
 
-
-
-
-
+        public RecycleBinRootItem() : base(TITLE)
+        {
+        }
 
         #endregion
 

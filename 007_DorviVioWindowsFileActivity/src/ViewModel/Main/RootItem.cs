@@ -262,6 +262,30 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main {
 		}
 
 
+		/// <summary>
+		/// A root that is not a drive (quick access, a drives group, ...).
+		/// </summary>
+		public RootItem(string title, RootItemType type = RootItemType.DorviVio) : base(title) {
+			Type = type;
+			Icon = GetRootIcon(type);
+		}
+
+		/// <summary>
+		/// The root of a drive: its own or a shared one, with a copy of its storage information.
+		/// </summary>
+		public RootItem(StorageInfo storageInfo) : base(storageInfo.Name) {
+			Type        = storageInfo.IsShared ? RootItemType.SharedStorage : RootItemType.Storage;
+			FileUrl     = storageInfo.Url.TrimEnd(storageInfo.PathSeparator.ToCharArray());
+			StorageInfo = (StorageInfo)storageInfo.Clone();
+			Icon        = GetStorageIcon(storageInfo.Type, storageInfo.IsUserPersonal);
+		}
+
+		/// <summary>
+		/// The root of a drive of the configuration.
+		/// </summary>
+		public RootItem(Common.Config.StorageSettings storageSettings) : this(storageSettings.ToStorageInfo()) {
+		}
+
 		#region Interfaces
 
         public void UpdateStorageInfo ( StorageInfo storageInfo ) {

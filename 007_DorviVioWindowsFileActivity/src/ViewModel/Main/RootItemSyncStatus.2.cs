@@ -6,7 +6,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// Empty holder; properties added here get change notification from the attribute.
     /// </summary>
     [NotifyPropertyChanged]
-    public class RootItemSyncStatus
+    public partial class RootItemSyncStatus
     {
     }
 }

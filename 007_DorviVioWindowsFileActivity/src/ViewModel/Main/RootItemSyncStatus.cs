@@ -8,7 +8,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// properties, not to the backing fields directly.
     /// </summary>
     [NotifyPropertyChanged]
-    public class RootItemSyncStatus
+    public partial class RootItemSyncStatus
     {
         private bool _isSyncing;
         /// <summary>

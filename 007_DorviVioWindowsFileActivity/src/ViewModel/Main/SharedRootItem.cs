@@ -15,6 +15,9 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         #endregion
 
         #region Constructors
+        public SharedRootItem(string title) : base(title, RootItemType.Shared)
+        {
+        }
         #endregion
 
         #region Properties

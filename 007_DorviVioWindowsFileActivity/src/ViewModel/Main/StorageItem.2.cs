@@ -1,16 +1,10 @@
-using DorviVio.Desktop.Core.CloudStorage.DorviVioApiClient;
 using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Common.Helpers;
-using DorviVio.Windows.Common.Models;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Common.ViewModel;
 using DorviVio.Windows.FileActivity.Messages;
-using DorviVio.Windows.LocalStore.Entities;
 using DorviVio.Windows.LocalStore.Helpers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Extensibility;
-using PostSharp.Patterns.Common;
 using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Generic;
@@ -100,7 +94,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
 
         public string ErrorMessage
         {
-            get; set;
+            get => GetErrorMessage(); set => SetErrorMessage(value);
         }
 
         public bool HasErrorMessage
@@ -123,116 +117,6 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
 
         [IgnoreAutoChangeNotification]
         public bool IsJustDownloaded { get; set; } = false;
-
-        [IgnoreAutoChangeNotification]
-        public RootItem Root
-        {
-            // Walks Parent links up to the top item and casts it to RootItem. The cast throws
-            // InvalidCastException if the topmost item is a plain StorageItem.
-            get
-            {
-                StorageItem obj = this;
-                while (obj.Parent != null)
-                {
-                    obj = obj.Parent;
-                }
-                return (RootItem)obj;
-            }
-        }
-
-        public string Drive
-        {
-            get
-            {
-                // Parents appears to be ordered root first, so this gives the root's title, or the
-                // item's own title when it has no parents.
-                return Parents.Select(el => el.Title).FirstOrDefault() ?? Title;
-            }
-        }
-
-        /// <summary>
-        /// The path getters below fill their backing fields lazily on first access through
-        /// InitPopulateParentsAndLocation.
-        /// </summary>
-        [IgnoreAutoChangeNotification]
-        public IList<StorageItem> Parents
-        {
-            get
-            {
-                InitPopulateParentsAndLocation();
-                return _parents;
-            }
-        }
-
-        [IgnoreAutoChangeNotification]
-        public string Location
-        {
-            get
-            {
-                InitPopulateParentsAndLocation();
-                return _location;
-            }
-        }
-
-        [IgnoreAutoChangeNotification]
-        public string FullPath
-        {
-            get
-            {
-                InitPopulateParentsAndLocation();
-                return _fullPath;
-            }
-        }
-
-        [IgnoreAutoChangeNotification]
-        public string FullPathNoRoot
-        {
-            get
-            {
-                InitPopulateParentsAndLocation();
-                return _fullPathNoRoot;
-            }
-        }
-
-        [IgnoreAutoChangeNotification]
-        public string FullPathWithTitle
-        {
-            get
-            {
-                InitPopulateParentsAndLocation();
-                return _fullPathWithTitle;
-            }
-        }
-
-        [IgnoreAutoChangeNotification]
-        public string FullPathWithTitleNoRoot
-        {
-            get
-            {
-                InitPopulateParentsAndLocation();
-                return _fullPathWithTitleNoRoot;
-            }
-        }
-
-        [IgnoreAutoChangeNotification]
-        public string RelativePath
-        {
-            get
-            {
-                InitPopulateParentsAndLocation();
-                return _relativePath;
-            }
-        }
-
-        [IgnoreAutoChangeNotification]
-        public string RelativeUrl
-        {
-            get
-            {
-                InitPopulateParentsAndLocation();
-                return _relativeUrl;
-            }
-        }
 
         public long ServerSize { get; set; } = 0;
 
@@ -262,7 +146,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         /// <summary>
         /// Compares against the larger of the server and local sizes, so an item whose copies
         /// differ in size is judged by the bigger one. Throws if no root is reachable, since Root
-        /// casts the top item to RootItem.
+        /// is then null.
         /// </summary>
         public bool IsDeltaSyncSupported
         {

@@ -1,5 +1,4 @@
 using DorviVio.Desktop.Core;
-using DorviVio.Windows.Common.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -156,9 +155,6 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         /// </summary>
         private string GetHrSizeText() => _hrSize ?? "";
         ///##############################################################################################################################################################################################
-        private TaskFactory fTaskFactory { get => taskFactory; set => taskFactory = value; }
-        private string fTitle { get => title; set => title = value; }
-        private FolderItem fParent { get => parent; set => parent = value; }
         private IconInfo IconValue { get => icon; set => icon = value; }
         private DateTime CreatedDateValue { get => createdDate; set => createdDate = value; }
         private DateTime ModifiedDateValue { get => created; set => created = value; }

@@ -1,11 +1,5 @@
-using DorviVio.Windows.Common.Command;
-using DorviVio.Windows.Common.Common;
-using DorviVio.Windows.FileActivity.Tools;
-using DorviVio.Windows.FileActivity.Tools.Common;
 using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Log;
-using GalsaRio.Log.Entity;
-using GalsaRio.Log.LogModel;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using System;
@@ -35,6 +29,27 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         private bool isReadOnly;
 
         private bool isHidden;
+
+        // Read and written by the private accessors at the end of StorageItem.3.cs.
+        private int sortOrder;
+        private string fileUrl2;
+        private bool checkedOutLock;
+        private string checkOutBy;
+        private string createWorkflowText;
+        private string editWorkflowText;
+        private bool isCanShowProperties;
+        private bool? isPurging;
+        private bool isCanPreview;
+        private int? favoriteId;
+        private int? trackChangesReferenceId;
+        private int? workflowPermissionId;
+        private int? previewId;
+        private bool isFolder;
+        private bool isSelected;
+        private bool isLocked;
+        private bool isOffline;
+        private IconInfo overlayIcon;
+        private IconInfo secondaryIcon;
 
         /// <summary>
         /// fTaskFactory, fTitle and fParent are private auto-properties holding internal state that
@@ -78,7 +93,5 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         public string RelativePath { get { return GetFullPathWithBackslashes(); } }
 
         public string RelativeUrl { get { return GetRelativeFileUrl(); } }
-
-        public string HrSize { get { return GetHrSizeText(); } }
     }
 }

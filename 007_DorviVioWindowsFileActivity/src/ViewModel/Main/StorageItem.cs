@@ -9,27 +9,11 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
 
     using Microsoft.Extensions.Logging;
 
-    using DorviVio.Desktop.Core.ResourceAccess.Services;
-    using DorviVio.Desktop.Core.ResourceAccess.Services.WindowsFirewallService;
-    using DorviVio.Windows.FileActivity.Helpers;
     using DorviVio.Windows.FileActivity.Properties;
-    using DorviVio.Windows.FileActivity.ResourceAccess.Services;
-    using DorviVio.Windows.FileActivity.ViewModel.TopMenu;
-    using DorviVio.Windows.LocalStore.DataSource;
-    using DorviVio.Windows.LocalStore.Settings;
-    using DorviVio.Windows.LocalStore.Settings.Model;
 
-    using GalsaRio.Common.FileSystem;
-    using GalsaRio.PostSharp.Logger;
 
-    using DorviVio.Desktop.Core.Helpers;
-    using DorviVio.Windows.Common.Helpers;
-    using DorviVio.Windows.FileActivity.Feature.DocumentActivity.ViewModel.CheckOut;
-    using DorviVio.Windows.FileActivity.Gateway;
-    using DorviVio.Windows.FileActivity.MessageBoxes;
 
     using GalsaRio.Common;
-    using GalsaRio.Common.Task;
     using GalsaRio.Log;
 
     using PostSharp.Patterns.Diagnostics;
@@ -75,23 +59,23 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         [IgnoreAutoChangeNotification]
         public string PaddingForTitle { get; }
 
-        private static IconInfo sUnlinkedOverlayIcon { get; }
+        private static IconInfo sUnlinkedOverlayIcon => GetUnlinkedOverlayIcon();
 
-        protected static OverlayIconInfo[] sOverlayIcons { get; }
+        protected static OverlayIconInfo[] sOverlayIcons => GetOverlayIcons();
 
-        protected static Style sFontAwesomeStyle { get; }
+        protected static Style sFontAwesomeStyle => GetFontAwesomeStyle();
 
-        protected static string sStringCreateWorkflow { get; }
+        protected static string sStringCreateWorkflow => GetCreateWorkflowText();
 
-        protected static string sStringEditWorkflow { get; }
+        protected static string sStringEditWorkflow => GetEditWorkflowText();
 
-        protected static string sStringWatch { get; }
+        protected static string sStringWatch => GetWatchText();
 
-        protected static string sStringEditWatch { get; }
+        protected static string sStringEditWatch => GetEditWatchText();
 
-        public static string sStringFRPurging { get; }
+        public static string sStringFRPurging => GetFRPurgingText();
 
-        public TaskFactory TaskFactory { get; set; }
+        public TaskFactory TaskFactory { get => GetTaskFactory(); set => SetTaskFactory(value); }
 
         /// <summary>
         /// The title of the folder or file
@@ -102,7 +86,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         /// This is null for an item with no parent folder. Code walking up the tree must stop
         /// there.
         /// </summary>
-        public FolderItem Parent { get; set; }
+        public FolderItem Parent { get => GetParent(); set => SetParent(value); }
 
         public IconInfo Icon { get; set; }
 
@@ -192,7 +176,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         public bool IsCanPreview { get; set; }
 
         [IgnoreAutoChangeNotification]
-        public string StringFRPurging { get; }
+        public string StringFRPurging => GetPurgingText();
 
         /// <summary>
         /// Favorite Id
@@ -215,10 +199,10 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         public int? WorkflowPermissionReferenceId { get; set; }
 
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
-        public string StringWorkflowAction { get; }
+        public string StringWorkflowAction => GetWorkflowText();
 
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
-        public string StringWatchAction { get; }
+        public string StringWatchAction => GetWatchText2();
 
         public virtual bool IsFolder { get; set; }
 

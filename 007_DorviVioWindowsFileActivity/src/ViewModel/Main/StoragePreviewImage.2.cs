@@ -7,7 +7,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// Empty holder whose added properties raise change notification through the attribute.
     /// </summary>
     [NotifyPropertyChanged]
-    public class StoragePreviewImage
+    public partial class StoragePreviewImage
     {
     }
 }

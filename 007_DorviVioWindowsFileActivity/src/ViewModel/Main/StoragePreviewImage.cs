@@ -7,8 +7,12 @@ using System.Threading.Tasks;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
 {
-    public class StoragePreviewImage : PreviewImage<StorageItem>
+    public partial class StoragePreviewImage : PreviewImage<StorageItem>
     {
+        public StoragePreviewImage(StorageItem storageItem) : base(storageItem)
+        {
+        }
+
         protected override TaskFactory TaskFactory => StorageItem?.TaskFactory;
 
         protected override HttpWebRequest GetWebRequest(string url)

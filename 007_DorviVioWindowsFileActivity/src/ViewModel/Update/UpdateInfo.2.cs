@@ -7,7 +7,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Update
     /// Empty for now; PostSharp supplies change notification for any properties added later.
     /// </summary>
     [NotifyPropertyChanged]
-    public class UpdateInfo
+    public partial class UpdateInfo
     {
     }
 }

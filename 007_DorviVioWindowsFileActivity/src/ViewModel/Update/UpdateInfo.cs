@@ -10,7 +10,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Update
     /// reach the view without explicit code.
     /// </summary>
     [NotifyPropertyChanged]
-    public class UpdateInfo : INotifyPropertyChanged
+    public partial class UpdateInfo : INotifyPropertyChanged
     {
         #region 字段
 
@@ -66,6 +66,11 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Update
         }
 
         #endregion
+
+        /// <summary>
+        /// Declared here since nothing is woven; plain property sets raise nothing.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
 
         private void FileActivityItem_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {

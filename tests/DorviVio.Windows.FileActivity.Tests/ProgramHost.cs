@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows;
+using Autofac;
+using Autofac.Core;
+using DorviVio.Desktop.ApiClient.Interface;
+using DorviVio.Desktop.ApiClient.OpenApi;
+using DorviVio.Desktop.Core.Interface;
+using DorviVio.Desktop.Core.Model;
+using DorviVio.Desktop.Services;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Common.Config;
+using DorviVio.Windows.Common.Interfaces;
+using DorviVio.Windows.Common.Provision;
+using DorviVio.Windows.Common.Services;
+using DorviVio.Windows.Common.Soap;
+using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.FileActivity.Interfaces;
+using DorviVio.Windows.FileActivity.ViewModel;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
+using DorviVio.Windows.LocalStore;
+using GalaSoft.MvvmLight.Messaging;
+using GalsaRio.Common.ActiveDirectory;
+using GalsaRio.Common.Helpers.DeviceId;
+using GalsaRio.Common.Services;
+using Xunit;
+using LocalStoreHelper = DorviVio.Windows.LocalStore.Helpers.DbContextHelper;
+
+namespace DorviVio.Windows.FileActivity.Tests
+{
+    /// <summary>
+    /// What the program has in place when its activity queue runs a task: the settings files (in
+    /// a folder of this run), the application's resources the activity items read, the local store
+    /// opened beside the executable, the sync root, and the container as ApplicationInitHandler
+    /// builds it, with 007's FileActivityModule among the modules. 001's own providers (IApplication,
+    /// the IDbContextHelper wrapper, credentials) are stood in for.
+    /// </summary>
+    public sealed class ProgramHost : IDisposable
+    {
+        public const string StorageToken = "0f8fad5b-d9cb-469f-a165-70867728950e";
+        private const string Token = "6f9619ff-8b86-d011-b42d-00cf4fc964ff";
+        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
+
+        public static readonly string Dir = Path.Combine(Path.GetTempPath(), "dwfa-tests-" + Guid.NewGuid().ToString("N"));
+
+        public IContainer Container { get; }
+        public DownloadsDbContext Db => LocalStoreHelper.Instance.DownloadsDb;
+        public string Downloads { get; } = Path.Combine(Dir, "downloads");
+        public string Uploads { get; } = Path.Combine(Dir, "uploads");
+
+        static ProgramHost()
+        {
+            Directory.CreateDirectory(Dir);
+            GalsaRio.Common.Constants.ConfigPath = Dir + Path.DirectorySeparatorChar;
+            new DeviceIdHelper();
+        }
+
+        public ProgramHost()
+        {
+            Directory.CreateDirectory(Downloads);
+            Directory.CreateDirectory(Uploads);
+            CommonSettings.Reload();
+            SyncStateSettings.Reload();
+            Configuration.Reload();
+
+            // The tables of the app's Generic.xaml that an activity item looks its action's icon
+            // and description up in (here without entries).
+            new Application();
+            Application.Current.Resources["FileActivityActionIcons"] = new FileActivityActionIconInfo[0];
+            Application.Current.Resources["FileAcitivityActions"] = new FileActivityActionDecription[0];
+
+            var store = new LocalStoreHelper(Path.Combine(Dir, "Explorer.exe"), Messenger.Default);
+            Assert.True(store.DoInitializeDb());
+
+            var builder = new ContainerBuilder();
+            builder.Register(c => CommonSettings.Instance);
+            builder.Register(c => SyncStateSettings.Instance);
+            builder.Register(c => Configuration.Instance);
+            builder.Register(c => Messenger.Default).As<IMessenger>();
+            builder.RegisterInstance(store);
+
+            // ExplorerModule (001)
+            builder.RegisterType<ADConnectionValidator>().SingleInstance();
+            builder.RegisterType<NetworkStatusService>().SingleInstance();
+            builder.RegisterType<UpdatesSoapHandler>().SingleInstance();
+            builder.RegisterType<AdSoapHandler>().SingleInstance();
+            builder.RegisterType<StorageSoapHandler>().SingleInstance();
+            builder.RegisterType<ShareSoapHandler>().SingleInstance();
+            builder.RegisterType<SearchSoapHandler>().SingleInstance();
+            builder.RegisterType<HistorySoapHandler>().SingleInstance();
+            builder.RegisterType<TrackChangesSoapHandler>().SingleInstance();
+            builder.RegisterType<WorkflowsSoapHandler>().SingleInstance();
+            builder.RegisterType<BackupsSoapHandler>().SingleInstance();
+            builder.RegisterType<SoapManager>().AsSelf().As<IApiVersionProvider>().SingleInstance()
+                .FindConstructorsWith(type => type.GetConstructors().Where(c => c.GetParameters().All(p => !p.ParameterType.Equals(typeof(ShareSoapHandler)))).ToArray());
+            builder.RegisterType<LoginStatusProvider>().As<ILoginStatusProvider>().SingleInstance();
+            builder.RegisterInstance(new ProgramProviders()).As<ICredentialsStore>().As<IApplicationInfoProvider>().As<IApplicationSettings>().As<IApplication>().As<IDbContextHelper>();
+
+            // Modules loaded by configuration
+            builder.RegisterModule<CommonModule>();
+            builder.RegisterModule<OpenApiModule>();
+            builder.RegisterModule<ServicesModule>();
+            builder.RegisterModule((IModule)Activator.CreateInstance(Type.GetType("GalsaRio.Log.LoggerModule, GalsaRio.Log", true)));
+            builder.RegisterModule<FileActivityModule>();
+
+            Container = builder.Build();
+
+            // The handlers first, as InitSoapIocServices does, then the manager.
+            Container.Resolve<NetworkStatusService>();
+            Container.Resolve<UpdatesSoapHandler>();
+            Container.Resolve<AdSoapHandler>();
+            Container.Resolve<ShareSoapHandler>();
+            Container.Resolve<StorageSoapHandler>();
+            Container.Resolve<SearchSoapHandler>();
+            Container.Resolve<HistorySoapHandler>();
+            Container.Resolve<TrackChangesSoapHandler>();
+            Container.Resolve<WorkflowsSoapHandler>();
+            Container.Resolve<BackupsSoapHandler>();
+            Container.Resolve<SoapManager>();
+
+            // At start the program makes the sync root through the Windows shell
+            // (CommonService.Process); here the root is a folder of this run.
+            var root = Path.Combine(Dir, "root") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(root);
+            typeof(CommonService).GetProperty(nameof(CommonService.RootPath)).SetValue(Container.Resolve<CommonService>(), root);
+        }
+
+        /// <summary>
+        /// Points the settings at the server and signs in to it (v12) with the drive "Docs".
+        /// </summary>
+        public void SignIn(LocalServer server)
+        {
+            CommonSettings.Instance.Url = server.BaseUrl;
+            CommonSettings.Save();
+            CommonSettings.Reload();
+            Configuration.Instance.UserSettings.Url = server.BaseUrl;
+
+            server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
+                  .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
+                  .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{Token}</Result></LoginResult></LoginResponse>")
+                  .On("storage.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{StorageToken}</Result></LoginResult></LoginResponse>");
+
+            var manager = Container.Resolve<SoapManager>();
+            manager.ReInit(server.BaseUrl, "jroe", "secret", false, false, new List<StorageInfo> { Drive() }, "7.2");
+            Assert.True(manager.Login());
+        }
+
+        /// <summary>
+        /// The drive "Docs" of the configuration.
+        /// </summary>
+        public static StorageInfo Drive()
+        {
+            var config = Configuration.Instance;
+            config.Storages.Clear();
+            config.Storages.Add(new StorageSettings { Name = "Docs", Url = "https://files.example/docs/", StorageType = StorageType.SP, PolicySettings = new DrivePolicySettings { OTPFormats = new List<OtpFormat>() } });
+            return config.Storages[0].ToStorageInfo();
+        }
+
+        /// <summary>
+        /// A file at the top of the drive "Docs", as the explorer lists it.
+        /// </summary>
+        public static FileItem File(string name, long serverSize = 0)
+        {
+            var root = new RootItem(Drive());
+            var file = new FileItem(name) { Parent = root, FileUrl = "https://files.example/docs/" + name, ServerSize = serverSize };
+            root.Files.Add(file);
+            return file;
+        }
+
+        public void Dispose()
+        {
+            Container.Dispose();
+            Db.Dispose();
+            Directory.Delete(Dir, true);
+        }
+
+        /// <summary>
+        /// Stands in for 001's CredentialsProvider, ApplicationInfoProvider, the application
+        /// (IApplication: no view is shown in these runs) and Handlers.DbContextHelper.
+        /// </summary>
+        private class ProgramProviders : ICredentialsStore, IApplicationInfoProvider, IApplicationSettings, IApplication, IDbContextHelper
+        {
+            public string Url => "http://127.0.0.1:9/esws/";
+            public NetworkCredential Credentials => new NetworkCredential("jroe", "secret");
+            public bool IsSso => false;
+            public TlsProtocolMode TlsProtocolMode => TlsProtocolMode.Auto;
+            public string AppName => "Desktop";
+            public string AppVersion => "1.0";
+            public string ConfigPath => Dir;
+            public string LogPath => null;
+            public string ProfilePath => null;
+            public bool IsHide => false;
+            public string InstanceName => null;
+            public string UrlToOpen => null;
+            public int FilesCountLimit => 20000;
+            public ulong MinFreeSpace => 1073741824;
+            public int LastXSecondsDeviation => 0;
+            public string ExecutableFullPath => Path.Combine(Dir, "Explorer.exe");
+            public string InstanceTitle => "Desktop";
+
+            public object FindResource(object resourceKey) => Application.Current.Resources[resourceKey];
+            public void DispatchToView(Action<IView> action) => throw new InvalidOperationException("No view in this run.");
+            public void DispatchToView(bool isCreateWindow, Action<IView> action) => throw new InvalidOperationException("No view in this run.");
+            public void DispatchToView(bool isCreateWindow, StorageItem storageItem, Action<IView> action) => throw new InvalidOperationException("No view in this run.");
+
+            public T GetDbContext<T>(int threadId) where T : FileCacheDbContext => LocalStoreHelper.Instance.DownloadsDb as T;
+        }
+    }
+
+    /// <summary>
+    /// The settings, the SOAP handlers and the local store are process-wide, so the tests that use
+    /// them run one after another around one program host.
+    /// </summary>
+    [CollectionDefinition("Program")]
+    public class ProgramCollection : ICollectionFixture<ProgramHost>
+    {
+    }
+}
