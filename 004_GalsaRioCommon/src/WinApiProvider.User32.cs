@@ -5,7 +5,7 @@ namespace GalsaRio.Common
 {
     /// <summary>
     /// Windows API calls; this piece holds the user32 calls that find a top-level window by its
-    /// title and post it a message.
+    /// title, send or post it a message, and join or leave the clipboard viewer chain.
     /// </summary>
     public static partial class WinApiProvider
     {
@@ -14,5 +14,14 @@ namespace GalsaRio.Common
 
         [DllImport("user32.dll", SetLastError = true)]
         public static extern bool PostMessage(IntPtr hWnd, uint Msg, int wParam, int lParam);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, int wParam, int lParam);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern IntPtr SetClipboardViewer(IntPtr hWndNewViewer);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern bool ChangeClipboardChain(IntPtr hWndRemove, IntPtr hWndNewNext);
     }
 }

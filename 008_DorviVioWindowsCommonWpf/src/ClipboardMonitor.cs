@@ -2,7 +2,7 @@ using System;
 using System.Windows.Interop;
 using DorviVio.Windows.Common.Wpf.Messages;
 using GalsaRio.Common;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Common.Wpf
 {

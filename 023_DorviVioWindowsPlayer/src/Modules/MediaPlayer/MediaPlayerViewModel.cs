@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
@@ -11,9 +12,12 @@ using PostSharp.Patterns.Model;
 namespace DorviVio.Windows.Player.Modules.MediaPlayer
 {
     [NotifyPropertyChanged]
-    public class MediaPlayerViewModel
+    public class MediaPlayerViewModel : INotifyPropertyChanged
     {
         private bool _isBuffering;
+        private Uri _source;
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// This yields null if the resource is missing or isn't a string, and the title then starts
@@ -29,7 +33,7 @@ namespace DorviVio.Windows.Player.Modules.MediaPlayer
         /// </summary>
         public bool IsBuffering => _isBuffering && !IsLoading;
         public string WindowTitle { get; }
-        public Uri Source { get; private set; }
+        public Uri Source { get => _source; private set { _source = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Source))); } }
         public ICommand LoadedCommand { get; private set; }
         public ICommand UnloadedCommand { get; private set; }
         public ICommand BufferingStartedCommand { get; private set; }
@@ -38,7 +42,7 @@ namespace DorviVio.Windows.Player.Modules.MediaPlayer
         private readonly MediaServer _mediaServer;
         private readonly IStreamingFileTask _streamingTask;
 
-        protected MediaPlayerViewModel(IStreamingFileTask streamingTask, MediaServer mediaServer)
+        public MediaPlayerViewModel(IStreamingFileTask streamingTask, MediaServer mediaServer)
         {
             _streamingTask = streamingTask;
             _mediaServer = mediaServer;
