@@ -14,5 +14,16 @@ namespace GalsaRio.Common
         {
             return source1.Union(source2, new LambdaEqualityComparer<TSource, TComparable>(keySelector));
         }
+
+        /// <summary>
+        /// Runs the action for each item in order (List.ForEach for any sequence).
+        /// </summary>
+        public static void ForEach<TSource>(this IEnumerable<TSource> source, Action<TSource> action)
+        {
+            foreach (var item in source)
+            {
+                action(item);
+            }
+        }
     }
 }

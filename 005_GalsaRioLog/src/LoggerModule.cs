@@ -7,7 +7,7 @@ namespace GalsaRio.Log
     /// Registers the shared factory as a singleton and resolves ILogger&lt;T&gt; through
     /// Microsoft.Extensions.Logging's Logger&lt;T&gt;.
     /// </summary>
-    class LoggerModule : Module
+    public class LoggerModule : Module
     {
         protected override void Load(ContainerBuilder builder)
         {

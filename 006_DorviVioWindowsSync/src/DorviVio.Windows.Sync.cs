@@ -1,7 +1,7 @@
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Tasks;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,7 +89,7 @@ namespace DorviVio.Windows.Sync.Services
   public class SyncProgressService : Interfaces.ISyncStatusProvider
   {
     private Interfaces.IFileActivityHandler _fileActivityHandler;
-    private MvvmLight.Messaging.IMessenger _messenger;
+    private GalaSoft.MvvmLight.Messaging.IMessenger _messenger;
 
     /// <summary>
     /// Status of sync

@@ -11,7 +11,7 @@ namespace DorviVio.Windows.Sync
     /// <summary>
     /// Autofac module that registers sync tasks, services and the scheduled timers.
     /// </summary>
-    public class SyncModule : Module
+    public class SyncModule : Autofac.Module
     {
         protected override void Load(ContainerBuilder builder)
         {

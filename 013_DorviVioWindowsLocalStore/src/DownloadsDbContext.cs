@@ -318,6 +318,8 @@ namespace DorviVio.Windows.LocalStore
             }
         }
 
+        public List<FolderSettings> RenameAllFoldersSettings(string oldUrl, string newUrl) => RenameAllFoldersSettings(oldUrl, newUrl, null);
+
         public List<FolderSettings> RenameAllFoldersSettings(string oldUrl, string newUrl, Action<FolderSettings> action)
         {
             lock (oLock)
@@ -1278,6 +1280,8 @@ namespace DorviVio.Windows.LocalStore
             }
         }
 
+        public List<ESFiles> RenameAllConflictFiles(string oldName, string newName, string oldUrl, string newUrl, bool isFolder) => RenameAllConflictFiles(oldName, newName, oldUrl, newUrl, isFolder, null);
+
         /// <summary>
         /// Nothing is saved here. The caller commits the changes, or the action does.
         /// </summary>
@@ -1670,6 +1674,8 @@ namespace DorviVio.Windows.LocalStore
                 return fsFound.ToList();
             }
         }
+
+        public List<SyncOptions> RenameAllSyncOptions(string oldUrl, string newUrl) => RenameAllSyncOptions(oldUrl, newUrl, null);
 
         public List<SyncOptions> RenameAllSyncOptions(string oldUrl, string newUrl, Action<SyncOptions> action)
         {

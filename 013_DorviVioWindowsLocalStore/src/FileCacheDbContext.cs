@@ -241,6 +241,8 @@ namespace DorviVio.Windows.LocalStore
             }
         }
 
+        public List<ESFiles> RenameAllFilesInProgress(string oldName, string newName, string oldUrl, string newUrl, bool isFolder) => RenameAllFilesInProgress(oldName, newName, oldUrl, newUrl, isFolder, null);
+
         public List<ESFiles> RenameAllFilesInProgress(string oldName, string newName, string oldUrl, string newUrl, bool isFolder, Action<FilesInProgress> action)
         {
             lock (oLock)
@@ -530,6 +532,8 @@ namespace DorviVio.Windows.LocalStore
                 return result.ToList().ConvertAll<ESFiles>(f => f);
             }
         }
+
+        public List<ESFiles> RenameAllFiles(string oldName, string newName, string oldUrl, string newUrl, bool isFolder) => RenameAllFiles(oldName, newName, oldUrl, newUrl, isFolder, null);
 
         public List<ESFiles> RenameAllFiles(string oldName, string newName, string oldUrl, string newUrl, bool isFolder, Action<Files> action)
         {

@@ -8,22 +8,15 @@ namespace DorviVio.Windows.LocalStore
     {
         NoAction = 0,
         New,
-        Add,
         Changed,
-        Update,
         Delete,
-        Remove,
         Rename,
         Move,
-        Move_To,
         CreateFolder,
         CheckedOutChange,
         RenameMappedFolder,
         Conflict,
         FileConflict,
-        BeforeUpload,
-        BeforeDownload,
-        Upload,
         Download,
         AdminBackupFolder,
         RenameFoldersFilesQueue,
@@ -42,6 +35,17 @@ namespace DorviVio.Windows.LocalStore
         FILE_ACTION_NONE,
         FILE_ACTION_NEW_FOLDER,
         FILE_ACTION_RENAMED,
-        FILE_ACTION_DELETED_DIRECTORY
+        FILE_ACTION_DELETED_DIRECTORY,
+
+        // Other names of the actions above, as the producers of the local upload queue spell them
+        // (the watcher, the folder upload and rename tasks, backup); UploadQueueService maps only
+        // New, Delete and Rename to tasks.
+        BeforeUpload = New,
+        Upload = New,
+        Move_To = New,
+        Add = New,
+        BeforeDownload = Delete,
+        Remove = Delete,
+        Update = Rename,
     }
 }

@@ -8,11 +8,17 @@ namespace DorviVio.Windows.Service
     {
         private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
 
+        /// <summary>
+        /// Mono's Environment.UserInteractive is always false, and Mono has no service control
+        /// manager to run the service: there it always runs in console mode.
+        /// </summary>
+        private static bool IsConsoleMode => Environment.UserInteractive || Type.GetType("Mono.Runtime") != null;
+
         static void Main(string[] args)
         {
             try
             {
-                if (Environment.UserInteractive)
+                if (IsConsoleMode)
                 {
                     Console.WriteLine("Checking command line parameters...");
 
@@ -54,7 +60,7 @@ namespace DorviVio.Windows.Service
             {
                 Logger.Error(ex);
 
-                if (Environment.UserInteractive)
+                if (IsConsoleMode)
                 {
                     Console.WriteLine($"Error - {ex.GetType().Name}: {ex.Message}");
                     Console.WriteLine($"StackTrace: {ex.StackTrace}");

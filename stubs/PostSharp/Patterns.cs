@@ -63,9 +63,20 @@ namespace PostSharp.Patterns.Diagnostics
     [AttributeUsage(System.AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class LogAttribute : MulticastAttribute
     {
+        public LogAttribute() { }
+
+        public LogAttribute(AttributePolicy policy) { }
+
         public LogLevel Level { get; set; }
 
         public int Source { get; set; }
+
+        public int DisablePriority { get; set; }
+    }
+
+    public enum AttributePolicy
+    {
+        TrackAll,
     }
 
     public enum LogLevel
@@ -75,4 +86,11 @@ namespace PostSharp.Patterns.Diagnostics
         Error,
         Trace,
     }
+}
+
+namespace PostSharp.Patterns.Contracts
+{
+    /// <summary>Marks a parameter that may be null.</summary>
+    [AttributeUsage(System.AttributeTargets.Parameter | System.AttributeTargets.Property | System.AttributeTargets.Field | System.AttributeTargets.ReturnValue)]
+    public sealed class AllowNullAttribute : Attribute { }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GalsaRio.Common.Utils
 {
@@ -13,6 +14,18 @@ namespace GalsaRio.Common.Utils
         public static bool AreEqual<T>(T a, T b)
         {
             return EqualityComparer<T>.Default.Equals(a, b);
+        }
+
+        /// <summary>
+        /// True when both lists are null, or both hold equal items in the same order.
+        /// </summary>
+        public static bool AreEquals<T>(IEnumerable<T> a, IEnumerable<T> b)
+        {
+            if (a == null || b == null)
+            {
+                return a == null && b == null;
+            }
+            return a.SequenceEqual(b);
         }
     }
 }

@@ -10,7 +10,7 @@ using GalsaRio.Common.Tasks.Schedulers;
 using GalsaRio.Log;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Autofac;
 using System;
 using System.Collections.Generic;
@@ -238,7 +238,7 @@ namespace DorviVio.Windows.Sync.Services
         {
             _commonTaskFactory.StartNew(() =>
             {
-                CommonHandler(e.FullPath, "", (int)FileSystemWatcherItemType.File, e.ChangeType);
+                CommonHandler(e.FullPath, "", (int)EsFileType.File, e.ChangeType);
             });
         }
 
@@ -246,7 +246,7 @@ namespace DorviVio.Windows.Sync.Services
         {
             _commonTaskFactory.StartNew(() =>
             {
-                CommonHandler(e.FullPath, e.OldFullPath, (int)FileSystemWatcherItemType.File, e.ChangeType);
+                CommonHandler(e.FullPath, e.OldFullPath, (int)EsFileType.File, e.ChangeType);
             });
         }
 
@@ -254,7 +254,7 @@ namespace DorviVio.Windows.Sync.Services
         {
             _commonTaskFactory.StartNew(() =>
             {
-                CommonHandler(e.FullPath, "", (int)FileSystemWatcherItemType.Folder, e.ChangeType);
+                CommonHandler(e.FullPath, "", (int)EsFileType.Folder, e.ChangeType);
             });
         }
 
@@ -262,7 +262,7 @@ namespace DorviVio.Windows.Sync.Services
         {
             _commonTaskFactory.StartNew(() =>
             {
-                CommonHandler(e.FullPath, e.OldFullPath, (int)FileSystemWatcherItemType.Folder, e.ChangeType);
+                CommonHandler(e.FullPath, e.OldFullPath, (int)EsFileType.Folder, e.ChangeType);
             });
         }
 
@@ -654,7 +654,8 @@ namespace DorviVio.Windows.Sync.Services
 
                                 // The item is gone from disk, or a delete points at a file that is
                                 // not in the database. In that case it may sit inside a folder the
-                                // server renamed. If so, the path is rewritten to the new name.
+                                // server renamed (a server event of a rename, FolderSyncTask's
+                                // Move). If so, the path is rewritten to the new name.
                                 if ((swi.Action == WatcherChangeTypes.Deleted && !infoDb.ExistsFile(relpath)) ||
                                     (
                                         swi.Action != WatcherChangeTypes.Deleted &&
@@ -668,11 +669,11 @@ namespace DorviVio.Windows.Sync.Services
                                     List<ServerChangeEvent> relatedSCEs;
                                     if (swi.Action == WatcherChangeTypes.Renamed)
                                     {
-                                        relatedSCEs = infoDb.FindAllServerEvents(f => oldrelpath.StartsWith(f.OldName + "\\") && f.EventAction == QueueFileAction.Add);
+                                        relatedSCEs = infoDb.FindAllServerEvents(f => oldrelpath.StartsWith(f.OldName + "\\") && f.EventAction == QueueFileAction.Move);
                                     }
                                     else
                                     {
-                                        relatedSCEs = infoDb.FindAllServerEvents(f => relpath.StartsWith(f.OldName + "\\") && f.EventAction == QueueFileAction.Add);
+                                        relatedSCEs = infoDb.FindAllServerEvents(f => relpath.StartsWith(f.OldName + "\\") && f.EventAction == QueueFileAction.Move);
                                     }
                                     // The sort is descending by old name, so the longest match,
                                     // the deepest renamed folder, comes first. Example: with "A"
@@ -852,8 +853,8 @@ namespace DorviVio.Windows.Sync.Services
                                                         FileAction = qTransferAction,
                                                         LocalLMT = innerFile.LocalLMT,
                                                         LocalSize = innerFile.LocalSize,
-                                                        Type = innerFile.IsFolder ? (int)FileSystemWatcherItemType.Folder : (int)FileSystemWatcherItemType.File,
-                                                        EventSource = (int)HandlerEventSourceType.FSWService,
+                                                        Type = innerFile.IsFolder ? (int)EsFileType.Folder : (int)EsFileType.File,
+                                                        EventSource = ESFiles.SYSTEM_WATCHER_EVENT,
                                                     });
                                                 }
                                             }
@@ -871,7 +872,7 @@ namespace DorviVio.Windows.Sync.Services
                                         LocalLMT = lMDate,
                                         LocalSize = lSize,
                                         Type = swi.Type,
-                                        EventSource = (int)HandlerEventSourceType.FSWService,
+                                        EventSource = ESFiles.SYSTEM_WATCHER_EVENT,
                                     });
                                 }
                                 if (nextFileList != null && nextFileList.Count > 0)

@@ -7,7 +7,7 @@ using DorviVio.Windows.Common.Data;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Messages;
-using DorviVio.Windows.Common.NorbeVex2;
+using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.LocalStore;
@@ -20,11 +20,9 @@ using GalsaRio.Common;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Messages;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Collections.Generic;
 using PostSharp.Aspects.Dependencies;
-using DorviVio.Windows.Sync.Tasks.Decorators;
-using GalsaRio.Common.Managers;
 using GalsaRio.Common.Utils;
 using DorviVio.Windows.Common.Utils;
 using DorviVio.Windows.Common.Services;
@@ -96,10 +94,10 @@ namespace DorviVio.Windows.Sync.Services
 
         public async void RunLoadTagCategoriesTask()
         {
-            // Polls every 200 ms until login has completed, so tag loading never starts before
+            // Polls every 200 ms until login has succeeded, so tag loading never starts before
             // login. Because the method is async void, Process does not wait for this loop, and an
             // exception here is not seen by the caller.
-            while (!_loginStatusProvider.LoginStatus.Equals(ShareLoginStatus.Completed))
+            while (!_loginStatusProvider.LoginStatus.Equals(ShareLoginStatus.Success))
             {
                 await Task.Delay(200);
             }

@@ -534,7 +534,7 @@ namespace DorviVio.Windows.Sync.Services
                     esfile.FileURL = esfile.FileURL.Substring(0, esfile.FileURL.LastIndexOf(oldName)) + esfile.FileName;
                     // The type is re-read from disk because the merged event may have recorded a
                     // different type for the old path.
-                    esfile.Type = Directory.Exists(_rootPath + relpath) ? (int)FSFileType.Directory : (int)FSFileType.File;
+                    esfile.Type = Directory.Exists(_rootPath + relpath) ? (int)EsFileType.Folder : (int)EsFileType.File;
                     esfile.Error = false;
                     esfile.ErrorAttempts = 0;
                     newItem.ESFile = esfile;
@@ -562,7 +562,7 @@ namespace DorviVio.Windows.Sync.Services
             if (retVal == true)
             {
                 var folderpath = string.Empty;
-                folderpath = Constants.GetDorviVioFolderForHome(Configuration.Instance.UserSettings.HomeFolder);
+                folderpath = Common.Constants.GetDorviVioFolderForHome(Configuration.Instance.UserSettings.HomeFolder);
                 folderpath = folderpath + "\\";
                 try
                 {

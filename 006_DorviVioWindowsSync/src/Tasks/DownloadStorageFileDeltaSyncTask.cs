@@ -11,7 +11,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.IO;
 
@@ -46,9 +46,9 @@ namespace DorviVio.Windows.Sync.Tasks
                 throw new FileNotFoundException("File not found !", path);
             }
 
-            var signaturePath = path + Constants.EXT_SIGNATURE;
-            var deltaPath = path + Constants.EXT_DELTA;
-            var tempPath = path + Constants.EXT_ESTEMP;
+            var signaturePath = path + GalsaRio.Common.Constants.EXT_SIGNATURE;
+            var deltaPath = path + GalsaRio.Common.Constants.EXT_DELTA;
+            var tempPath = path + GalsaRio.Common.Constants.EXT_ESTEMP;
 
             try
             {

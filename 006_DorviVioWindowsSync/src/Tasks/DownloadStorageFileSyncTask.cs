@@ -2,17 +2,15 @@ using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.FileActivity.Exceptions.FileActivity;
 using DorviVio.Windows.FileActivity.Tasks;
-using DorviVio.Windows.FileActivity.ViewModel.Storage;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Tasks.Remote;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.Sync;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.LocalStore.Options;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.IO;
 
 namespace DorviVio.Windows.Sync.Tasks
@@ -47,7 +45,7 @@ namespace DorviVio.Windows.Sync.Tasks
         {
             // A failed download is rethrown so the base handler marks the file as errored; the
             // inner error is kept when there is one.
-            if (DownloadTask.Item.Status == FileActivity.ViewModel.FileActivity.FileActivityStatus.FAILED)
+            if (DownloadTask.Item.Status == FileActivity.ViewModel.FileActivity.FileActivityStatus.Failed)
             {
                 if (DownloadTask.Item.Error != null)
                 {

@@ -16,7 +16,7 @@ using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.FileActivity.Parameters;
 using GalsaRio.Common;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -89,7 +89,7 @@ namespace DorviVio.Windows.Sync.Tasks
                 {
                     var removeAllFolders = new MultiItemsFileActivityItem(new List<StorageItem> { driveItem })
                     {
-                        Action = FileActivityAction.Unsync
+                        Action = FileActivityAction.RemoveFromSync
                     };
                     FileActivityHandler?.AddToQueue(removeAllFolders);
                     Logger.Warn("Drive '" + driveItem.Title + "' permissions changed, not allow sync anymore! All synced files will be unsync.\n\t - " + string.Join("\n\t - ", foldersForSync));

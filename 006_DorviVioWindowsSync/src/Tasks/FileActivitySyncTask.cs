@@ -1,7 +1,6 @@
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
-using DorviVio.Windows.FileActivity.ViewModel.Storage;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Timers;

@@ -29,7 +29,7 @@ using GalsaRio.Common;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Action = System.Action;
 
 namespace DorviVio.Windows.Sync.Tasks
@@ -53,7 +53,7 @@ namespace DorviVio.Windows.Sync.Tasks
         /// </summary>
         public static readonly int    LOCALCOPY_MAX        = 5;
 
-        protected  MvvmLight.Messaging.IMessenger       _messenger;
+        protected  GalaSoft.MvvmLight.Messaging.IMessenger       _messenger;
         protected  IApiVersionProvider                  _apiVersionProvider;
         /// <summary>
         /// Starts at MinValue; set in GetFilesFromServer to UtcNow on full sync or to the stored
@@ -86,7 +86,7 @@ namespace DorviVio.Windows.Sync.Tasks
             IDbContextHelper dbContextHelper,
             SyncCommonService                   syncCommonService,
             IApplicationSettings                applicationSettings,
-            MvvmLight.Messaging.IMessenger  messenger,
+            GalaSoft.MvvmLight.Messaging.IMessenger  messenger,
             IApiVersionProvider                 apiVersionProvider)
             : base(item, commonService, driveFilesApi, fileActivityHandler, dbContextHelper)
         {

@@ -4,8 +4,8 @@ using System.Linq;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.Tasks;
 using System.Diagnostics;
-using MvvmLight;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common.Config;
 using DorviVio.Windows.Common.Config;
@@ -168,7 +168,7 @@ namespace DorviVio.Windows.Sync.Tasks
                 SetFSWWaitingStatus(timerItem);
                 _fileActivityHandler.AddToQueue(timerItem);
             }
-            else if (Item.Status == FileActivityStatus.COMPLETED)
+            else if (Item.Status == FileActivityStatus.Completed)
             {
                 // Clear error message if everything is fine
                 Item.ErrorMessage = "";
@@ -183,10 +183,10 @@ namespace DorviVio.Windows.Sync.Tasks
         /// </summary>
         private void SetFSWWaitingStatus(FileActivityItem faItem)
         {
-            faItem.Status = FileActivityStatus.ERROR;
+            faItem.Status = FileActivityStatus.Failed;
             faItem.LastFailedAttemptTime = DateTime.Now;
             faItem.NextAttempTime = DateTime.Now.AddMinutes(1);
-            faItem.FailureKind = FileActivityFailureKind.SERVICE_ERROR;
+            faItem.FailureKind = FileActivityFailureKind.FSW;
             faItem.ErrorMessage = DorviVio.Windows.FileActivity.Resources.LocaleStrings.Instance.StringErrorTaskWaitingForFSW;
             faItem.FailedAttempts = 1;
         }

@@ -12,7 +12,7 @@ using GalsaRio.Common.Config;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Sync.Tasks.Local;
 using DorviVio.Windows.LocalStore;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Sync.Tasks
 {

@@ -5,6 +5,11 @@ namespace DorviVio.Windows.Sync.Timers
     [NotifyPropertyChanged]
     public class DataTimerItem<T> : FileActivityTimerItem
     {
+        public DataTimerItem(System.Type taskType, T data) : base(taskType)
+        {
+            Data = data;
+        }
+
         public T Data { get; private set; }
     }
 }

@@ -1,14 +1,16 @@
 using DorviVio.Windows.Sync.Tasks.Local;
-using GalsaRio.Common.Data;
 using PostSharp.Patterns.Model;
 
 namespace DorviVio.Windows.Sync.Timers
 {
     /// <summary>
-    /// PostSharp adds property change notification; the class itself declares no members.
+    /// PostSharp adds property change notification; the class itself declares only its constructor.
     /// </summary>
     [NotifyPropertyChanged]
     public class FileActivityFSWSyncItem : FileActivitySyncItem
     {
+        public FileActivityFSWSyncItem(System.Type taskType, DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem storageItem) : base(taskType, storageItem)
+        {
+        }
     }
 }

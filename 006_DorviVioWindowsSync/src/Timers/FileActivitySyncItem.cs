@@ -8,13 +8,31 @@ namespace DorviVio.Windows.Sync.Timers
     using System.Windows;
     using DorviVio.Windows.FileActivity.ViewModel;
     using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+    using DorviVio.Windows.FileActivity.ViewModel.Main;
     using DorviVio.Windows.LocalStore;
+    using DorviVio.Windows.Sync.Attributes;
     using DorviVio.Windows.Sync.Services;
     using DorviVio.Windows.Sync.ViewModel.FileActivity;
 
     [NotifyPropertyChanged]
     public class FileActivitySyncItem : FileActivityItem
     {
+        public FileActivitySyncItem(Type taskType) : this(taskType, null)
+        {
+        }
+
+        public FileActivitySyncItem(Type taskType, StorageItem storageItem) : base(storageItem)
+        {
+            TaskType = taskType;
+            // Task types marked [Priority(Priority.High)] are taken ahead of the queue.
+            IsHighPriority = ((PriorityAttribute)Attribute.GetCustomAttribute(taskType, typeof(PriorityAttribute)))?.Priority == Priority.High;
+            FoldersToProcess = new List<string>();
+            // Every sync item is a sync action; setting its action also refreshes its icon, now
+            // that TaskType is known.
+            IsSyncAction = true;
+            Action = FileActivityAction.SyncAction;
+        }
+
         public Type TaskType { get; set; }
 
         public bool IsHighPriority { get; private set; }

@@ -6,5 +6,8 @@ namespace DorviVio.Windows.Sync.Timers
     [NotifyPropertyChanged]
     public partial class FileActivityTimerItem : FileActivitySyncItem
     {
+        public FileActivityTimerItem(System.Type taskType) : base(taskType)
+        {
+        }
     }
 }

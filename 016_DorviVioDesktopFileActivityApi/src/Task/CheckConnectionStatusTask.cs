@@ -13,7 +13,7 @@ using GalsaRio.Common.Config;
 using GalsaRio.Common.Messages;
 using GalsaRio.Log;
 using Microsoft.Extensions.Logging;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Threading.Tasks;
 
@@ -111,7 +111,7 @@ namespace DorviVio.Desktop.FileActivity.Api.Task
             {
                 Logger.Debug("Authenticating... Status - {0}, LoginStatus - {1}", _apiConnectionStatusProvider.Status, _apiConnectionStatusProvider.LoginStatus);
 
-                await _authApiClient.Authenticate(processProvisioningConfig: false);
+                await _authApiClient.Authenticate();
 
                 Logger.Debug("Authenticated. Status - {0}, LoginStatus - {1}", _apiConnectionStatusProvider.Status, _apiConnectionStatusProvider.LoginStatus);
             }

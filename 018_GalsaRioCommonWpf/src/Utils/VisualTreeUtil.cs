@@ -86,7 +86,7 @@ namespace GalsaRio.Common.Wpf.Utils
         /// Depth-first, pre-order search: each child's whole subtree is searched before its next
         /// sibling, and the parent itself is never tested. Returns null when nothing matches.
         /// </summary>
-        public static T FindChild<T>(Visual parent) where T : Visual
+        public static T FindChild<T>(this Visual parent) where T : Visual
         {
             T result = default(T);
             int childrenCount = VisualTreeHelper.GetChildrenCount(parent);

@@ -714,6 +714,7 @@ public class ShareInfoToUpdate
     [XmlElement(IsNullable=true)]
     public int? NumberOfDownload { get; set; }
     public ExternalRecipient Recipient { get; set; }
+    public bool SendAllNotifications { get; set; }
 }
 
 [GeneratedCode("System.Xml", "4.8.9032.0"), Serializable, DebuggerStepThrough, DesignerCategory("code"), XmlType(Namespace="http://tempuri.org/")]

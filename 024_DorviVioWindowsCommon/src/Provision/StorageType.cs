@@ -21,6 +21,9 @@ namespace DorviVio.Windows.Common.Provision
         LocalDrive = 6,
         WebDAV = 7,
         Ali = 8,
-        SFTP = 9
+        SFTP = 9,
+        // Read by FolderSyncTask (a drive whose folder names come with a trailing separator); the
+        // next free number.
+        Reference = 10
     }
 }

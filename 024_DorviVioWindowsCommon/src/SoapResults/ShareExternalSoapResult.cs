@@ -11,5 +11,17 @@ namespace DorviVio.Windows.Common.SoapResults
         public List<string> Links { get; set; }
         public List<string> SingleLinks { get; set; }
         public List<string> ESSingleLinks { get; set; }
+
+        /// <summary>
+        /// The share failed and no link came back.
+        /// </summary>
+        public bool HasError => ErrorCode != 0 && !(Links?.Count > 0);
+
+        /// <summary>
+        /// The server reported an error, yet links came back: some items were shared.
+        /// </summary>
+        public bool HasWarning => ErrorCode != 0 && Links?.Count > 0;
+
+        public bool HasSuccess => ErrorCode == 0;
     }
 }

@@ -13,7 +13,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Services;
 using DorviVio.Windows.Sync.Timers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Log;
 
 namespace DorviVio.Windows.Sync.Tasks.Backup

@@ -7,7 +7,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Log;
 using GalsaRio.Log.Aspects;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.FileActivity.Exceptions.FileActivity;

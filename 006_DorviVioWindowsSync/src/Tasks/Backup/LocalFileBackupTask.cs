@@ -3,12 +3,11 @@ using DorviVio.Windows.Common.Enums;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.LocalStore.Extensions;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Services;
 using DorviVio.Windows.Sync.Timers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.IO;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 

@@ -9,11 +9,10 @@ using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.Sync.Extensions.StorageModel;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Services;
 using DorviVio.Windows.Sync.Timers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Sync.Tasks.Backup
 {

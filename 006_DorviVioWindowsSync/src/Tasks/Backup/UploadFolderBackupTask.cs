@@ -7,10 +7,9 @@ using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Services;
-using DorviVio.Windows.Sync.Tasks.Sync;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Sync.Tasks.Backup
 {

@@ -8,12 +8,11 @@ using GalsaRio.Common.Utils;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Sync.Interfaces;
-using DorviVio.Windows.Sync.Enums;
 using GalsaRio.Common.Config;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.LocalStore;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Common.Messages;
@@ -14,6 +14,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.Sync;
 using DorviVio.Windows.Common.Services;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Sync.Tasks.Local {
 	public class DeleteFileSyncTask: LocalFileSyncTask{
@@ -64,7 +65,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local {
 					ex = new SoapHandlerException(
 						ex1.Status.Result, 
 						ex1.Status.ResultCode ?? -10004, 
-						ex1.Status.Result);
+						ex1.Status.Result, "");
 				}
 				// These branches only choose the notification. Every error except the not-found
 				// group is rethrown unless the lookup above set ignoreError.
@@ -86,7 +87,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local {
 					else if (sex.ErrorCode == -830) {
 						Logger.Warn("Triyng to delete checked out file. Path: {0}", ESFile.Name);
 						// Checked-out files report the attempt count, shown 1-based.
-						_messenger.Send(new NotificationMessage(NotificationLevel.Warn, $"Error deleting file '{ESFile.Name}'. {sex.Message}. Attempt - {(Item.FailedAttempts + 1)}") { Source = Item });
+						_messenger.Send(new NotificationMessage(NotificationLevel.Warning, $"Error deleting file '{ESFile.Name}'. {sex.Message}. Attempt - {(Item.FailedAttempts + 1)}") { Source = Item });
 					}
 				}
 				// The bare throw rethrows the original exception, not the converted one.

@@ -13,11 +13,10 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Services;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Timers;
-using DorviVio.Windows.Common.Helpers;
-using DorviVio.Windows.Sync.Constants;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Sync.Tasks.Local
 {

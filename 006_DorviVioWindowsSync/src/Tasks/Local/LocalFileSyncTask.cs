@@ -10,7 +10,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.Services;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Data.Entity;
 using System.IO;
@@ -79,13 +79,13 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                 {
                     // For a rename, the conflict is recorded under the old name rather than the
                     // new one.
-                    var confileName = ESFile.Action == (int)ESFiles.DB_ACTION.RENAME ? ESFile.OldName : ESFile.Name;
+                    var confileName = ESFile.Action == ESFiles.FILE_RENAME ? ESFile.OldName : ESFile.Name;
                     var conFile = (FilesConflict)dFiles.FindOneConflictFileByName(confileName);
 
                     if (conFile == null)
                     {
                         conFile = new FilesConflict(ESFile);
-                        if (ESFile.Action == (int)ESFiles.DB_ACTION.RENAME)
+                        if (ESFile.Action == ESFiles.FILE_RENAME)
                         {
                             conFile.Name = confileName;
                             conFile.FileName = Path.GetFileName(confileName);
@@ -95,7 +95,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
 
                     // Delete and rename become DELETED_AND_NEW. Every other action is recorded as
                     // ERROR.
-                    conFile.ConflictType = (ESFile.Action == (int)ESFiles.DB_ACTION.DELETE || ESFile.Action == (int)ESFiles.DB_ACTION.RENAME) ? ConflictType.DELETED_AND_NEW : ConflictType.ERROR;
+                    conFile.ConflictType = (ESFile.Action == ESFiles.FILE_DELETE || ESFile.Action == ESFiles.FILE_RENAME) ? ConflictType.DELETED_AND_NEW : ConflictType.ERROR;
 
                     // Server times, size and checkout state are copied only when a local record of
                     // the server file exists.
@@ -136,19 +136,19 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                 // conflict unless a folder-mismatch case below clears it.
                 if ((isConflict = (conFile != null)) && conFile.ConflictType == ConflictType.FOLDER_MISMATCH)
                 {
-                    if (ESFile.Action == (int)ESFiles.DB_ACTION.RENAME)
+                    if (ESFile.Action == ESFiles.FILE_RENAME)
                     {
                         // A rename that hit a folder mismatch is sent as a new item. Its conflict
                         // record is removed so it is not reported again.
-                        ESFile.Action = (int)ESFiles.DB_ACTION.NEW;
+                        ESFile.Action = ESFiles.FILE_CREATE;
                         dFiles.RemoveConflictFile(ESFile.Name);
                         isConflict = false;
                     }
-                    else if (ESFile.Action == (int)ESFiles.DB_ACTION.DELETE)
+                    else if (ESFile.Action == ESFiles.FILE_DELETE)
                     {
                         // A delete that hit a folder mismatch becomes monitoring only, and its
                         // conflict record is removed.
-                        ESFile.Action = (int)ESFiles.DB_ACTION.MONITOR;
+                        ESFile.Action = (int)QueueFileAction.NoAction;
                         dFiles.RemoveConflictFile(ESFile.Name);
                         isConflict = false;
                     }
@@ -218,6 +218,14 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Subclasses must override this; the base throws.
+        /// </summary>
+        protected virtual Common.SoapResults.EventIdSoapResult ProcessSyncFile(ESFiles ESFile)
+        {
+            throw new NotSupportedException();
         }
 
         protected virtual void PostProcessSyncFile(bool isSuccess, ESFiles ESFile, DownloadsDbContext dFiles)

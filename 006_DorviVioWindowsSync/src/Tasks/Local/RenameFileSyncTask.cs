@@ -3,20 +3,19 @@ using System.IO;
 using System.Linq;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Exceptions;
-using DorviVio.Windows.Common.Helpers;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.FileActivity.Exceptions.FileActivity;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.Sync.Constants;
 using DorviVio.Windows.Sync.Services;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Timers;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Sync.Tasks.Local
 {
@@ -199,8 +198,8 @@ namespace DorviVio.Windows.Sync.Tasks.Local
 
         public static void RenameAllFileInfo(ESFiles ESFile, DownloadsDbContext dFiles, string oldFileUrl, string fileUrl, bool doCommit = false)
         {
-            // The file renames pass false for their final argument. Everything is saved only when
-            // doCommit is true, otherwise the caller must save.
+            // The file renames pass false for isFolder. Everything is saved only when doCommit is
+            // true, otherwise the caller must save.
             dFiles.RenameAllFiles(ESFile.OldName, ESFile.Name, oldFileUrl, fileUrl, false);
             dFiles.RenameAllFilesInProgress(ESFile.OldName, ESFile.Name, oldFileUrl, fileUrl, false);
 
@@ -232,7 +231,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
             var ESFile = new ESFiles()
             {
                 FileAction = QueueFileAction.Add,
-                Type = (int)EntryType.File,
+                Type = (int)EsFileType.File,
                 Name = newFileLocalPath,
                 FileName = newFileLocalPath.Substring(newFileLocalPath.LastIndexOf("\\") + 1),
                 FileURL = NewPath,

@@ -4,20 +4,19 @@ using System.IO;
 using System.Linq;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Exceptions;
-using DorviVio.Windows.Common.Helpers;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.FileActivity.Exceptions.FileActivity;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.Sync.Constants;
 using DorviVio.Windows.Sync.Services;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Timers;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Sync.Tasks.Local
 {
@@ -189,10 +188,10 @@ namespace DorviVio.Windows.Sync.Tasks.Local
 
                 var srcFileUrl = site.GetServerPath(ESFile.OldName);
 
-                // Unlike the file task, these renames commit immediately by passing doCommit as
-                // true.
-                dFiles.RenameAllFiles(ESFile.OldName, ESFile.Name, srcFileUrl, fileUrl, doCommit: true);
-                dFiles.RenameAllFilesInProgress(ESFile.OldName, ESFile.Name, srcFileUrl, fileUrl, doCommit: true);
+                // Unlike the file task, these renames take the folder's contents along by passing
+                // isFolder as true.
+                dFiles.RenameAllFiles(ESFile.OldName, ESFile.Name, srcFileUrl, fileUrl, isFolder: true);
+                dFiles.RenameAllFilesInProgress(ESFile.OldName, ESFile.Name, srcFileUrl, fileUrl, isFolder: true);
 
                 dFiles.RenameAllSyncOptions(srcFileUrl, fileUrl);
                 dFiles.RenameAllFoldersSettings(srcFileUrl, fileUrl);
@@ -218,7 +217,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                 // name, for example "S\A\x.txt" under "S\A".
                 if (file.Name.LastIndexOf("\\") == folderOldLocalPath.Length)
                 {
-                    if (file.Type == (int)EntryType.File)
+                    if (file.Type == (int)EsFileType.File)
                     {
                         ret.Add(new Files()
                         {
@@ -230,7 +229,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                             EventSource = (int)EventSource.SyncEngine
                         });
                     }
-                    else if (file.Type == (int)EntryType.Directory)
+                    else if (file.Type == (int)EsFileType.Folder)
                     {
                         // Subfolders are queued as Update with OldName set, so each is handled as
                         // a rename of its own rather than copied here.
@@ -255,7 +254,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                 ret.Add(new Files()
                 {
                     FileAction = QueueFileAction.Remove,
-                    Type = (int)EntryType.Directory,
+                    Type = (int)EsFileType.Folder,
                     Name = folderOldLocalPath,
                     FileName = folderOldLocalPath.Substring(folderOldLocalPath.LastIndexOf("\\") + 1),
                     FileURL = OldPath,
@@ -274,7 +273,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
             var ESFile = new ESFiles()
             {
                 FileAction = QueueFileAction.Add,
-                Type = (int)EntryType.Directory,
+                Type = (int)EsFileType.Folder,
                 Name = newFileLocalPath,
                 FileName = newFileLocalPath.Substring(newFileLocalPath.LastIndexOf("\\") + 1),
                 FileURL = NewPath,

@@ -7,7 +7,6 @@ using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.LocalStore.Extensions;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.Delta.Helpers;
 using DorviVio.Windows.Sync.Delta.ViewModel.FileActivity.Parameters;
@@ -16,7 +15,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Services;
 using GalsaRio.Common;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Common;
 
 namespace DorviVio.Windows.Sync.Tasks.Local
@@ -56,8 +55,8 @@ namespace DorviVio.Windows.Sync.Tasks.Local
             string localPath = Item.LocalPath;
             // Signature and delta files sit next to the local file and are removed in the finally
             // block whether the upload succeeds or fails.
-            string localSignaturePath = localPath + Constants.EXT_SIGNATURE;
-            string localDeltaPath = localPath + Constants.EXT_DELTA;
+            string localSignaturePath = localPath + GalsaRio.Common.Constants.EXT_SIGNATURE;
+            string localDeltaPath = localPath + GalsaRio.Common.Constants.EXT_DELTA;
 
             try {
                 ESFileInfo serverFileInfo = UploadTask.GetServerFileInfo(Item.StorageItem.FileUrl, Item.StorageItem.Drive);

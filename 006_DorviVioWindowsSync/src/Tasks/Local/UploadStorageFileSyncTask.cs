@@ -6,12 +6,11 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Exceptions.FileActivity;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.LocalStore.Extensions;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Services;
 using DorviVio.Windows.Sync.Timers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.IO;
 using System.Text.RegularExpressions;
 using DorviVio.Windows.Common;
@@ -105,7 +104,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
         {
             // Turns an error status on the inner task into an exception, keeping the original
             // error as the inner exception when there is one.
-            if (UploadTask.Item.Status == FileActivityStatus.Error)
+            if (UploadTask.Item.Status == FileActivityStatus.Failed)
             {
                 if (UploadTask.Item.Error != null)
                 {

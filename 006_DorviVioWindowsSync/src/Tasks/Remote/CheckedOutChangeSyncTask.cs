@@ -7,7 +7,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.ViewModel.Sync;
 using GalsaRio.Common;
 using DorviVio.Windows.Sync.Timers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 #endregion
 

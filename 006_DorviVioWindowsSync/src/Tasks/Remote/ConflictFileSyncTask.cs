@@ -9,7 +9,7 @@ using DorviVio.Windows.Sync.ViewModel.Sync;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
 using DorviVio.Windows.Sync.Timers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Autofac;
 using FilesInProgressUtil = DorviVio.Windows.Common.Utils.FilesInProgressUtil;
 

@@ -14,7 +14,7 @@ using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.Sync;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 #endregion
 

@@ -12,7 +12,7 @@ using GalsaRio.Common;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
 using DorviVio.Windows.Sync.Timers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 #endregion
 
@@ -90,9 +90,9 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
                             ServerSize = fileInfo.ServerSize,
                             ServerLMT = fileInfo.ServerTime,
                             ServerCreationTime = fileInfo.ServerCreationTime,
-                            Action = (int)NETWORK_NOTIFY.NOTIFY_NONE,
+                            Action = (int)QueueFileAction.NoAction,
                             FileAction = QueueFileAction.DOWNLOAD,
-                            EventSource = (long)NOTIFY.NETWORK_NOTIFY,
+                            EventSource = ESFiles.SERVER_EVENT,
                             LocalSize = FSUtil.GetFileLength(FilePath, ESFile.LocalSize),
                             LocalLMT = File.GetLastWriteTimeUtc(FilePath)
                         };

@@ -10,7 +10,7 @@ using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.Sync;
 using GalsaRio.Common;
 using GalsaRio.Common.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 #pragma warning disable 4014
 

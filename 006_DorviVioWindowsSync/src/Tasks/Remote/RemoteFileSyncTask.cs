@@ -10,7 +10,7 @@ using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.Sync;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using DorviVio.Windows.Common.Utils;
 
@@ -101,7 +101,7 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
                 {
                     // A rename is looked up under the old name too, because the conflict was
                     // recorded before the server renamed the file.
-                    if (ESFile.Action == (int)Common.QueueFileAction.FILE_RENAMED_ON_SERVER)
+                    if (ESFile.Action == ESFiles.FILE_SERVER_RENAME)
                     {
                         conflictFile = (FilesConflict)dFiles.FindOneConflictFileByName(ESFile.OldName);
                     }
@@ -114,26 +114,26 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
                     Logger.LogI(" ----- Conflicting file Server Delete - {0}", ESFile.Name);
                     // A server delete of a conflicting file clears the queued action and drops the
                     // conflict, keeping the local copy instead of deleting it.
-                    if(ESFile.Action == (int)Common.QueueFileAction.FILE_DELETED_ON_SERVER)
+                    if(ESFile.Action == ESFiles.FILE_DELETE)
                     {
-                        ESFile.Action = (int)Common.QueueFileAction.NONE;
+                        ESFile.Action = (int)QueueFileAction.NoAction;
 
-                        dFiles.UpdateFile(ESFile, (file) =>
+                        dFiles.UpdateFile(new Files(ESFile), (file) =>
                         {
-                            ((ESFiles)file).Action = (int)Common.QueueFileAction.NONE;
+                            ((ESFiles)file).Action = (int)QueueFileAction.NoAction;
                         });
 
                         dFiles.RemoveConflictFile(ESFile.Name);
 
                     }
-                    else if (ESFile.Action == (int)Common.QueueFileAction.FILE_RENAMED_ON_SERVER && dFiles.ExistsConflictFile(ESFile.OldName))
+                    else if (ESFile.Action == ESFiles.FILE_SERVER_RENAME && dFiles.ExistsConflictFile(ESFile.OldName))
                     {
                         // A rename of a conflicting file is turned into a modify, so the file is
                         // downloaded under its new name.
-                        ESFile.Action = (int)Common.QueueFileAction.FILE_MODIFIED_ON_SERVER;
-                        dFiles.UpdateFile(ESFile, (file) =>
+                        ESFile.Action = ESFiles.FILE_DOWNLOAD;
+                        dFiles.UpdateFile(new Files(ESFile), (file) =>
                         {
-                            ((ESFiles)file).Action = (int)Common.QueueFileAction.FILE_MODIFIED_ON_SERVER;
+                            ((ESFiles)file).Action = ESFiles.FILE_DOWNLOAD;
                         });
 
                         dFiles.RemoveConflictFile(ESFile.Name);
@@ -282,7 +282,7 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
         {
             var file = dFiles.FindOneFileByUrl(ESFile.FileURL);                
 
-            file.Action = (int) Common.QueueFileAction.LOCAL_FILE_DELETED;
+            file.Action = ESFiles.FILE_DELETE;
             file.FileAction = QueueFileAction.DELETE_ON_SERVER;
             file.EventSource = (int) EventSource.Server;
 
@@ -303,7 +303,7 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
         {
             var file = dFiles.FindOneFileByUrl(ESFile.FileURL);
 
-            file.Action = (int)Common.QueueFileAction.FILE_MODIFIED_ON_SERVER;
+            file.Action = ESFiles.FILE_DOWNLOAD;
             file.FileAction = QueueFileAction.DOWNLOAD_FROM_SERVER;
             file.EventSource = (int)EventSource.Server;
 

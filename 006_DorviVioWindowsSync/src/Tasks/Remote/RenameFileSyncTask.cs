@@ -5,8 +5,6 @@ using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Utils;
-using DorviVio.Windows.FileActivity.Threads;
-using DorviVio.Windows.FileActivity.ViewModel.Action;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
@@ -17,7 +15,8 @@ using GalsaRio.Common;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Sync.Tasks.Remote
 {

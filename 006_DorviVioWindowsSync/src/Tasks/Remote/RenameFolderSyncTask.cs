@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using GalsaRio.Log;
 using Autofac;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Messages;
@@ -18,6 +18,7 @@ using DorviVio.Windows.Common.Services;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
 using GalsaRio.Common;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Sync.Tasks.Remote {
 	public class RenameFolderSyncTask: RenameFileSyncTask {
@@ -71,7 +72,7 @@ namespace DorviVio.Windows.Sync.Tasks.Remote {
 					@file.ErrorMessage = new DirectoryNotFoundException().Message;
 				});
 				Logger.LogW($"!!! Error rename '{oldLocalPath}' to '{localPath}' - source not found!");
-				_messenger.Send(new NotificationMessage(NotificationLevel.Warn, $"Error renaming local folder '{ESFile.OldName}' to '{ESFile.Name}'. Folder not found!") { Source = Item });
+				_messenger.Send(new NotificationMessage(NotificationLevel.Warning, $"Error renaming local folder '{ESFile.OldName}' to '{ESFile.Name}'. Folder not found!") { Source = Item });
 				InsertDownloadForNonExistingFolder(ESFile.OldName, ESFile.Name);
 				return FileProcessResult.SUCCESS;
 			}
@@ -258,7 +259,7 @@ namespace DorviVio.Windows.Sync.Tasks.Remote {
 				FileURL = NewPath,
 				EventSource = 200
 			};
-			_uploadQueueService.EnqueueUploadItems(ESFiles: new List<ESFiles> { fileToDownload });
+			_uploadQueueService.EnqueueUploadItems(new List<ESFiles> { fileToDownload }, null);
 			// Stale rows under the old name are removed from DownloadsDb directly. They are not
 			// passed through dFiles and are not committed here.
 			var oldname = storage.Name + "\\" + OldPath.Substring(storage.Url.Length).Replace("/", "\\");

@@ -19,7 +19,7 @@ using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using FilesInProgressUtil = DorviVio.Windows.Common.Utils.FilesInProgressUtil;
 
 #endregion
@@ -59,8 +59,8 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
             var prevParams = Item.Parameters as UploadFileParameters;
 
             var localFile = Item.LocalPath;
-            var sigFilePath = localFile + Constants.EXT_SIGNATURE;
-            var deltaFilePath = localFile + Constants.EXT_DELTA;
+            var sigFilePath = localFile + GalsaRio.Common.Constants.EXT_SIGNATURE;
+            var deltaFilePath = localFile + GalsaRio.Common.Constants.EXT_DELTA;
 
             try
             {

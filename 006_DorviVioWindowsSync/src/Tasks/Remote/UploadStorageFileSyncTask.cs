@@ -20,7 +20,7 @@ using GalsaRio.Common;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
 using DorviVio.Windows.Sync.Timers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 #endregion
 
@@ -102,7 +102,7 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
         {
             // UploadTask reports failure through Item.Status instead of throwing. This turns it
             // into an exception and keeps the inner error when there is one.
-            if (UploadTask.Item.Status == FileActivityStatus.ERROR)
+            if (UploadTask.Item.Status == FileActivityStatus.Failed)
             {
                 if (UploadTask.Item.Error != null)
                 {

@@ -13,9 +13,7 @@ using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Services;
 using DorviVio.Windows.Sync.ViewModel.FileActivity.Parameters;
 using GalsaRio.Common.Utils;
-using GalsaRio.PostSharp.Common.Logging;
-using GalsaRio.PostSharp.Diagnostics.Logging;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -201,7 +199,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
                 // policy call or this call fails, the exception reaches the outer catch and is
                 // rethrown.
                 var accountStatusResult = _userApi.GetAccountStatus().Result.Result;
-                if (accountStatusResult.LoginStatus == LoginResult.NOTPASSWORDEXPIRED && accountStatusResult.IsExpireEnabled)
+                if (accountStatusResult.LoginStatus == ShareLoginStatus.UserAccountPasswordExpiresInXDays && accountStatusResult.IsExpireEnabled)
                 {
                     // A server message is preferred over the localized text; the format fills in
                     // ExpireDays, so 5 yields the five-day warning.
@@ -609,12 +607,12 @@ namespace DorviVio.Windows.Sync.Tasks.Service
                         }
                         pol.Settings.Storages = storages;
 
-                        // Any value other than Default or TLS12 maps to TLS 1.3.
-                        TlsProtocolMode tlsMode = settings.TLSProtocolForClientApps == TLSProtocolForClientAppsType.Default
-                            ? TlsProtocolMode.Default
+                        // Any value other than Auto or TLS12 (that is TLS10) maps to TLS 1.0.
+                        TlsProtocolMode tlsMode = settings.TLSProtocolForClientApps == TLSProtocolForClientAppsType.Auto
+                            ? TlsProtocolMode.Auto
                             : settings.TLSProtocolForClientApps == TLSProtocolForClientAppsType.TLS12
-                                ? TlsProtocolMode.Tls12
-                                : TlsProtocolMode.Tls13;
+                                ? TlsProtocolMode.TLS12
+                                : TlsProtocolMode.TLS10;
 
                         // Runs in the finally, so the TLS mode is applied even if serialization
                         // for the log throws.

@@ -11,7 +11,7 @@ using GalsaRio.Common.ActiveDirectory;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Services;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Sync.Tasks.Service
 {

@@ -11,7 +11,7 @@ using DorviVio.Windows.Sync.Messages;
 using Autofac;
 using GalsaRio.Common.Config;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 
 namespace DorviVio.Windows.Sync.Tasks.Service
@@ -35,11 +35,11 @@ namespace DorviVio.Windows.Sync.Tasks.Service
 				Logger.Info("Start");
 
 
-				Version versionCurrent = Constants.APP_VERSION;
+				Version versionCurrent = Common.Constants.APP_VERSION;
 
 				// Shows four version parts only when Revision is set, for example 2.3.1 or
 				// 2.3.1.5.
-				Item.StorageItem.Title = string.Format(Constants.ProductVersionTemplate, versionCurrent.ToString(versionCurrent.Revision > 0 ? 4 : 3));
+				Item.StorageItem.Title = string.Format(Common.Constants.ProductVersionTemplate, versionCurrent.ToString(versionCurrent.Revision > 0 ? 4 : 3));
 
 
 				int? updateChannelId = SettingsBase<Configuration>.Instance.Debug.UpdateChannelId;
@@ -57,7 +57,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
 					Version versionServer = Version.Parse(updates.VersionName);
 					if (versionServer > versionCurrent)
 					{
-						Item.StorageItem.Title = string.Format(Constants.ProductVersionTemplate, versionServer.ToString(versionServer.Revision > 0 ? 4 : 3));
+						Item.StorageItem.Title = string.Format(Common.Constants.ProductVersionTemplate, versionServer.ToString(versionServer.Revision > 0 ? 4 : 3));
 
 						_messenger.Send(new UpdateAvailableMessage(versionServer, updates.Url, updates.Changes));
 					}

@@ -24,14 +24,14 @@ namespace DorviVio.Windows.Sync.Tasks.Service
 	/// </summary>
 	public class CheckHomingStatusTask : FileActivityTask
 	{
-		private MvvmLight.Messaging.IMessenger _messenger;
+		private GalaSoft.MvvmLight.Messaging.IMessenger _messenger;
 		private IDbContextHelper _dbContextHelper;
 		private SoapManager _soapManager;
 		private string _rootPath;
 
 		private DownloadsDbContext DownloadsDb => _dbContextHelper.DownloadsDb();
 
-		public CheckHomingStatusTask(FileActivityItem item, MvvmLight.Messaging.IMessenger messenger,
+		public CheckHomingStatusTask(FileActivityItem item, GalaSoft.MvvmLight.Messaging.IMessenger messenger,
 			IDbContextHelper dbContextHelper, 
 			SoapManager soapManager, CommonService commonService) : base(item)
 		{

@@ -13,6 +13,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
     using DorviVio.Windows.Sync.Timers;
 
     using GalsaRio.Log;
+    using Constants = DorviVio.Windows.Common.Constants;
 
     /// <summary>
     /// Service for downloading updates

@@ -83,7 +83,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
                 // audit download files against db sync_files, clean download files invalid records
                 foreach (var fileError in fileErrors)
                 {
-                    if (fileError.Status == LocalDbRepairFileStatus.NotFound)
+                    if (fileError.Status == LocalDbRepairFileStatus.NotExist)
                     {
                         dFiles.RemoveFile(fileError.RelativeName);
                     }
@@ -101,7 +101,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
 
                 var minId = this._fileActivityHandler.QueueItems.FirstOrDefault()?.Id ?? 0;
 
-                Logger.Info($">>> LocalDatabaseMaintainTask.Process: minId = {minId} ! {FileActivityStatus.Active}");
+                Logger.Info($">>> LocalDatabaseMaintainTask.Process: minId = {minId} ! {FileActivityStatus.Processing}");
 
                 // clean processed/cancelled history older than lowest queue item id - they must be finished
                 dFiles.FileSyncHistory.Where(r => r.Id < minId)

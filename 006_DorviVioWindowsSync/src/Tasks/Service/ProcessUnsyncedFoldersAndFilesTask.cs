@@ -15,7 +15,7 @@ using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
 using GalsaRio.Common.WinApi;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using System;
 using System.Collections.Generic;
@@ -296,7 +296,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
                             //add upload file task to activity
                             fai = new FileActivityItem(ti)
                             {
-                                Action = isFileExists ? FileActivityAction.CreateFile : FileActivityAction.CreateFolder,
+                                Action = isFileExists ? FileActivityAction.Upload : FileActivityAction.CreateFolder,
                                 LocalPath = fullPath,
                                 IsSyncAction = true,
                                 Parameters = new UploadFileParameters

@@ -9,7 +9,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Sync.Attributes;
 using GalsaRio.Common.Config;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 
 namespace DorviVio.Windows.Sync.Tasks.Service

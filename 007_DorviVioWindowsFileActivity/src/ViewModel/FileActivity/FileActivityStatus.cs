@@ -18,5 +18,9 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
         Finishing = 10,
         Waiting = 11,
         Warning = 12,
+        // An upload held back until it may go on (the queue treats it as still active).
+        Paused = 13,
+        // A completed sync item that a later one for the same file superseded.
+        CompletedAndRemoved = 14,
     }
 }

@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.LocalStore;
+using DorviVio.Windows.Sync.Tasks;
+using DorviVio.Windows.Sync.Timers;
+using Xunit;
+using Remote = DorviVio.Windows.Sync.Tasks.Remote;
+
+namespace DorviVio.Windows.Sync.Tests
+{
+    /// <summary>
+    /// Which side wins: a FolderSyncTask run on a synced folder compares the server's list with
+    /// the local files and what the local store last recorded of both, and queues one task per
+    /// item that needs one.
+    /// </summary>
+    [Collection("Sync")]
+    public class FolderSyncRulesTests : IDisposable
+    {
+        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
+        private static readonly DateTime Synced = new DateTime(2024, 3, 1, 9, 0, 0, DateTimeKind.Utc);
+        private static readonly DateTime Edited = new DateTime(2024, 3, 5, 9, 0, 0, DateTimeKind.Utc);
+
+        private readonly SyncHost _host;
+        private readonly LocalServer _server = new LocalServer();
+
+        public FolderSyncRulesTests(SyncHost host)
+        {
+            _host = host;
+            _host.SignIn(_server);
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        /// <summary>
+        /// A file as the last sync left it: on disk with its time, and in the store with the local
+        /// and server size and time it had then.
+        /// </summary>
+        private void SyncedFile(string folder, string name, string content)
+        {
+            var relative = $@"Docs\{folder}\{name}";
+            var path = _host.LocalPath(relative);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, content);
+            File.SetLastWriteTimeUtc(path, Synced);
+            _host.Db.AddFile(new Files
+            {
+                Name = relative,
+                FileName = name,
+                FileURL = SyncHost.DriveUrl + folder + "/" + name,
+                IsFolder = false,
+                LocalSize = content.Length,
+                LocalLMT = Synced,
+                ServerSize = content.Length,
+                ServerLMT = GalsaRio.Common.Utils.DateTimeUtil.DateTimeToUnixTimestamp(Synced),
+            });
+        }
+
+        private void EditLocally(string folder, string name, string content)
+        {
+            var path = _host.LocalPath($@"Docs\{folder}\{name}");
+            File.WriteAllText(path, content);
+            File.SetLastWriteTimeUtc(path, Edited);
+        }
+
+        /// <summary>
+        /// One item of the server's GetFiles answer.
+        /// </summary>
+        private static string Item(string folder, string name, long size, DateTime modified, string extra = "") =>
+            $"<ESFileInfo><fileUrl>{SyncHost.DriveUrl}{folder}/{name}</fileUrl><fileName>{name}</fileName>" +
+            $"<lastModificationTime>{modified:yyyy-MM-ddTHH:mm:ssZ}</lastModificationTime><creationTime>{Synced:yyyy-MM-ddTHH:mm:ssZ}</creationTime>" +
+            $"<isDirectory>false</isDirectory>{extra}<fileSize>{size}</fileSize></ESFileInfo>";
+
+        /// <summary>
+        /// Answers the folder's GetFiles with the items, runs its FolderSyncTask and returns the
+        /// task type queued for each item, by file name.
+        /// </summary>
+        private ILookup<string, Type> Sync(string folder, params string[] items)
+        {
+            _server.On("storage.asmx", "GetFiles",
+                $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result>{string.Concat(items)}</Result></GetFilesResult></GetFilesResponse>");
+            var folderItem = _host.SyncedFolder(folder);
+
+            _host.Run(new FileActivitySyncItem(typeof(FolderSyncTask), folderItem));
+
+            return _host.Queue.Queued.ToLookup(i => i.StorageItem.Title, i => i.TaskType);
+        }
+
+        [Fact]
+        public void ServerChangeIsDownloadedLocalChangeUploadedAndUnchangedLeftAlone()
+        {
+            SyncedFile("Plans", "server.txt", "v1");
+            SyncedFile("Plans", "local.txt", "v1");
+            SyncedFile("Plans", "same.txt", "v1");
+            EditLocally("Plans", "local.txt", "v2 local");
+
+            var queued = Sync("Plans",
+                Item("Plans", "server.txt", 9, Edited),
+                Item("Plans", "local.txt", 2, Synced),
+                Item("Plans", "same.txt", 2, Synced),
+                Item("Plans", "new.txt", 5, Edited));
+
+            Assert.Equal(new[] { typeof(DownloadStorageFileSyncTask) }, queued["server.txt"]);
+            Assert.Equal(new[] { typeof(Remote.UploadStorageFileSyncTask) }, queued["local.txt"]);
+            Assert.Empty(queued["same.txt"]);
+            Assert.Equal(new[] { typeof(DownloadStorageFileSyncTask) }, queued["new.txt"]);
+        }
+
+        [Fact]
+        public void ChangeOnBothSidesIsAConflictUnlessBothEndedTheSame()
+        {
+            SyncedFile("Budget", "clash.txt", "v1");
+            SyncedFile("Budget", "agreed.txt", "v1");
+            EditLocally("Budget", "clash.txt", "v2 local");
+            EditLocally("Budget", "agreed.txt", "v2 both");
+
+            var queued = Sync("Budget",
+                Item("Budget", "clash.txt", 9, Edited.AddHours(1)),
+                Item("Budget", "agreed.txt", 7, Edited));
+
+            Assert.Equal(new[] { typeof(Remote.ConflictFileSyncTask) }, queued["clash.txt"]);
+            // The local copy already is the server's: the server side wins, nothing is uploaded.
+            Assert.Equal(new[] { typeof(DownloadStorageFileSyncTask) }, queued["agreed.txt"]);
+        }
+
+        [Fact]
+        public void ServerDeleteAndRenameAreRepeatedLocallyAndAFileGoneFromTheListIsDeleted()
+        {
+            SyncedFile("Archive", "removed.txt", "v1");
+            SyncedFile("Archive", "old-name.txt", "v1");
+            SyncedFile("Archive", "missing.txt", "v1");
+
+            var queued = Sync("Archive",
+                Item("Archive", "removed.txt", 2, Synced, "<isDeleted>true</isDeleted>"),
+                Item("Archive", "new-name.txt", 2, Synced, $"<Action>Rename</Action><oldFileUrl>{SyncHost.DriveUrl}Archive/old-name.txt</oldFileUrl>"));
+
+            Assert.Equal(new[] { typeof(Remote.DeleteFileSyncTask) }, queued["removed.txt"]);
+            Assert.Equal(new[] { typeof(Remote.RenameFileSyncTask) }, queued["new-name.txt"]);
+            // First sync of the folder (no cursor stored): a file the store knows and the server
+            // no longer lists is deleted.
+            Assert.Equal(new[] { typeof(Remote.DeleteFileSyncTask) }, queued["missing.txt"]);
+        }
+
+        [Fact]
+        public void QueuedDownloadWritesTheServerCopyAndRecordsItAsInStep()
+        {
+            // A file new on the server: replacing an existing local file goes through the Windows
+            // API, which Mono has not.
+            var content = Encoding.UTF8.GetBytes("Agenda, second version.");
+            Sync("Minutes", Item("Minutes", "agenda.txt", content.Length, Edited));
+            _server.OnPage("DownloadStorageFile.ashx", LocalServer.Content(content));
+
+            _host.Run(Assert.Single(_host.Queue.Queued));
+
+            var path = _host.LocalPath(@"Docs\Minutes\agenda.txt");
+            Assert.Equal(content, File.ReadAllBytes(path));
+            Assert.Equal(Edited, File.GetLastWriteTimeUtc(path));
+            var record = _host.Db.FindOneFileByName(@"Docs\Minutes\agenda.txt");
+            Assert.Equal(content.Length, record.ServerSize);
+            Assert.Equal(content.Length, record.LocalSize);
+            Assert.Equal(GalsaRio.Common.Utils.DateTimeUtil.DateTimeToUnixTimestamp(Edited), record.ServerLMT);
+            Assert.Equal(Edited, record.LocalLMT.ToUniversalTime());
+        }
+
+        [Fact]
+        public void QueuedRenameMovesTheLocalFileAndItsRecord()
+        {
+            SyncedFile("Letters", "draft.txt", "Dear all,");
+            Sync("Letters", Item("Letters", "sent.txt", 9, Synced, $"<Action>Rename</Action><eventId>41</eventId><oldFileUrl>{SyncHost.DriveUrl}Letters/draft.txt</oldFileUrl>"));
+            _server.On("storage.asmx", "GetFileInfo", $"<GetFileInfoResponse{Tempuri}><GetFileInfoResult><ResultCode>0</ResultCode><Result><fileUrl>{SyncHost.DriveUrl}Letters/sent.txt</fileUrl><fileName>sent.txt</fileName><fileSize>9</fileSize></Result></GetFileInfoResult></GetFileInfoResponse>");
+
+            _host.Run(Assert.Single(_host.Queue.Queued));
+
+            Assert.False(File.Exists(_host.LocalPath(@"Docs\Letters\draft.txt")));
+            Assert.Equal("Dear all,", File.ReadAllText(_host.LocalPath(@"Docs\Letters\sent.txt")));
+            Assert.Null(_host.Db.FindOneFileByName(@"Docs\Letters\draft.txt"));
+            Assert.Equal(SyncHost.DriveUrl + "Letters/sent.txt", _host.Db.FindOneFileByName(@"Docs\Letters\sent.txt").FileURL);
+            // The renamed file is on the server, so no upload of it is queued.
+            Assert.Empty(_host.Queue.Queued.Skip(1));
+        }
+    }
+}
