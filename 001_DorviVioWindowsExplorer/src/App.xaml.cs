@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows;
 using Autofac;
 using DorviVio.Desktop.Core.Interface;
+using DorviVio.Desktop.UI.Core;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.EsShare;
@@ -16,7 +17,6 @@ using DorviVio.Windows.Explorer.Commands.SharedFiles;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages.App;
-using DorviVio.Windows.Explorer.ViewModel.Admin;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.Explorer.WindowControllers;
@@ -31,7 +31,7 @@ using DorviVio.Windows.Sync.Tasks.Service;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common.Utils;
 using GalsaRio.Common.Wpf;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 
@@ -242,7 +242,7 @@ public partial class App : IApplication, IApplicationSettings, IServicesProvider
         
     private void FileSyncingMessageHandler(FileSyncingMessage message)
     {
-        if (message.SyncingStatus == SyncingStatus.Finish)
+        if (message.SyncingStatus == SyncingStatus.End)
         {
             Messenger.Default.Send(new ClearOverlayCacheMessage());
         }

@@ -413,7 +413,7 @@ namespace DorviVio.Windows.Explorer.Tasks.Models
 }
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 {
-    using DorviVio.Desktop.ApiClient.OpenApi.Models;
+    using DorviVio.Desktop.ApiClient.OpenApi.Model;
     using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 
     /// <summary>
@@ -569,6 +569,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         ManagedFolders,
 
         ShareApprovalPending,
+
+        None,
     }
 }
 namespace DorviVio.Windows.Explorer.ViewModel.Main
@@ -731,6 +733,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 
         ManagedFolders,
 
-        ShareApprovalPending
+        ShareApprovalPending,
+
+        Offline
     }
 }

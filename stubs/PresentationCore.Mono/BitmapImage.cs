@@ -1,8 +1,13 @@
-// Stand-in for System.Windows.Media.Imaging.BitmapImage of WPF's PresentationCore (test runs
-// under Mono only): the type a preview image keeps its decoded thumbnail in; nothing is decoded.
+// Stand-in for System.Windows.Media.Imaging.BitmapImage and its base BitmapSource of WPF's
+// PresentationCore (test runs under Mono only): the types a preview image keeps its decoded
+// thumbnail in and a view model its icons; nothing is decoded.
 namespace System.Windows.Media.Imaging
 {
-    public class BitmapImage
+    public class BitmapSource
+    {
+    }
+
+    public class BitmapImage : BitmapSource
     {
     }
 }

@@ -13,5 +13,41 @@ namespace System.Windows
         public static Application Current { get; private set; }
 
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
+
+        /// <summary>
+        /// The open windows: none in a test run.
+        /// </summary>
+        public WindowCollection Windows { get; } = new WindowCollection();
+
+        /// <summary>
+        /// Ends nothing in a test run.
+        /// </summary>
+        public void Shutdown()
+        {
+        }
+
+        /// <summary>
+        /// Not raised in a test run; there so that an application class overriding it can be loaded.
+        /// </summary>
+        protected virtual void OnStartup(StartupEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Not raised in a test run; there so that an application class overriding it can be loaded.
+        /// </summary>
+        protected virtual void OnExit(ExitEventArgs e)
+        {
+        }
+    }
+
+    public class StartupEventArgs : EventArgs
+    {
+        public string[] Args { get; } = new string[0];
+    }
+
+    public class ExitEventArgs : EventArgs
+    {
+        public int ApplicationExitCode { get; set; }
     }
 }

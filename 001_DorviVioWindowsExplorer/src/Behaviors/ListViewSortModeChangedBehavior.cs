@@ -82,19 +82,19 @@ namespace DorviVio.Windows.Explorer.Behaviors
                     sortDirection = filesSortMode.SortDirection;
                     if (filesSortMode.Type == FilesSortModeType.ByName)
                     {
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.Common.FileViewModel.Title) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.FileItem.Title) };
                         // Only the by-name sort attaches a custom sorter; the other types rely on
                         // the comparer built from the member path.
                         column.SetValue(DataGridCustomSortingBehavior.CustomSorterProperty, new FilesColumnComparer());
                     }
                     else if (filesSortMode.Type == FilesSortModeType.ByModified)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.Common.FileViewModel.Modified) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.FileItem.Modified) };
                     else if (filesSortMode.Type == FilesSortModeType.BySize)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.Common.FileViewModel.Size) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.FileItem.Size) };
                     else if (filesSortMode.Type == FilesSortModeType.ByType)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.Common.FileViewModel.FileType) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.FileItem.FileType) };
                     else if (filesSortMode.Type == FilesSortModeType.ByTags)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.Common.FileViewModel.Tags) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.FileItem.Tags) };
 
                 }
                 else if (e.NewValue is SharedFilesSortMode sharedFilesSortMode)
@@ -102,31 +102,31 @@ namespace DorviVio.Windows.Explorer.Behaviors
                     sortDirection = sharedFilesSortMode.SortDirection;
                     if (sharedFilesSortMode.Type == SharedFilesSortModeType.ByName)
                     {
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.Main.SharedFileViewModel.FileTitle) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.SharedFiles.SharedFileItem.FileTitle) };
                         column.SetValue(DataGridCustomSortingBehavior.CustomSorterProperty, new SharedFilesColumnComparer());
                     }
                     else if (sharedFilesSortMode.Type == SharedFilesSortModeType.ByExpiry)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.Main.SharedFileViewModel.ExpireAt) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.SharedFiles.SharedFileItem.ExpireAt) };
                     else if (sharedFilesSortMode.Type == SharedFilesSortModeType.ByModified)
-                        column = new DataGridTextColumn() { SortMemberPath = $"{nameof(ViewModel.Main.SharedFileViewModel.File)}.{nameof(FilesClient.CloudFileApiModel.Modified)}" };
+                        column = new DataGridTextColumn() { SortMemberPath = $"{nameof(ViewModel.SharedFiles.SharedFileItem.File)}.{nameof(DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem.Modified)}" };
                     else if (sharedFilesSortMode.Type == SharedFilesSortModeType.BySize)
-                        column = new DataGridTextColumn() { SortMemberPath = $"{nameof(ViewModel.Main.SharedFileViewModel.File)}.{nameof(FilesClient.CloudFileApiModel.Size)}" };
+                        column = new DataGridTextColumn() { SortMemberPath = $"{nameof(ViewModel.SharedFiles.SharedFileItem.File)}.{nameof(DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem.Size)}" };
                     else if (sharedFilesSortMode.Type == SharedFilesSortModeType.ByUser)
-                        column = new DataGridTextColumn() { SortMemberPath = $"{nameof(ViewModel.Main.SharedFileViewModel.UserFullName)}" };
+                        column = new DataGridTextColumn() { SortMemberPath = $"{nameof(ViewModel.SharedFiles.SharedFileItem.UserFullName)}" };
                 }
                 else if (e.NewValue is RecycleBinSortMode recycleBinSortMode)
                 {
                     sortDirection = recycleBinSortMode.SortDirection;
                     if (recycleBinSortMode.Type == RecycleBinSortModeType.ByName)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.RecycleBin.RecycleBinItemViewModel.FileName) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.RecycleBinItem.Title) };
                     else if (recycleBinSortMode.Type == RecycleBinSortModeType.ByDeletedBy)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.RecycleBin.RecycleBinItemViewModel.OwnerFullname) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.RecycleBinItem.OwnerFullname) };
                     else if (recycleBinSortMode.Type == RecycleBinSortModeType.ByDeletedOn)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.RecycleBin.RecycleBinItemViewModel.DeleteTime) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.RecycleBinItem.DeleteTime) };
                     else if (recycleBinSortMode.Type == RecycleBinSortModeType.ByType)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.RecycleBin.RecycleBinItemViewModel.FileType) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.RecycleBinItem.FileType) };
                     else if (recycleBinSortMode.Type == RecycleBinSortModeType.BySize)
-                        column = new DataGridTextColumn() { SortMemberPath = nameof(ViewModel.RecycleBin.RecycleBinItemViewModel.Size) };
+                        column = new DataGridTextColumn() { SortMemberPath = nameof(DorviVio.Windows.FileActivity.ViewModel.Main.RecycleBinItem.Size) };
 
                 }
 

@@ -52,7 +52,7 @@ namespace DorviVio.Windows.Explorer.Commands
                 // happens on the worker thread.
                 MultiItemsFileActivityItem item = new MultiItemsFileActivityItem(items.Cast<StorageItem>().ToList<StorageItem>())
                 {
-                    Action = FileActivityAction.AddToFavourite
+                    Action = FileActivityAction.AddFavouriteItems
                 };
                 _fileActivityHandler.AddToQueue(item);
             });

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
-using GalsaRio.Common.Wpf;
+using DorviVio.Desktop.UI.Core;
 using GalsaRio.Log;
 using PostSharp.Patterns.Diagnostics;
 

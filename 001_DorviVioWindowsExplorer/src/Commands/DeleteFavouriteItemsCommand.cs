@@ -71,7 +71,7 @@ namespace DorviVio.Windows.Explorer.Commands
             {
                 MultiItemsFileActivityItem item = new MultiItemsFileActivityItem(items.ToList())
                 {
-                    Action = FileActivityAction.RemoveFromFavourite
+                    Action = FileActivityAction.DeleteFavouriteItems
                 };
                 _fileActivityHandler.AddToQueue(item);
             });

@@ -57,7 +57,7 @@ namespace DorviVio.Windows.Explorer.Commands
             // branch below runs.
             var canSelectAll = (bool?)null;
 
-            if (Mode == SelectAllCommandMode.ToggleSelectAll)
+            if (Mode == SelectAllCommandMode.Default)
             {
                 // The main, shared, recycle bin and favourites states may sit on either control.
                 // When both are set, the later checks override the earlier ones.

@@ -1,4 +1,3 @@
-using DorviVio.Windows.ContextMenuEx;
 using DorviVio.Windows.Preview;
 using GalsaRio.PostSharp.Aspects;
 using System;
@@ -7,7 +6,6 @@ using System.Windows.Data;
 using PostSharp.Patterns.Model;
 using System.Windows;
 using PostSharp.Patterns.Diagnostics;
-using GalsaRio.Common.Wpf.Extensions;
 using System.Windows.Input;
 
 namespace DorviVio.Windows.Explorer.Commands

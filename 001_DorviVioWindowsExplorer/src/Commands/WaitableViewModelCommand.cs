@@ -1,7 +1,10 @@
 using System;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
 using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.FileActivity.Interfaces;
 
 namespace DorviVio.Windows.Explorer.Commands
 {
@@ -24,6 +27,53 @@ namespace DorviVio.Windows.Explorer.Commands
         }
 
         public event EventHandler CanExecuteChanged;
+
+        /// <summary>
+        /// A locale text of the app's resources, by its key without the "String" prefix
+        /// ("DeleteFile" reads "StringDeleteFile"); null when the key is missing.
+        /// </summary>
+        protected static string StringAssets(string key)
+        {
+            return System.Windows.Application.Current?.Resources["String" + key] as string;
+        }
+
+        /// <summary>
+        /// Shows a message box owned by the view, on the UI thread, and returns the answer.
+        /// </summary>
+        protected async Task<MessageBoxResult> ShowMessageBoxAsync(string message, string title, MessageBoxButton buttons = MessageBoxButton.OK)
+        {
+            MessageBoxResult result = MessageBoxResult.None;
+            await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                result = View.ShowMessageBox(message, title, buttons);
+            });
+            return result;
+        }
+
+        /// <summary>
+        /// Lets the dispatcher run what is queued above background priority (pending selection and
+        /// layout updates) before the command reads the selection.
+        /// </summary>
+        protected void EnsureIdle()
+        {
+            System.Windows.Application.Current?.Dispatcher?.Invoke(() => { }, DispatcherPriority.Background);
+        }
+
+        /// <summary>
+        /// True when the provider reports the app online (or there is no provider); otherwise the
+        /// network error is shown and false returned, so the command stops before calling the
+        /// server.
+        /// </summary>
+        protected async Task<bool> EnsureNetworkConnectedAsync(IIsOnlineProvider isOnlineProvider)
+        {
+            if (isOnlineProvider == null || isOnlineProvider.IsOnline)
+            {
+                return true;
+            }
+
+            await ShowMessageBoxAsync(DorviVio.Windows.Common.LocaleStrings.Instance.NetworkError, DorviVio.Windows.Common.MessageBoxEs.Title);
+            return false;
+        }
 
         public bool CanExecute(object parameter)
         {

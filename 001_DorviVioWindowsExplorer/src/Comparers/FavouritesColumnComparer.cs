@@ -29,7 +29,7 @@ namespace DorviVio.Windows.Explorer.Comparers
 
             // Built once; a later Column change is not picked up.
             if (defaultComparer == null)
-                defaultComparer = new ColumnComparer(this.Column, ComparerMode.SortProperty);
+                defaultComparer = new ColumnComparer(this.Column, ComparerMode.Simple);
 
             if (fileX.IsFolder && fileY.IsFolder)
             {

@@ -32,7 +32,7 @@ namespace DorviVio.Windows.Explorer.Comparers
             // The inner comparer is built once from the Column set at first use; changing Column
             // later does not rebuild it.
             if (defaultComparer == null)
-                defaultComparer = new ColumnComparer(this.Column, ComparerMode.SortProperty);
+                defaultComparer = new ColumnComparer(this.Column, ComparerMode.Simple);
 
             if (fileX.IsFolder && fileY.IsFolder)
             {

@@ -26,7 +26,7 @@ namespace DorviVio.Windows.Explorer.Comparers
             HistoryFileInfoEx historyY = y as HistoryFileInfoEx;
 
             // Rebuilt on every comparison, so a changed Column takes effect at once.
-            defaultComparer = new ColumnComparer(this.Column, ComparerMode.SortProperty);
+            defaultComparer = new ColumnComparer(this.Column, ComparerMode.Simple);
 
             // History grouping
             if (historyX.Grouping < historyY.Grouping)

@@ -28,7 +28,7 @@ namespace DorviVio.Windows.Explorer.Comparers
 
             // Built once from the Column present at first use.
             if (defaultComparer == null)
-                defaultComparer = new ColumnComparer(this.Column, ComparerMode.SortProperty);
+                defaultComparer = new ColumnComparer(this.Column, ComparerMode.Simple);
 
             // Avoid sorting problem between User & UserGroup
             int result = 0;

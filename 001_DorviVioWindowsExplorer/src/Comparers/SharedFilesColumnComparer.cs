@@ -30,7 +30,7 @@ namespace DorviVio.Windows.Explorer.Comparers
             SharedFileItem fileY = y as SharedFileItem;
 
             if (defaultComparer == null)
-                defaultComparer = new ColumnComparer(this.Column, ComparerMode.SortProperty);
+                defaultComparer = new ColumnComparer(this.Column, ComparerMode.Simple);
 
             // Up-level items stay at the top whatever the sort direction.
             if (fileX.IsUpLevelItem && fileY.IsUpLevelItem)

@@ -1,14 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using DorviVio.Windows.Explorer.ViewModel.Legacy.Settings;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
-using DorviVio.Windows.Explorer.Views.ProgressPopup;
-using DorviVio.Windows.Shared;
 using GalsaRio.Common.Wpf.Controls;
-using GalsaRio.Common.Wpf.Mvvm.Controls;
-using GalsaRio.Common.Wpf.Utilities;
-using DorviVio.Windows.Explorer.ViewModel.Legacy.FileSystem;
 
 namespace DorviVio.Windows.Explorer.Controls
 {

@@ -1,5 +1,3 @@
-using DorviVio.Windows.Explorer.ViewModel.Debug;
-using DorviVio.Windows.Explorer.ViewModel.Legacy.Settings;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
 using System.Windows;
 using System.Windows.Controls;

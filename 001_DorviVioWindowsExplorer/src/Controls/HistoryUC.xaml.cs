@@ -1,4 +1,4 @@
-using DorviVio.Windows.Common.Config.Models.Settings.MainUiSettingsFolder;
+using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Wpf.Utils;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Utils;

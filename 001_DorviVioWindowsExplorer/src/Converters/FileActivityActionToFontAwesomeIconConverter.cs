@@ -25,17 +25,17 @@ namespace DorviVio.Windows.Explorer.Converters
         {
             var fileActivityAction = (FileActivityAction)value;
             // Actions that copy, delete or move on the server share the down-arrow icon.
-            if (fileActivityAction == FileActivityAction.COPY_FILE_TO_SERVER
-                || fileActivityAction == FileActivityAction.DELETE_REMOTE_FILE
-                || fileActivityAction == FileActivityAction.MOVE_REMOTE_FILE)
+            if (fileActivityAction == FileActivityAction.Upload
+                || fileActivityAction == FileActivityAction.Delete
+                || fileActivityAction == FileActivityAction.Move)
             {
                 return sFAIconArrowDownCircle;
             }
-            else if (fileActivityAction == FileActivityAction.SAVE_CURRENT_FILE)
+            else if (fileActivityAction == FileActivityAction.Save)
             {
                 return sFAIconArrowUpCircle;
             }
-            else if ((fileActivityAction == FileActivityAction.COPY_REMOTE_FILE))
+            else if ((fileActivityAction == FileActivityAction.Copy))
             {
                 return sFAIconCopy;
             }

@@ -1,7 +1,7 @@
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Preview;
 using GalsaRio.Common.Messages;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Globalization;
 using System.Windows.Data;

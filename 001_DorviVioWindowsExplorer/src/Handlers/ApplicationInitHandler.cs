@@ -12,7 +12,6 @@ using DorviVio.Windows.Explorer.Exceptions.App;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Messages.App;
 using DorviVio.Windows.Explorer.Resources;
-using DorviVio.Windows.Explorer.Services;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.FileActivity;
@@ -22,7 +21,7 @@ using DorviVio.Windows.LocalStore.Helpers;
 using DorviVio.Windows.LocalStore.Messaging;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Services;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Helpers.DeviceId;
 using GalsaRio.Common.Messages;
 using GalsaRio.Common.Services;
@@ -37,6 +36,7 @@ using System.Security.Principal;
 using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Handlers
 {
@@ -239,6 +239,19 @@ namespace DorviVio.Windows.Explorer.Handlers
                 {
                     builder.RegisterModule<NotificationsModule>();
                 }
+
+                // The parts' modules; ExplorerModule, registered after them, has the last word
+                // where both register a type (the SOAP handlers as single instances).
+                builder.RegisterModule<LoggerModule>();
+                builder.RegisterModule<DorviVio.Desktop.Services.ServicesModule>();
+                builder.RegisterModule<DorviVio.Desktop.ApiClient.OpenApi.OpenApiModule>();
+                builder.RegisterModule<DorviVio.Desktop.UI.Core.UiCoreModule>();
+                builder.RegisterModule<CommonModule>();
+                builder.RegisterModule<LocalStoreModule>();
+                builder.RegisterModule<CommonWpfModule>();
+                builder.RegisterModule<FileActivityModule>();
+                builder.RegisterModule<DorviVio.Windows.Sync.SyncModule>();
+                builder.RegisterModule<DorviVio.Windows.Player.PlayerModule>();
 
                 builder.RegisterModule<ExplorerModule>();
 				builder.RegisterModule(new ConfigurationSettingsReader());
@@ -473,7 +486,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 		{
 			try
 			{
-				bool isCreated = Container.Resolve<DbContextHelper>(new TypedParameter(typeof(string), System.Windows.Forms.Application.ExecutablePath)).DoInitializeDb();
+				bool isCreated = Container.Resolve<DorviVio.Windows.LocalStore.Helpers.DbContextHelper>(new TypedParameter(typeof(string), System.Windows.Forms.Application.ExecutablePath)).DoInitializeDb();
 
 				if (!isCreated)
 				{

@@ -4,7 +4,7 @@ using GalsaRio.Log;
 using DorviVio.Windows.Common.Wpf.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using GalsaRio.Common.Wpf;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Handlers
 {

@@ -6,11 +6,15 @@ using GalsaRio.Log;
 using GalsaRio.PostSharp.Aspects;
 using PostSharp.Patterns.Diagnostics;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Handlers
 {
+    using Constants = GalsaRio.Common.Constants;
+
     /// <summary>
     /// Class to handle custom command prompt parameters.
     /// </summary>
@@ -38,8 +42,34 @@ namespace DorviVio.Windows.Explorer.Handlers
 
         public bool UpdateSerial { get; private set; }
 
+        /// <summary>The log folder a Profile or LogPath switch set; null when none did.</summary>
+        public string LogPath { get; private set; }
+
         [LazyLoad]
         public string InstanceTitle => GetInstanceTitle();
+
+        /// <summary>
+        /// The switches the app reads (each with the prefix "-"): Profile, Config and LogPath
+        /// (folders, created when missing), Instance, Hide, Url (an app or web link) and
+        /// UpdateSerial.
+        /// </summary>
+        public CommandLineParametersHandler(Application application) : base(new List<CommandLineParameterDescriptor>())
+        {
+            _application = application;
+
+            CommandLineParameterDescriptor[] descriptors =
+            {
+                new DirectoryCommandLineParameterDescriptor { Name = "Profile", HasValue = true, IsCreateWhenNotExist = true, ProcessCommandLineParameter = OnProfile },
+                new DirectoryCommandLineParameterDescriptor { Name = "Config", HasValue = true, IsCreateWhenNotExist = true, ProcessCommandLineParameter = OnConfig },
+                new DirectoryCommandLineParameterDescriptor { Name = GalsaRio.Log.Constants.CMD_LINE_LOG_PATH, HasValue = true, IsCreateWhenNotExist = true, ProcessCommandLineParameter = OnLog },
+                new CommandLineParameterDescriptor { Name = "Instance", HasValue = true, ProcessCommandLineParameter = OnInstance },
+                new CommandLineParameterDescriptor { Name = "Hide", ProcessCommandLineParameter = OnHide },
+                new UrlCommandLineParameterDescriptor { Name = "Url", HasValue = true, ProcessCommandLineParameter = OnUrl },
+                new CommandLineParameterDescriptor { Name = "UpdateSerial", ProcessCommandLineParameter = OnUpdateSerial },
+            };
+
+            ApplyDescriptors(descriptors);
+        }
 
         private void ApplyProfilePath(string profilePath)
         {
@@ -53,7 +83,8 @@ namespace DorviVio.Windows.Explorer.Handlers
             Constants.ConfigPath = configPath;
 
             // Save logs in sub-folder.
-            Logger.SetCustomLogPath(System.IO.Path.Combine(profilePath, "Logs"));
+            LogPath = System.IO.Path.Combine(profilePath, "Logs");
+            Logger.SetCustomLogPath(LogPath);
 
             Constants.ProfilePath = profilePath;
             // Spaces become underscores, so a profile folder "My Team" gives the instance name
@@ -72,6 +103,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
         private void ApplyLogPath(string logPath)
         {
+            LogPath = logPath;
             Logger.SetCustomLogPath(logPath);
         }
 

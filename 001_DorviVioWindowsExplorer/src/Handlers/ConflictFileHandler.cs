@@ -1,7 +1,7 @@
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.LocalStore.Messaging;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Handlers
 {
@@ -44,7 +44,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             int conflictItemsCount = DownloadsDb.ConflictFilesCount();
             // The second argument is true only for inserts or updates, letting listeners tell a
             // new conflict from a removal.
-            _messenger.Send(new ConflictFilesChangedMessage(conflictItemsCount, message.Change == DbItemChange.INSERT_OR_UPDATE));
+            _messenger.Send(new ConflictFilesChangedMessage(conflictItemsCount, message.Change == DbItemChange.Added || message.Change == DbItemChange.Modified));
         }
     }
 }

@@ -1,7 +1,7 @@
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.LocalStore.Helpers;
 using DorviVio.Windows.Sync.Messages;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +24,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
         public T GetDbContext<T>() where T : FileCacheDbContext
         {
-            return Windows.LocalStore.Helpers.DbContextHelper.Instance.InitFileCacheContext<T>();
+            return DorviVio.Windows.LocalStore.Helpers.DbContextHelper.Instance.InitFileCacheContext<T>();
         }
 
         public T GetDbContext<T>(int threadId) where T : FileCacheDbContext

@@ -12,11 +12,10 @@ using System.Timers;
 using System.Windows;
 using Autofac;
 using GalsaRio.Common.Collections;
-using GalsaRio.Common.Extensions;
 using GalsaRio.Common.Messages;
 using GalsaRio.Common.Wpf.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using DorviVio.Windows.Common;
@@ -36,6 +35,7 @@ using DorviVio.Windows.Sync.Exceptions.FileActivity;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Timers;
 using FAITM = DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityItem;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Handlers
 {
@@ -334,7 +334,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             var path = item.LocalPath ?? "";
             var openfile = _openedFilesHandler.OpenedItems.FirstOrDefault(of => url.Equals(of.OpenedFileInfo.FileUrl, StringComparison.InvariantCultureIgnoreCase) && path.Equals(of.OpenedFileInfo.LocalPath, StringComparison.InvariantCultureIgnoreCase));
 
-            if (item.Action == FileActivityAction.EditFile || item.Action == FileActivityAction.EditFileDelta)
+            if (item.Action == FileActivityAction.Open || item.Action == FileActivityAction.OpenWithDelta)
             {
                 if (openfile != null)
                 {
@@ -351,13 +351,13 @@ namespace DorviVio.Windows.Explorer.Handlers
                         url.Equals(qi.StorageItem?.FileUrl, StringComparison.InvariantCultureIgnoreCase)
                         && path.Equals(qi.LocalPath, StringComparison.InvariantCultureIgnoreCase)
                         && qi.ActionName == item.ActionName
-                        && (qi.Status is (FileActivityStatus.Scheduled or FileActivityStatus.InProgress) || (qi.Action is (FileActivityAction.Download or FileActivityAction.EditFile) && qi.Status == FileActivityStatus.Waiting) || (qi.Action == FileActivityAction.Upload && qi.Status == FileActivityStatus.Paused))
+                        && (qi.Status is (FileActivityStatus.InQueue or FileActivityStatus.Processing) || (qi.Action is (FileActivityAction.Download or FileActivityAction.Open) && qi.Status == FileActivityStatus.Waiting) || (qi.Action == FileActivityAction.Upload && qi.Status == FileActivityStatus.Paused))
                     );
             // An incomplete Upload or CloseFile for the same file is replaced instead of rejected.
             // A running task is cancelled and removes its own entry when it finishes. A task that
             // is not running is cancelled and removed immediately.
             if (existItem != null
-                && (existItem.Action == FileActivityAction.Upload || existItem.Action == FileActivityAction.CloseFile)
+                && (existItem.Action == FileActivityAction.Upload || existItem.Action == FileActivityAction.Close)
                 && !existItem.IsCompleted)
             {
                 try
@@ -378,7 +378,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                     // CloseFile flags are OR-merged into the new item, so a modification, save-as
                     // or checkout recorded by the replaced close is not lost.
-                    if (existItem.Action == FileActivityAction.CloseFile)
+                    if (existItem.Action == FileActivityAction.Close)
                     {
                         var ci = item.Parameters as CloseFileParameters;
                         var ce = existItem.Parameters as CloseFileParameters;
@@ -419,7 +419,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             // batch are not checked against each other.
             items.Where(_item => _item?.StorageItem != null && !QueueItems.Any(qi =>
                     (((_item.StorageItem.FileUrl == null && qi.StorageItem.FileUrl == _item.StorageItem.FileUrl) || (_item.StorageItem.FileUrl != null && _item.StorageItem.FileUrl.Equals(qi.StorageItem.FileUrl, StringComparison.InvariantCultureIgnoreCase))) && qi.Action == _item.Action && _item.LocalPath.Equals(qi.LocalPath, StringComparison.InvariantCultureIgnoreCase)
-                        && (qi.Status is (FileActivityStatus.Scheduled or FileActivityStatus.InProgress) || (qi.Action is (FileActivityAction.Download or FileActivityAction.EditFile or FileActivityAction.EditFileDelta) && qi.Status == FileActivityStatus.Waiting) || (qi.Action == FileActivityAction.Upload && qi.Status == FileActivityStatus.Paused))
+                        && (qi.Status is (FileActivityStatus.InQueue or FileActivityStatus.Processing) || (qi.Action is (FileActivityAction.Download or FileActivityAction.Open or FileActivityAction.OpenWithDelta) && qi.Status == FileActivityStatus.Waiting) || (qi.Action == FileActivityAction.Upload && qi.Status == FileActivityStatus.Paused))
                     )))
                 .ToList()
                 .ForEach(f =>
@@ -515,7 +515,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             foreach (FAITM item in items)
             {
                 item.PropertyChanged += FileActivityItem_PropertyChanged;
-                if (item.Status == FileActivityStatus.Scheduled)
+                if (item.Status == FileActivityStatus.InQueue)
                 {
                     FileActivityItem_PropertyChanged(item, new PropertyChangedEventArgs(nameof(FAITM.Status)));
                 }
@@ -625,21 +625,21 @@ namespace DorviVio.Windows.Explorer.Handlers
         /// Items containing any of these actions, or sync items flagged high priority, are searched
         /// before all others and may bypass MaxTasks when started directly.
         /// </summary>
-        private bool IsHighPriorityItem(FAITM faItem) => faItem.IsContainsAction(FileActivityAction.EditFile) ||
-            faItem.IsContainsAction(FileActivityAction.EditFileDelta) ||
-            faItem.IsContainsAction(FileActivityAction.OfficeSaveAs) ||
-            faItem.IsContainsAction(FileActivityAction.OfficeSaveAsDelta) ||
-            faItem.IsContainsAction(FileActivityAction.EditFile) ||
+        private bool IsHighPriorityItem(FAITM faItem) => faItem.IsContainsAction(FileActivityAction.Open) ||
+            faItem.IsContainsAction(FileActivityAction.OpenWithDelta) ||
+            faItem.IsContainsAction(FileActivityAction.Save) ||
+            faItem.IsContainsAction(FileActivityAction.SaveWithDelta) ||
+            faItem.IsContainsAction(FileActivityAction.Open) ||
             faItem.IsContainsAction(FileActivityAction.CheckIn) ||
             faItem.IsContainsAction(FileActivityAction.CheckOut) ||
             faItem.IsContainsAction(FileActivityAction.UndoCheckOut) ||
             faItem.IsContainsAction(FileActivityAction.AddToSync) ||
             faItem.IsContainsAction(FileActivityAction.RemoveFromSync) ||
-            faItem.IsContainsAction(FileActivityAction.PreviewFile) ||
-            faItem.IsContainsAction(FileActivityAction.PreviewWOPIFile) ||
-            faItem.IsContainsAction(FileActivityAction.AddToFavourites) ||
-            faItem.IsContainsAction(FileActivityAction.RemoveFromFavourites) ||
-            faItem.IsContainsAction(FileActivityAction.CreateOfficeDocument) ||
+            faItem.IsContainsAction(FileActivityAction.Preview) ||
+            faItem.IsContainsAction(FileActivityAction.WebEdit) ||
+            faItem.IsContainsAction(FileActivityAction.AddFavouriteItems) ||
+            faItem.IsContainsAction(FileActivityAction.DeleteFavouriteItems) ||
+            faItem.IsContainsAction(FileActivityAction.CreateDocument) ||
             faItem is FileActivitySyncItem item && item.IsHighPriority;
 
         private FAITM GetNextQueueItem(bool isHighPriority = false)
@@ -734,9 +734,9 @@ namespace DorviVio.Windows.Explorer.Handlers
                     // An item that cannot start now is put back to Scheduled so a later scan of
                     // IsQueue items can pick it up again. The status is assigned only when it
                     // differs, which avoids raising a redundant Status change.
-                    if (item.Status != FileActivityStatus.Scheduled)
+                    if (item.Status != FileActivityStatus.InQueue)
                     {
-                        item.Status = FileActivityStatus.Scheduled;
+                        item.Status = FileActivityStatus.InQueue;
                     }
                     return false;
                 }
@@ -845,9 +845,9 @@ namespace DorviVio.Windows.Explorer.Handlers
                 }
                 if (!IsOnline && !fItem.IsCanStartOffline)
                 {
-                    if (fItem.Status != FileActivityStatus.Scheduled)
+                    if (fItem.Status != FileActivityStatus.InQueue)
                     {
-                        fItem.Status = FileActivityStatus.Scheduled;
+                        fItem.Status = FileActivityStatus.InQueue;
                     }
                     return;
                 }
@@ -946,11 +946,11 @@ namespace DorviVio.Windows.Explorer.Handlers
                     Type type = null;
                     var ptype = typeof(FAITM);
 
-                    if (item.Action == FileActivityAction.PreviewWOPIFile)
+                    if (item.Action == FileActivityAction.WebEdit)
                     {
                         type = typeof(Tasks.WebEditStorageFileTask);
                     }
-                    else if (item.Action == FileActivityAction.PreviewFile)
+                    else if (item.Action == FileActivityAction.Preview)
                     {
                         if (item is SharedFileActivityItem)
                         {
@@ -961,7 +961,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                             type = typeof(PreviewStorageFileTask);
                         }
                     }
-                    else if (item.Action == FileActivityAction.Download || item.Action == FileActivityAction.EditFile || item.Action == FileActivityAction.EditFileDelta)
+                    else if (item.Action == FileActivityAction.Download || item.Action == FileActivityAction.Open || item.Action == FileActivityAction.OpenWithDelta)
                     {
                         if (item is RequestedFileActivityItem)
                         {
@@ -971,13 +971,13 @@ namespace DorviVio.Windows.Explorer.Handlers
                         {
                             type = typeof(DownloadSharedFileTask);
                         }
-                        else if (item.Action == FileActivityAction.EditFile || item.Action == FileActivityAction.EditFileDelta)
+                        else if (item.Action == FileActivityAction.Open || item.Action == FileActivityAction.OpenWithDelta)
                         {
                             // Opening a file for edit cancels any running OfficeSaveAs for the
                             // same file URL.
-                            var editTask = TaskItems.FirstOrDefault(t => t.Item.Action == FileActivityAction.OfficeSaveAs && t.Item.StorageItem?.FileUrl != null && t.Item.StorageItem?.FileUrl == item.StorageItem.FileUrl);
+                            var editTask = TaskItems.FirstOrDefault(t => t.Item.Action == FileActivityAction.Save && t.Item.StorageItem?.FileUrl != null && t.Item.StorageItem?.FileUrl == item.StorageItem.FileUrl);
                             editTask?.Cancel();
-                            if (item.Action == FileActivityAction.EditFileDelta)
+                            if (item.Action == FileActivityAction.OpenWithDelta)
                             {
                                 type = typeof(Tasks.OpenStorageFileDeltaTask);
                             }
@@ -991,7 +991,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                             type = typeof(FileActivity.Tasks.DownloadStorageFileTask);
                         }
                     }
-                    else if (item.Action == FileActivityAction.OfficeSaveAs)
+                    else if (item.Action == FileActivityAction.Save)
                     {
                         type = typeof(Tasks.SaveStorageFileTask);
                     }
@@ -999,15 +999,15 @@ namespace DorviVio.Windows.Explorer.Handlers
                     {
                         type = typeof(FileActivity.Tasks.UploadStorageFileTask);
                     }
-                    else if (item.Action == FileActivityAction.OfficeSaveAsDelta)
+                    else if (item.Action == FileActivityAction.SaveWithDelta)
                     {
                         type = typeof(Tasks.SaveStorageFileDeltaTask);
                     }
-                    else if (item.Action == FileActivityAction.CloseFile)
+                    else if (item.Action == FileActivityAction.Close)
                     {
                         type = typeof(CloseStorageFileTask);
                     }
-                    else if (item.Action == FileActivityAction.CopyMoveItems)
+                    else if (item.Action == FileActivityAction.CopyMove)
                     {
                         var copyMoveItem = (item as CopyMoveFileActivityItem);
                         if (copyMoveItem != null)
@@ -1030,7 +1030,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                             }
                         }
                     }
-                    else if (item.Action == FileActivityAction.RenameItem)
+                    else if (item.Action == FileActivityAction.Rename)
                     {
                         if (item.StorageItem.IsFolder)
                         {
@@ -1044,7 +1044,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                         // RenameFileActivityItem, so the item must be of that type.
                         ptype = typeof(RenameFileActivityItem);
                     }
-                    else if (item.Action == FileActivityAction.ZipFiles)
+                    else if (item.Action == FileActivityAction.Zip)
                     {
                         if (item is SharedFileActivityItem)
                         {
@@ -1055,7 +1055,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                             type = typeof(Tasks.ZipStorageFilesTask);
                         }
                     }
-                    else if (item.Action == FileActivityAction.DeleteRecycleItem)
+                    else if (item.Action == FileActivityAction.RemoveFromRecycleBin)
                     {
                         type = typeof(Tasks.RemoveRecycleBinItemsTask);
                     }
@@ -1083,27 +1083,27 @@ namespace DorviVio.Windows.Explorer.Handlers
                     {
                         type = typeof(Tasks.CreateFolderTask);
                     }
-                    else if (item.Action == FileActivityAction.CreateOfficeDocument)
+                    else if (item.Action == FileActivityAction.CreateDocument)
                     {
                         type = typeof(Tasks.CreateDocumentTask);
                     }
-                    else if (item.Action == FileActivityAction.DeleteItem)
+                    else if (item.Action == FileActivityAction.Delete)
                     {
                         type = typeof(Tasks.DeleteFilesTask);
                     }
-                    else if (item.Action == FileActivityAction.AddToFavourites)
+                    else if (item.Action == FileActivityAction.AddFavouriteItems)
                     {
                         type = typeof(Tasks.AddFavouriteItemsTask);
                     }
-                    else if (item.Action == FileActivityAction.RemoveFromFavourites)
+                    else if (item.Action == FileActivityAction.DeleteFavouriteItems)
                     {
                         type = typeof(Tasks.DeleteFavouriteItemsTask);
                     }
-                    else if (item.Action == FileActivityAction.ClearRecentItems)
+                    else if (item.Action == FileActivityAction.ClearHistoryItems)
                     {
                         type = typeof(ClearHistoryItemsTask);
                     }
-                    else if (item.Action == FileActivityAction.CustomAction)
+                    else if (item.Action == FileActivityAction.Custom)
                     {
                         var taskTypeAttribute = item.GetType().GetCustomAttribute<FileActivityTaskTypeAttribute>(false);
                         // A custom action item may name its task type through an attribute. The

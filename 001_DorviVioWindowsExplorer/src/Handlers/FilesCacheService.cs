@@ -1,11 +1,10 @@
 using DorviVio.Windows.Common.EsStorage;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.FileActivity.ViewModel.Main.List;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.LocalStore.Helpers;
 using DorviVio.Windows.LocalStore.Models;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PetaPoco;
 using System.Collections.Generic;
 using System.IO;
@@ -29,7 +28,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
         public bool IsUseFilesCache { get; set; }
 
-        public FilesCacheService(Windows.LocalStore.Helpers.DbContextHelper dbContextHelper, IMessenger messenger)
+        public FilesCacheService(DorviVio.Windows.LocalStore.Helpers.DbContextHelper dbContextHelper, IMessenger messenger)
         {
             petaPocoDB = dbContextHelper.FilesCacheDb;
             dFiles = dbContextHelper.DownloadsDb;

@@ -29,6 +29,9 @@ using System.Windows;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Explorer.Tasks.SharedFiles;
 using DorviVio.Windows.Explorer.Utils;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
+using Config = DorviVio.Windows.Common.Config;
+using EsStorage = DorviVio.Windows.Common.EsStorage;
 
 namespace DorviVio.Windows.Explorer.Handlers
 {
@@ -367,7 +370,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     // prefixes the hit's server path. If none matches, root is null and the next
                     // line throws.
                     var root = sMainWindowState.FoldersTree.FirstOrDefault(r =>
-                        (r.Type == RootItemType.My || r.Type == RootItemType.Shared) &&
+                        (r.Type == RootItemType.Storage || r.Type == RootItemType.Shared) &&
                         f.ServerPath.StartsWith(r.StorageInfo?.Url));
 
                     folder = root;
@@ -577,7 +580,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     IsEditOnlineSuported = f.IsEditOnlineSupported,
 
                     IsCanPreview = f.ViewSupportStatus ==
-                                   EsStorage.ViewSupportStatus.SupportedWithWithBrowserViewer
+                                   EsStorage.ViewSupportStatus.Supported
                 };
 
                 files.Add(file);
@@ -627,7 +630,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                                         ? SharedFilesMode.ShareApprovalPending 
                                         : sharedFolderItem?.Type ==SharedFolderItemType.Shared
                                             ? SharedFilesMode.Shared
-                                            : SharedFilesMode.None;
+                                            : SharedFilesMode.Unknown;
                 }
 
                 sMainWindowState.SharedFilesState.IsShowUserColumn = false;
@@ -711,7 +714,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     else
                     {
                         // offline
-                        sharedFolder = new SharedFolderItem(sMainWindowState.SharedFilesState.Mode == SharedFilesMode.UploadRequests
+                        sharedFolder = new SharedFolderItem(null, sMainWindowState.SharedFilesState.Mode == SharedFilesMode.UploadRequests
                             ? SharedFolderItemType.FileRequest
                             : SharedFolderItemType.None);
                     }
@@ -813,7 +816,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                     List<ESFileInfo> files = null;
 
-                    if (sMainWindowState.SearchMode == SearchMode.SearchInCurrent)
+                    if (sMainWindowState.SearchMode == SearchMode.SearchCurrentFolder)
                     {
                         sMainWindowState.IsAllDrivesSearch = false;
 
@@ -969,7 +972,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
         public async Task LoadHistoryContent(FolderItem folderItem)
         {
-            var result = await _historyApi.GetHistory();
+            var result = await _historyApi.GetHistoryItems();
 
             if (result == null)
             {

@@ -6,9 +6,10 @@ using System.Windows;
 using Autofac;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Notifications;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Interfaces;
 using GalsaRio.Log;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Explorer.Handlers
 {

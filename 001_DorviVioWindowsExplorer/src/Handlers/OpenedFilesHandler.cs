@@ -5,7 +5,7 @@ using System.Windows;
 using Autofac;
 using Autofac.Core;
 using DorviVio.Windows.Explorer.Interfaces.Tasks.FileOpen;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel;
 using System.IO;
@@ -43,15 +43,15 @@ namespace DorviVio.Windows.Explorer.Handlers
         private void CreateIocContainer(ContainerBuilder builder)
         {
             builder.RegisterType<MsWordOpenTask>()
-                .Named<IFileOpenTask>(FileTypeEditor.MsWord.ToString());
+                .Named<IFileOpenTask>(FileTypeEditor.Word.ToString());
             builder.RegisterType<MsExcelOpenTask>()
-                .Named<IFileOpenTask>(FileTypeEditor.MsExcel.ToString());
+                .Named<IFileOpenTask>(FileTypeEditor.Excel.ToString());
             builder.RegisterType<MsPowerPointOpenTask>()
-                .Named<IFileOpenTask>(FileTypeEditor.MsPowerpoint.ToString());
+                .Named<IFileOpenTask>(FileTypeEditor.PowerPoint.ToString());
             builder.RegisterType<MsOutlookOpenTask>()
-                .Named<IFileOpenTask>(FileTypeEditor.MsOutlook.ToString());
+                .Named<IFileOpenTask>(FileTypeEditor.Outlook.ToString());
             builder.RegisterType<FileOpenTask>()
-                .Named<IFileOpenTask>(FileTypeEditor.System.ToString());
+                .Named<IFileOpenTask>(FileTypeEditor.Default.ToString());
             builder.RegisterType<WebEditOpenTask>()
                 .Named<IFileOpenTask>(FileTypeEditor.WebEdit.ToString());
         }
@@ -98,7 +98,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             // matched on that form.
             var extension = Path.GetExtension(localPath)?.Replace(".", "");
             // Unknown or missing extensions fall back to the System editor.
-            var editor = sFileTypeIcons.FirstOrDefault(type => type.Extensions != null && type.Extensions.Contains(extension))?.Editor ?? FileTypeEditor.System;
+            var editor = sFileTypeIcons.FirstOrDefault(type => type.Extensions != null && type.Extensions.Contains(extension))?.Editor ?? FileTypeEditor.Default;
             // A web-edit request overrides the editor chosen from the extension.
             if (((parameters as OpenFileParameters)?.IsWebEdit ?? false))
             {
@@ -110,7 +110,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             if (!task.CheckApplicationInstalled())
             {
                 task.Cancel();
-                task = CreateFileOpenTask(FileTypeEditor.System, storageItem, localPath, parameters);
+                task = CreateFileOpenTask(FileTypeEditor.Default, storageItem, localPath, parameters);
             }
             // Subscribe and add to the list before Run, so a task that completes at once is still
             // removed.

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Windows.Interop;
 using System.Xml;
 using System.Xml.Serialization;
-using DorviVio.Desktop.Core.Data;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Data;
@@ -31,8 +30,9 @@ using GalsaRio.Common.Config;
 using GalsaRio.Common.Messages;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using CopyDataStruct = GalsaRio.Common.WinApiProvider.COPYDATASTRUCT;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 
 namespace DorviVio.Windows.Explorer.Handlers
@@ -204,8 +204,8 @@ namespace DorviVio.Windows.Explorer.Handlers
                     result = WmCopyDataHandler(lParam, false, p =>
                     {
                         var status = GetOverlayStatus(p, false, out errorMessage);
-                        return status == OverlayStatus.HasCheckedOutByMeFiles
-                               || status == OverlayStatus.HasCheckedOutBySomeoneFiles ? 1 : 0;
+                        return status == OverlayStatus.CheckedOutByMe
+                               || status == OverlayStatus.CheckedOut ? 1 : 0;
                     });
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
@@ -219,7 +219,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     result = WmCopyDataHandler(lParam, false, p =>
                     {
                         var status = GetOverlayStatus(p, false, out errorMessage);
-                        return status == OverlayStatus.Synced ? 1 : 0;
+                        return status == OverlayStatus.Green ? 1 : 0;
                     });
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
@@ -233,7 +233,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     result = WmCopyDataHandler(lParam, false, p =>
                     {
                         var status = GetOverlayStatus(p, false, out errorMessage);
-                        return status == OverlayStatus.Waiting ? 1 : 0;
+                        return status == OverlayStatus.Processing ? 1 : 0;
                     });
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
@@ -247,7 +247,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     result = WmCopyDataHandler(lParam, false, p =>
                     {
                         var status = GetOverlayStatus(p, false, out errorMessage);
-                        return status == OverlayStatus.HasConflictFiles ? 1 : 0;
+                        return status == OverlayStatus.Conflict ? 1 : 0;
                     });
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
@@ -261,7 +261,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     result = WmCopyDataHandler(lParam, false, p =>
                     {
                         var status = GetOverlayStatus(p, false, out errorMessage);
-                        return status == OverlayStatus.Warning ? 1 : 0;
+                        return status == OverlayStatus.Error ? 1 : 0;
                     });
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
@@ -275,7 +275,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     result = WmCopyDataHandler(lParam, false, p =>
                     {
                         var status = GetOverlayStatus(p, true, out errorMessage);
-                        return status == OverlayStatus.HasConflictFiles ? 1 : 0;
+                        return status == OverlayStatus.Conflict ? 1 : 0;
                     });
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
@@ -366,7 +366,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     string warningMessage = null;
                     var downloadsDb = DownloadsDb;
                     var localFile = downloadsDb.FindOneFileByName(rPath);
-                    downloadsDb.UpdateFile(localFile, f =>
+                    downloadsDb.UpdateFile((Files)localFile, f =>
                     {
                         f.CheckedOutLock = false;
                         f.CheckedOutBy = null;
@@ -459,7 +459,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     var fi = _storageSoapHandler.CheckOutFile(site.Name, serverPath).Result.Result;
                     var downloadsDb = DownloadsDb;
                     var localFile = downloadsDb.FindOneFileByName(rPath);
-                    downloadsDb.UpdateFile(localFile, f =>
+                    downloadsDb.UpdateFile((Files)localFile, f =>
                     {
                         f.CheckedOutLock = fi.CheckedOutLock;
                         f.CheckedOutBy = fi.CheckOutBy;
@@ -847,7 +847,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         public OverlayStatus GetOverlayStatus(string path, bool thisFileOnly, out string errorMessage)
         {
             errorMessage = null;
-            OverlayStatus result = OverlayStatus.None;
+            OverlayStatus result = OverlayStatus.NotSynced;
             try
             {
                 var rootPath = _commonService.RootPath;
@@ -886,7 +886,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     }
                     if (hasConflictFile)
                     {
-                        result = OverlayStatus.HasConflictFiles;
+                        result = OverlayStatus.Conflict;
                     }
                     else
                     {
@@ -903,7 +903,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                         }
                         if (folderContainSyncingFileWithError || fileInSyncingQueueWithError)
                         {
-                            result = OverlayStatus.Warning;
+                            result = OverlayStatus.Error;
                             errorMessage = queueErrorMessage;
                         }
                         else
@@ -912,7 +912,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                             if(folderContainSyncingFile || fileInSyncingQueue)
                             {
-                                result = OverlayStatus.Waiting;
+                                result = OverlayStatus.Processing;
                             }
                             else if (hasLocalFile)
                             {
@@ -933,12 +933,12 @@ namespace DorviVio.Windows.Explorer.Handlers
                                 }
                                 if(hasSyncError)
                                 {
-                                    result = OverlayStatus.Warning;
+                                    result = OverlayStatus.Error;
                                 }
                                 else if (!isStorage && !string.IsNullOrEmpty(afile.CheckedOutBy))
                                 {
-                                    result = afile.CheckedOutLock ? OverlayStatus.HasCheckedOutByMeFiles
-                                        : OverlayStatus.HasCheckedOutBySomeoneFiles;
+                                    result = afile.CheckedOutLock ? OverlayStatus.CheckedOutByMe
+                                        : OverlayStatus.CheckedOut;
                                 }
                                 else if (hasLocalFile)
                                 {
@@ -970,12 +970,12 @@ namespace DorviVio.Windows.Explorer.Handlers
                                             out queueErrorMessage);
                                         if (fileInSyncingQueueWithError || folderContainSyncingFileWithError)
                                         {
-                                            result = OverlayStatus.Warning;
+                                            result = OverlayStatus.Error;
                                             errorMessage = queueErrorMessage;
                                         }
                                         else
                                         {
-                                            result = OverlayStatus.Synced;
+                                            result = OverlayStatus.Green;
                                         }
                                     }
                                     else if(hasJustAdded)
@@ -1009,7 +1009,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                                 }
                                 if(isSynced)
                                 {
-                                    result = OverlayStatus.Synced;
+                                    result = OverlayStatus.Green;
                                 }
                                 else if(isJustAdded)
                                 {

@@ -3,11 +3,6 @@ using GalsaRio.Common;
 using GalsaRio.Common.Helpers;
 using GalsaRio.Common.Wpf;
 using GalsaRio.Common.WinApi;
-using GalsaRio.PostSharp.Constants;
-using GalsaRio.PostSharp.PostSharpAspects;
-using GalsaRio.PostSharp.PostSharpAspects.Wpf;
-using GalsaRio.PostSharp.PostSharpAspects.Wpf.Dependency;
-using GalsaRio.WinApi;
 using GalsaRio.Log;
 using Microsoft.Office.Core;
 using System;
@@ -95,7 +90,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             {
                 if (msg == msgNotify)
                 {
-                    switch ((ShellHookWindow.ShellEvents)wParam.ToInt32())
+                    switch ((ShellHookWindow.ShellEvents)(int)wParam)
                     {
                         case ShellHookWindow.ShellEvents.HSHELL_WINDOWCREATED:
                             WindowCreated?.Invoke(lParam);

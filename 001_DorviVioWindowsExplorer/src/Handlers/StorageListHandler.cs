@@ -1,13 +1,12 @@
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.FileActivity.Extensions;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.LocalStore;
 using GalsaRio.Common.Config;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -149,9 +148,9 @@ namespace DorviVio.Windows.Explorer.Handlers
                     // group headers have no storage, so they are matched on Drive. SingleOrDefault
                     // throws if more than one current item matches.
                     var sr = sId > 0
-                        ? currentStoragesList.SingleOrDefault(f => (f.Type == RootItemType.ShareStorage || f.Type == RootItemType.OrgStorage) && f.StorageInfo?.IsShared == s.StorageInfo?.IsShared && f.StorageInfo?.Id == sId)
+                        ? currentStoragesList.SingleOrDefault(f => (f.Type == RootItemType.SharedStorage || f.Type == RootItemType.Storage) && f.StorageInfo?.IsShared == s.StorageInfo?.IsShared && f.StorageInfo?.Id == sId)
                         : !s.IsDrivesGroup
-                        ? currentStoragesList.SingleOrDefault(f => (f.Type == RootItemType.ShareStorage || f.Type == RootItemType.OrgStorage) && f.StorageInfo?.IsShared == s.StorageInfo?.IsShared && f.StorageInfo?.RemoteName == s.StorageInfo?.RemoteName)
+                        ? currentStoragesList.SingleOrDefault(f => (f.Type == RootItemType.SharedStorage || f.Type == RootItemType.Storage) && f.StorageInfo?.IsShared == s.StorageInfo?.IsShared && f.StorageInfo?.RemoteName == s.StorageInfo?.RemoteName)
                         : currentStoragesList.SingleOrDefault(f => f.Drive?.Equals(s.Drive) ?? false);
                     if (sr != null)
                     {
@@ -191,7 +190,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                         }
                     }
                     s.IsCanShowProperties = true;
-                    s.UpdateOverlayIcon(filterConfig: false, refreshFolderList: false);
+                    s.UpdateOverlayIcon();
                 });
 
                 Logger.Debug("End update current StorageList.");
@@ -201,7 +200,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                 for (int i = currentStoragesList.Count - 1; i >= 0; i--)
                 {
                     var s = currentStoragesList[i];
-                    if (s.Type == RootItemType.ShareStorage || s.Type == RootItemType.OrgStorage)
+                    if (s.Type == RootItemType.SharedStorage || s.Type == RootItemType.Storage)
                     {
                         var sId = s.StorageInfo.Id;
                         var sr = sId > 0
@@ -236,8 +235,8 @@ namespace DorviVio.Windows.Explorer.Handlers
         {
             var index = -1;
 
-            var rootPersonal = list.FirstOrDefault(d => d.Type == RootItemType.OrgStorage || d.Type == RootItemType.ShareStorage);
-            var rootOrg = list.FirstOrDefault(d => d.Type == RootItemType.OrgStorage);
+            var rootPersonal = list.FirstOrDefault(d => d.Type == RootItemType.Storage || d.Type == RootItemType.SharedStorage);
+            var rootOrg = list.FirstOrDefault(d => d.Type == RootItemType.Storage);
 
             int personalIndex = rootPersonal != null ? list.IndexOf(rootPersonal) : list.Count;
             int orgIndex = rootOrg != null ? list.IndexOf(rootOrg) : list.Count;

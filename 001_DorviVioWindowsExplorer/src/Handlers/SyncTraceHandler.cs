@@ -1,5 +1,4 @@
 using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Common.Extensions;
 using DorviVio.Windows.Explorer.Resources;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Interfaces;
@@ -7,9 +6,8 @@ using DorviVio.Windows.Sync.Tasks;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.FileActivity.Parameters;
 using GalsaRio.Common.Messages;
-using GalsaRio.Common.Notifications;
 using GalsaRio.Common.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Desktop.UI.Support.Message;
 
 namespace DorviVio.Windows.Explorer.Handlers

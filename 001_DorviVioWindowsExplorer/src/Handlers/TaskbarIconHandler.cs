@@ -17,7 +17,6 @@ using DorviVio.Windows.Explorer.ViewModel.TaskbarIcon;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Exceptions;
-using DorviVio.Windows.Common.Extensions;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Wpf.Messages;
 using DorviVio.Windows.Sync.Messages;
@@ -28,10 +27,14 @@ using GalsaRio.Common.Messages;
 using GalsaRio.Common.Models;
 using GalsaRio.Common.Wpf.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Explorer.Handlers
 {
+    using Constants = DorviVio.Windows.Common.Constants;
+
     /// <summary>
     /// Owns the tray icon: switches the status icon and tooltip, shows update and login-error
     /// alerts as notifications or balloons, and opens settings pages from the icon.

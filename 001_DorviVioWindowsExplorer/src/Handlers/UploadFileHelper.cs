@@ -176,7 +176,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                     var faItem = new FileActivityItem(newFolder)
                     {
-                        Action = FileActivityAction.UploadFile,
+                        Action = FileActivityAction.Upload,
                         LocalPath = filePath,
                         Parameters = uploadParameters,
                     };

@@ -114,7 +114,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                 var newFaItem = new FileActivityItem(fileItem)
                 {
-                    Action = FileActivityAction.OpenFile,
+                    Action = FileActivityAction.Open,
                     LocalPath = Path.Combine(esFolder, openedFile.RelPath),
                     Parameters = new OpenFileParameters()
                     {

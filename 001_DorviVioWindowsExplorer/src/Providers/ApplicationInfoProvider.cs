@@ -1,5 +1,5 @@
 using Autofac;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Explorer.Handlers;
 using System.Windows;
 using Constants = DorviVio.Windows.Common.Constants;
@@ -18,11 +18,13 @@ namespace DorviVio.Windows.Explorer.Providers
         /// <summary>
         /// Four components, for example 1.2.3.4.
         /// </summary>
-        public string AppVersion => Constants.APP_VERSION.ToString(4);
+        public string AppVersion => DorviVio.Windows.Common.Constants.APP_VERSION.ToString(4);
 
         public string ConfigPath => GalsaRio.Common.Constants.ConfigPath;
 
         public string ProfilePath => GalsaRio.Common.Constants.ProfilePath;
+
+        public string LogPath => _parametersHelper.LogPath;
 
         /// <summary>
         /// These values come from the parsed command line and are only as current as that handler.

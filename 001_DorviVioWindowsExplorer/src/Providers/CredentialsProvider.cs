@@ -2,10 +2,10 @@ using Autofac;
 using DorviVio.Desktop.ApiClient.Message;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Messages;
-using DorviVio.Windows.Common.Models;
+using DorviVio.Windows.Common.Model;
 using System;
 using GalsaRio.Common;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Net;
 using DorviVio.Desktop.Core.Model;
 
@@ -59,9 +59,9 @@ namespace DorviVio.Windows.Explorer.Providers
         {
             var tlsProtcolMode = message.UserSettings.TLSProtocolForClientApps switch
             {
-                Common.Provision.TLSProtocolForClientAppsType.Tls12 => DorviVio.Desktop.Core.Model.TlsProtocolMode.Tls12,
-                Common.Provision.TLSProtocolForClientAppsType.Tls13 => DorviVio.Desktop.Core.Model.TlsProtocolMode.Tls13,
-                _ => DorviVio.Desktop.Core.Model.TlsProtocolMode.None
+                Common.Provision.TLSProtocolForClientAppsType.TLS12 => DorviVio.Desktop.Core.Model.TlsProtocolMode.TLS12,
+                Common.Provision.TLSProtocolForClientAppsType.TLS10 => DorviVio.Desktop.Core.Model.TlsProtocolMode.TLS10,
+                _ => DorviVio.Desktop.Core.Model.TlsProtocolMode.Auto
             };
 
 
@@ -72,8 +72,8 @@ namespace DorviVio.Windows.Explorer.Providers
                 ? Credentials?.UserName?.Equals(message.UserSettings.UserName) ?? false
                     ? Credentials?.Password?.Equals(message.UserSettings.Password) ?? false
                         ? TlsProtocolMode != tlsProtcolMode
-                            ? DorviVio.Desktop.ApiClient.Message.CredentialsChangedWhat.ProtocolMode
-                            : CredentialsChangedWhat.None
+                            ? DorviVio.Desktop.ApiClient.Message.CredentialsChangedWhat.TlsProtocol
+                            : CredentialsChangedWhat.Nothing
                         : DorviVio.Desktop.ApiClient.Message.CredentialsChangedWhat.Password
                     : DorviVio.Desktop.ApiClient.Message.CredentialsChangedWhat.Username
                 : DorviVio.Desktop.ApiClient.Message.CredentialsChangedWhat.Url;
@@ -86,12 +86,12 @@ namespace DorviVio.Windows.Explorer.Providers
 
             TlsProtocolMode = message.UserSettings.TLSProtocolForClientApps switch
             {
-                Common.Provision.TLSProtocolForClientAppsType.Tls12 => DorviVio.Desktop.Core.Model.TlsProtocolMode.Tls12,
-                Common.Provision.TLSProtocolForClientAppsType.Tls13 => DorviVio.Desktop.Core.Model.TlsProtocolMode.Tls13,
-                _ => DorviVio.Desktop.Core.Model.TlsProtocolMode.None
+                Common.Provision.TLSProtocolForClientAppsType.TLS12 => DorviVio.Desktop.Core.Model.TlsProtocolMode.TLS12,
+                Common.Provision.TLSProtocolForClientAppsType.TLS10 => DorviVio.Desktop.Core.Model.TlsProtocolMode.TLS10,
+                _ => DorviVio.Desktop.Core.Model.TlsProtocolMode.Auto
             };
 
-            if (what != CredentialsChangedWhat.None)
+            if (what != CredentialsChangedWhat.Nothing)
                 _messenger.Send(new CredentialsChangedMessage(what));
         }
 
@@ -100,12 +100,12 @@ namespace DorviVio.Windows.Explorer.Providers
             // Compares against the effective Url, which may be the user URL when no debug URL was
             // set, so an empty debug URL over a set user URL still counts as a change.
             var what = Url?.Equals(message.Debug.ESWSv13Url) ?? false
-                ? CredentialsChangedWhat.None
+                ? CredentialsChangedWhat.Nothing
                 : CredentialsChangedWhat.Url;
 
             Url = message.Debug.ESWSv13Url;
 
-            if (what != CredentialsChangedWhat.None)
+            if (what != CredentialsChangedWhat.Nothing)
                 _messenger.Send(new CredentialsChangedMessage(what));
         }
     }

@@ -27,6 +27,15 @@ namespace DorviVio.Windows.Explorer.Resources
         /// the texts already handed out. A missing key or a non-string value yields null, not an
         /// exception.
         /// </summary>
+        public string StringTestingSettings => sLocaleStrings["StringTestingSettings"] as string;
+        public string StringErrorWSResponse => sLocaleStrings["StringErrorWSResponse"] as string;
+        public string StringErrorWSTestResponseError => sLocaleStrings["StringErrorWSTestResponseError"] as string;
+        public string StringSyncConfirmResetCache => sLocaleStrings["StringSyncConfirmResetCache"] as string;
+        public string StringWaitingForServer => sLocaleStrings["StringWaitingForServer"] as string;
+        public string StringSyncCanceledByUser => sLocaleStrings["StringSyncCanceledByUser"] as string;
+        public string StringSyncNetworkFisable => sLocaleStrings["StringSyncNetworkFisable"] as string;
+        public string StringErrorBlocked => sLocaleStrings["StringErrorBlocked"] as string;
+        public string StringCleanExit => sLocaleStrings["StringCleanExit"] as string;
         public string ApplicationCriticalError => sLocaleStrings["ApplicationCriticalError"] as string;
         public string ApplicationCriticalErrorTitle => sLocaleStrings["ApplicationCriticalErrorTitle"] as string;
         public string CommonSharingError => sLocaleStrings["CommonSharingError"] as string;
@@ -121,6 +130,15 @@ namespace DorviVio.Windows.Explorer.Resources
         public string UpdateConfirmationMessage => sLocaleStrings["UpdateConfirmationMessage"] as string;
         public string VersionRestorePrompt => sLocaleStrings["VersionRestorePrompt"] as string;
         public string VersionRestoreSuccess => sLocaleStrings["VersionRestoreSuccess"] as string;
+        public string StringLabelRestoreVersion => sLocaleStrings["StringLabelRestoreVersion"] as string;
+        public string StringDorviVioVirtual => sLocaleStrings["StringDorviVioVirtual"] as string;
+        public string StringEmailNotSentMessage => sLocaleStrings["StringEmailNotSentMessage"] as string;
+        public string StringEmailSentMessage => sLocaleStrings["StringEmailSentMessage"] as string;
+        public string StringNotificationResentMessage => sLocaleStrings["StringNotificationResentMessage"] as string;
+        public string StringResendEmailInvitation => sLocaleStrings["StringResendEmailInvitation"] as string;
+        public string StringResendNotificationEmail => sLocaleStrings["StringResendNotificationEmail"] as string;
+        public string ValidToNotLimitWord => sLocaleStrings["ValidToNotLimitWord"] as string;
+        public string StringErrorRestoreVersion => sLocaleStrings["StringErrorRestoreVersion"] as string;
         public string WarningExitForm => sLocaleStrings["WarningExitForm"] as string;
         public string WarningShareApprovalRequest => sLocaleStrings["WarningShareApprovalRequest"] as string;
 

@@ -8,7 +8,8 @@ using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
 
 namespace DorviVio.Windows.Explorer.Tasks
 {
@@ -47,8 +48,8 @@ namespace DorviVio.Windows.Explorer.Tasks
 
             // Blocks on the async call through .Result twice; a faulted call surfaces here as an
             // AggregateException from Process.
-            var savedItems = _favoritesApi.AddFavouriteItems(header: serverName, Items: items.Select(i => i.FileUrl).ToList(),
-                    StorageSoapDNS: relativePath).Result.Result;
+            var savedItems = _favoritesApi.AddFavouriteItems(driveName: serverName, items: items.Select(i => i.FileUrl).ToList(),
+                    relPath: relativePath).Result.Result;
 
             // save item favourites
             if (savedItems != null && savedItems.Count() > 0)

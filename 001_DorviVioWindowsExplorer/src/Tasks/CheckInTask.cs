@@ -9,7 +9,7 @@ using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Explorer.ViewModel.FileActivity.Parameters;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 
 namespace DorviVio.Windows.Explorer.Tasks
@@ -62,14 +62,14 @@ namespace DorviVio.Windows.Explorer.Tasks
                         var dFile = dFiles.FindOneFileByName(Item.StorageItem.RelativePath);
                         if (dFile != null)
                         {
-                            dFiles.UpdateFile(dFile, f =>
+                            dFiles.UpdateFile((Files)dFile, f =>
                             {
                                 f.CheckedOutLock = fi.CheckedOutLock;
                                 f.CheckedOutBy = fi.CheckOutBy;
                             });
                         }
 
-                        var so = dFiles.FindOneSyncOptionsByUrl(Item.StorageItem.FileUrl);
+                        var so = dFiles.FindOneSyncOptionsIsSyncedByUrl(Item.StorageItem.FileUrl, false);
                         // Clears the flag marking that the check-out came from opening the file,
                         // since the check-in ends it.
                         if (so.IsMatched)

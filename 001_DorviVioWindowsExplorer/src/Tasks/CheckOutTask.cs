@@ -15,10 +15,9 @@ using DorviVio.Windows.LocalStore.Helpers;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common;
-using GalsaRio.Common.RefCount;
 using GalsaRio.Common.Utils;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Tasks
 {

@@ -20,7 +20,7 @@ using System.Windows.Threading;
 namespace DorviVio.Windows.Explorer.Tasks
 {
     using Resources;
-    using Windows.Common.Services;
+    using DorviVio.Windows.Common.Services;
     using ViewModel.FileActivity.Parameters;
 
     /// <summary>
@@ -123,9 +123,8 @@ namespace DorviVio.Windows.Explorer.Tasks
                     DownloadsDbContext dFiles = DownloadsDb;
 
                     IView view = null;
-                    // isAsync is set here too, so view can still be null when the non-window
-                    // branches below call it.
-                    _application.DispatchToView(isAsync: true, storageItem, (v) => { view = v; });
+                    // With no main window one is created first; the call returns once view is set.
+                    _application.DispatchToView(true, storageItem, (v) => { view = v; });
 
                     // When the editing application's window handle is known, WinForms dialogs are
                     // parented to it so they show above that window; otherwise the app's own view
@@ -232,17 +231,17 @@ namespace DorviVio.Windows.Explorer.Tasks
                     // assignment just below it.
                     if (fsParams.WasCheckedOut && !fsParams.IsSavedAs && isFileExist && !isCheckedOutNow)
                     {
-                        Item.Action = FileActivityAction.FileCheckout;
+                        Item.Action = FileActivityAction.CheckOut;
                     }
                     // Delta upload needs a synced item whose local file still exists and a storage
                     // item that supports delta sync. Any other case sends a full upload.
                     if (isSynced && File.Exists(Item.LocalPath) && Item.StorageItem.IsDeltaSyncSupported)
                     {
-                        Item.Action = FileActivityAction.FileUploadDelta;
+                        Item.Action = FileActivityAction.SaveWithDelta;
                     }
                     else
                     {
-                        Item.Action = FileActivityAction.FileUpload;
+                        Item.Action = FileActivityAction.Save;
                     }
                     Item.IsCanStartOffline = false;
                     // A file that was checked out is checked back in after the upload, with the
@@ -266,7 +265,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                     // check-out released; nothing is uploaded.
                     if (fsParams.WasCheckedOut && isCheckedOutByMe)
                     {
-                        Item.Action = FileActivityAction.FileUndoCheckout;
+                        Item.Action = FileActivityAction.UndoCheckOut;
                     }
                 }
             }

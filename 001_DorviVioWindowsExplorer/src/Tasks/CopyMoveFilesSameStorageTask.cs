@@ -14,7 +14,7 @@ using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.Tasks;
 using NLog;
 using System.Linq;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Windows;
 using DorviVio.Windows.Common.Exceptions;
@@ -139,8 +139,14 @@ namespace DorviVio.Windows.Explorer.Tasks
                         List<string> destName = _cmItem.DestinationNames != null && _cmItem.DestinationNames.Count > i
                             ? [_cmItem.DestinationNames[i]]
                             : null;
-                        CopyMoveFileActivityItem faItem = new([srcFile], null, destFolder, destName, move, true)
+                        CopyMoveFileActivityItem faItem = new()
                         {
+                            Files = [srcFile],
+                            SharedFiles = null,
+                            DestinationFolder = destFolder,
+                            DestinationNames = destName,
+                            IsMove = move,
+                            IsSameStorage = true,
                             IsOnlineProvider = _cmItem.IsOnlineProvider,
                             Action = FileActivityAction.CopyMove,
                             LocalPath = _cmItem.LocalPath,

@@ -5,7 +5,7 @@ using DorviVio.Windows.Explorer.Utils;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.LocalStore;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Windows.Threading;
 

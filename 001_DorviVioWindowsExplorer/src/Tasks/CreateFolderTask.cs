@@ -48,7 +48,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                 var parentPath = StorageSoapHandler.GetStoragePath(relPath, si);
 
 
-                _driveFilesApi.CreateFolder(si.Name, parentPath, folderName);
+                _driveFilesApi.CreateFolder(si.Name, parentPath, folderName).Wait();
 
                 var downloadsDb = _dbContextHelper.DownloadsDb();
                 var syncOptions = downloadsDb.FindOneSyncOptionsIsSyncedByUrl(parentPath, false);
@@ -67,7 +67,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                         });
                     }
 
-                    Item.Action = FileActivityAction.CreateFolderFromSyncRoot;
+                    Item.Action = FileActivityAction.AddToSync;
                 }
 
                 // An item without a URL gets the parent path, not a path of its own.

@@ -8,7 +8,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Linq;
 
 

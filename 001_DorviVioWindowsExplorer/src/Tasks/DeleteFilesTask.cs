@@ -11,7 +11,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using GalsaRio.Common;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using System;
 using System.IO;
@@ -66,10 +66,9 @@ namespace DorviVio.Windows.Explorer.Tasks
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         bool confirm = false;
-                        // The view callback is dispatched with isAsync set, so confirm may still
-                        // be false when it is read below unless the view runs the callback before
-                        // returning.
-                        _application.DispatchToView(isAsync: true, storageItem, (view) =>
+                        // The view callback runs before DispatchToView returns, so confirm holds
+                        // the answer below.
+                        _application.DispatchToView(true, storageItem, (view) =>
                         {
                             confirm = view.ShowMessageBox(dfeRes.PromptMessage, "Confirm delete", MessageBoxButton.YesNo, MessageBoxImage.Exclamation, MessageBoxResult.Yes) == MessageBoxResult.Yes;
                         });

@@ -49,7 +49,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             {
                 // With no local path chosen, the file goes into a fresh GUID folder under temp, so
                 // repeated downloads of the same title never collide.
-                localPath = Path.Combine(Path.GetTempPath(), Constants.AppName, Guid.NewGuid().ToString(), Item.StorageItem.Title);
+                localPath = Path.Combine(Path.GetTempPath(), GalsaRio.Common.Constants.AppName, Guid.NewGuid().ToString(), Item.StorageItem.Title);
             }
 
             return new StorageFileDownloadInfo()
@@ -137,7 +137,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                 // On V13 the base URL is discarded and only the configured server root with a
                 // trailing '/' remains.
                 destUrl = "";
-                var url = SettingsBase<Config.Configuration>.Instance.UserSettings.Url;
+                var url = SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance.UserSettings.Url;
                 if (!url.EndsWith("/"))
                     url += "/";
                 destUrl = url + destUrl;

@@ -51,7 +51,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             var localPath = Item.LocalPath;
             if (string.IsNullOrEmpty(localPath))
             {
-                localPath = Path.Combine(Path.GetTempPath(), Constants.AppName, Guid.NewGuid().ToString(), sharedFileActivityItem.SharedItem.File.Title);
+                localPath = Path.Combine(Path.GetTempPath(), GalsaRio.Common.Constants.AppName, Guid.NewGuid().ToString(), sharedFileActivityItem.SharedItem.File.Title);
             }
 
             // A ZipStorageFilesParameters with an OperationId means the server has zipped several
@@ -92,7 +92,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                     // next.
                     ShareSoapHandler.Instance.GetDeviceStatus();
                 }
-                return ShareSoapHandler.Instance.GetAuthData();
+                return ShareSoapHandler.Instance.GetAuthData(null);
             }
             return null;
         }
@@ -156,7 +156,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                     destUrl = "shared/in/download/" + sharedFileActivityItem.SharedItem.ShareId + "/" + sharedFileActivityItem.SharedItem.DownloadPathWithTitle;
                 }
 
-                var url = SettingsBase<Config.Configuration>.Instance.UserSettings.Url;
+                var url = SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance.UserSettings.Url;
                 if (!url.EndsWith("/"))
                     url += "/";
                 destUrl = url + destUrl;

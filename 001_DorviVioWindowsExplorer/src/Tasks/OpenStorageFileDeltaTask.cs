@@ -35,7 +35,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             // outcome leaves its status as it was.
             if (item.Status == FileActivityStatus.Completed && item.ProgressPercent == 100)
             {
-                this.Item.Status = FileActivityStatus.Done;
+                this.Item.Status = FileActivityStatus.Completed;
             }
         }
     }

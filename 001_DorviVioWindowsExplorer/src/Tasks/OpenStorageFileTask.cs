@@ -16,7 +16,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Services;
 using GalsaRio.Common.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using System;
 using System.IO;
@@ -61,7 +61,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             _resolver = resolver;
             // Extensions are read once per task; the match below ignores case, so ".DOCX" and
             // ".docx" count the same.
-            FileTypesForCheckOut = Settings.Default.FileTypesForCheckOut.Cast<string>().ToArray();
+            FileTypesForCheckOut = Properties.Settings.Default.FileTypesForCheckOut.Cast<string>().ToArray();
         }
 
 
@@ -73,7 +73,7 @@ namespace DorviVio.Windows.Explorer.Tasks
         {
             base.InvokeFinished();
 
-            if (Item.Status == FileActivityStatus.Complete)
+            if (Item.Status == FileActivityStatus.Completed)
             {
                 _openedFilesHandler.RunOpenFileTask(Item.StorageItem, Item.LocalPath, Item.Parameters);
             }
@@ -125,7 +125,7 @@ namespace DorviVio.Windows.Explorer.Tasks
 
             // Storage settings are looked up only for Local and User roots; any other root gives
             // null, which is allowed only when opening a local file.
-            var storageSettings = ((rootItem != null) && ((rootItem.Type == RootItemType.Local) || (rootItem.Type == RootItemType.User)))
+            var storageSettings = ((rootItem != null) && ((rootItem.Type == RootItemType.Storage) || (rootItem.Type == RootItemType.SharedStorage)))
                 ? GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance.Storages.Find(s => s.Name == ((StorageItem)rootItem).Title)
                 : null;
 
@@ -397,14 +397,14 @@ namespace DorviVio.Windows.Explorer.Tasks
 
                     if (task.IsFaulted)
                     {
-                        Item.Status = FileActivityStatus.Faulted;
+                        Item.Status = FileActivityStatus.Failed;
                         if (task.Exception != null)
                         {
                             Item.ErrorMessage = GetExceptionMessage(task.Exception);
                         }
                     }
 
-                    if (Item.Status == FileActivityStatus.Faulted)
+                    if (Item.Status == FileActivityStatus.Failed)
                     {
                         if (string.IsNullOrEmpty(Item.ErrorMessage))
                         {
@@ -417,7 +417,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                     {
                         // Success requires Complete; a cancelled or still-canceling item leaves
                         // success false, which triggers the undo below.
-                        success = Item.Status == FileActivityStatus.Complete;
+                        success = Item.Status == FileActivityStatus.Completed;
 
                         Logger.Debug("success: {0}, Item: Status - {1}, Progress - {2}", success, Item.Status, Item.ProgressPercent);
                         if (task.IsCompleted && success)
@@ -446,7 +446,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                         Logger.Info(" +++++ Updating download files for checked out file - {0}...", fileInfo.LocalPath);
                         try
                         {
-                            downloadsDb.UpdateFile(esFile, f =>
+                            downloadsDb.UpdateFile((Files)esFile, f =>
                             {
                                 f.CheckedOutBy = file.CheckedOutBy;
                                 f.CheckedOutLock = file.CheckedOutLock;
@@ -550,9 +550,9 @@ namespace DorviVio.Windows.Explorer.Tasks
             base.DownloadFile(fileInfo);
 
             // A cancel that arrives after the download reached 100% still counts as Complete.
-            if (Item.Status == FileActivityStatus.Canceling && Item.ProgressPercent == 100)
+            if (Item.Status == FileActivityStatus.Cancelled && Item.ProgressPercent == 100)
             {
-                Item.Status = FileActivityStatus.Complete;
+                Item.Status = FileActivityStatus.Completed;
             }
 
             Logger.Debug("Item: Status - {0}, Progress - {1}",

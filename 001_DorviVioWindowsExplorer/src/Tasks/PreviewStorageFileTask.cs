@@ -80,7 +80,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             base.ProcessException(ex);
             // Forces Fail after base handling, so InvokeFinished never sees this item as
             // completed.
-            Item.Status = FileActivityStatus.Fail;
+            Item.Status = FileActivityStatus.Failed;
         }
 
         public string RelativePath
@@ -114,7 +114,7 @@ namespace DorviVio.Windows.Explorer.Tasks
         public static FileDownloadInfo GetPreviewDownloadInfo(FileDownloadInfo fileInfo)
         {
             fileInfo.IsForceSinglePart = true;
-            fileInfo.LocalPath = Path.Combine(Path.GetTempPath(), Constants.AppName + "\\View", Path.GetFileName(fileInfo.LocalPath) + ".html");
+            fileInfo.LocalPath = Path.Combine(Path.GetTempPath(), GalsaRio.Common.Constants.AppName + "\\View", Path.GetFileName(fileInfo.LocalPath) + ".html");
             return fileInfo;
         }
 

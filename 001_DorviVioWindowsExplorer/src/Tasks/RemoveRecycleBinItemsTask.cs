@@ -33,7 +33,7 @@ namespace DorviVio.Windows.Explorer.Tasks
 
         protected override void Process()
         {
-            Item.Status = FileActivityStatus.StoreRequest;
+            Item.Status = FileActivityStatus.Processing;
             Item.ProgressPercent = 0;
 
             var rbRestoreItem = Item as RemoveRecycleBinItemsFileActivityItem;

@@ -10,7 +10,7 @@ using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using System;
 using System.IO;
@@ -78,7 +78,7 @@ namespace DorviVio.Windows.Explorer.Tasks
 
             var esFile = new ESFiles
             {
-                Action = (int)DownloadItemAction.Rename,
+                Action = ESFiles.FILE_RENAME,
                 FileAction = QueueFileAction.RenameFoldersFilesQueue,
                 FileURL = tmpStorageItem.FileUrl,
                 Name = Path.Combine(storageSettings.Name, newPath.Replace("/", @"\")),
@@ -126,7 +126,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                     esFile.EventId = fileOperation.EventId ?? 0;
                     var evRecord = new ServerChangeEvent(esFile);
                     evRecord.EventTime = DateTime.UtcNow;
-                    DownloadsDb.AddEvent(evRecord);
+                    DownloadsDb.AddEvent(evRecord, true);
                 }
 
                 // The old title is passed so receivers can find the item before the title changes.
@@ -147,7 +147,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             itm.ESFile = esFile;
             Sync.Tasks.Remote.RenameFileSyncTask task = _resolver.Resolve<Sync.Tasks.Remote.RenameFileSyncTask>(new TypedParameter(typeof(FileActivitySyncItem), itm));
             var result = task.DoRename();
-            return result == Sync.ViewModel.Sync.FileProcessResult.Success;
+            return result == Sync.ViewModel.Sync.FileProcessResult.SUCCESS;
         }
     }
 }

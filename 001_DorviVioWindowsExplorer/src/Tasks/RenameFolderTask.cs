@@ -32,7 +32,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             syncItem.ESFile = esFile;
             xs.RenameFolderSyncTask task = _resolver.Resolve<xs.RenameFolderSyncTask>(new TypedParameter(typeof(FileActivitySyncItem), syncItem));
             var result = task.DoRename();
-            return result == Sync.ViewModel.Sync.FileProcessResult.Success;
+            return result == Sync.ViewModel.Sync.FileProcessResult.SUCCESS;
         }
     }
 }

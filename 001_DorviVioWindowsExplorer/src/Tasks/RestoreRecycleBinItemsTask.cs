@@ -9,7 +9,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Explorer.ViewModel.FileActivity;
 using GalsaRio.Common.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Linq;
 using System.Windows;
@@ -32,7 +32,7 @@ public class RestoreRecycleBinItemsTask : FileActivityTask
     }
     protected override void Process()
     {
-        Item.Status = FileActivityStatus.Preparing;
+        Item.Status = FileActivityStatus.Processing;
         Item.ProgressPercent = 0;
 
         //get parameters
@@ -106,7 +106,7 @@ public class RestoreRecycleBinItemsTask : FileActivityTask
         //process
         try
         {
-            rrbiRes = _recycleBinApi.RestoreRecycleBinItems(rrbi.StorageName, recycleBinItems).Result;
+            rrbiRes = _recycleBinApi.RestoreRecycleBinItems(rrbi.StorageName, recycleBinItems, false).Result;
             success = rrbiRes.IsSuccess;
             successItems = rrbiRes.SuccessItems;
 

@@ -11,7 +11,7 @@ using DorviVio.Windows.Sync.Tasks.Local;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Tasks
 {

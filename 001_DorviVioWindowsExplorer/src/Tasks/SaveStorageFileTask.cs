@@ -9,7 +9,7 @@ using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.LocalStore;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Tasks
 {
@@ -42,7 +42,9 @@ namespace DorviVio.Windows.Explorer.Tasks
             {
                 if (Item.Parameters is SaveFileParameters saveFileParameters && saveFileParameters.CheckInParameters != null)
                 {
-                    Item.AddAction(FileActivityAction.CheckInSameVersion);
+                    // As after an upload, the check-in reads its own parameters.
+                    Item.Parameters = saveFileParameters.CheckInParameters;
+                    Item.AddAction(FileActivityAction.CheckIn);
                 }
             }   
         }

@@ -11,7 +11,7 @@ using DorviVio.Windows.Sync.Services;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.IO;
 using DorviVio.Windows.Explorer.ViewModel.FileActivity.Parameters;
@@ -64,7 +64,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                         var dFile = dFiles.FindOneFileByName(storageItem.RelativePath);
                         if (dFile != null)
                         {
-                            dFiles.UpdateFile(dFile, f =>
+                            dFiles.UpdateFile((Files)dFile, f =>
                             {
                                 f.CheckedOutLock = checkedOutLock;
                                 f.CheckedOutBy = checkedOutBy;

@@ -10,7 +10,7 @@ using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Services;
 using GalsaRio.Common;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using System.IO;
 using Autofac;

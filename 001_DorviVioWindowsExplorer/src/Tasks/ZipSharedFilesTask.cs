@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Data.FileRequest;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Explorer.ViewModel.FileActivity;
@@ -39,7 +38,7 @@ namespace DorviVio.Windows.Explorer.Tasks
         #region Functions
         protected override void Process()
         {
-            Item.Status = FileActivityStatus.StoreRequest;
+            Item.Status = FileActivityStatus.Processing;
             Item.ProgressPercent = 0;
 
             var sharedItem = Item as SharedFileActivityItem;

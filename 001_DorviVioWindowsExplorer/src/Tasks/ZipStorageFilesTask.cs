@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using DorviVio.Windows.Common.Data.FileRequest;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.FileActivity.Tasks;
@@ -33,7 +32,7 @@ namespace DorviVio.Windows.Explorer.Tasks
         #region Functions
         protected override void Process()
         {
-            Item.Status = FileActivityStatus.StoreRequest;
+            Item.Status = FileActivityStatus.Processing;
             Item.ProgressPercent = 0;
 
             var i = Item.StorageItem;

@@ -2,8 +2,7 @@ using Autofac;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.CommonDialog;
 using DorviVio.Windows.Explorer.Windows;
-using GalsaRio.Common.Wpf.MessageBox;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 
 namespace DorviVio.Windows.Explorer.WindowControllers

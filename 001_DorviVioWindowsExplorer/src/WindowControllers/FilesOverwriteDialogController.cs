@@ -6,10 +6,7 @@ namespace DorviVio.Windows.Explorer.WindowControllers
     using DorviVio.Windows.Explorer.Interfaces;
     using DorviVio.Windows.Explorer.ViewModel.CommonDialog;
     using DorviVio.Windows.Explorer.Windows;
-    using DorviVio.Windows.FileActivity.Message;
     using DorviVio.Windows.FileActivity.ViewModel.Main;
-    using GalsaRio.Core;
-    using GalsaRio.Core.EventAggs;
     using GalsaRio.Log;
 
     /// <summary>

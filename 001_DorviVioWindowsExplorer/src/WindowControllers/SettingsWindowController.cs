@@ -1,5 +1,4 @@
 using Autofac;
-using DorviVio.Desktop.Core.Interfaces;
 using DorviVio.Windows.Explorer.Controls;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Settings;

@@ -3,7 +3,7 @@ using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.UpdateNow;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.FileActivity.ViewModel.Update;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.WindowControllers
 {

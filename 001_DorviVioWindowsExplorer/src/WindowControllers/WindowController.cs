@@ -1,10 +1,7 @@
 using Autofac;
 using System.Windows;
-using DorviVio.Desktop.UI.Core.Controls;
+using DorviVio.Desktop.UI.Core;
 using PostSharp.Patterns.Diagnostics;
-using GalsaRio.Common.Wpf;
-using DorviVio.Desktop.UI.Core.Logging;
-using PostSharp.Patterns.Contracts;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.CommonDialog;
 using PostSharp.Patterns.Model;

@@ -6,7 +6,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Activation;
 using DorviVio.Windows.Explorer.WindowControllers;
 using GalsaRio.Common.Wpf.Interfaces;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using System;
 using System.Windows;

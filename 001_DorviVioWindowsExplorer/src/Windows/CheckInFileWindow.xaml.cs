@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using DorviVio.Windows.Common.Desktop;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.ViewModel.CheckIn;
+using DorviVio.Windows.Explorer.ViewModel.CheckInFile;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using GalsaRio.Common.Wpf.ViewModel;
 using PostSharp.Patterns.Diagnostics;
 
 namespace DorviVio.Windows.Explorer.Windows;

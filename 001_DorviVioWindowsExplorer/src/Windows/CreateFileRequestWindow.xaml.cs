@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Desktop;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
-using DorviVio.Windows.Common.Util;
 using DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;

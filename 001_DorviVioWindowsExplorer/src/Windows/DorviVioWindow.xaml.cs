@@ -3,7 +3,7 @@ using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Wpf.Messages;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.WindowControllers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Input;
 

@@ -4,17 +4,11 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Data;
-using DorviVio.Windows.Common.Desktop;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.FileVersions;
-using DorviVio.Windows.Explorer.ViewModel.FolderContents;
-using DorviVio.Windows.FileActivity.Model.Main;
-using DorviVio.Windows.FileActivity.Modules.Sync;
-using DorviVio.Windows.FileActivity.Transfer;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using GalsaRio.Common.Wpf.ViewModel;
 using PostSharp.Patterns.Diagnostics;
 
 namespace DorviVio.Windows.Explorer.Windows;

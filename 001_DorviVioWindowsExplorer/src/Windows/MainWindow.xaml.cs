@@ -3,9 +3,8 @@ using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Utils;
 using DorviVio.Windows.Explorer.ViewModel.Main;
-using DorviVio.Windows.FileActivity.Models.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using System;
 using System.Threading.Tasks;
@@ -14,16 +13,13 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Autofac;
 using Autofac.Core;
 using System.Windows.Shell;
 using Hardcodet.Wpf.TaskbarNotification;
 using DorviVio.Windows.Common.Wpf.Utils;
-using DorviVio.Windows.Common.Wpf.Services;
 using System.ComponentModel;
 using PostSharp.Patterns.Diagnostics;
-using DorviVio.Windows.Player.ViewModel.Player;
 
 namespace DorviVio.Windows.Explorer.Windows
 {
@@ -171,7 +167,7 @@ namespace DorviVio.Windows.Explorer.Windows
                 if (e.Key == Key.Return)
                 {
                     //navigate...
-                    _viewModel.OpenPath(brCrumbsText.Text);
+                    _viewModel.OpenBreadcrumbFromCommandLineAsync(brCrumbsText.Text);
                 }
                 HideBrCrumbsText();
             }

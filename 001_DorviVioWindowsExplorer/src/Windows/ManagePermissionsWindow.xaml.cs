@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Autofac;
-using DorviVio.Desktop.UI.Core.Windows;
-using DorviVio.Windows.Explorer.Globals;
 using DorviVio.Windows.Explorer.ViewModel.ManagePermissions;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;

@@ -14,7 +14,7 @@ namespace DorviVio.Windows.Explorer.Windows
 
             // The path is a plain string, so renaming the view model property will not break the
             // build, and the grid stays empty until the caller sets a DataContext.
-            dgMonitorActivities.SetBinding(Telerik.Windows.Controls.GridView.RadGridView.ItemsSourceProperty, new Binding("MonitorActivities"));
+            dgMonitorActivities.SetBinding(Telerik.Windows.Controls.RadGridView.ItemsSourceProperty, new Binding("MonitorActivities"));
         }
 
         #endregion

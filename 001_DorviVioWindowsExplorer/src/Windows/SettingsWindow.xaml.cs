@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using DorviVio.Desktop.UI.Core.Windows;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
 
 namespace DorviVio.Windows.Explorer.Windows

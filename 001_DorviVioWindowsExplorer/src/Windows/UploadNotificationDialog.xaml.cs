@@ -1,5 +1,4 @@
 using System.Windows;
-using DorviVio.Desktop.UI.Core.Windows;
 using DorviVio.Windows.Explorer.ViewModel.CommonDialog;
 
 namespace DorviVio.Windows.Explorer.Windows

@@ -1,4 +1,3 @@
-using DorviVio.Desktop.UI.Core.Windows;
 using DorviVio.Windows.Explorer.ViewModel.ViewDriveInfo;
 
 namespace DorviVio.Windows.Explorer.Windows

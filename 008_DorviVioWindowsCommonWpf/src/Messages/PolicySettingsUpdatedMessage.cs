@@ -10,5 +10,10 @@ namespace DorviVio.Windows.Common.Wpf.Messages
     {
         public UserSettings Settings { get; set; }
         public List<StorageSettings> Storages { get; set; }
+
+        /// <summary>
+        /// A shell policy command the update carries, if any.
+        /// </summary>
+        public CommandRegistryModel CommandRegistryModel { get; set; }
     }
 }

@@ -30,5 +30,28 @@ namespace GalsaRio.Common.Wpf.Utils
                 DeleteObject(handle);
             }
         }
+
+        /// <summary>
+        /// Writes an image of the app's resources as a PNG file into the profile's images folder
+        /// (Constants.ProfileImagesPath), under the file name of its source, so that system
+        /// notifications can show it by path. Nothing is written for null or an image without a
+        /// source.
+        /// </summary>
+        public static void SaveToProfile(BitmapImage image)
+        {
+            var fileName = image?.UriSource == null ? null : System.IO.Path.GetFileName(image.UriSource.OriginalString);
+            if (string.IsNullOrEmpty(fileName))
+            {
+                return;
+            }
+
+            System.IO.Directory.CreateDirectory(Constants.ProfileImagesPath);
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(image));
+            using (var stream = System.IO.File.Create(System.IO.Path.Combine(Constants.ProfileImagesPath, System.IO.Path.ChangeExtension(fileName, ".png"))))
+            {
+                encoder.Save(stream);
+            }
+        }
     }
 }

@@ -106,7 +106,7 @@ namespace DorviVio.Windows.ThirdSight.Commands
                 }
                 else
                 {
-                    faItem.Status = FileActivityStatus.Done;
+                    faItem.Status = FileActivityStatus.Completed;
                 }
 
                 fileActivityItems.Add(faItem);
@@ -141,7 +141,7 @@ namespace DorviVio.Windows.ThirdSight.Commands
                 // All items share the same temp folder, so the first item's parent directory is
                 // the folder for the whole batch.
                 multiFileActivityItem.LocalPath = Path.GetDirectoryName(fileActivityItems.First().LocalPath);
-                multiFileActivityItem.Action = FileActivityAction.CustomAction;
+                multiFileActivityItem.Action = FileActivityAction.Custom;
 
                 _fileActivityHandler.AddToQueue(multiFileActivityItem);
             }

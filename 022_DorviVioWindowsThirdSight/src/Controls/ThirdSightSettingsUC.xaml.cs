@@ -1,7 +1,7 @@
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.ThirdSight.Interfaces;
 using DorviVio.Windows.ThirdSight.ViewModel;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System;
 using System.ComponentModel;

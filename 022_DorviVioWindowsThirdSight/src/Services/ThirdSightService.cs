@@ -5,7 +5,7 @@ using DorviVio.Windows.ThirdSight.ViewModel;
 using DorviVio.Windows.ThirdSight.Controls;
 using DorviVio.Windows.ThirdSight.Interfaces;
 using DorviVio.Windows.ThirdSight.Messages;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 

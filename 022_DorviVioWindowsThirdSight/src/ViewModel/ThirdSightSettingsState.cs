@@ -3,7 +3,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.ThirdSight.Interfaces;
 using DorviVio.Windows.ThirdSight.Messages;
 using GalsaRio.Common.Wpf.Commands;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System.Windows;
 using System.Windows.Input;
@@ -15,8 +15,13 @@ namespace DorviVio.Windows.ThirdSight.ViewModel
     /// PropertyChanged for two-way binding without a hand-written setter.
     /// </summary>
     [NotifyPropertyChanged]
-    public class ThirdSightSettingsState
+    public class ThirdSightSettingsState : System.ComponentModel.INotifyPropertyChanged
     {
+        /// <summary>
+        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
         #region Private members
 
         private IView _view;
@@ -43,7 +48,7 @@ namespace DorviVio.Windows.ThirdSight.ViewModel
 
         #region Constructor(s)
 
-        protected ThirdSightSettingsState(IView view, IMessenger messenger, IThirdSightConfig thirdSightConfig, 
+        public ThirdSightSettingsState(IView view, IMessenger messenger, IThirdSightConfig thirdSightConfig, 
             Action callParentSaveCommand,
             Action<bool> callParentCancelCommand, 
             Func<bool> getParentIsAnyFieldsChanged)

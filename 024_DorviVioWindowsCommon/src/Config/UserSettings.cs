@@ -11,7 +11,7 @@ namespace DorviVio.Windows.Common.Config
     /// User policies from the server; several properties forward to CommonSettings and are not
     /// written to this file.
     /// </summary>
-    public class UserSettings
+    public partial class UserSettings
     {
         public List<Provision.OtpFormat> OTPFormats;
         private string fApiVersion = "0.0";

@@ -721,6 +721,7 @@ public class ShareInfoToUpdate
 public class ShareStorageRecipient
 {
     public int UserId { get; set; }
+    public int RecipientId { get; set; }
     public string Email { get; set; }
     public string Fullname { get; set; }
     public string Mobile { get; set; }
@@ -731,6 +732,9 @@ public class ShareStorageRecipient
 [GeneratedCode("System.Xml", "4.8.9032.0"), Serializable, DebuggerStepThrough, DesignerCategory("code"), XmlType(Namespace="http://tempuri.org/")]
 public class UpdateSharedStorage
 {
+    public int SharedStorageId { get; set; }
+    public StoragePermissionType[] Permissions { get; set; }
+    public ExternalRecipient ExternalUserInfo { get; set; }
 }
 
 [GeneratedCode("System.Xml", "4.8.9032.0"), Serializable, DebuggerStepThrough, DesignerCategory("code"), XmlType(Namespace="http://tempuri.org/")]

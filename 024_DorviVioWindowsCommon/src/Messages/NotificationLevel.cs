@@ -10,5 +10,9 @@ namespace DorviVio.Windows.Common.Messages
         Warning = 1,
         Error = 2,
         Debug = 3,
+        // Stored in the app's notification list only (NotificationsHandler shows it nowhere else).
+        Success = 4,
+        // Shown as a system notification with its own actions (TaskbarIconHandler's update notice).
+        Notify = 5,
     }
 }

@@ -26,13 +26,13 @@ namespace DorviVio.Windows.Explorer.Commands.App
     {
         OpenedFilesHandler _openedFilesHandler;
         Dispatcher _uiDispatcher;
-        Windows.Common.Soap.ShareSoapHandler _shareSoap;
+        DorviVio.Windows.Common.Soap.ShareSoapHandler _shareSoap;
 
         public event EventHandler CanExecuteChanged;
 
         public bool CanExecute(object parameter) => true;
 
-        public ExitCommand(OpenedFilesHandler openedFilesHandler, Dispatcher uiDispatcher, Windows.Common.Soap.ShareSoapHandler shareSoap)
+        public ExitCommand(OpenedFilesHandler openedFilesHandler, Dispatcher uiDispatcher, DorviVio.Windows.Common.Soap.ShareSoapHandler shareSoap)
         {
             _openedFilesHandler = openedFilesHandler;
             _uiDispatcher = uiDispatcher;
@@ -44,7 +44,7 @@ namespace DorviVio.Windows.Explorer.Commands.App
             // The prompt only appears when at least one file is open; answering anything other
             // than Yes cancels the exit.
             if (_openedFilesHandler.OpenedItems.Count > 0)
-                if (MessageBox.Show($"There are files opened for editing, exit {Constants.AppName} may cause loss of changes. Are you sure to exit ?", MessageBoxEs.Title, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No, MessageBoxOptions.ServiceNotification) != MessageBoxResult.Yes)
+                if (MessageBox.Show($"There are files opened for editing, exit {GalsaRio.Common.Constants.AppName} may cause loss of changes. Are you sure to exit ?", MessageBoxEs.Title, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No, MessageBoxOptions.ServiceNotification) != MessageBoxResult.Yes)
                     return;
 
             Logout();
@@ -59,7 +59,7 @@ namespace DorviVio.Windows.Explorer.Commands.App
             ProgressWindow window = new ProgressWindow();
             window.SetProgressMode(true);
             window.Topmost = true;
-            await window.StartProgressTask(MessageBoxEs.Title, _uiDispatcher, null, null, LogoutTask);
+            await window.StartProgressTask(MessageBoxEs.Title, _uiDispatcher, null, null, LogoutTask, null);
         }
 
         bool LogoutTask(ProgressWindow window, System.Threading.CancellationToken ct, object parameters)

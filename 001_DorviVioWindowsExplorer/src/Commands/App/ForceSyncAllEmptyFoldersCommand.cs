@@ -46,7 +46,7 @@ namespace DorviVio.Windows.Explorer.Commands.App
 
                 var downloadFiles = DownloadsDb;
 
-                var externalFolders = downloadFiles.FindAllFiles(f => f.Type == (int)AppEnums.FileType.Folder);
+                var externalFolders = downloadFiles.FindAllFiles(f => f.Type == (int)EsFileType.Folder);
                 try
                 {
                     foreach (var dFolder in externalFolders)

@@ -13,7 +13,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
 using GalsaRio.Common.Config;
 using GalsaRio.PostSharp.Aspects;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Commands.CheckInFile
 {
@@ -44,9 +44,9 @@ namespace DorviVio.Windows.Explorer.Commands.CheckInFile
         {
             if (parameter is DorviVio.Windows.Explorer.ViewModel.CheckInFile.CheckInFileWindowState windowState)
             {
-                var fileItem = windowState.CheckInFileItem;
+                var fileItem = windowState.FileItem;
                 var comments = windowState.Comments;
-                var isRetainCheckOut = windowState.IsRetainCheckoutChecked;
+                var isRetainCheckOut = windowState.IsRetainCheckOut;
                 bool success = false;
                 string errorMessage = null;
 
@@ -86,7 +86,7 @@ namespace DorviVio.Windows.Explorer.Commands.CheckInFile
                             {
                                 // A missing result is stored as not locked and no checked-out
                                 // user.
-                                fileDb.UpdateFile(localFile, f =>
+                                fileDb.UpdateFile((Files)localFile, f =>
                                 {
                                     ((ESFiles)f).CheckedOutLock = fi?.CheckedOutLock ?? false;
                                     ((ESFiles)f).CheckedOutBy = fi?.CheckOutBy;

@@ -1,4 +1,4 @@
-using DorviVio.Desktop.Support;
+using GalsaRio.PostSharp.Aspects;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
@@ -12,13 +12,14 @@ using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using GalsaRio.Common;
 using GalsaRio.Common.Wpf.Utils;
 using GalsaRio.PostSharp;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Commands.CreateFileRequest
 {
@@ -144,7 +145,7 @@ namespace DorviVio.Windows.Explorer.Commands.CreateFileRequest
                         }).ToArray();
 
                         seRes = fileRequestService.CreateFileRequest(state.FROptions.Title, driveId, recipientsList, state.FROptions.ExpireAt.ToUniversalTime(), state.FROptions.IsNoExpiry, fileSize, allowedFileTypes, maxUploads, state.FROptions.IsOtp, "",
-                                                 state.FROptions.Message ?? "", state.FROptions.NotificationState).Result;
+                                                 state.FROptions.Message ?? "", state.FROptions.NotificationState, false).Result;
 
                         // Sent even when the result is not a CreateUploadRequestSoapResult;
                         // FolderUrl is then null.

@@ -1,6 +1,5 @@
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Common.EsProduct;
 using DorviVio.Windows.Common.EsShare;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.Exceptions;
@@ -13,8 +12,7 @@ using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
-using DorviVio.Windows.Preview.Common.Windows;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Wpf.Utils;
 using PostSharp.Patterns.Diagnostics;
@@ -24,6 +22,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using ShareFileInfo = DorviVio.Windows.Common.EsShare.ShareFileInfo;
+using ExternalRecipient = DorviVio.Windows.Common.EsShare2.ExternalRecipient;
 
 namespace DorviVio.Windows.Explorer.Commands.CreateShare;
 
@@ -47,7 +47,11 @@ public class CreateShareCommand : ICommand
     [Log]
     public async void Execute(object parameter)
     {
-        var ret = await WindowUtils.Instance.ShowProgressWindow("Sharing...", CreateShare);
+        var progressWindow = new ProgressWindow();
+        progressWindow.SetProgressMode(true);
+        progressWindow.SetCancellable(false);
+        progressWindow.Owner = view.Window;
+        var ret = await progressWindow.StartProgressTask("Sharing...", Application.Current.Dispatcher, parameter, null, CreateShare, null);
 
         // ErrorCode 0 covers the success of both create and edit paths; a null result is neither
         // this branch nor a ShareExternalSoapResult, so nothing happens.
@@ -55,7 +59,7 @@ public class CreateShareCommand : ICommand
         {
             CreateShareWindowState state = parameter as CreateShareWindowState;
 
-            state.Selected = true;
+            state.CloseTrigger = true;
         }
         else if (ret is ShareExternalSoapResult shareResult)
         {
@@ -63,16 +67,16 @@ public class CreateShareCommand : ICommand
             // more than one flag.
             if (shareResult.HasError)
             {
-                ViewUtils.EsMessageBox(ret.ErrorMessage, MessageBoxImage.Error);
+                view.ShowMessageBox(ret.ErrorMessage, MessageBoxEs.Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             else if (shareResult.HasWarning)
             {
-                ViewUtils.EsMessageBox(ret.ErrorMessage, MessageBoxImage.Information);
+                view.ShowMessageBox(ret.ErrorMessage, MessageBoxEs.Title, MessageBoxButton.OK, MessageBoxImage.Information);
             }
             else if (shareResult.HasSuccess)
             {
                 CreateShareWindowState state = parameter as CreateShareWindowState;
-                state.Selected = true;
+                state.CloseTrigger = true;
             }
         }
     }
@@ -114,7 +118,7 @@ public class CreateShareCommand : ICommand
                         Mobile = r.User.Mobile,
                         IsExternal = r.User.IsExternalEntity,
                         UserId = r.User.UserId,
-                        RecipientType = (r.User.RecipientType == RecipientType.ExternalToInternal || r.User.RecipientType == RecipientType.PotentialUserToInternal) ? ShareRecipientType.Internal : ShareRecipientType.External
+                        RecipientType = (r.User.RecipientType == RecipientType.ExternalToInternal || r.User.RecipientType == RecipientType.PotentialUserToInternal) ? RecipientType.Internal : RecipientType.External
                     }).ToArray();
 
                     ShareOptionsItem shareOptions = state.ShareOptions;

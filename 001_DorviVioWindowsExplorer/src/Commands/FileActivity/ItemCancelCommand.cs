@@ -54,7 +54,7 @@ namespace DorviVio.Windows.Explorer.Commands.FileActivity
                 if (view.ShowMessageBox(string.Format("Are you sure to cancel - {0} ?", title),
                         MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
                 {
-                    App.Instance.FileActivityHandler.RemoveFromQueue(faItem, true);
+                    DorviVio.Windows.Explorer.App.Instance.FileActivityHandler.RemoveFromQueue(faItem, true);
                 }
             }
         }

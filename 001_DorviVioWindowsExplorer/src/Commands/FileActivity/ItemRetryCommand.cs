@@ -42,15 +42,15 @@ namespace DorviVio.Windows.Explorer.Commands.FileActivity
                 {
                     // An item is only reset when no running task holds it, so a task never sees
                     // its state change underneath it.
-                    var task = App.Instance.FileActivityHandler.TaskItems.FirstOrDefault(t => t.Item == faItem);
+                    var task = DorviVio.Windows.Explorer.App.Instance.FileActivityHandler.TaskItems.FirstOrDefault(t => t.Item == faItem);
                     if (task == null)
                     {
                         faItem.FailedAttempts = 0;
                         // The schedule is pushed to DateTime.MaxValue and the status back to Idle,
                         // clearing every trace of the earlier failures.
                         faItem.NextAttempTime = DateTime.MaxValue;
-                        faItem.FailureKind = FileActivityFailureKind.None;
-                        faItem.Status = FileActivityStatus.Idle;
+                        faItem.FailureKind = FileActivityFailureKind.Generic;
+                        faItem.Status = FileActivityStatus.InQueue;
                     }
                     else
                     {
@@ -63,7 +63,7 @@ namespace DorviVio.Windows.Explorer.Commands.FileActivity
                 // Any exception is logged and reported to the user instead of escaping the
                 // command.
                 Logger.Error(ex, "Failed to execut file activity item cancel request.");
-                App.Instance.ReportException(ex.Message);
+                view.ShowMessageBox(ex.Message, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
     }

@@ -1,3 +1,4 @@
+using GalsaRio.PostSharp.Aspects;
 using System.Threading.Tasks;
 using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
@@ -13,7 +14,7 @@ namespace DorviVio.Windows.Explorer.Commands.FileVersions
         public DownloadVersionCommand(
             Sync.Interfaces.IFileActivityHandler fileActivityHandler,
             Interfaces.IWaitableViewModel viewModel,
-            FileActivityAction postAction = FileActivityAction.None)
+            FileActivityAction postAction = FileActivityAction.Download)
             : base(fileActivityHandler, viewModel, postAction)
         {
         }

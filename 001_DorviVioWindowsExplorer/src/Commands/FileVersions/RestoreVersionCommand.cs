@@ -7,12 +7,14 @@ using DorviVio.Windows.Explorer.Resources;
 using DorviVio.Windows.Explorer.ViewModel.FileVersions;
 using System.Threading.Tasks;
 using DorviVio.Windows.Common.SoapResults;
+using DorviVio.Windows.Common.Utils;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Data.Entity;
 using DorviVio.Windows.LocalStore;
 using FileItem = DorviVio.Windows.LocalStore.FileSyncRecord;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Commands.FileVersions
 {
@@ -38,62 +40,29 @@ namespace DorviVio.Windows.Explorer.Commands.FileVersions
         {
             VersionItem item = parameter as VersionItem;
             
-            string _title = $"{item.Name} - {LocaleStrings.Instance.StringLabelRestoreVersion}";
+            string _title = $"{item.File?.Title} - {LocaleStrings.Instance.StringLabelRestoreVersion}";
 
             YesNoSoapResult result = null;
             try
             {
-                // Files managed by the web use the versions API; all others go through the drive
-                // files API.
-                if (viewModel.IsFylManagedByWeb)
-                {
-                    result = await _fileVersionsApi.RestoreVersionAsync(item.FileUid, item.ItemId);
-                }
-                else
-                {
-                    result = await _driveFilesApi.RestoreVersionAsync(item.FileUid, item.ItemId);
-                }
+                // The version is switched on the server through the versions API, on the drive the
+                // view model read the versions from (the storage named by the file's root).
+                result = await _fileVersionsApi.RestoreVersion(item.File?.Root?.Title, item.File?.FileUrl, item.VersionNo);
 
                 // A failed result is raised as a fault so the catch below reports it like any
                 // other error.
-                if (!result.IsSuccess) throw new SoapFaultException(result.Err);
-                if (item.ItemId.Equals(viewModel.WorkingVersion.ItemId))
-                {
-                    // Takes the newest selected latest-version record that finished without error
-                    // or was cancelled.
-                    var source = _dbContextHelper.DownloadsDb.FileSyncHistory.Where(
-                        f => f.ItemId.Equals(viewModel.WorkingFileActivity.ItemId) && f.IsLatestVersion
-                            &&  (f.ErrorCode == 0 || f.Cancelled)
-                            && f.IsSelected
-                            ).OrderByDescending(fi => fi.Id).FirstOrDefault();
-                    if (null != source)
-                    {
-                        var dest = _dbContextHelper.DownloadsDb.FileSyncHistory.Where(f => f.ItemId.Equals(viewModel.WorkingFileActivity.ItemId) && f.Version.Equals(item.Version)).OrderByDescending(fi => fi.Id).FirstOrDefault();
-                        if (null != dest)
-                        {
-                            // The path moves from the restored version's record to the latest
-                            // record and is cleared on the old one, so only one record owns the
-                            // local file; nothing is saved when both already match.
-                            if (dest.LocalPath != source.LocalPath)
-                            {
-                                source.LocalPath = dest.LocalPath;
-                                dest.LocalPath = null;
-                                var x = await _dbContextHelper.DownloadsDb.SaveChangesAsync();                                
-                            }
-                        }
-                    }
-                    // After restoring the working version the file is neither a downgrade nor out
-                    // of date.
-                    viewModel.IsDowngrade = viewModel.IsOutOfDate = false;
-                }
+                if (!result.IsSuccess) throw new SoapHandlerException(_title, result);
 
-                await viewModel.RefreshAsync(viewModel.WorkingFileActivity);
+                // The local store keeps no per-version records (FileSyncHistory holds file
+                // activities only), so nothing local moves; the list is reloaded to show the
+                // restored version as the latest one.
+                await viewModel.LoadVersions();
             }
             catch (Exception _ex)
             {
                 // Any failure, including from the refresh, is shown to the user rather than
                 // rethrown.
-                View.ShowMessageBox(_ex.GetExceptionMessage(LocaleStrings.Instance.StringErrorRestoreVersion), MessageBoxEs.Title, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                View.ShowMessageBox(ExceptionUtil.GetExceptionMessage(_ex) ?? LocaleStrings.Instance.StringErrorRestoreVersion, MessageBoxEs.Title, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
             }
         }
 

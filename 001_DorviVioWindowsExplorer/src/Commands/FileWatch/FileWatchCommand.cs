@@ -10,8 +10,7 @@ using DorviVio.Windows.Explorer.ViewModel.FileWatch;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using GalsaRio.Common.Wpf.Helpers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Commands.FileWatch
 {

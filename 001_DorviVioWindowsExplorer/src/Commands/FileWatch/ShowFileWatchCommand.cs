@@ -7,7 +7,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.Explorer.Windows;
 using GalsaRio.PostSharp.Aspects;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Commands.FileWatch
 {

@@ -4,7 +4,7 @@ using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.FileWatch;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.FileActivity.Messages;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

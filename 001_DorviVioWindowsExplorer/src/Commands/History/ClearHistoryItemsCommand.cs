@@ -32,7 +32,7 @@ namespace DorviVio.Windows.Explorer.Commands.History
             // Each selected item is assumed to be a HistoryFileInfoEx. Any other type becomes null
             // and throws on f.Title. The history id is carried in FavoriteId.
             var items = fileInfoExItems.Cast<object>().ToList().
-                ConvertAll(s => s as Windows.Explorer.ViewModel.QuickAccess.HistoryFileInfoEx).
+                ConvertAll(s => s as DorviVio.Windows.Explorer.ViewModel.QuickAccess.HistoryFileInfoEx).
                 ConvertAll(f => new StorageItem(f.Title) { FavoriteId = f.HistoryFileInfo.HistoryItemId });
             await CreateClearHistoryTask(items);
 
@@ -47,7 +47,7 @@ namespace DorviVio.Windows.Explorer.Commands.History
             {
                 var item = new MultiItemsFileActivityItem(items.Cast<StorageItem>().ToList())
                 {
-                    Action = FileActivityAction.ClearHistory
+                    Action = FileActivityAction.ClearHistoryItems
                 };
 
                 _fileActivityHandler.AddToQueue(item);

@@ -1,11 +1,13 @@
 using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Interfaces;
-using DorviVio.Windows.Sync.Settings;
 using NLog.Fluent;
-using DorviVio.Windows.Sync.Helpers;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.View;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Input;
@@ -30,6 +32,37 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         {            
             _fileActivityHandler = fileActivityHandler;
             _dispatcher = dispatcher;
+        }
+
+        /// <summary>
+        /// The selected storage items go to one add-to-sync activity (AddToSyncTask), after the
+        /// user confirms unless the prompt is skipped.
+        /// </summary>
+        public override async Task ExecuteAsync(object parameter)
+        {
+            var items = (parameter as IEnumerable<object>)?.OfType<StorageItem>().ToList() ?? new List<StorageItem>();
+            if (parameter is StorageItem storageItem)
+            {
+                items.Add(storageItem);
+            }
+
+            if (items.Count == 0)
+            {
+                return;
+            }
+
+            if (!IsSkipPrompt)
+            {
+                var titles = string.Join("\n - ", items.Select(i => i.Title + (i is FolderItem ? "/" : "")));
+                var answer = await _dispatcher.InvokeAsync(() => View.ShowMessageBox($"Are you sure to sync:\n - {titles}", MessageBoxEs.Title, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No));
+                if (answer != MessageBoxResult.Yes)
+                {
+                    return;
+                }
+            }
+
+            var syncItem = new MultiItemsFileActivityItem(items) { Action = FileActivityAction.AddToSync };
+            await Task.Run(() => _fileActivityHandler.AddToQueue(syncItem));
         }
     }
 }

@@ -17,14 +17,8 @@ using System.Windows;
 using _CommonConfig = DorviVio.Windows.Common.Config;
 using _ViewModel = DorviVio.Windows.Explorer.ViewModel.Main;
 using _FileActivity = DorviVio.Windows.FileActivity.ViewModel.Main;
-using _Handler = DorviVio.Windows.Explorer.Handler;
 using _Config = DorviVio.Windows.Common.Config;
-using _Dlg = DorviVio.Windows.Common.Dialog;
-using _FileActivityHandler = DorviVio.Windows.FileActivity.Handler;
-using _FileActivityDialog = DorviVio.Windows.FileActivity.Dialog;
 using _Interface = DorviVio.Windows.FileActivity.Interfaces;
-using _Comm = DorviVio.Windows.FileActivity.Communication;
-using _Messenger = DorviVio.Windows.FileActivity.Messenger;
 using CommunityToolkit.Mvvm.Messaging;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
@@ -58,6 +52,36 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         #endregion
 
         #region Public Methods
+        /// <summary>
+        /// Puts links to the selection on the clipboard (the server's shared paths, as text, HTML
+        /// and RTF), or in plain text mode the in-app paths as text; with no selection a folder
+        /// passed as parameter is used.
+        /// </summary>
+        public override async Task ExecuteAsync(object parameter)
+        {
+            var storageItems = parameter as IList<object>;
+            var folderItem = parameter as FolderItem;
+
+            if (IsPlainTextModel)
+            {
+                var plainList = GetPlainPathListAsync(folderItem, storageItems);
+                if (plainList.Count > 0)
+                {
+                    Clipboard.SetText(string.Join(Environment.NewLine, plainList.Keys));
+                }
+                return;
+            }
+
+            if (!await EnsureNetworkConnectedAsync(isOnlineProvider)) return;
+
+            var list = await GetPathListAsync(folderItem, storageItems, View);
+            var dataObject = list != null ? GetDataObject(list) : null;
+            if (dataObject != null)
+            {
+                Clipboard.SetDataObject(dataObject, true);
+            }
+        }
+
         /// <summary>
         /// Returns null for an empty dictionary, so callers must check before putting it on the
         /// clipboard. Keys are the paths or links, values the display titles; the same pairs are
@@ -128,7 +152,8 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                 System.Windows.Application.Current.Dispatcher,
                 param,
                 null,
-                GetPathListAsyncTask));
+                GetPathListAsyncTask,
+                null));
         }
 
         /// <summary>

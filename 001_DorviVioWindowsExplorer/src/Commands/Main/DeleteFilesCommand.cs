@@ -1,6 +1,6 @@
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using System;
 using System.Collections;
@@ -42,12 +42,12 @@ namespace DorviVio.Windows.Explorer.Commands.Main
 
             if (selectedItems.Count == 0)
             {
-                await Application.ShowMessageBoxAsync(StringAssets("SelectToDelete"), StringAssets("DeleteFile"));
+                await ShowMessageBoxAsync(StringAssets("SelectToDelete"), StringAssets("DeleteFile"));
                 return;
             }
 
 
-            if (await Application.ShowMessageBoxAsync(StringAssets("AreYouSureDelete"), StringAssets("DeleteFile"), MessageBoxButton.YesNo) == MessageBoxResult.No)
+            if (await ShowMessageBoxAsync(StringAssets("AreYouSureDelete"), StringAssets("DeleteFile"), MessageBoxButton.YesNo) == MessageBoxResult.No)
             {
                 return;
             }

@@ -1,3 +1,4 @@
+using GalsaRio.PostSharp.Aspects;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,15 +29,15 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         /// The post action is fixed at construction, so one instance always applies the same
         /// follow-up to every download.
         /// </summary>
-        protected bool openFileAfterDownload => FileActivityAction.DownloadAndOpen == _postAction;
-        protected bool viewFileAfterDownload => FileActivityAction.View == _postAction;
+        protected bool openFileAfterDownload => FileActivityAction.Open == _postAction;
+        protected bool viewFileAfterDownload => FileActivityAction.Preview == _postAction;
 
         private bool webEditAfterDownload => FileActivityAction.WebEdit == _postAction;
 
         public DownloadFilesCommand(
             Sync.Interfaces.IFileActivityHandler fileActivityHandler,
             IWaitableViewModel filesWindow,
-            FileActivityAction postAction = FileActivityAction.None)
+            FileActivityAction postAction = FileActivityAction.Download)
             : base(filesWindow)
         {
             _fileActivityHandler = fileActivityHandler;
@@ -71,7 +72,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                 List<FileActivityItem> downloads = new List<FileActivityItem>();
                 // View and web edit post actions still queue a plain download here; only
                 // download-and-open is passed on.
-                var action = openFileAfterDownload ? FileActivityAction.DownloadAndOpen : FileActivityAction.Download;
+                var action = openFileAfterDownload ? FileActivityAction.Open : FileActivityAction.Download;
 
                 if (selectedItems.Count == 1)
                 {
@@ -176,7 +177,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                 var item = new FileActivityItem(storageItem) { LocalPath = localPath };
                 if (storageItem.IsFolder)
                 {
-                    item.AddAction(FileActivityAction.IncludeSubFolders);
+                    item.AddAction(FileActivityAction.Zip);
                 }
 
                 item.AddAction(action);

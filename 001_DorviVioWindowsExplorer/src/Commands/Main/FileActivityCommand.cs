@@ -1,5 +1,5 @@
 using DorviVio.Windows.Explorer.Windows;
-using GalsaRio.Common.Wpf;
+using DorviVio.Desktop.UI.Core;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;

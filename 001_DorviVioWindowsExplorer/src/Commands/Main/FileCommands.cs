@@ -1,26 +1,20 @@
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Desktop.UI.Support.Entity;
 using DorviVio.Desktop.UI.Support.Message;
-using DorviVio.Desktop.UI.Support.Services;
-using DorviVio.Windows.Common.Helpers;
 using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.View;
 using DorviVio.Windows.Explorer.ViewModel;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.FileActivity.Interfaces;
-using DorviVio.Windows.FileActivity.Interop;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.LocalStore.Helpers;
-using DorviVio.Windows.Sync.Helpers;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
-using DorviVio.Windows.Sync.Settings;
 using GalsaRio.Log;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.Win32;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog.Fluent;
 using PostSharp.Patterns.Model;
 using System;
@@ -29,12 +23,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using DorviVio.Desktop.UI.Support.Helpers;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Media.Animation;
 using DorviVio.Windows.Common;
 using System.Windows.Shell;
-using DorviVio.Windows.Explorer.Service;
 namespace DorviVio.Windows.Explorer.Commands.Main
 {
     /// <summary>
@@ -108,7 +100,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                     _backupDBService.AddBackupPaths(paths);
                     // Subscribers are told about the addition only after the paths have been
                     // stored.
-                    _messenger.Send(new BackupMessage { BackupAction = BackupAction.ADD });
+                    _messenger.Send(new BackupMessage { BackupAction = BackupAction.AddToBackup });
                     message = $"Folder(s) successfully added to Backup paths: {string.Join(",", paths)}";
 
                     _view?.ShowMessageBox(message, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);

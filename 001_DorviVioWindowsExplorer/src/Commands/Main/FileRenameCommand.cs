@@ -58,7 +58,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             if (tableView != null || listView != null)
             {
                 TextBox textBox = null;
-                FileActivity.ViewModel.Main.StorageItem storageItem = null;
+                DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem storageItem = null;
                 if (tableView != null && tableView.Visibility == Visibility.Visible)
                 {
                     Logger.Debug("Renaming from DataGrid...");
@@ -83,7 +83,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                             cell.Focus();
                             tableView.BeginEdit();
                             textBox = cell.FindChild<TextBox>();
-                            storageItem = tableView.SelectedItem as FileActivity.ViewModel.Main.StorageItem;
+                            storageItem = tableView.SelectedItem as DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem;
                             Logger.Debug("Renaming from DataGrid: textBox - {0}, storageItem - {1}", textBox, storageItem);
                         }
                         else
@@ -96,7 +96,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                 {
                     // Only one list item at a time may be in edit mode; the cast assumes the list
                     // view is bound to an ObservableCollection of storage items.
-                    if (((ObservableCollection<FileActivity.ViewModel.Main.StorageItem>) listView.ItemsSource).Where(s => s.IsEditMode).Count() > 0) return;
+                    if (((ObservableCollection<DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem>) listView.ItemsSource).Where(s => s.IsEditMode).Count() > 0) return;
 
                     object selectedItem = listView.SelectedItem;
                     listView.ScrollIntoView(selectedItem);
@@ -104,7 +104,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                     // fetched.
                     await Task.Delay(100);
                     var viewItem = (ListViewItem)listView.ItemContainerGenerator.ContainerFromItem(selectedItem);
-                    storageItem = (FileActivity.ViewModel.Main.StorageItem)viewItem.DataContext;
+                    storageItem = (DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem)viewItem.DataContext;
                     storageItem.IsEditMode = true; //will trigger ui update, ok
                     listView.UpdateLayout();
                     textBox = viewItem.FindChild<TextBox>();

@@ -13,7 +13,7 @@ using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Explorer.Resources;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {
@@ -96,7 +96,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             {
                 // The new item's path is folder URL + separator + localized "New" + space +
                 // template title.
-                FileActivityItem item = new FileActivityItem(LoadContentHelper.BuildStorageItem(param.Folder.FileUrl + param.Folder.PathSeparator + sStringNew + " " + param.Document.Title, false, true)) { Action = FileActivityAction.CreateNewDocument };
+                FileActivityItem item = new FileActivityItem(LoadContentHelper.BuildStorageItem(param.Folder.FileUrl + param.Folder.PathSeparator + sStringNew + " " + param.Document.Title, false, true)) { Action = FileActivityAction.CreateDocument };
                 item.Parameters = (FileActivityItemParameters) new CreateDocumentParameters
                 {
                     Key = param.Document.Key,

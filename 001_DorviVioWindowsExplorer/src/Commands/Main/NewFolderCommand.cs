@@ -68,6 +68,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                     var folderItem = new FolderItem(folderTitle)
                     {
                         Parent = selectedItem,
+                        IsFolder = true,
                         Modified = DateTime.Now
                     };
                     gridPanel.SelectedItems.Clear();
@@ -98,6 +99,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                     var folderItem = new FolderItem(folderTitle)
                     {
                         Parent = selectedItem,
+                        IsFolder = true,
                         Modified = DateTime.Now
                     };
                     listPanel.SelectedItems.Clear();

@@ -3,7 +3,7 @@ using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.Explorer.WindowControllers;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using GalsaRio.Common.Wpf;
+using DorviVio.Desktop.UI.Core;
 using GalsaRio.PostSharp.Aspects;
 using GalsaRio.PostSharp.Aspects.Nlog;
 using PostSharp.Patterns.Diagnostics;
@@ -74,7 +74,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                                 vm.NavigateToItem(folder, folder.Root, null);
                             }
                             else if (filename != null)
-                                vm.OpenUrl(filename);
+                                vm.OpenBreadcrumbFromCommandLineAsync(filename);
                         }
                         // Only the first MainWindow found is reused; any others are never
                         // considered.
@@ -84,7 +84,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             }
 
             // this comes afterwards, as we MIGHT be checking an existing window..
-            if (fw == null && App.Instance.FileActivityHandler != null)
+            if (fw == null && DorviVio.Windows.Explorer.App.Instance.FileActivityHandler != null)
             {
                 // Get the helper wwindow controleller
                 MainWindowController mwc;

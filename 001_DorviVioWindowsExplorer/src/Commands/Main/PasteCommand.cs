@@ -1,5 +1,8 @@
+using GalsaRio.PostSharp.Aspects;
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using DorviVio.Windows.Common.Interfaces;
@@ -12,6 +15,10 @@ using Autofac;
 using GalsaRio.Log;
 using FolderItem = DorviVio.Windows.FileActivity.ViewModel.Main.FolderItem;
 using CommonService = DorviVio.Windows.Common.Services.CommonService;
+using DorviVio.Windows.Explorer.ViewModel.FileActivity;
+using DorviVio.Windows.Explorer.ViewModel.Main;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using StorageItem = DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {
@@ -60,6 +67,71 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// The parameter holds the app's clipboard item, the target folder and, third, whether the
+        /// current drive is a backup drive (nothing is pasted there). Files copied in Windows are
+        /// uploaded; the app's own copied or cut items go to one copy/move activity, after the
+        /// overwrite check. One copy or move runs at a time.
+        /// </summary>
+        public override async Task ExecuteAsync(object parameter)
+        {
+            var args = parameter as IList<object>;
+            var clipboardItem = args?.Count > 0 ? args[0] as ClipboardItem : null;
+            var folderItem = args?.Count > 1 ? args[1] as FolderItem : null;
+            if (clipboardItem == null || folderItem == null || (args.Count > 2 && args[2] is bool isBackup && isBackup))
+            {
+                return;
+            }
+
+            if (clipboardItem.IsSystemClipboardHasData)
+            {
+                var localFiles = Clipboard.GetFileDropList().Cast<string>().ToList();
+                if (localFiles.Count > 0)
+                {
+                    await _uploadFileHelper.CreateUploadFilesTask(folderItem, localFiles);
+                }
+                return;
+            }
+
+            if (_fileActivityHandler.QueueItems.Any(i => i is CopyMoveFileActivityItem && !i.IsFinished))
+            {
+                View?.ShowMessageBox(sStringAnotherCopyMoveInProgress, MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+
+            var files = clipboardItem.Items.ToList();
+            var sharedFiles = clipboardItem.SharedItems.ToList();
+            if (files.Count > 0)
+            {
+                files = _uploadFileHelper.CheckOverwriteExistingFiles(folderItem, files);
+            }
+
+            if ((files == null || files.Count == 0) && sharedFiles.Count == 0)
+            {
+                return;
+            }
+
+            var isMove = clipboardItem.Mode == ClipboardMode.Cut;
+            var copyMoveItem = new CopyMoveFileActivityItem
+            {
+                Files = files?.Count > 0 ? files : null,
+                SharedFiles = sharedFiles.Count > 0 ? sharedFiles : null,
+                DestinationFolder = folderItem,
+                IsMove = isMove,
+                IsSameStorage = files?.Count > 0 && files.All(f => f.Root == folderItem.Root),
+                IsOnlineProvider = isOnlineProvider,
+                Action = FileActivityAction.CopyMove
+            };
+            _fileActivityHandler.AddToQueue(copyMoveItem);
+
+            // Cut items are pasted once.
+            if (isMove)
+            {
+                clipboardItem.Items.Clear();
+                clipboardItem.SharedItems.Clear();
+            }
+        }
 
         [LogException(PropagateException = true)]
         public async Task UploadFilesFromOutlook(FolderItem folderItem, string[] files, MemoryStream[] data, bool isOnline)

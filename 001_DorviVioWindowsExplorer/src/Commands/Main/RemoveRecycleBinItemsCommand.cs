@@ -9,6 +9,7 @@ using System.Windows.Threading;
 using System.Linq;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Sync.Interfaces;
+using DorviVio.Windows.Explorer.ViewModel.FileActivity;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {
@@ -37,15 +38,28 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             // An empty selection shows a prompt instead of the confirmation.
             if (selectedItems.Count == 0)
             {
-                await Application.ShowMessageBoxAsync(StringAssets("SelectToRemove"), StringAssets("RemoveFile"));
+                await ShowMessageBoxAsync(StringAssets("SelectToRemove"), StringAssets("RemoveFile"));
                 return;
             }
 
             // Answering No ends the command with nothing else done.
-            if (await Application.ShowMessageBoxAsync(StringAssets("AreYouSureRemove"), StringAssets("RemoveFile"), MessageBoxButton.YesNo) == MessageBoxResult.No)
+            if (await ShowMessageBoxAsync(StringAssets("AreYouSureRemove"), StringAssets("RemoveFile"), MessageBoxButton.YesNo) == MessageBoxResult.No)
             {
                 return;
             }
+
+            // One activity removes the whole selection on the drive the items come from; the view
+            // is reloaded when it has finished.
+            var recycleBinItems = ((IList<object>)parameter).Cast<RecycleBinItem>().ToList();
+            recycleBinItems[0].GetStorageItemPath(out _, out string storageName);
+            var removeItem = new RemoveRecycleBinItemsFileActivityItem
+            {
+                RecycleBinItems = recycleBinItems,
+                StorageName = storageName,
+                Action = FileActivityAction.RemoveFromRecycleBin
+            };
+            removeItem.Finished += (item) => _dispatcher.InvokeAsync(() => (ViewModel as IWaitableFilesViewModel)?.RefreshCurrentFolder());
+            _fileActivityHandler.AddToQueue(removeItem);
         }
     }
 }

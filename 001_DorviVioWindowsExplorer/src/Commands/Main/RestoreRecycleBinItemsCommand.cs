@@ -6,10 +6,12 @@ using System.Collections.Generic;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.Sync.Interfaces;
 using System.Linq;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System.Threading.Tasks;
 using DorviVio.Windows.Explorer.Windows;
 using System;
+using DorviVio.Windows.Explorer.ViewModel.FileActivity;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {
@@ -42,12 +44,26 @@ namespace DorviVio.Windows.Explorer.Commands.Main
 
             if (selectedItems.Count == 0)
             {
-                await Application.ShowMessageBoxAsync(StringAssets("SelectToRestore"), StringAssets("RestoreItem"));
+                await ShowMessageBoxAsync(StringAssets("SelectToRestore"), StringAssets("RestoreItem"));
                 return;
             }
 
             // Connectivity is checked only after a non-empty selection has been confirmed.
-            await EnsureNetworkConnectedAsync(_isOnlineProvider);
+            if (!await EnsureNetworkConnectedAsync(_isOnlineProvider)) return;
+
+            // One activity restores the whole selection on the drive the items come from; its
+            // item names the task (RestoreRecycleBinItemsTask) and the view is reloaded when it
+            // has finished.
+            _selectedItems = ((IList<object>)parameter).OfType<RecycleBinItem>().ToList();
+            _selectedItems.First().GetStorageItemPath(out _, out string storageName);
+            var restoreItem = new RestoreRecycleBinItemsFileActivityItem
+            {
+                RecycleBinItems = _selectedItems,
+                StorageName = storageName,
+                Action = FileActivityAction.Custom
+            };
+            restoreItem.Finished += (item) => Application.Current?.Dispatcher.InvokeAsync(() => FilesWindow?.RefreshCurrentFolder());
+            _fileActivityHandler.AddToQueue(restoreItem);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
 
             if (selItems.Count == 0)
             {
-                await Application.ShowMessageBoxAsync(StringAssets("SelectToShare"), StringAssets("SendAsLink"));
+                await ShowMessageBoxAsync(StringAssets("SelectToShare"), StringAssets("SendAsLink"));
                 return;
             }
 
@@ -42,16 +42,18 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                 .Cast<StorageItem>()
                 .Select(i => i.FileUrl)
                 .ToArray();
-            var links = await Application.FileActivity.LinkSharingHandler.GetShareLinksAsync(paths);
+            // The links are created on the server by the copy-path command's share-path call, one
+            // per selected item (link -> title).
+            var links = await CopyPathCommand.GetPathListAsync(null, (IList<object>)parameter, View);
             // This runs after the links have already been requested.
-            await EnsureNetworkConnectedAsync(_isOnlineProvider);
+            if (!await EnsureNetworkConnectedAsync(_isOnlineProvider)) return;
 
             var sbHtml = string.Join(" ", links.Select(l => String.Format("<a href='{0}'>{1}</a>", l.Key, l.Value)).ToList());
             // Each entry becomes "value%20-%20key"; for example, key "u" and value "a" give
             // "a%20-%20u", and entries are joined with single spaces.
             var sbText = string.Join(" ", links.Select(l => String.Format("{1}%20-%20{0}", l.Key, l.Value)).ToList());
 
-            Application.DispatchToView(v => v.SetClipboardText(sbText));
+            System.Windows.Clipboard.SetText(sbText);
         }
     }
 }

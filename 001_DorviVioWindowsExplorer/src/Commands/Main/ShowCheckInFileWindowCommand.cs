@@ -1,7 +1,6 @@
 using Autofac;
 using DorviVio.Windows.Explorer.Commands;
-using DorviVio.Windows.Explorer.Service;
-using DorviVio.Windows.Explorer.View;
+using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;

@@ -1,6 +1,5 @@
 using Autofac;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.View;
 using DorviVio.Windows.Explorer.WindowControllers;
 using DorviVio.Windows.FileActivity.Interfaces;
 using Microsoft.WindowsAPICodePack.Dialogs;

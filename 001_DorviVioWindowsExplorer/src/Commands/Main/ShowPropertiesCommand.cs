@@ -1,3 +1,4 @@
+using GalsaRio.PostSharp.Aspects;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -6,6 +7,8 @@ using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Explorer.Properties;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Log;
+using PostSharp.Aspects.Dependencies;
+using PostSharp.Patterns.Diagnostics;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {

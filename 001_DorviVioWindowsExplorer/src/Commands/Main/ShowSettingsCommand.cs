@@ -29,7 +29,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         {
             // A parameter that is not a SettingsWindowPage, including null, falls back to the
             // default page.
-            SettingsWindowPage page = parameter is SettingsWindowPage ? (SettingsWindowPage)parameter : SettingsWindowPage.Default;
+            SettingsWindowPage page = parameter is SettingsWindowPage ? (SettingsWindowPage)parameter : SettingsWindowPage.Sync;
             SettingsWindowController controller = _resolver.Resolve<SettingsWindowController>();
             // The window is created first so a page can be selected before it is shown.
             controller.CreateWindow();

@@ -1,7 +1,6 @@
 using Autofac;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Resources;
-using DorviVio.Windows.Explorer.Strings;
 using DorviVio.Windows.Explorer.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
@@ -17,14 +16,10 @@ using DorviVio.Windows.Sync.Services;
 using DorviVio.Windows.Sync.Tasks;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.LocalStore;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Explorer.Messages;
-using static DorviVio.Windows.Explorer.Log.EventId;
-using DorviVio.Windows.Explorer.Log;
 using DorviVio.Desktop.ApiClient;
 using Microsoft.Win32;
-using DorviVio.Windows.Common.Extentions;
-using static DorviVio.Windows.Explorer.Log.TaskId;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {

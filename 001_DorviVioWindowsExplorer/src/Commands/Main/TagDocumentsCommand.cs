@@ -9,7 +9,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.Explorer.WindowControllers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {

@@ -12,8 +12,8 @@ using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Services;
-using MvvmLight.Messaging;
-using GalsaRio.Common.Wpf;
+using GalaSoft.MvvmLight.Messaging;
+using DorviVio.Desktop.UI.Core;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +23,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using NLog;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {
@@ -64,7 +65,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             _ = Task.Run(async () =>
             {
                 foreach (var f in files)
-                    await UndoCheckOutAsync(f, ViewModel.FilesWindow.ViewModel.View, true);
+                    await UndoCheckOutAsync(f, FilesWindow.View, true);
             });
         }
 
@@ -98,7 +99,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                             {
                                 // A null server response records the file as not locked, with no
                                 // check-out owner.
-                                db.UpdateFile(sourceFile, f =>
+                                db.UpdateFile((Files)sourceFile, f =>
                                 {
                                     ((ESFiles)f).CheckedOutLock = fi?.CheckedOutLock == true;
                                     ((ESFiles)f).CheckedOutBy = fi?.CheckOutBy;

@@ -11,8 +11,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using static DorviVio.Windows.Explorer.Log.EventId;
-using static DorviVio.Windows.Explorer.Log.TaskId;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
 {

@@ -11,10 +11,9 @@ using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.Explorer.ViewModel.ManagePermissions;
-using DorviVio.Windows.Explorer.Views.ManagePermissions;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Common.Wpf.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Contracts;
 using PostSharp.Patterns.Diagnostics;
 
@@ -25,11 +24,15 @@ using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Utils;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.FileActivity.Messages;
+using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
 
 
 [Log(AttributePolicy.TrackAll)]
 public class ApplyPermissionsCommand : ICommand
 {
+    private const string ApplyPermissionsTitle = "Apply permissions";
+    private const string ApplyPermissionsWarnMessage = "The permissions of the folder will be changed for the listed recipients. Continue?";
+
     private IView view;
 
 
@@ -48,9 +51,18 @@ public class ApplyPermissionsCommand : ICommand
 
     public async void Execute([AllowNull] object parameter)
     {
-        if ((bool)view.InfoMessenger.ShowMessage(view, ApplyPermissionsView.ApplyPermissionsWarnMessage, view.LanguageContext.GetResource(ApplyPermissionsView.ApplyPermissionsTitle), DorviVio.Windows.Explorer.Views.MessageWindowType.Confirmation).GetValueOrDefault())
+        if (view.ShowMessageBox(ApplyPermissionsWarnMessage, ApplyPermissionsTitle, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
         {
-            await view.ShowProgressMessage(ApplyPermissionsView.ApplyPermissionsTitle, ApplyPermissions, parameter, "ApplyPermissions");
+            var wnd = new ProgressWindow();
+            wnd.SetProgressMode(true);
+            wnd.SetCancellable(false);
+            wnd.Owner = view.Window;
+            var result = await wnd.StartProgressTask(ApplyPermissionsTitle, Application.Current.Dispatcher, parameter, null, ApplyPermissions, null);
+            // A failed call is reported; nothing was sent when result is null.
+            if (result != null && !result.IsSuccess)
+            {
+                view.ShowMessageBox(result.ErrorMessage, ApplyPermissionsTitle, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+            }
         }
     }
 
@@ -107,7 +119,7 @@ public class ApplyPermissionsCommand : ICommand
                             UserId = p.UserId,
                             RecipientId = p.UserId,
                             RecipientType = p.UserType == RecipientType.Group ? SharedStorageRecipientType.Group :
-                                            p.UserType == RecipientType.Recipient ? SharedStorageRecipientType.Recipient :
+                                            p.UserType == RecipientType.ShareRecipient ? SharedStorageRecipientType.ExternalUser :
                                             p.UserType == RecipientType.User ? SharedStorageRecipientType.User
                                             : SharedStorageRecipientType.None,
                             Email = p.Email,
@@ -123,7 +135,7 @@ public class ApplyPermissionsCommand : ICommand
                         UserId = p.UserId,
                         RecipientId = p.UserId,
                         RecipientType = p.UserType == RecipientType.Group ? SharedStorageRecipientType.Group :
-                                            p.UserType == RecipientType.Recipient ? SharedStorageRecipientType.Recipient :
+                                            p.UserType == RecipientType.ShareRecipient ? SharedStorageRecipientType.ExternalUser :
                                             p.UserType == RecipientType.User ? SharedStorageRecipientType.User
                                             : SharedStorageRecipientType.None,
                         Email = p.Email,
@@ -137,11 +149,11 @@ public class ApplyPermissionsCommand : ICommand
                 {
                     var root = state.Folder.Root;
                     // A storage id is passed only for company-share roots. Other roots send null.
-                    int? storageId = root.Type == RootItemType.CompanyShare ? root.StorageInfo.Id : null;
+                    int? storageId = root.Type == RootItemType.SharedStorage ? root.StorageInfo.Id : null;
                     var title = state.Folder.Title;
                     var path = state.Folder.FileUrl;
 
-                    result = api.UpdateShareStorage(root.Title, path, StorageType.Drive, recipients.ToArray(), expireAt, quota, autoDelete, storageId, otp, maxFileSize, tags).Result;
+                    result = api.UpdateShareStorage(root.Title, path, root.StorageInfo.Type, recipients.ToArray(), expireAt, quota, autoDelete, storageId, otp, maxFileSize, tags).Result;
                 }
             }
             else
@@ -161,7 +173,7 @@ public class ApplyPermissionsCommand : ICommand
                             UserId = p.UserId,
                             RecipientId = p.UserId,
                             RecipientType = p.UserType == RecipientType.Group ? SharedStorageRecipientType.Group :
-                                            p.UserType == RecipientType.Recipient ? SharedStorageRecipientType.Recipient :
+                                            p.UserType == RecipientType.ShareRecipient ? SharedStorageRecipientType.ExternalUser :
                                             p.UserType == RecipientType.User ? SharedStorageRecipientType.User
                                             : SharedStorageRecipientType.None,
                             Email = p.Email,
@@ -170,7 +182,7 @@ public class ApplyPermissionsCommand : ICommand
                             Permissions = p.Permission.GetPermissionsList(p.IsAllowDownload, p.IsAllowWebEdit)
                         });
 
-                    int? storageId = root.Type == RootItemType.CompanyShare ? root.StorageInfo.Id : null;
+                    int? storageId = root.Type == RootItemType.SharedStorage ? root.StorageInfo.Id : null;
 
                     result = ShareSoapHandler.Instance.ShareStorage(title, path, type, recipients.ToArray(), expireAt, quota, autoDelete, storageId, otp, maxFileSize, tags);
                 }
@@ -181,12 +193,12 @@ public class ApplyPermissionsCommand : ICommand
                             ExternalRecipient extRecipient = null;
                             // External user details are attached only for users and recipients.
                             // Group rows send null.
-                            if (p.UserType == RecipientType.User || p.UserType == RecipientType.Recipient)
+                            if (p.UserType == RecipientType.User || p.UserType == RecipientType.ShareRecipient)
                             {
                                 extRecipient = new ExternalRecipient()
                                 {
                                     RecipientId = p.UserId,
-                                    RecipientType = p.UserType == RecipientType.Recipient ? Common.EsShare2.ShareRecipientType.Recipient : Common.EsShare2.ShareRecipientType.User,
+                                    RecipientType = p.UserType == RecipientType.ShareRecipient ? RecipientType.ShareRecipient : RecipientType.User,
                                     Fullname = p.UserFullname,
                                     Email = p.Email,
                                     Mobile = p.Mobile

@@ -9,7 +9,7 @@ using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Tasks.Service;
 using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common.Config;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using System;
 using System.Linq;
@@ -68,7 +68,7 @@ namespace DorviVio.Windows.Explorer.Commands.Settings
             // service call is made.
             _aboutState.UpdateInfo = updateInfo;
             //Check if updates check is overdue
-            if (DateTime.Now > _updatesManager.LastCheckForUpdateAt + Constants.UPDATE_EXPIRATION_INTERVAL)
+            if (DateTime.Now > _updatesManager.LastCheckForUpdateAt + DorviVio.Windows.Common.Constants.UPDATE_EXPIRATION_INTERVAL)
             {
                 //Check the relevant channel for updates
                 int? updateChannelId = SettingsBase<Configuration>.Instance.Debug.UpdateChannelId;

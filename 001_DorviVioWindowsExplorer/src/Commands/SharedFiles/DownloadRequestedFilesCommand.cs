@@ -83,11 +83,11 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
 
                 // DownloadFolder is always added before Download or Open, so folder handling runs
                 // before the final action.
-                fileActivityItem.AddAction(FileActivityAction.DownloadFolder);
+                fileActivityItem.AddAction(FileActivityAction.Zip);
                 var action = openFileAfterDownload ? FileActivityAction.Open : FileActivityAction.Download;
                 fileActivityItem.AddAction(action);
 
-                App.Instance.FileActivityHandler.AddToQueue(fileActivityItem);
+                DorviVio.Windows.Explorer.App.Instance.FileActivityHandler.AddToQueue(fileActivityItem);
             }
         }
     }

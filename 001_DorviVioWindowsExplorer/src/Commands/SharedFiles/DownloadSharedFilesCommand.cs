@@ -45,7 +45,7 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
 
                 if (sharedItem.IsFolder)
                 {
-                    fileActivityItem.AddAction(FileActivityAction.EditShareRequest);
+                    fileActivityItem.AddAction(FileActivityAction.Zip);
                 }
 
                 fileActivityItem.AddAction(action);

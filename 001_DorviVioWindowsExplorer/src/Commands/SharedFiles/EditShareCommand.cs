@@ -9,6 +9,10 @@ using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace DorviVio.Windows.Explorer.Commands.SharedFiles
@@ -43,6 +47,49 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
             // Null when the view model does not implement IMainWindowState.
             _parent = viewModel as IMainWindowState;
             Mode = mode;
+        }
+
+        /// <summary>
+        /// Opens the share window, in this command's mode, for the storage items passed (a list,
+        /// one item, or the file of a shared item), owned by the app's window unless told not to;
+        /// the current folder is reloaded when it closes.
+        /// </summary>
+        public override async Task ExecuteAsync(object parameter)
+        {
+            var items = (parameter as IEnumerable<object>)?.OfType<StorageItem>().ToList() ?? new List<StorageItem>();
+            if (parameter is StorageItem storageItem)
+            {
+                items.Add(storageItem);
+            }
+            else if (parameter is SharedFileItem sharedFileItem && sharedFileItem.File != null)
+            {
+                items.Add(sharedFileItem.File);
+            }
+
+            if (items.Count == 0)
+            {
+                return;
+            }
+
+            await Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                var window = _resolver.Resolve<CreateShareWindow>();
+                var state = window.ShareViewModel;
+                if (state != null)
+                {
+                    state.Mode = Mode;
+                    state.Files = new ObservableCollection<StorageItem>(items);
+                }
+
+                if (!IsDontSetOwner)
+                {
+                    _application?.DispatchToView(v => window.Owner = v.Window);
+                }
+
+                window.ShowDialog();
+            });
+
+            FilesWindow?.RefreshCurrentFolder();
         }
     }
 }

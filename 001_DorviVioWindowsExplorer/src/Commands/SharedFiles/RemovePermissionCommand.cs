@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Commands.SharedFiles
 {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Commands.SharedFiles
 {
@@ -106,7 +107,7 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
             FilesWindow.IsLoadingFiles = true;
             try
             {
-                await SoapManager.Instance.ShareApi.UnshareShareItems(shareIds);
+                await SoapManager.Instance.ShareApi.UnshareShareItems(shareIds, null);
             }
             finally
             {

@@ -1,10 +1,9 @@
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.View.TagDocuments;
 using DorviVio.Windows.Explorer.ViewModel.TagDocuments;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,7 @@ using DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
 using DorviVio.Windows.Explorer.WindowControllers;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -7,7 +7,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 
 namespace DorviVio.Windows.Explorer.Commands.Workflows

@@ -3,7 +3,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.Explorer.Windows;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Windows;

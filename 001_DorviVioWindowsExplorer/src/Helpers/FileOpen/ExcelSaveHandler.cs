@@ -15,6 +15,32 @@ namespace DorviVio.Windows.Explorer.Helpers.FileOpen
 
         public event Action<string> AfterSaveAsEvent;
 
+        /// <summary>
+        /// Follows the saves of the workbook fullName in Excel until Cleanup: a save under another
+        /// name raises AfterSaveAsEvent with the new name.
+        /// </summary>
+        public ExcelSaveHandler(Application application, string fullName)
+        {
+            _application = application;
+            _preserveFilename = fullName;
+
+            _application.WorkbookBeforeSave += Excel_WindowBeforeSave;
+            _application.WorkbookAfterSave += Excel_DocumentAfterSave;
+            _application.WindowDeactivate += Excel_WindowDeactivate;
+        }
+
+        public void Cleanup()
+        {
+            var app = _application;
+            if (app != null)
+            {
+                app.WorkbookBeforeSave -= Excel_WindowBeforeSave;
+                app.WorkbookAfterSave -= Excel_DocumentAfterSave;
+                app.WindowDeactivate -= Excel_WindowDeactivate;
+            }
+            _application = null;
+        }
+
         private void Excel_WindowBeforeSave(Workbook wb, bool saveasui, ref bool cancel)
         {
             // Remembers the name before saving so the after-save step can spot a rename.

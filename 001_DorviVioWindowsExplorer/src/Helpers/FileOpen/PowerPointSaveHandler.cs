@@ -17,6 +17,32 @@ namespace DorviVio.Windows.Explorer.Helpers.FileOpen
 
         public event Action<string> AfterSaveAsEvent;
 
+        /// <summary>
+        /// Follows the saves of the presentation fullName in PowerPoint until Cleanup: a save under
+        /// another name raises AfterSaveAsEvent with the new name.
+        /// </summary>
+        public PowerPointSaveHandler(Application application, string fullName)
+        {
+            _application = application;
+            _preserveFilename = fullName;
+
+            _application.PresentationBeforeSave += PowerPoint_DocumentBeforeSave;
+            _application.PresentationSave += PowerPoint_DocumentSave;
+            _application.WindowDeactivate += PowerPoint_WindowDeactivate;
+        }
+
+        public void Cleanup()
+        {
+            var app = _application;
+            if (app != null)
+            {
+                app.PresentationBeforeSave -= PowerPoint_DocumentBeforeSave;
+                app.PresentationSave -= PowerPoint_DocumentSave;
+                app.WindowDeactivate -= PowerPoint_WindowDeactivate;
+            }
+            _application = null;
+        }
+
         private void PowerPoint_DocumentBeforeSave(Presentation pres, ref bool cancel)
         {
             // Records the pre-save name for comparison after the save.

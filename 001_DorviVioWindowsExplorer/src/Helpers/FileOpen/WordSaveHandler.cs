@@ -18,6 +18,18 @@ namespace DorviVio.Windows.Explorer.Helpers.FileOpen
 
         public event Action<string> AfterSaveAsEvent;
 
+        /// <summary>
+        /// Follows the document saves in Word: a save under another name (Save As) raises
+        /// AfterSaveAsEvent with the new name.
+        /// </summary>
+        public WordSaveHandler(Application application)
+        {
+            _application = application;
+
+            _application.DocumentBeforeSave += Word_DocumentBeforeSave;
+            _application.WindowDeactivate += Word_WindowDeactivate;
+        }
+
         public void Cleanup()
         {
             var app = _application;

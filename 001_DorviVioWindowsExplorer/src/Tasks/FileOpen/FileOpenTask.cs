@@ -28,7 +28,7 @@ using GalsaRio.Common.Utils;
 using GalsaRio.Common.WinApi;
 using GalsaRio.Log;
 using GalsaRio.PostSharp.Aspects;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using System;
 using System.Collections.Generic;
@@ -524,7 +524,7 @@ namespace DorviVio.Windows.Explorer.Tasks.FileOpen
             _messenger.Send(new ClearOverlayCacheMessage());
 
             // #8: send either to update overlay or to refresh storage item
-            bool isNeedRefresh = item.IsContainsProcessedAction(FileActivityAction.ChangeVersioning);
+            bool isNeedRefresh = item.IsContainsProcessedAction(FileActivityAction.CheckIn);
             if (isNeedRefresh)
             {
                 Messenger.Default.Send(

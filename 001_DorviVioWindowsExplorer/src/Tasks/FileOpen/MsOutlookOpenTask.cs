@@ -18,7 +18,7 @@ using GalsaRio.Common;
 using GalsaRio.Log;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Autofac;
 using DorviVio.Windows.Sync.Messages.FileSystemWatcher;
 

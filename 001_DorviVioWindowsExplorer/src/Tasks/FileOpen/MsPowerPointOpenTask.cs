@@ -18,7 +18,7 @@ using GalsaRio.Common.Config;
 using GalsaRio.Log;
 using Microsoft.Office.Interop.PowerPoint;
 using Microsoft.Win32;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Application=Microsoft.Office.Interop.PowerPoint.Application;
 using Autofac;
 using DorviVio.Windows.Sync.Messages.FileSystemWatcher;

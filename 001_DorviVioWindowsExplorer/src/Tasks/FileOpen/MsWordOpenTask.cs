@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Word;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Autofac;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Services;
@@ -19,16 +19,13 @@ using DorviVio.Windows.Explorer.Tasks.Models;
 using GalsaRio.Common.Config;
 using Exception = System.Exception;
 using Task = System.Threading.Tasks.Task;
-using DorviVio.Windows.ShellEx;
 using System.Runtime.InteropServices;
 using DorviVio.Windows.Explorer.Helpers.FileOpen;
 using System.IO;
 using System.Windows;
 using Microsoft.Win32;
 using GalsaRio.Common.Utils;
-using DorviVio.Windows.Common.Models;
 using DorviVio.Windows.Explorer.Resources;
-using DorviVio.Windows.Common.Extensions;
 using DorviVio.Windows.Common;
 
 namespace DorviVio.Windows.Explorer.Tasks.FileOpen

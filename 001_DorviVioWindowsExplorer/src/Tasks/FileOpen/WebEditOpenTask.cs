@@ -6,15 +6,13 @@ using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.Sync.Constants;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages.FileSystemWatcher;
 using DorviVio.Windows.Sync.Services;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using DorviVio.Desktop.ApiClient.Extensions;
 using DorviVio.Windows.Common.Services;
 
 

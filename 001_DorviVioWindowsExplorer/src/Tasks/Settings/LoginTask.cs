@@ -9,6 +9,7 @@ using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Utils;
 using DorviVio.Windows.Explorer.Resources;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.Tasks.Settings
 {

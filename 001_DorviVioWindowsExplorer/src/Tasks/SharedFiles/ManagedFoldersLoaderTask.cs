@@ -45,14 +45,18 @@ namespace DorviVio.Windows.Explorer.Tasks.SharedFiles
                     res = ShareSoapHandler.Instance.GetSharedList(
                         mode == SharedFilesMode.SharedIn, path.Path ?? "",
                         sharedId,
-                        IsFilterOutShareToSender: path.IsFilterOutShareToSender
+                        null,
+                        path.IsFilterOutShareToSender,
+                        false
                     );
                 }
                 else
                 {
                     res = ShareSoapHandler.Instance.GetSharedList(
                         mode == SharedFilesMode.SharedIn, path.Path ?? "",
-                        IsFilterOutShareToSender: path.IsFilterOutShareToSender
+                        null, null,
+                        path.IsFilterOutShareToSender,
+                        false
                     );
                 }
                 // Returns null on failure or exception, and an empty list on success. A caller can
@@ -71,7 +75,7 @@ namespace DorviVio.Windows.Explorer.Tasks.SharedFiles
 
         public static ViewModel.SharedFiles.SharedFileItem GetSharedFileItem(SharedStorage sharedStorage, SharedFilesMode mode)
         {
-            return new ViewModel.SharedFiles.SharedFileItem(mode)
+            return new ViewModel.SharedFiles.SharedFileItem(sharedStorage.StorageName, mode)
             {
                 File = new FolderItem(sharedStorage.StorageName)
                 {
@@ -108,7 +112,7 @@ namespace DorviVio.Windows.Explorer.Tasks.SharedFiles
             {
                 // Looks up a single file URL instead of a path. It has the same null-versus-empty
                 // result rule as LoadFilesForPath.
-                var res = ShareSoapHandler.Instance.GetSharedList(mode == SharedFilesMode.SharedIn, null, null, fileUrl, true);
+                var res = ShareSoapHandler.Instance.GetSharedList(mode == SharedFilesMode.SharedIn, null, null, fileUrl, true, false);
                 if (res != null && res.IsSuccess && res.Result != null)
                 {
                     files = new List<ViewModel.SharedFiles.SharedFileItem>();
@@ -131,7 +135,7 @@ namespace DorviVio.Windows.Explorer.Tasks.SharedFiles
             var shareUsersRes = await _manageApi.GetSharedStorages();
             if (shareUsersRes != null && shareUsersRes.IsSuccess && shareUsersRes.Result != null)
             {
-                res = new SharedFolderItem(SharedFolderItemType.SharedInOutUser);
+                res = new SharedFolderItem(null, SharedFolderItemType.SharedInOutUser);
                 shareUsersRes.Result.ForEach(f =>
                 {
                     var userName = f.RecipientName;
@@ -150,7 +154,7 @@ namespace DorviVio.Windows.Explorer.Tasks.SharedFiles
                     }
                     // The folder type is set on every pass, including folders that already
                     // existed.
-                    folder.FolderType = FolderItemType.SharedInOutUserRecipient;
+                    folder.FolderType = FolderItemType.ManagedFolders;
                     var file = GetSharedFileItem(f, mode);
                     file.File.Parent = folder;
                     folder.SharedFiles.Add(file);

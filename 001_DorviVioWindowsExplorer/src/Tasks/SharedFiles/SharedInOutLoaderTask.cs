@@ -69,7 +69,7 @@ public class SharedInOutLoaderTask : SharedFilesLoaderTask
     public static SharedFileItem GetSharedFileItem(FilePropertyExtended fp, SharedFilesMode mode)
     {
         var item =
-            new SharedFileItem(mode)
+            new SharedFileItem(fp.file_name, mode)
             {
                 File = fp._IsFolder
                         ? new FolderItem(fp.file_name)
@@ -191,7 +191,7 @@ public class SharedInOutLoaderTask : SharedFilesLoaderTask
 
         if (sharedInOut != null && sharedInOut.IsSuccess && sharedInOut.Result != null)
         {
-            res = new SharedFolderItem(SharedFolderItemType.SharedInOutUser);
+            res = new SharedFolderItem(null, SharedFolderItemType.SharedInOutUser);
 
             sharedInOut.Result.ForEach(f =>
             {
@@ -213,7 +213,7 @@ public class SharedInOutLoaderTask : SharedFilesLoaderTask
                     // fetches items here, so in practice only SharedOut reaches this.
                     if (mode == SharedFilesMode.SharedOut || mode == SharedFilesMode.ShareApprovalPending)
                     {
-                        folder.FolderType = FolderItemType.Virtual;
+                        folder.FolderType = FolderItemType.SharedOut;
                     }
                     res.SharedFolders.Add(folder);
                 }

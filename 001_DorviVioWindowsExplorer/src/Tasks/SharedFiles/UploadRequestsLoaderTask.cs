@@ -14,6 +14,7 @@ using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Common.Utils;
 using NLog;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
 
 namespace DorviVio.Windows.Explorer.Tasks.SharedFiles;
 
@@ -82,7 +83,7 @@ public class UploadRequestsLoaderTask : SharedFilesLoaderTask
     static SharedFileItem GetSharedFileItem(SharedFilesPath path, ESFileInfo f)
     {
         SharedFileItem item =
-            new SharedFileItem(SharedFilesMode.UploadRequests)
+            new SharedFileItem(f.FileName, SharedFilesMode.UploadRequests)
             {
                 File = new FileItem(f.FileName)
                 {
@@ -106,7 +107,7 @@ public class UploadRequestsLoaderTask : SharedFilesLoaderTask
     static SharedFileItem GetSharedFileItem(UploadRequestExtended urp)
     {
         SharedFileItem item =
-            new SharedFileItem(SharedFilesMode.UploadRequests)
+            new SharedFileItem(urp.Session, SharedFilesMode.UploadRequests)
             {
                 File = new FolderItem(urp.Session)
                 {
@@ -124,7 +125,7 @@ public class UploadRequestsLoaderTask : SharedFilesLoaderTask
                 ShareId = urp.RequestId.ToString(),
                 Guid = urp.guid.ToString(),
                 Link = urp.Path,
-                Status = urp.Status,
+                Status = ToUploadRequestStatus(urp.Status),
                 TotalFiles = urp.TotalFiles,
                 DriveName = urp.DriveName,
                 IsDownLevelItem = true,
@@ -145,7 +146,7 @@ public class UploadRequestsLoaderTask : SharedFilesLoaderTask
 
         if (urs != null && urs.IsSuccess && urs.Result != null)
         {
-            res = new SharedFolderItem(SharedFolderItemType.FileRequestUser);
+            res = new SharedFolderItem(null, SharedFolderItemType.FileRequestUser);
 
             urs.Result.ForEach(ur =>
             {
@@ -167,12 +168,12 @@ public class UploadRequestsLoaderTask : SharedFilesLoaderTask
                         {
                             ExpireAt = ur.ExpireAt.ToLocalTime(),
                             IsNoExpiry = ur.NoExpiry,
-                            NotificationState = ur.NotificationState,
+                            NotificationState = ToNotificationState(ur.NotificationState),
                             FileExtensions = ur.FileExtensions,
                             MaxFileSize = ur.FileSize,
                             MaxNoOfUploads = ur.NumberOfUpload,
                             Title = ur.Session,
-                            Status = ur.Status,
+                            Status = ToUploadRequestStatus(ur.Status),
 
                         },
                     };
@@ -204,5 +205,23 @@ public class UploadRequestsLoaderTask : SharedFilesLoaderTask
         }
 
         return res;
+    }
+
+    /// <summary>
+    /// The requests come in the first service's terms (a new or an old request); the view reads
+    /// the second service's: a new request is active, an old one is being purged.
+    /// </summary>
+    static UploadRequestStatus ToUploadRequestStatus(DorviVio.Windows.Common.EsShare.UploadRequestStatus status)
+    {
+        return status == DorviVio.Windows.Common.EsShare.UploadRequestStatus.NEW ? UploadRequestStatus.Active : UploadRequestStatus.Purging;
+    }
+
+    /// <summary>
+    /// A request that sends no notification keeps DoNotSend; one that notifies (by SMS or by the
+    /// file camera) sends all notifications.
+    /// </summary>
+    static NotificationState ToNotificationState(DorviVio.Windows.Common.EsShare.NotificationState state)
+    {
+        return state == DorviVio.Windows.Common.EsShare.NotificationState.DoNotSend ? NotificationState.DoNotSend : NotificationState.SendAll;
     }
 }

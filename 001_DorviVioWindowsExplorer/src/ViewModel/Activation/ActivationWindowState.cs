@@ -1,19 +1,41 @@
-using DorviVio.Desktop.UI.Core.Commands;
-using DorviVio.Desktop.UI.Core.ViewModels;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
 using GalsaRio.Common;
-using GalsaRio.Common.Extensions;
-using GalsaRio.Common.Wpf.Extensions;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using System;
 using System.Threading.Tasks;
+using System.Windows.Threading;
+using Autofac;
+using DorviVio.Windows.Common.Services;
+using DorviVio.Windows.Common.Soap;
+using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.FileActivity.Interfaces;
+using DorviVio.Windows.LocalStore;
+using DorviVio.Windows.Sync.Interfaces;
+using DorviVio.Windows.Sync.Services;
+using GalsaRio.Common.ActiveDirectory;
+using GalsaRio.Common.Helpers.DeviceId;
+using GalsaRio.Common.Services;
+using GalsaRio.Common.Wpf.Interfaces;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Activation;
 
 [NotifyPropertyChanged]
 public class ActivationWindowState : UserSettingsUCState
 {
+    /// <summary>
+    /// Takes what the user settings state takes (the container resolves both the same way).
+    /// </summary>
+    public ActivationWindowState(IView view, IApplication application, Dispatcher dispatcher, IPasswordSupplier passwordSupplier, IProxyPasswordSupplier proxyPasswordSupplier,
+        IFileActivityHandler fileActivityHandler, ShareSoapHandler shareSoapHandler, CommonService commonService, SyncProvisionService syncProvisionService,
+        ADConnectionValidator adConnectionValidator, IDbContextHelper dbContextHelper, DeviceIdHelper deviceIdHelper, NetworkStatusService networkStatusService,
+        DorviVio.Windows.Common.SoapManager soapManager, IMessenger messenger, ILifetimeScope resolver)
+        : base(view, application, dispatcher, passwordSupplier, proxyPasswordSupplier, fileActivityHandler, shareSoapHandler, commonService, syncProvisionService,
+              adConnectionValidator, dbContextHelper, deviceIdHelper, networkStatusService, soapManager, messenger, resolver)
+    {
+    }
+
     /// <summary>
     /// Left empty so this dialog sets up no providers of its own; logging is excluded for this
     /// no-op.

@@ -170,7 +170,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CheckInFile
             get { return _hasErrors; }
         }
 
-        protected CheckInFileWindowState(ILifetimeScope resolver, IView view, object item)
+        public CheckInFileWindowState(ILifetimeScope resolver, IView view, object item)
         {
             View = view;
             // A checked-out entry wraps the storage item. Only this path marks the dialog as

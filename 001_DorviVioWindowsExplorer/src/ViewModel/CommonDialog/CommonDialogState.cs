@@ -179,7 +179,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         /// <param name="buttons">按钮</param>
         /// <param name="image">提示或警告图片</param>
         /// <param name="defaultResult">默认返回按钮</param>
-        protected CommonDialogState(IView view, string title, string message, MessageBoxButton buttons, 
+        public CommonDialogState(IView view, string title, string message, MessageBoxButton buttons, 
             MessageBoxImage image, [Optional]MessageBoxResult defaultResult)
         {
             View = view;

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using GalsaRio.Common.Threading.Async;
 using GalsaRio.Common.Wpf.Commands;
 using GalsaRio.Common.Wpf.Utils;
 using PostSharp.Patterns.Model;
@@ -148,16 +147,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
                         try
                         {
                             IsLoading = true;
-                            // forceReload makes sure folder.Folders reflects the disk now, not an
+                            // IsLoadFromBackend makes sure folder.Folders reflects the disk now, not an
                             // earlier cached listing, before the clashes are matched.
-                            await _loadContentHelper.LoadFolderContent(folder, null, default, forceReload: true, forcePopulateFolders: false);
+                            await _loadContentHelper.LoadFolderContent(folder, null, default, IsLoadFromBackend: true, IsCurrent: false);
                             if (folder.Folders.Count > 0)
                             {
                                 // The destination folder is loaded only when the source has
                                 // subfolders; a subfolder clashes only when the destination has
                                 // one with the same Title.
                                 var destFolder = itemOverwrite.ToItem as FolderItem;
-                                await _loadContentHelper.LoadFolderContent(destFolder, null, default, forceReload: true, forcePopulateFolders: false);
+                                await _loadContentHelper.LoadFolderContent(destFolder, null, default, IsLoadFromBackend: true, IsCurrent: false);
                                 foreach (var srcSubf in folder.Folders)
                                 {
                                     var destSubf = destFolder.Folders.FirstOrDefault(f => f.Title.Equals(srcSubf.Title));
@@ -232,7 +231,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
 
         #endregion
 
-        protected FilesOverwriteDialogState(LoadContentHelper loadContentHelper, IView view, FolderItem destFolder, IEnumerable<StorageItem> storageItems, IEnumerable<StorageItem> existItems)
+        public FilesOverwriteDialogState(LoadContentHelper loadContentHelper, IView view, FolderItem destFolder, IEnumerable<StorageItem> storageItems, IEnumerable<StorageItem> existItems)
         {
             _loadContentHelper = loadContentHelper;
             this.View = view;

@@ -1,5 +1,5 @@
 using DorviVio.Desktop.UI.Core;
-using DorviVio.Desktop.UI.Support.Helpers;
+using DorviVio.Windows.Explorer.Interfaces;
 using PostSharp.Patterns.Model;
 using System;
 using System.Windows;
@@ -9,8 +9,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
     [NotifyPropertyChanged]
     public class UploadNotificationDialogState : CommonDialogState
     {
-        public UploadNotificationDialogState()
+        public UploadNotificationDialogState(IView view, string message, string footer)
+            : base(view, sStringAttention, message, MessageBoxButton.OK, MessageBoxImage.Information)
         {
+            Footer = footer;
+            CheckBoxDescription = sStringDontShowAgain;
         }
 
         public string Footer { get; set; }

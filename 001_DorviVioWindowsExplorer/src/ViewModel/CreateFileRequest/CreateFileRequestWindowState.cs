@@ -14,16 +14,18 @@ using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using DorviVio.Windows.Common.Config;
-using GalsaRio.Common.Wpf.Config;
 using GalsaRio.Common.Config;
 using System.Windows.Documents;
-using DorviVio.Windows.Explorer.Helpers.AutoComplete;
 using DorviVio.Windows.Common;
 using System.Threading;
 using DorviVio.Windows.Common.EsShare;
 using System.Windows;
 using System.Windows.Controls;
-using GalsaRio.Common.Json;
+using DorviVio.Windows.Common.Interfaces;
+using DorviVio.Windows.Explorer.Interfaces;
+using NotificationState = DorviVio.Windows.Common.EsShare2.NotificationState;
+using UploadRequestStatus = DorviVio.Windows.Common.EsShare2.UploadRequestStatus;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 
@@ -31,7 +33,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 public class CreateFileRequestWindowState : CreateShareWindowState
 {
     private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
-    private IFileRequestApi _fileRequestApi = Ioc.Default.GetRequiredService<IFileRequestApi>();
+    private IFileRequestApi _fileRequestApi;
 
     #region Properties
 
@@ -62,6 +64,24 @@ public class CreateFileRequestWindowState : CreateShareWindowState
     public ICommand CreateFileRequestCommand { get; private set; }
 
     #endregion
+
+    /// <summary>
+    /// The window passes the request's session (or the file title when revoking) and the drive the
+    /// request is for; the request itself is sent by CreateFileRequestCommand. File requests use no
+    /// share API.
+    /// </summary>
+    public CreateFileRequestWindowState(IView view, string session, IFileRequestApi fileRequestApi, IDriveFilesApi driveFilesApi, ILoginStatusProvider loginStatusProvider, IApiVersionProvider apiVersionProvider, RootItem rootItem = null)
+        : base(view, null, driveFilesApi, loginStatusProvider, apiVersionProvider)
+    {
+        Session = session;
+        _fileRequestApi = fileRequestApi;
+        if (rootItem?.StorageInfo != null)
+        {
+            DriveId = rootItem.StorageInfo.DriveId;
+            StorageId = rootItem.StorageInfo.Id;
+        }
+        CreateFileRequestCommand = new Commands.CreateFileRequest.CreateFileRequestCommand(view);
+    }
 
     protected override void Loaded(object parameter)
     {
@@ -177,10 +197,10 @@ public class CreateFileRequestWindowState : CreateShareWindowState
         // A forced-on policy maps to e-mail only and a forced-off policy to none. Any other policy
         // state defaults to e-mail plus SMS.
         ShareOptions.NotificationState = Notifications == PolicyNotificationState.ForceEnableNotification
-                ? NotificationState.Email
+                ? NotificationState.NotificationsOnly
                 : Notifications == PolicyNotificationState.ForceDisableNotification
                     ? NotificationState.None
-                    : NotificationState.EmailAndSms;
+                    : NotificationState.Custom;
         if (ShareOptions is FileRequestOptionsItem opt)
         {
             opt.IsNoOfUploads = !IsNoOfUploadsNotRequired;
@@ -260,7 +280,7 @@ public class CreateFileRequestWindowState : CreateShareWindowState
             // Only pending requests are loaded. A failure is logged and null is returned, so the
             // caller's recipient list stays empty.
             result = _fileRequestApi.GetFileRequest(Session).Result.Result
-                .Where(r => r.Status == UploadRequestStatus.Pending)
+                .Where(r => r.Status == DorviVio.Windows.Common.EsShare.UploadRequestStatus.NEW)
                 .ToList()
                 .ConvertAll(ur =>
                 {
@@ -288,8 +308,8 @@ public class CreateFileRequestWindowState : CreateShareWindowState
                                 ExpireAt = ur.ExpireAt.ToLocalTime(),
                                 IsNoExpiry = ur.NoExpiry,
                                 FileExtensions = ur.FileExtensions,
-                                NotificationState = ur.NotificationState,
-                                IsNotifications = ur.NotificationState != NotificationState.None,
+                                NotificationState = ur.NotificationState == DorviVio.Windows.Common.EsShare.NotificationState.DoNotSend ? NotificationState.None : NotificationState.Custom,
+                                IsNotifications = ur.NotificationState != DorviVio.Windows.Common.EsShare.NotificationState.DoNotSend,
                                 IsOtp = !string.IsNullOrEmpty(ur.RecipientMobile),
                                 RequestId = ur.RequestId,
                                 ShareId = ur.RequestId

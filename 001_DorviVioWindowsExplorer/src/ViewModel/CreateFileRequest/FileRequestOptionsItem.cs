@@ -20,6 +20,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateFileRequest
 
         #endregion
 
+        public FileRequestOptionsItem(CreateShareWindowState parent) : base(parent)
+        {
+        }
+
         #region Override Methods
 
         public override bool Validate()

@@ -1,14 +1,11 @@
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Desktop.ApiClient;
 using DorviVio.Windows.Common.EsShare2;
-using DorviVio.Windows.Explorer.Common;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.Resources;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.Sync.Provider.Inspire;
 using GalsaRio.Common.Wpf;
-using GalsaRio.Common.Wpf.Helpers;
 using GalsaRio.Log;
 using PostSharp.Patterns.Model;
 using System.Collections.Generic;
@@ -16,45 +13,26 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using System.Windows.Input;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 {
     [NotifyPropertyChanged]
     public partial class CreateShareWindowState : INotifyDataErrorInfo, IWaitableViewModel, ICancelableViewModel, ICancelableEditViewModel
     {
-        public IView View { get; private set; }
-        CreateShareWindowMode mode = CreateShareWindowMode.CreateNew;
-        /// <summary>
-        /// Every assignment is logged, including one that sets the same mode again.
-        /// </summary>
-        public CreateShareWindowMode Mode { get => mode; set { mode = value; _ = $"CreateShareWindowMode {mode}".Log(); } }
+        CreateShareWindowMode mode = CreateShareWindowMode.Create;
 
 
-        /// <summary>
-        /// Resolved from the container on each read, so there is no cached copy held here.
-        /// </summary>
-        public EsShareConfiguration EsShareConfiguration => ContainerHelper.Resolve<ConfigurationViewModel>().EsShareConfiguration;
 
-        public ContactsManagerViewModel ContactsManager => ContainerHelper.Resolve<ContactsManagerViewModel>();
-        /// <summary>
-        /// Taken from ContactsManager on each read, so it follows whichever instance the container
-        /// returns.
-        /// </summary>
-        public EsShareApiClient EsShareApiClient => ContactsManager.ApiClient;
-        public IContactsApi ContactsApi => ContactsManager.ContactsApi;
 
-        public MainAppViewModel? AppViewModel { get; set; }
-        public AddCustomizedRecipientsDialog AddCustomizedRecipientsDialog { get; set; } = new AddCustomizedRecipientsDialog();
 
-        public ObservableCollection<UserItem> AutoCompleteSource { get; set; }
 
         public RelayCommand AddFileCommand { get; set; }
         public RelayCommand RemoveFileCommand { get; set; }
 
         public RelayCommand AddRecipientsCommand { get; set; }
 
-        public RelayCommand RemoveRecipientCommand { get; set; }
-        public RelayCommand ShareCommand { get; set; }
+        public ICommand ShareCommand { get; set; }
 
         /// <summary>
         /// Null, empty or whitespace-only Error all count as valid.
@@ -68,22 +46,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         public string Title { get; set; }
 
         public ObservableCollection<StorageItem> files = new();
-        public ObservableCollection<StorageItem> Files { get => files; set => files = value; }
 
         public ObservableCollection<ShareRecipientItem> recipients = new();
 
-        public ObservableCollection<ShareRecipientItem> Recipients { get => recipients; set => recipients = value; }
 
         /// <summary>
         /// A separate List, not the bound collection, so edits to Recipients do not change it.
         /// </summary>
         public List<ShareRecipientItem> originalRecipients = new();
-        public List<ShareRecipientItem> OriginalRecipients { get => originalRecipients; set => originalRecipients = value; }
 
-        /// <summary>
-        /// Backs CustomizeRecipients.
-        /// </summary>
-        public UserItem currentUser;
         public UserItem CustomizeRecipients { get => currentUser; set => currentUser = value; }
 
         public string TransferModeOptions { get; set; }
@@ -92,13 +63,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
         public string Description { get; set; }
 
-        public ShareOptionsItem shareOptions = new();
-        public ShareOptionsItem ShareOptions { get => shareOptions; set => shareOptions = value; }
+        public ShareOptionsItem shareOptions;
 
-        /// <summary>
-        /// Backs AccessDenyUserWhenAllowEmail.
-        /// </summary>
-        public UserItem defaultUser;
         public UserItem AccessDenyUserWhenAllowEmail { get => defaultUser; set => defaultUser = value; }
 
         /// <summary>

@@ -6,12 +6,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.ClientDesktop;
 using DorviVio.Windows.Common.EsShare;
 using DorviVio.Windows.Common.EsShare2;
-using DorviVio.Windows.Common.Mvvm;
+using ShareRecipientType = DorviVio.Windows.Common.EsShare2.ShareRecipientType;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Common.Soap.Api;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.Explorer.Interfaces;
@@ -121,9 +119,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
                     // propagates.
                     IsLoading = true;
                     try {
-                        // The server type comes from IsExternalGroup, while the prompt wording
+                        // The server type is External for both (its enum has no group kind), while the prompt wording
                         // above uses IsGroup, so the two checks can disagree for a given item.
-                        var type = user.IsExternalGroup ? ShareRecipientType.ExternalGroup : ShareRecipientType.ExternalUser;
+                        var type = user.IsExternalGroup ? ShareRecipientType.External : ShareRecipientType.External;
                         var result = ShareSoapHandler.Instance.DeleteExternalRecipient(user.UserId, type);
                         if(!result.IsSuccess) {
                             View.ShowMessageBox(result.ErrorMessage);

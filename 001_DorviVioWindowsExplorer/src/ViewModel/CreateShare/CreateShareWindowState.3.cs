@@ -1,10 +1,8 @@
 using Autofac;
-using DorviVio.Windows.Explorer.Messages.CreateShare;
 using DorviVio.Windows.Explorer.Providers;
 using DorviVio.Windows.Explorer.Resources;
-using DorviVio.Windows.Explorer.Views;
 using DorviVio.Windows.Common.Messages;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,12 +11,10 @@ using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.Common.EsShare2;
-using GalsaRio.Core;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Wpf;
 using DorviVio.Windows.Explorer.ViewModel;
 using DorviVio.Windows.LocalStore.Models;
-using DorviVio.Desktop.Core.Utils;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Explorer.Extensions;
 using System.Windows;
@@ -27,12 +23,10 @@ using System.Timers;
 using DorviVio.Windows.Explorer.Interfaces;
 using System.ComponentModel;
 using PostSharp.Patterns.Model;
-using DorviVio.Desktop.ApiClient.Extensions;
-using DorviVio.Windows.Explorer.ViewModel.Request;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Aspects;
-using PostSharp.Patterns.DynamicAdvising;
 using DorviVio.Windows.Common.Exceptions;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 {
@@ -57,11 +51,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         {
             var task1 = Task.Run(() =>
             {
-                var str = (App.Current as App)?.Container.Resolve<IShareClient>().SharePolicy.GetMaxExpireMessage(LocaleStrings.Instance.ValidToNotLimitWord);
+                // The share policy is the drive's (its default share duration) and the user's (its
+                // maximum duration; none gives five years, as for file requests).
+                var config = GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance;
+                var policy = config.Storages?.FirstOrDefault(s => s.DriveId == DriveId)?.PolicySettings;
                 // Both limits are taken from the clock when the policy loads, e.g. MaxExpireDays =
                 // 30 loaded at 10:00 on the 1st gives a cap of 10:00 on the 31st.
-                defaultExpireAt = DateTime.Now + _shareOptions.Policy.DefaultExpire;
-                maxExpireAt = DateTime.Now.Add(TimeSpan.FromDays(_shareOptions.Policy.MaxExpireDays));
+                defaultExpireAt = DateTime.Now + TimeSpan.FromDays(policy?.DefaultShareDuration ?? 0);
+                maxExpireAt = config.UserSettings.MaxDuration <= 0 ? DateTime.Now.AddYears(5) : DateTime.Now.Add(TimeSpan.FromDays(config.UserSettings.MaxDuration));
             });
 
             await task1;
@@ -131,31 +128,21 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         protected virtual async void CheckLoadSharedFileInfo()
         {
             // File info is only loaded for a single recipient on a single shared item.
-            if (Recipients.Count == 1 && _shareOptions.Count == 1)
+            if (Recipients.Count == 1 && Files?.Count == 1)
             {
-                var shareItem = _shareOptions.FirstOrDefault();
-                await LoadSharedFileInfo(shareItem.Target.DownloadCommand.StorageItem);
+                var shareItem = Files.FirstOrDefault();
+                await LoadSharedFileInfo(shareItem);
             }
         }
 
         private async Task LoadSharedFileInfo(StorageItem storageItem)
         {
-            //1. get LocalPerson
-            var dirId = storageItem.Parent != null ? storageItem.Parent
-                : storageItem.StorageType == StorageType.Folder ? storageItem.UniqueId : Guid.Empty;
-            var subjectId = storageItem.StorageType != StorageType.User ? (Guid?)storageItem.UniqueId : null;
-            var sourceOrSubjectIds = Recipients.Select(s => s._fmUniqueId).ToList();
+            //1. get the shared item's info from its drive
+            storageItem.GetStorageItemPath(out var relPath, out _, out var storageInfo);
+            if (storageInfo == null)
+                return;
 
-            var req = new LocalPersonsReq
-            {
-                SourceFileId = storageItem._fileTag,
-                DirId = dirId,
-                SubjectFileId = subjectId
-            };
-            var h = await storageItem._driveTag.GetLocalPersons(this, req);
-
-            var countSources = h.Persons?.Count(s => sourceOrSubjectIds.Contains(s.SourceEntityId));
-            var countSubjects = h.Persons?.Count(s => sourceOrSubjectIds.Contains(s.SubjectEntityId));
+            var h = await _driveFilesApi.GetFileInfo(storageInfo.Name, DorviVio.Windows.Common.Soap.StorageSoapHandler.GetStoragePath(relPath, storageInfo));
         }
 
         protected virtual ShareUserAutoCompleteProvider CreateAutoCompleteProvider()
@@ -185,7 +172,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         /// </summary>
         private async void QueryRecipients(string query)
         {
-            SearchResult result;
+            List<DorviVio.Windows.Common.Data.UserToShareExtended> result;
 
             if (_apiVersionProvider.IsVersion_8_1_1())
             {
@@ -196,37 +183,39 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
                     IncludeGroups = true,
                     IncludeExternalGroups = IsExternalSharingEnabled && IsSupportExternalGroups
                 };
-                result = await ReqestHelper.SafeRequest(DataContext, provider801.Find, query);
+                // The provider logs a failed lookup and gives null.
+                result = await provider801.GetSuggestions(query);
             }
             else
             {
                 var provider = new ShareUserAutoCompleteProvider() { IsOnlyExternal = !IsInternalSharingEnabled, IsOnlyInternal = !IsExternalSharingEnabled };
-                result = await ReqestHelper.SafeRequest(DataContext, provider.Find, query);
+                result = await provider.GetSuggestions(query);
             }
 
-            if (result.NullableItems != null)
+            var items = result?.Select(CreateUserItem).ToList();
+            if (items != null)
             {
-                foreach (var item in result.NullableItems.ToList())
+                foreach (var item in items.ToList())
                 {
                     // Drops candidates already added as recipients and every plain User result, so
                     // only other recipient types are offered by the search.
-                    if (Recipients.Any(m => m == item) || (item as UserItem).RecipientType == RecipientType.User)
-                        result.Items.Remove(item);
+                    if (Recipients.Any(m => m.User.Equals(item)) || item.RecipientType == RecipientType.User)
+                        items.Remove(item);
                 }
             }
 
             // Ensures the append below never hits a null list when the search returned nothing.
-            if (result.NullableItems == null)
-                result.NullableItems = new List<BaseItem>();
+            if (items == null)
+                items = new List<UserItem>();
 
             // Current recipients are appended after filtering, so they stay in the result list the
             // control is bound to and are never shown as missing.
             foreach (var item in Recipients)
             {
-                result.NullableItems.Add(item);
+                items.Add(item.User);
             }
 
-            SearchResult = result;
+            AutoCompleteSource = new System.Collections.ObjectModel.ObservableCollection<UserItem>(items);
         }
 
         protected virtual bool CheckNewRecipient(UserItem newRecipient)

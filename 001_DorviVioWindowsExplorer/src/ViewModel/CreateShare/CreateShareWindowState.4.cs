@@ -8,11 +8,9 @@ using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Explorer.Interfaces;
 using System.Windows.Controls;
 using DorviVio.Windows.Common.EsShare2;
-using GalsaRio.Common.Wpf.Services;
 using System.Windows;
 using System.Windows.Threading;
 using GalsaRio.Common.Wpf.Utils;
-using GalsaRio.Common.Extensions;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare;
 
@@ -52,29 +50,30 @@ public partial class CreateShareWindowState : INotifyDataErrorInfo, IWaitableVie
         AutoCompleteQuery          = "";
 
         // Recipients changed, so any errors bound to that property are re-evaluated.
-        errorsChangedHandler?.Invoke(this, new DataErrorsChangedEventArgs(nameof(Recipients)));
+        ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(nameof(Recipients)));
     }
 
-    protected virtual void ResendEmail(ShareRecipientItem recipient)
+    protected virtual async void ResendEmail(ShareRecipientItem recipient)
     {
-        var task = CreateShareUtils.CreateProgressSectionBase( ResendEmailTask, recipient.UserId);
+        // The resend runs in a progress window; the server resends by share id, which the
+        // recipient's options hold.
+        var wnd = new ProgressWindow(true, View?.Window);
+        wnd.SetProgressMode(true);
+        var result = await wnd.StartProgressTask<string>(null, Application.Current.Dispatcher, recipient.Options?.ShareId, null, ResendEmailTask, null);
 
-        task.Completed += (s, e) =>
         {
             // A null or empty result means success, so nothing is queued.
-            switch(e.Result)
+            switch(result)
             {
                 case string message when !string.IsNullOrEmpty(message):
                 {
-                    MessageQueue.Add(message!);
+                    View.ShowMessageBox(message!);
                 }
                     break;
             }
             // Runs whether or not the resend failed.
             recipient.NotifyEmailResent();
-        };
-
-        task.Start();
+        }
     }
 
     protected virtual string ResendEmailTask(ProgressWindow wnd, CancellationToken ct, object? parameter)

@@ -17,6 +17,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Resources;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 {
@@ -311,7 +312,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
     {
       // Picking a row loads that recipient's options and user only outside CreateShare mode. In
       // CreateShare mode selection changes nothing here.
-      if (Mode != CreateShareWindowMode.CreateShare)
+      if (Mode != CreateShareWindowMode.Create)
       {
         ShareRecipientItem item = oSelectedItem as ShareRecipientItem;
         if (null == item)
@@ -442,18 +443,18 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
       // An empty recipient list is an error only when creating a share; other modes may save with
       // none.
-      if (Recipients.Count == 0 && Mode == CreateShareWindowMode.CreateShare)
+      if (Recipients.Count == 0 && Mode == CreateShareWindowMode.Create)
       {
         result = false;
         // Raising ErrorsChanged makes the binding call GetErrors for this property, which supplies
         // the message text.
-        errorsChangedHandler?.Invoke(this, new DataErrorsChangedEventArgs("Recipients"));
+        ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs("Recipients"));
       }
 
       if (IsShareTermsAndConditionsVisible && !IsShareTermsAndConditionsChecked)
       {
         result = false;
-        errorsChangedHandler?.Invoke(this, new DataErrorsChangedEventArgs("IsShareTermsAndConditionsChecked"));
+        ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs("IsShareTermsAndConditionsChecked"));
       }
 
       // Options are validated even when earlier checks failed, so all errors show at once. This
@@ -469,13 +470,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
       List<string> result = new List<string>();
 
       // decide whether recipient is already checked for having number of downloads > 0
-      if (nameof(ShareOptions.IsNumberOfDownloadRequired).Equals(propertyName))
-        errorsChangedHandler?.Invoke(ShareOptions, new DataErrorsChangedEventArgs(nameof(ShareOptions.NumberOfDownload)));
+      if (nameof(IsNumberOfDownloadRequired).Equals(propertyName))
+        ErrorsChanged?.Invoke(ShareOptions, new DataErrorsChangedEventArgs(nameof(ShareOptions.NumberOfDownload)));
 
       // These conditions repeat Validate's checks; both places must change together or the message
       // and the result will disagree.
       if (nameof(Recipients).Equals(propertyName)
-        && Recipients.Count == 0 && Mode == CreateShareWindowMode.CreateShare)
+        && Recipients.Count == 0 && Mode == CreateShareWindowMode.Create)
         result.Add(LocaleStrings.Instance.StringNoRecipients);
 
       if (nameof(IsShareTermsAndConditionsChecked).Equals(propertyName) && IsShareTermsAndConditionsVisible && !IsShareTermsAndConditionsChecked)

@@ -10,7 +10,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 {
     public partial class CreateShareWindowState : IWaitableViewModel, ICancelableEditViewModel, INotifyDataErrorInfo
     {
-        protected CreateShareWindowMode Mode2 { get => mode; set => mode = value; }
         protected ObservableCollection<StorageItem> _files { get => files; set => files = value; }
         protected ObservableCollection<ShareRecipientItem> _recipients { get => recipients; set => recipients = value; }
         protected List<ShareRecipientItem> _originalRecipients { get => originalRecipients; set => originalRecipients = value; }
@@ -42,10 +41,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         /// Reads and writes isDirty, a separate field from the isDirty2 behind IsDirty.
         /// </summary>
         private bool IsRecipientLimited { get => isDirty; set => isDirty = value; }
-        /// <summary>
-        /// Reads and writes isCanceled.
-        /// </summary>
-        private bool IsValid { get => isCanceled; set => isCanceled = value; }
         private PolicyNotificationState PolicyNotification { get => notificationState; set => notificationState = value; }
         private bool IsPolicyApplied { get => isPolicyApplied; set => isPolicyApplied = value; }
         /// <summary>
@@ -85,11 +80,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         /// </summary>
         private string SearchText { get => noticeText; set => noticeText = value; }
 
-        /// <summary>
-        /// Reads and writes addRecipientCommand.
-        /// </summary>
-        private ICommand ShareCommand { get => addRecipientCommand; set => addRecipientCommand = value; }
         private ICommand CancelCommand { get => cancelCommand; set => cancelCommand = value; }
         private ICommand EditCommand { get => editCommand; set => editCommand = value; }
+
+        // Backing members the pieces of this class read and write (declared nowhere else).
+        private ObservableCollection<ShareRecipientItem> AddedRecipients;
+        private int downloadLimit;
+        private bool isCancelRequested2;
+        private bool isDirty2;
     }
 }

@@ -1,6 +1,5 @@
 using DorviVio.Desktop.ApiClient.OpenApi.Model;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Interface;
 using DorviVio.Windows.Explorer.Interfaces;
 using System;
 using System.Collections.ObjectModel;

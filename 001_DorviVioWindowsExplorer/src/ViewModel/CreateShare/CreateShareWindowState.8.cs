@@ -17,7 +17,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         /// Protected: instances come from elsewhere in this partial class or from a derived class.
         /// Fields and commands are all set before Initialize runs at the end.
         /// </summary>
-        protected CreateShareWindowState(IView view, IShareApi shareApi, IDriveFilesApi driveFilesApi, ILoginStatusProvider loginStatusProvider, IApiVersionProvider apiVersionProvider)
+        public CreateShareWindowState(IView view, IShareApi shareApi, IDriveFilesApi driveFilesApi, ILoginStatusProvider loginStatusProvider, IApiVersionProvider apiVersionProvider)
         {
             View = view;
             _shareApi = shareApi;

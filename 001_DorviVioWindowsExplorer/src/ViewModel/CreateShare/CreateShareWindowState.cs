@@ -33,15 +33,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
 
         private IApiVersionProvider _apiVersionProvider;
 
-        private ObservableCollection<StorageItem> files;
 
-        private ObservableCollection<ShareRecipientItem> recipients;
 
-        private List<ShareRecipientItem> originalRecipients;
 
         private UserItem currentUser;
 
-        private ShareOptionsItem shareOptions;
 
         private UserItem defaultUser;
 
@@ -95,7 +91,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
 
         private ICommand autoCompleteCommand;
 
-        private System.Timers.Timer _autoCompleteTimer;
+        private System.Timers.Timer _autoCompleteTimer = new System.Timers.Timer(500);
 
         private string autoCompleteQuery;
 
@@ -146,8 +142,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
             get => files;
             set {
                 files = value;
-                NotifyFilesChanged();
-                OnFilesChanged();
+                NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(Files));
+                CheckLoadSharedFileInfo();
             }
         }
 
@@ -180,7 +176,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
                 currentUser = value;
 
                 //Reset additional recipient
-                if (value == null || value.IsEmailEntered) {
+                if (value == null || !string.IsNullOrEmpty(value.Email)) {
                     editorUser = null;
                 }
             }
@@ -193,7 +189,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
             get => shareOptions;
             set {
                 shareOptions = value;
-                OnShareOptionChanged();
+                CheckShareOptions();
             }
         }
 
@@ -205,7 +201,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
             get => defaultUser;
             set {
                 defaultUser = value;
-                NotifyPropertyChanged(() => SelectedUser);
+                NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(SelectedUser));
             }
         }
 
@@ -273,7 +269,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
             get => defaultOtpFormat;
             set {
                 defaultOtpFormat = value;
-                NotifyIsOTPSelectedEvent();
+                NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(IsOtp));
             }
         }
 
@@ -285,7 +281,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
             get => externalRecipientText;
             set {
                 externalRecipientText = value;
-                NotifyPropertyChanged(() => IsShareTermsAndConditionsVisible);
+                NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(IsShareTermsAndConditionsVisible));
             }
         }
 
@@ -320,13 +316,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
 
         #region getters and properties
 
-        private static string sStringCreateSharePleaseWait => JW.CodeGen.Presentation.ShareWindowRes.CreateShare.Common.PleaseWait;
+        private static string sStringCreateSharePleaseWait => GetPleaseWaitString();
 
-        private static string sStringOTP => JW.CodeGen.Presentation.ShareWindowRes.CreateShare.Common.OTP;
+        private static string sStringOTP => GetOtpString();
 
-        private static string sStringDefaultOTPRegex => GlobalStrings.DefaultOTPRegex;
+        private static string sStringDefaultOTPRegex => GetDefaultOtpRegexString();
 
-        private static string sStringDeleteExternalRecipient => JW.CodeGen.Presentation.ShareWindowRes.CreateShare.Common.DeleteExternal;
+        private static string sStringDeleteExternalRecipient => GetDeleteExternalRecipientString();
 
         #endregion
     }

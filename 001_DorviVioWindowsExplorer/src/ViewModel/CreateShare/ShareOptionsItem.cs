@@ -31,7 +31,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
         public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
 
-        protected ShareOptionsItem(CreateShareWindowState parent)
+        public ShareOptionsItem(CreateShareWindowState parent)
         {
             fParent = parent;
             NotificationState = default(NotificationState);

@@ -26,5 +26,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         /// </summary>
         /// <value>The recipients cache.</value>
         public List<UserToShareExtended> RecipientsCache { get; set; }
+
+        /// <summary>
+        /// Set once a resend of this recipient's e-mail has finished (successful or not).
+        /// </summary>
+        public bool IsEmailResent { get; private set; }
+
+        public void NotifyEmailResent()
+        {
+            IsEmailResent = true;
+            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(IsEmailResent));
+        }
     }
 }

@@ -1,4 +1,3 @@
-using DorviVio.Desktop.Core.ViewModel;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;

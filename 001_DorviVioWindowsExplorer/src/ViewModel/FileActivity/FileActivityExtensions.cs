@@ -10,7 +10,6 @@ using DorviVio.Windows.Sync.Timers;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
 using PostSharp.Aspects;
-using PostSharp.Aspects.Advices;
 using PostSharp.Patterns.Diagnostics;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileActivity

@@ -56,13 +56,17 @@ public partial class FileActivityWindowState : ICancelableViewModel, IWaitableVi
     public ObservableCollection<NotificationItem> Notifications { get; } = [];
     #endregion
 
-    private bool _isErrorsVisible;
 
     private bool isCancelling;
 
     private bool isBusy;
 
     private bool isLoading;
+
+    /// <summary>
+    /// The window's waiting state (IWaitableViewModel).
+    /// </summary>
+    public bool IsLoadingFiles { get => isLoading; set => isLoading = value; }
 
     /// <summary>
     /// Starts at 1 rather than 0; any logic reading this counter depends on that starting value.

@@ -7,30 +7,18 @@ using System.Windows.Input;
 using DorviVio.Windows.Common.Wpf.Messages;
 using Autofac;
 using DorviVio.Windows.Explorer.Commands.FileActivity;
-using DorviVio.Windows.Explorer.Commands.TransferQueue;
-using DorviVio.Windows.Explorer.Commands.Window;
-using DorviVio.Windows.Explorer.Common;
-using DorviVio.Windows.Explorer.Common.EnumModel;
-using DorviVio.Windows.Explorer.Common.Messages;
 using DorviVio.Windows.Explorer.Helpers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Notifications;
-using DorviVio.Windows.FileActivity.Message;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
-using DorviVio.Windows.LocalStore.Logic.Entities;
 using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common;
 using PostSharp.Patterns.Model;
 using GalsaRio.Log;
-using DorviVio.Windows.ShellEx.Common.Settings;
-using DorviVio.Windows.Common.Wpf.Control;
-using DorviVio.Windows.FileActivity.EnumModel;
 using System.Windows.Controls;
 using CommunityToolkit.Mvvm.Input;
-using DorviVio.Windows.LocalStore.Logic.Actions.OfflineFile;
 using Microsoft.Win32;
-using DorviVio.Windows.LocalStore.Manage;
-using DorviVio.Windows.Common.Security;
+using GalsaRio.PostSharp.Aspects;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
 {
@@ -77,7 +65,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
         {
             // Only policy commands meant for PCs are stored; all other commands in the message are
             // ignored.
-            if (message.CommandRegistryModel.IsCommandForPC)
+            if (message.CommandRegistryModel?.IsCommandForPC == true)
             {
                 ShellSettingService.AddPolicySetting(message.CommandRegistryModel);
             }
@@ -327,5 +315,69 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
             return NotificationItems;
         }
         #endregion Private Methods
+
+        /// <summary>
+        /// Rows a grid shows per page; scrolling loads whole pages ahead (see ScrollChanged).
+        /// </summary>
+        private const int PAGE_SIZE = 50;
+
+        private readonly System.Windows.Threading.Dispatcher _dispatcher;
+
+        /// <summary>
+        /// The window's queues follow the file activity queue and the notifications from the
+        /// moment it is created; the export, clear and item commands act on them.
+        /// </summary>
+        public FileActivityWindowState(IView view)
+        {
+            View = view;
+            _dispatcher = view?.Window?.Dispatcher ?? Application.Current.Dispatcher;
+
+            ExportAllCommand = new RelayCommand<object>(ExportAll);
+            ExportMyCommand = new RelayCommand(() => new ExportCommand(this).Execute(false));
+            ExportSyncCommand = new RelayCommand<object>(ExportSync);
+            ScrollChangedCommand = new RelayCommand<object>(ScrollChanged);
+            ClearNotificationsCommand = new RelayCommand(() => App.Instance.NotificationsHandler?.ClearAll());
+            ClearFailCommand = new ClearAllCommand(this) { IsClearFail = true };
+            CancelCommand = new ItemCancelCommand(view);
+            RetryCommand = new ItemRetryCommand(view);
+
+            var fileActivityHandler = App.Instance?.FileActivityHandler;
+            if (fileActivityHandler != null)
+            {
+                fileActivityHandler.TaskAdded += OnFileActivityUploadChangedAction;
+                fileActivityHandler.TaskRemoved += OnFileActivityUploadRemovedAction;
+                fileActivityHandler.TaskFinished += OnFileActivityUploadFactChangedAction;
+            }
+
+            var notificationsHandler = App.Instance?.NotificationsHandler;
+            if (notificationsHandler != null)
+            {
+                notificationsHandler.NotificationsAdded += OnNotificationChangedAction;
+                notificationsHandler.NotificationsRemoved += OnNotificationRemovedAction;
+            }
+
+            Messenger.Default.Register<PolicySettingsUpdatedMessage>(this, PolicySettingsUpdatedMessageHandler);
+        }
+
+        /// <summary>
+        /// Tells the main window how many notices wait here (notifications and failed transfers)
+        /// and the most severe level among them; a failed transfer counts as an error.
+        /// </summary>
+        private void UpdateNotificationsStatus()
+        {
+            var level = FailedItems.Count > 0 ? DorviVio.Windows.Common.Messages.NotificationLevel.Error
+                : Notifications.Count > 0 ? Notifications.Max(n => n.Level) : DorviVio.Windows.Common.Messages.NotificationLevel.Info;
+            Messenger.Default.Send(new Messages.NotificationsStatusMessage(Notifications.Count + FailedItems.Count, level));
+        }
+
+        // Backing members the pieces of this class read and write (declared nowhere else).
+        private ObservableCollection<FileActivityItem> AllItems;
+        private ObservableCollection<FileActivityItem> FailedItems2;
+        private bool IsExportAllDropDownOpen;
+        private ObservableCollection<FileActivityItem> MyItems;
+        private int MyMinCount;
+        private ObservableCollection<NotificationItem> NotificationItems;
+        private ObservableCollection<FileActivityItem> SyncItems;
+        private int SyncMinCount;
     }
 }

@@ -1,5 +1,6 @@
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using PostSharp.Patterns.Model;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
 {
@@ -11,5 +12,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
     public class RenameFileActivityItem : FileActivityItem
     {
         public string NewName { get; set; }
+
+        public RenameFileActivityItem(StorageItem storageItem, string newName) : base(storageItem)
+        {
+            NewName = newName;
+        }
     }
 }

@@ -1,5 +1,4 @@
 using DorviVio.Windows.Explorer.ViewModel.Notifications;
-using DorviVio.Windows.FileActivity.Logic;
 using PostSharp.Patterns.Model;
 using DorviVio.Windows.Explorer.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;

@@ -7,6 +7,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
     [NotifyPropertyChanged]
     public class SharedFileActivityItem : FileActivityItem
     {
+        public SharedFileActivityItem()
+        {
+        }
+
+        /// <summary>The activity on a shared file: its StorageItem is the shared item's file.</summary>
+        public SharedFileActivityItem(SharedFileItem sharedItem) : base(sharedItem?.File)
+        {
+            SharedItem = sharedItem;
+        }
+
         /// <summary>
         /// Replacing SharedItem raises a change notification; changes inside the item rely on its
         /// own notifications.

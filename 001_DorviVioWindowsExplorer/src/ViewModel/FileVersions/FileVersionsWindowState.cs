@@ -82,7 +82,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
         public bool IsAllowRestore =>
             FileItem?.Root?.StorageInfo?.IsCanWrite == true;
 
-        public bool IsAllowPreview => (FileItem as FileItem)?.ViewSupportStatus == Windows.Common.EsStorage.ViewSupportStatus.Supported;
+        public bool IsAllowPreview => (FileItem as FileItem)?.ViewSupportStatus == DorviVio.Windows.Common.EsStorage.ViewSupportStatus.Supported;
 
         public FileVersionsSortMode VersionsSortMode { get; set; }
 

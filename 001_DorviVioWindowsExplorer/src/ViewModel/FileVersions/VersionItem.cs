@@ -1,12 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using DorviVio.Desktop.ApiClient.FileService.DTOs;
-using DorviVio.Windows.Common.PostSharp;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using formatUtil = DorviVio.Windows.Common.Utils.FormatUtil;
-using PostSharp.Patterns.Contracts;
 using PostSharp.Patterns.Model;
 using System;
-using GalsaRio.Common.Log;
 using GalsaRio.Common.Utils;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileVersions {

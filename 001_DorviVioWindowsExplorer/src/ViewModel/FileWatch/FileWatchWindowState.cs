@@ -8,17 +8,16 @@ using Autofac;
 using DorviVio.Windows.Common.EsTrackChanges;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.SoapResults;
-using DorviVio.Windows.Explorer.Attributes;
 using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.Explorer.Commands.FileWatch;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using StorageItem = DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem;
+using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
     [NotifyPropertyChanged]
@@ -155,7 +154,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
         }
 
 
-        protected FileWatchWindowState(IView view, IList<object> storageItems,
+        public FileWatchWindowState(IView view, IList<object> storageItems,
             IMonitorApi monitorApi, ILifetimeScope resolver ) {
 
             this._monitorApi = monitorApi;

@@ -1,4 +1,3 @@
-using DorviVio.Desktop.Core.Common;
 using PostSharp.Patterns.Model;
 using System;
 using System.ComponentModel;

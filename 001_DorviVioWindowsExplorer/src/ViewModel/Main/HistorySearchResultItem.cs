@@ -1,4 +1,3 @@
-using DorviVio.Windows.FileActivity.Model.Main;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
 using System.Collections.Generic;

@@ -7,24 +7,18 @@ using System.Windows.Input;
 using Autofac;
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Desktop.ApiClient;
-using DorviVio.Desktop.ApiClient.Models;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Messages;
-using DorviVio.Windows.Explorer.Commands.Main.CommonViewCommands;
 using DorviVio.Windows.Explorer.Commands.Main.Debug;
-using DorviVio.Windows.Explorer.Commands.Main.EditViewCommands;
 using DorviVio.Windows.Explorer.Interfaces;
 using GalsaRio.Common;
-using GalsaRio.Common.Mvvm;
 using GalsaRio.Common.Wpf.Commands;
-using GalsaRio.Common.Wpf.WindowManagement.MessageBox;
-using Microsoft.WindowsAPICodePack.Shell;
-using MvvmLight.Messaging;
-using DorviVio.Windows.Explorer.ViewModel.ContentArea;
+using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Models;
 using GalsaRio.Common.Wpf;
 using DorviVio.Windows.LocalStore;
 using PostSharp.Patterns.Model;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {

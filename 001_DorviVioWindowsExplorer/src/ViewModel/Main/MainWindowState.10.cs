@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
-using DorviVio.Windows.FileActivity.Cache;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Common.Messages;
@@ -20,7 +19,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Common.Config;
 using System.Diagnostics;
-using DorviVio.Windows.FileActivity.ViewModel.CopyPath;
 using DorviVio.Windows.Common.Wpf.Messages;
 using System.Windows.Threading;
 using DorviVio.Desktop.ApiClient.OpenApi;
@@ -62,7 +60,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
         void SharedOutItemUpdatedMessageHandlerDelegate()
         {
-            if (CurrentFolder?.Root?.Type == RootItemType.SharedOut)
+            if (CurrentFolder?.Root?.Type == RootItemType.Shared)
             {
                 // Refreshes only at the top of the shared-out view; inside a shared folder the
                 // listing is left as it is.
@@ -90,19 +88,19 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             {
                 // Refreshes only when the new folder is a direct child of the current folder: it
                 // sits under the current path, and its last separator is right after that path.
-                if (fileSource.Type == RootItemType.Computer && fileSource.StorageInfo != null && body.FolderUrl.StartsWith(CurrentFolder.FileUrl + fileSource.StorageInfo.PathSeparator) && body.FolderUrl.LastIndexOf(fileSource.StorageInfo.PathSeparator) == CurrentFolder.FileUrl.Length)
+                if (fileSource.Type == RootItemType.Storage && fileSource.StorageInfo != null && body.FolderUrl.StartsWith(CurrentFolder.FileUrl + fileSource.StorageInfo.PathSeparator) && body.FolderUrl.LastIndexOf(fileSource.StorageInfo.PathSeparator) == CurrentFolder.FileUrl.Length)
                     RefreshCurrentFolder(null);
                 else
                 {
                     // Only the first Computer root whose storage URL is a prefix of the new
                     // folder's URL is used; if none matches, the tree is left unchanged.
-                    fileSource = FoldersTree.FirstOrDefault(f => f.Type == RootItemType.Computer && f.StorageInfo != null && body.FolderUrl.StartsWith(f.StorageInfo.Url));
+                    fileSource = FoldersTree.FirstOrDefault(f => f.Type == RootItemType.Storage && f.StorageInfo != null && body.FolderUrl.StartsWith(f.StorageInfo.Url));
                     if (fileSource != null)
                     {
                         var relativePath = body.FolderUrl.Substring(fileSource.StorageInfo.Url.Length);
 
                         var parts = relativePath.Split(fileSource.StorageInfo.PathSeparator.ToCharArray());
-                        var folder = fileSource;
+                        FolderItem folder = fileSource;
                         // Walks the tree by path segments, skipping the last one, which names the
                         // new folder; if a segment is not already loaded in the tree, the walk
                         // stops and nothing is added.
@@ -119,10 +117,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
         async void UpdateSharedInVisibilityMessageHandler(UpdateSharedInVisibilityMessage message)
         {
-            // allow time to the DB update code to complete it's operation.
-            await Task.Delay(AppSettings.Instance.FolderRefreshMinimumTimeInMilliseconds);
-            // Send a message to the SharedFilesTreeControl to update the IsShared of items.
-            Messenger.Default.Send(new RefreshItemMessage { RootItem = message.Source });
+            // The tree is changed on the UI thread, as FileRequestCreatedMessageHandler does.
+            await Dispatcher.CurrentDispatcher.BeginInvoke((Action<bool>)UpdateSharedInVisibilityMessageHandlerDelegate, message.IsVisible);
         }
 
 

@@ -1,19 +1,14 @@
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Common.Policy;
 using DorviVio.Windows.Common.Provision;
-using DorviVio.Windows.Common.Share;
 using DorviVio.Windows.Common.Wpf.Messages;
 using DorviVio.Windows.Explorer.Helpers;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Services;
-using DorviVio.Windows.Explorer.Support;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Timers;
-using DorviVio.Windows.Sync.Ui;
 using GongSolutions.Wpf.DragDrop;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Wpf;
@@ -25,11 +20,8 @@ using System.Windows;
 using System.Linq;
 using DorviVio.Windows.Sync.Tasks.Service;
 using DorviVio.Windows.Preview.Common;
-using Microsoft.WindowsAPICodePack.Shell;
 using System.Collections.Generic;
 using Microsoft.Win32;
-using DorviVio.Windows.Explorer.Dialogs;
-using DorviVio.Windows.Explorer.Support.TaskBar;
 using DorviVio.Desktop.ApiClient;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
@@ -113,7 +105,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             }
             catch (Exception e)
             {
-                App.Instance.CatchException(e);
+                HandleException(e);
             }
         }
         #endregion
@@ -241,7 +233,47 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             }
             catch (Exception e)
             {
-                App.Instance.CatchException(e);
+                HandleException(e);
+            }
+        }
+
+        /// <summary>
+        /// Puts the quick access root into the tree and the breadcrumbs (first, so a shared root
+        /// inserted later goes before it) with a folder for each quick access view the server
+        /// supports: favourites, history, watches (track changes) and checked-out files.
+        /// </summary>
+        private void RefreshQuickAccess()
+        {
+            Logger.Debug("RefreshQuickAccess");
+            try
+            {
+                var quickAccessRoot = sQuickAccessRoot.Value;
+                quickAccessRoot.Folders.Clear();
+                if (IsSupportFavourites)
+                {
+                    quickAccessRoot.Folders.Add(sFavouritesFolder.Value);
+                }
+
+                quickAccessRoot.Folders.Add(sHistoryFolder.Value);
+                if (IsSupportTrackChanges)
+                {
+                    quickAccessRoot.Folders.Add(sWatchesFolder.Value);
+                }
+
+                if (IsSupportCheckedOutQuickAccess)
+                {
+                    quickAccessRoot.Folders.Add(sCheckedOutFolder.Value);
+                }
+
+                if (!FoldersTree.Contains(quickAccessRoot))
+                {
+                    FoldersTree.Insert(0, quickAccessRoot);
+                    Breadcrumbs.Folders.Insert(0, quickAccessRoot);
+                }
+            }
+            catch (Exception e)
+            {
+                HandleException(e);
             }
         }
     }

@@ -15,46 +15,24 @@ using System.Windows.Threading;
 using CommunityToolkit.Mvvm.Messaging;
 using DorviVio.Desktop.ApiClient;
 using DorviVio.Desktop.ApiClient.OpenApi;
-using DorviVio.Desktop.Core.Service.Manage;
-using DorviVio.Desktop.Core.Sync.Worker;
 using DorviVio.Desktop.UI.Core;
-using DorviVio.Desktop.UI.Core.Messaging;
-using DorviVio.Desktop.UI.Support.Converters;
-using DorviVio.RaltaRa.Soap;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Logging;
 using DorviVio.Windows.Common.Provision;
-using DorviVio.Windows.Common.Shared;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Common.Support;
-using DorviVio.Windows.Common.Support.Wpf.Converters;
 using DorviVio.Windows.Common.Wpf;
-using DorviVio.Windows.Common.Wpf.Messaging;
-using DorviVio.Windows.Common.Wpf.Providers;
-using DorviVio.Windows.FileActivity.Enums;
 using DorviVio.Windows.FileActivity.Interfaces;
-using DorviVio.Windows.FileActivity.Rx;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Preview;
 using DorviVio.Windows.Preview.Common;
-using DorviVio.Windows.Preview.Common.Providers;
-using DorviVio.Windows.Preview.Common.ViewModel;
-using DorviVio.Windows.Preview.Views;
-using DorviVio.Windows.Explorer.Bootstrap.UI;
-using DorviVio.Windows.Explorer.Dialog.View;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Messaging;
 using DorviVio.Windows.LocalStore;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using GongSolutions.Wpf.DragDrop;
 using GalsaRio.Common.Wpf.Commands;
-using GalsaRio.Common.Wpf.Support;
-using GalsaRio.Common.Zip;
 using GalsaRio.Log;
 using GalsaRio.PostSharp;
-using GalsaRio.PostSharp.ExceptionHandling;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using DataFormats = System.Windows.Forms.DataFormats;
@@ -69,7 +47,7 @@ using Cursors = System.Windows.Input.Cursors;
 using Path = System.IO.Path;
 using StackPanel = System.Windows.Controls.StackPanel;
 using Message = DorviVio.Desktop.ApiClient.OpenApi.Message;
-using SimpleMessage = DorviVio.Windows.Common.Soap.Message;
+using IDropTarget = GongSolutions.Wpf.DragDrop.IDropTarget;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
@@ -93,7 +71,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// CurrentFolder, so they must run after it is assigned.
         /// </summary>
         [Log(Level = LogLevel.Information, Source = (int)LoggingSource.UI)]
-        private async Task SelectedFolderChangedExecute(object oSelectedItem, List<StorageItem> selectItems, bool forceRefresh, bool waitForPrevious, bool IsLoadFromBackend = false)
+        private async Task SelectedFolderChangedExecute(object oSelectedItem, List<StorageItem> selectItems, bool forceRefresh = false, bool waitForPrevious = false, bool IsLoadFromBackend = false)
         {
             // Cancels outstanding cache refreshes first, so a refresh for the previous folder
             // cannot finish after the new one loads.
@@ -109,15 +87,91 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 CurrentFolder = await NavigateToFolder(oSelectedItem as StorageItem, forceRefresh, waitForPrevious, IsLoadFromBackend);
                 IsAnyInPendingCheckIn();
                 CheckShowPermissionNotification();
-                UpdatePermissionRelatedProperties(CurrentFolder);
+                UpdatePolicyRelatedProperties(CurrentFolder.Root, CurrentFolder);
                 LogMessage.Enqueue(new Desktop.ApiClient.OpenApi.Message()
                 {
-                    LogMessage = $"Selected path is {CurrentFolder.Path}",
+                    LogMessage = $"Selected path is {CurrentFolder.FullPath}",
                     IsAudit = false,
-                    ObjectFolder = CurrentFolder.DisplayName,
-                    ObjectLocation = CurrentFolder.Path
+                    ObjectFolder = CurrentFolder.Title,
+                    ObjectLocation = CurrentFolder.FullPath
                 });
             }
+        }
+
+        /// <summary>
+        /// User action lines (OpenApi messages) queued for the activity log.
+        /// </summary>
+        private readonly ConcurrentQueue<Message> LogMessage = new ConcurrentQueue<Message>();
+
+        /// <summary>
+        /// The last storage folder load; a navigation that must wait for the previous one awaits it.
+        /// </summary>
+        private Task<bool> folderLoadTask = Task.FromResult(true);
+
+        /// <summary>
+        /// Opens a folder: the item itself when it is a folder, else its parent folder. The view mode
+        /// follows the folder; its content is then loaded by mode: the shared areas through
+        /// LoadSharedContent, the history through LoadHistoryContent, a drive or recycle bin folder
+        /// through LoadFolderContent (from the files cache unless a refresh or a backend load is asked
+        /// for). Each load has a cancellation source that CancelCacheRefresh cancels. The opened
+        /// folder is pushed to the navigation history.
+        /// </summary>
+        private async Task<FolderItem> NavigateToFolder(StorageItem storageItem, bool forceRefresh = false, bool waitForPrevious = false, bool IsLoadFromBackend = false)
+        {
+            var folderItem = storageItem as FolderItem ?? storageItem?.Parent;
+            if (folderItem == null)
+            {
+                return CurrentFolder;
+            }
+
+            if (waitForPrevious)
+            {
+                await folderLoadTask;
+            }
+
+            SetViewMode(folderItem);
+            var cancelSource = new System.Threading.CancellationTokenSource();
+            cancelTokenSources.Add(cancelSource);
+            IsLoadingFiles = true;
+            try
+            {
+                switch (ViewMode)
+                {
+                    case ViewMode.Shared:
+                    case ViewMode.SharedIn:
+                    case ViewMode.SharedOut:
+                    case ViewMode.ManagedFolders:
+                    case ViewMode.FileRequest:
+                    case ViewMode.ShareApprovalPending:
+                        await _loadContentHelper.LoadSharedContent(folderItem);
+                        break;
+                    case ViewMode.History:
+                        await _loadContentHelper.LoadHistoryContent(folderItem);
+                        break;
+                    case ViewMode.Storage:
+                    case ViewMode.RecycleBin:
+                        folderLoadTask = _loadContentHelper.LoadFolderContent(folderItem, null, cancelSource.Token, IsLoadFromBackend || forceRefresh);
+                        await folderLoadTask;
+                        break;
+                }
+
+                _loadContentHelper.AddHistoryItem(folderItem);
+            }
+            finally
+            {
+                IsLoadingFiles = false;
+            }
+
+            return folderItem;
+        }
+
+        /// <summary>
+        /// Whether any file of the current folder is checked out by this user and so waits for a
+        /// check-in.
+        /// </summary>
+        private bool IsAnyInPendingCheckIn()
+        {
+            return CurrentFolder?.Files != null && System.Linq.Enumerable.Any(CurrentFolder.Files, f => f.IsCheckedOutByMe);
         }
 
         /// <summary>
@@ -141,7 +195,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         private void SetViewMode(FolderItem folderItem)
         {
             var rootItem = folderItem.Root;
-            if (rootItem.Type == RootItemType.MyStorage || rootItem.Type == RootItemType.Collaboration)
+            if (rootItem.Type == RootItemType.Storage || rootItem.Type == RootItemType.SharedStorage)
             {
                 ViewMode = ViewMode.Storage;
             }
@@ -157,7 +211,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             {
                 ViewMode = ViewMode.QuickAccess;
             }
-            else if (folderItem is RootItem && rootItem.Type == RootItemType.SharedNetworked)
+            else if (folderItem is RootItem && rootItem.Type == RootItemType.Shared)
             {
                 ViewMode = ViewMode.Shared;
             }
@@ -165,7 +219,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             {
                 ViewMode = ViewMode.ManagedFolders;
             }
-            else if (folderItem.FolderType == FolderItemType.Favourite)
+            else if (folderItem.FolderType == FolderItemType.Favourites)
             {
                 ViewMode = ViewMode.Favourite;
             }
@@ -181,23 +235,23 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             {
                 ViewMode = ViewMode.CheckedOut;
             }
-            else if (rootItem.Type == RootItemType.SharedNetworked && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.SharedIn || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.SharedIn))
+            else if (rootItem.Type == RootItemType.Shared && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.SharedIn || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.SharedIn))
             {
                 ViewMode = ViewMode.SharedIn;
             }
-            else if (rootItem.Type == RootItemType.SharedNetworked && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.SharedOut || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.SharedOut))
+            else if (rootItem.Type == RootItemType.Shared && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.SharedOut || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.SharedOut))
             {
                 ViewMode = ViewMode.SharedOut;
             }
-            else if (rootItem.Type == RootItemType.SharedNetworked && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.FileRequest || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.FileRequest))
+            else if (rootItem.Type == RootItemType.Shared && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.FileRequest || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.FileRequest))
             {
                 ViewMode = ViewMode.FileRequest;
             }
-            else if (rootItem.Type == RootItemType.SharedNetworked && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.ManagedFolders || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.ManagedFolders))
+            else if (rootItem.Type == RootItemType.Shared && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.ManagedFolders || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.ManagedFolders))
             {
                 ViewMode = ViewMode.ManagedFolders;
             }
-            else if (rootItem.Type == RootItemType.SharedNetworked && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.ShareApprovalPending || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.ShareApprovalPending))
+            else if (rootItem.Type == RootItemType.Shared && ((folderItem as SharedFolderItem)?.Type == SharedFolderItemType.ShareApprovalPending || (folderItem.Parent as SharedFolderItem)?.Type == SharedFolderItemType.ShareApprovalPending))
             {
                 ViewMode = ViewMode.ShareApprovalPending;
             }
@@ -211,8 +265,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         {
             var rootItem = CurrentFolder.Root;
             if (rootItem != null
-                && rootItem.Type == RootItemType.Collaboration
-                && rootItem.StorageInfo?.Access == StorageAccess.View
+                && rootItem.Type == RootItemType.SharedStorage
+                && rootItem.StorageInfo?.Access == StorageAccess.Viewer
                 && rootItem.ShowPermissionNotification)
             {
                 ShowViewOnlyPermissionNotification = true;
@@ -228,7 +282,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// storage right and either a connection or synced items. Write is also off on the current
         /// backup drive. A missing StorageInfo turns every right off.
         /// </summary>
-        private void UpdatePolicyRelatedProperties(RootItem rootItem, FolderItem folderItem)
+        private void UpdatePolicyRelatedProperties(RootItem rootItem, FolderItem folderItem = null)
         {
             IsHasReadAccess = (rootItem.StorageInfo?.IsCanRead ?? false) && (IsOnline || rootItem.HasSyncedItems);
             IsHasWriteAccess = (rootItem.StorageInfo?.IsCanWrite ?? false) && (IsOnline || rootItem.HasSyncedItems) && !IsCurrentBackupDrive;
@@ -244,7 +298,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             IsShareInternalSupported = rootItem.StorageInfo?.PolicySettings?.InternalSharing == true;
             // Shared roots allow folder sharing regardless of policy; other roots need ShareFolder
             // set to true in the policy.
-            IsShareFolderSupported = rootItem.Type == RootItemType.SharedNetworked || rootItem.StorageInfo?.PolicySettings?.ShareFolder == true;
+            IsShareFolderSupported = rootItem.Type == RootItemType.Shared || rootItem.StorageInfo?.PolicySettings?.ShareFolder == true;
             // Servers passing this version check supply their own download flag. Otherwise
             // downloading falls back to read access, so IsHasReadAccess must be set before this
             // point.

@@ -1,60 +1,29 @@
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
-using DorviVio.Windows.Explorer.Common.Model;
-using DorviVio.Windows.Explorer.Common.ViewModel.Main;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.FileActivity.ViewModel.Export;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Preview;
 using DorviVio.Windows.Preview.Common;
-using DorviVio.Windows.Preview.ViewModel;
 using GongSolutions.Wpf.DragDrop;
 using GalsaRio.Common;
 using GalsaRio.Log;
 using GalsaRio.PostSharp.Logging;
-using GalsaRio.PostSharp.Logging.Core;
-using GalsaRio.PostSharp.MessagingAspects;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Interop.PowerPoint;
 using Microsoft.Office.Interop.Word;
-using DorviVio.Windows.Explorer.Common.Storage;
-using DorviVio.Windows.Explorer.Drives;
-using DorviVio.Windows.Explorer.Modules;
-using DorviVio.Windows.Explorer.Modules.Activity;
-using DorviVio.Windows.Explorer.Modules.History;
-using DorviVio.Windows.Explorer.Plugins;
-using DorviVio.Windows.Explorer.Storage;
 using DorviVio.Windows.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel;
-using DorviVio.Windows.FileActivity.ViewModel.Archive;
-using DorviVio.Windows.FileActivity.ViewModel.Commands;
-using DorviVio.Windows.FileActivity.ViewModel.Common;
-using DorviVio.Windows.FileActivity.ViewModel.Main.BackupMode;
-using DorviVio.Windows.Player;
 using DorviVio.Windows.Sync;
-using DorviVio.Windows.Sync.Common;
-using DorviVio.Windows.Sync.Common.Providers.Dropbox;
-using DorviVio.Windows.Sync.Common.Providers.Dropbox.Model.Authentication;
-using DorviVio.Windows.Sync.Providers.Dropbox;
-using DorviVio.Windows.Explorer.Office;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Destination;
 using DorviVio.Windows.Common.EsStorage;
-using DorviVio.Windows.Common.EsStorage.Model;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Interfaces;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.Explorer.Common.Helpers;
-using DorviVio.Windows.Explorer.Common.ViewModel;
-using DorviVio.Windows.Explorer.Common.Views;
 using DorviVio.Windows.Explorer.Utils;
 using GalsaRio.Common.Wpf;
-using GalsaRio.Common.Wpf.Support;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
-using Telerik.Windows.Input;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -213,67 +182,52 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
 
         /// <summary>
-        /// A FolderId of 0 marks a folder the user has just typed in that does not exist yet; any
-        /// other id means an existing folder whose title was edited.
+        /// A new folder row has no server URL yet (NewFolderCommand inserts it without one); any
+        /// other item is an existing folder whose title was edited. The server creates the folder
+        /// through the file activity queue (CreateFolderTask), as renames go through it.
         /// </summary>
         private async void NewFolderAsync(StorageItem storageItem)
         {
             var item = storageItem;
             try
             {
-                ShowProgressBar(aCanCancel: false);
-                if (item.FolderId == 0)
+                IsLoadingFiles = true;
+                if (string.IsNullOrEmpty(item.FileUrl))
                 {
                     // An empty parent path means the folder is created at the root.
-                    string parentPath = string.IsNullOrEmpty(item.FolderFullPath) ? @"\" : item.FolderFullPath;
+                    string parentPath = string.IsNullOrEmpty(item.Parent?.FullPath) ? @"" : item.Parent.FullPath + @"";
 
-                    if (LocalPresentor.LocalFolderExists(parentPath, item.Title))
+                    if (FilesList.Any(f => f != item && f.IsFolder && f.Title.Equals(item.Title, StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        MessageBox.Show(parentPath + item.Title + " " + Properties.Resources.sStringFolderExists, "DorviVio Desktop");
-                        await Explorer.RefreshAsync();
-
-                        var folder = new FolderItem(item.ParentId);
-                        folder.IsFolderCreated = true;
-
-                        item.Props = folder.Props;
-                        item.ParentId = folder.ParentId;
+                        MessageBox.Show(parentPath + item.Title + " " + Resources.LocaleStrings.Instance.StringErrorFolderExist, "DorviVio Desktop");
+                        RefreshCurrentFolder();
                         return;
                     }
                     else
                     {
-                        if (BaseType == StorageType.Local)
-                        {
-                            LocalPresentor.NewLocalFolder(parentPath, item.Title);
-                        }
-                        else
-                        {
-                            // On a remote storage the server creates the folder, and its returned
-                            // properties replace the placeholder's.
-                            FolderItem folder = await AppState.SoapClient.CreateFolderAsync(item.ParentId, item.Title);
-
-                            item.Props = folder.Props;
-                            item.ParentId = folder.ParentId;
-                            await Explorer.RefreshAsync();
-                        }
+                        App.Instance.FileActivityHandler.AddToQueue(new DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityItem(item) { Action = DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityAction.CreateFolder });
                     }
                 }
                 else
                 {
-                    await item.RenameAsync();
-                    await Explorer.RefreshAsync();
+                    RefreshCurrentFolder();
                 }
 
                 return;
             }
             catch (OperationCanceledException)
             {
-                await Explorer.RefreshAsync();
+                RefreshCurrentFolder();
             }
             catch (Exception e)
             {
-                Log.i("Create folder", e);
+                Logger.Error(e, "Create folder");
                 MessageBox.Show("Create folder error: " + e.Message);
-                await Explorer.RefreshAsync();
+                RefreshCurrentFolder();
+            }
+            finally
+            {
+                IsLoadingFiles = false;
             }
         }
 

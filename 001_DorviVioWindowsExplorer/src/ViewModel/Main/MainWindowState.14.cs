@@ -18,7 +18,7 @@ using GalsaRio.Log;
 using Application = System.Windows.Application;
 using FileActivityAction = DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityAction;
 using IDropTarget = GongSolutions.Wpf.DragDrop.IDropTarget;
-using static Telerik.Windows.Controls.ChildrenOfTypeExtensions;
+using DorviVio.Windows.Common.Wpf.Utils;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main {
 
@@ -61,7 +61,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main {
                 IsEditing = false;
             } catch (Exception ex) {
                 Logger.Error(ex);
-                PublishErrorMessageAsync(ex);
+                HandleException(ex);
             }
         }
 

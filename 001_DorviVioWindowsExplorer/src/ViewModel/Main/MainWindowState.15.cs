@@ -36,7 +36,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 // Backup tasks can report finish while their item is still processing. They are
                 // added to the queue so the progress entry stays visible.
                 if (task.Item.Status == FileActivityStatus.Processing &&
-                    (task is Windows.Sync.Tasks.Backup.BackupTask || task is Windows.Sync.Tasks.Backup.BackupFinishTask))
+                    (task is DorviVio.Windows.Sync.Tasks.Backup.BackupTask || task is DorviVio.Windows.Sync.Tasks.Backup.BackupFinishTask))
                 {
                     TaskQueueAddItem(task.Item);
                 }
@@ -54,7 +54,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                             // bar stays visible long enough for the success toast to be caught.
                             // The item is captured in a local so the delayed closure removes the
                             // item that finished.
-                            await Task.Delay(MainWindowViewModel.ProgressBarMaxDelayWait);
+                            await Task.Delay(ProgressBarMaxDelayWait);
 
                             TasksQueue.Remove(item);
 
@@ -63,7 +63,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                                 // Auto-refresh state is only re-evaluated once no queued task is
                                 // still processing. That update is marshalled to the UI dispatcher
                                 // because this code runs on a thread-pool thread.
-                                Application.Current?.Dispatcher?.Invoke(UpdateFolderAutoRefreshEnabled);
+                                Application.Current?.Dispatcher?.Invoke(CheckAutoRefreshFolder);
                             }
                         });
                     }
@@ -81,10 +81,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                     // Only completed tasks with one of these actions touch the file list. Other
                     // actions, and any task that has not completed, leave the view unchanged.
                     if (task.Item.IsCompleted &&
-                        (action == FileActivityAction.Add
+                        (action == FileActivityAction.CreateFolder
                         || action == FileActivityAction.Upload || action == FileActivityAction.Copy || action == FileActivityAction.Move ||
-                        action == FileActivityAction.Download || action == FileActivityAction.Multiple_Download ||
-                        action == FileActivityAction.Delete || action == FileActivityAction.GetThumbnail || action == FileActivityAction.PreviewDownload || action == FileActivityAction.MarkAsFavorite)
+                        action == FileActivityAction.Download || action == FileActivityAction.Zip ||
+                        action == FileActivityAction.Delete || action == FileActivityAction.Preview || action == FileActivityAction.Preview || action == FileActivityAction.AddFavouriteItems)
                         )
                     {
                         #region Item progress
@@ -140,7 +140,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                                 // path must match as well.
                                 foundedItem = FilesList.SingleOrDefault(f => f.Title.Equals(storageItem.Title, StringComparison.InvariantCultureIgnoreCase) && f.RelativePath == storageItem.RelativePath);
                             }
-                            else if (action == FileActivityAction.Add || (storageItem.Parent != null && (storageItem.Parent as StorageItem).RelativePath.StartsWith((CurrentFolder as StorageItem).RelativePath + @"\")))
+                            else if (action == FileActivityAction.CreateFolder || (storageItem.Parent != null && (storageItem.Parent as StorageItem).RelativePath.StartsWith((CurrentFolder as StorageItem).RelativePath + @"\")))
                             {
                                 #region Ensure folders exitstence
 
@@ -169,7 +169,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                             {
                                 // A new or changed entry in the visible folder is left for the
                                 // auto-refresh to pick up rather than being patched in place.
-                                if (foundedItem == null || action == FileActivityAction.Add || action == FileActivityAction.Move || action == FileActivityAction.Upload)
+                                if (foundedItem == null || action == FileActivityAction.CreateFolder || action == FileActivityAction.Move || action == FileActivityAction.Upload)
                                 {
                                     checkIfAddRefresh |= routineIncludeBytes;
                                     continue;
@@ -181,7 +181,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                                 #region Update FilesList
 
                                 if (task.Item.Action != FileActivityAction.Download
-                                    && task.Item.Action != FileActivityAction.Multiple_Download
+                                    && task.Item.Action != FileActivityAction.Zip
                                     && !IsStorageSearchMode
                                     )
                                 {
@@ -222,7 +222,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             }
             catch (Exception e)
             {
-                Messenger.Default.Send<ErrorMessage>(new ErrorMessage(DorviVio.Windows.Explorer.Properties.Resources.ApplicationErrorUnmanagedText, e));
+                Messenger.Default.Send(new GalsaRio.Common.Messages.ProcessExceptionMessage { Source = this, Exception = e });
             }
 
         }
@@ -236,7 +236,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             {
                 Application.Current?.Dispatcher?.InvokeAsync(() =>
                 {
-                    return SelectedFolderChangedExecute(CurrentFolder, FilesList?.Where(f => f.IsSelected).ToList(), isSendForegroundRequired: false, isRefreshRequired: false, shouldOpenParent: false);
+                    return SelectedFolderChangedExecute(CurrentFolder, FilesList?.Where(f => f.IsSelected).ToList());
                 });
             }
         }
@@ -316,7 +316,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             if (treeItems.Count > 0 && treeItems[0] is RootItem)
             {
                 var rootItem = treeItems[0] as RootItem;
-                var _folderItem = FoldersTree.SingleOrDefault(r => r.Type == rootItem.Type && r.Title == rootItem.Title);
+                FolderItem _folderItem = FoldersTree.SingleOrDefault(r => r.Type == rootItem.Type && r.Title == rootItem.Title);
                 for (int i = 1; i < treeItems.Count && _folderItem != null; i++)
                 {
                     _folderItem = _folderItem.Folders.SingleOrDefault(f => f.Title == treeItems[i].Title);

@@ -10,6 +10,7 @@
 
   using DorviVio.Windows.Common;
   using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
+  using DorviVio.Windows.Explorer.Helpers;
   using DorviVio.Windows.FileActivity.ViewModel.Main;
   using DorviVio.Windows.LocalStore;
 
@@ -100,7 +101,7 @@
 
           string adornmentText = null;
           if (folderItem != null && rootItem != null && 
-              (rootItem.Type == RootItemType.MyDrive || rootItem.Type == RootItemType.MyGroup))
+              (rootItem.Type == RootItemType.Storage || rootItem.Type == RootItemType.SharedStorage))
           {
             // User backup roots never accept drops. Only MyDrive and MyGroup roots get an effect,
             // and without one the drop is refused.
@@ -218,7 +219,7 @@
             rootItem = folderItem.Root;
 
           // This also accepts a target folder that has no root, which DragOver never lights up.
-          if ((rootItem != null && (rootItem.Type == RootItemType.MyDrive || rootItem.Type == RootItemType.MyGroup)) ||
+          if ((rootItem != null && (rootItem.Type == RootItemType.Storage || rootItem.Type == RootItemType.SharedStorage)) ||
               (rootItem == null && folderItem != null))
           {
             RootItem reordering = dropInfo.Data as RootItem;
@@ -366,7 +367,7 @@
 
         // The upload runs on a worker task so the UI thread stays free. Since the method is async
         // void, exceptions are not seen by the caller.
-        bool result = await Task.Factory.StartNew(() => UploadPathsFromWindowsExplorer(folderItem, files));
+        bool result = await Task.Run(async () => { await _uploadFileHelper.CreateUploadFilesTask(folderItem, files); return true; });
         if (!result)
         {
           return;
@@ -380,7 +381,7 @@
           return;
         }
 
-        bool result = await Task.Factory.StartNew(() => UploadPathsFromOutlook(folderItem, files, data));
+        bool result = await Task.Run(async () => { await _pasteCommand.UploadFilesFromOutlook(folderItem, files, data, IsOnline); return true; });
         if (!result)
         {
           return;

@@ -183,7 +183,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 {                    
                     //Loop on path parts, creating the missing folders on the way
                     var pathParts = historyFolder.RelativePath.Split('\\');
-                    var currFolder = root;
+                    FolderItem currFolder = root;
                     // Starts at 1 because part 0 is the root's own name. Example: "Root\A\B" walks
                     // A, then B.
                     for (int i = 1; i < pathParts.Length; i++)
@@ -213,7 +213,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                         targetFolder = currFolder;
                     }
                 }
-                else if (historyFolder == root && root.Type == RootItemType.SharedWithMe)
+                else if (historyFolder == root && root.Type == RootItemType.Shared)
                 {
                     targetFolder = historyFolder;
                 }
@@ -358,7 +358,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             catch (Exception ex)
             {
                 // Logged and then rethrown with throw, which keeps the original stack trace.
-                ex.ExceptionLog();
+                GalsaRio.Log.Logger.Error(ex);
                 throw;
             }
         }

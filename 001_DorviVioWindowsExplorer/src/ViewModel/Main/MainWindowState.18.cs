@@ -5,18 +5,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using DorviVio.Desktop.Core;
-using DorviVio.Desktop.UI.Core.Messages;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Interfaces;
-using DorviVio.Windows.Common.Utilities;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.FileActivity.ViewModel.SyncStatus;
 using DorviVio.Windows.Sync.Messages;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Extensibility;
 using PostSharp.Patterns.Model;
 
@@ -152,10 +149,10 @@ public partial class MainWindowState : IWaitableFilesViewModel
                 // URL, or as a prefix of the folder URL.
                 RootItem rootItem = storageId > 0
                     ? FoldersTree.SingleOrDefault(f =>
-                        (f.Type == RootItemType.Favorite || f.Type == RootItemType.OneDrive) &&
+                        (f.Type == RootItemType.Storage || f.Type == RootItemType.SharedStorage) &&
                         f.StorageInfo?.Id == storageId)
                     : FoldersTree.SingleOrDefault(f =>
-                        (f.Type == RootItemType.Favorite || f.Type == RootItemType.OneDrive) &&
+                        (f.Type == RootItemType.Storage || f.Type == RootItemType.SharedStorage) &&
                         (f.StorageInfo != null && (f.StorageInfo.Url == folderUrl ||
                          f.StorageInfo.Url ==
                          $"{folderUrl}{f.StorageInfo.PathSeparator}" ||
@@ -179,7 +176,7 @@ public partial class MainWindowState : IWaitableFilesViewModel
                     else
                     {
                         FileOrFolderWasSynced(message.Folder.RelativePath, false, false,
-                            message.SyncingStatus == SyncingStatus.Completed);
+                            message.SyncingStatus == SyncingStatus.End);
                     }
                 }
             }
@@ -189,7 +186,7 @@ public partial class MainWindowState : IWaitableFilesViewModel
             // Failures are both sent to the UI as an error message and logged; they are not
             // rethrown, so the sender is never affected.
             string errorMessage = "Error in DorviVio.Windows.Explorer.ViewModel.Main.MainWindowState.FolderSyncingMessageHandler";
-            Messenger.Default.Send(ViewModelMessage.Error(e, errorMessage));
+            Messenger.Default.Send(new GalsaRio.Common.Messages.ProcessExceptionMessage { Source = this, Exception = e });
             GalsaRio.Log.Logger.Error(e, errorMessage);
         }
     }
@@ -206,7 +203,7 @@ public partial class MainWindowState : IWaitableFilesViewModel
         catch (Exception e)
         {
             string errorMessage = "Error in DorviVio.Windows.Explorer.ViewModel.Main.MainWindowState.FileSyncingMessageHandler";
-            Messenger.Default.Send(ViewModelMessage.Error(e, errorMessage));
+            Messenger.Default.Send(new GalsaRio.Common.Messages.ProcessExceptionMessage { Source = this, Exception = e });
             GalsaRio.Log.Logger.Error(e, errorMessage);
         }
     }
@@ -292,7 +289,7 @@ public partial class MainWindowState : IWaitableFilesViewModel
         catch (Exception e)
         {
             string errorMessage = "Error in DorviVio.Windows.Explorer.ViewModel.Main.MainWindowState.FileOrFolderWasSynced";
-            Messenger.Default.Send(ViewModelMessage.Error(e, errorMessage));
+            Messenger.Default.Send(new GalsaRio.Common.Messages.ProcessExceptionMessage { Source = this, Exception = e });
             GalsaRio.Log.Logger.Error(e, errorMessage);
         }
     }

@@ -1,25 +1,18 @@
 using DorviVio.Desktop.ApiClient;
-using DorviVio.Desktop.ApiClient.Import;
-using DorviVio.Desktop.ApiClient.Interfaces;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.Wpf.Messages;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.Soap;
 using DorviVio.Windows.FileActivity.Interfaces;
-using DorviVio.Windows.FileActivity.Model.Main;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Services;
 using DorviVio.Windows.Sync.ViewModel;
 using GongSolutions.Wpf.DragDrop;
-using GalsaRio.Common.Extensions;
-using GalsaRio.Common.Wpf.ViewModel;
-using GalsaRio.Common.Wpf.Window;
 using GalsaRio.Log;
 using GalsaRio.PostSharp.Aspects;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Generic;
@@ -41,7 +34,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         {
             // The handler may be invoked off the UI thread, so the bound properties are changed
             // through the main thread.
-            await SynchronizationContext.MainThreadActionAsync(() => PolicySettingsUpdatedMessageHandlerDelegate(message.Settings, message.Storages));
+            await System.Windows.Application.Current.Dispatcher.InvokeAsync(() => PolicySettingsUpdatedMessageHandlerDelegate(message.Settings, message.Storages));
         }
 
         private void PolicySettingsUpdatedMessageHandlerDelegate(UserSettings settings, List<StorageSettings> storages)
@@ -52,7 +45,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 IsUploadRequestSupported = settings.UploadRequests;
             }
             // True when the folder tree currently has a My Files root.
-            var diff = FoldersTree.FirstOrDefault(s => s.Type == RootItemType.Myfiles) != null;
+            var diff = FoldersTree.FirstOrDefault(s => s.Type == RootItemType.Storage) != null;
             // A storage with null policy settings counts as not sharing, and a null storages list
             // counts as no sharing at all.
             var diff1 = storages?.Exists(s => (s.PolicySettings?.ExternalSharing ?? false) || (s.PolicySettings?.InternalSharing ?? false)) ?? false;
@@ -90,10 +83,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                     {
                         // OnceOnly matches on any day. The later cases match only on their
                         // calendar day, and any other frequency shows nothing.
-                        case NotificationFrequencyType.OnceOnly:
+                        case NotificationFrequencyType.Daily:
                         case NotificationFrequencyType.Weekly when current.DayOfWeek == DayOfWeek.Monday:
                         case NotificationFrequencyType.Monthly when current.Day == 1:
-                        case NotificationFrequencyType.CustomWeekly when settings.UploadFileNotification.CustomDays.Contains(current.DayOfWeek):
+                        case NotificationFrequencyType.Custom when settings.UploadFileNotification.CustomDays.Contains(current.DayOfWeek):
                             Configuration.Instance.UpdateSettings(config =>
                             {
                                 config.UserSettings.IsShowUploadFileNotificationBanner = true;

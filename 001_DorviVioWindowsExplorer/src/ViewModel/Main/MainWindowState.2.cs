@@ -1,8 +1,5 @@
-using DorviVio.ApiClient.Dto;
-using DorviVio.Desktop.Core.Config;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Preview.Common.Interfaces;
-using GalsaRio.Common.Extensions;
 using PostSharp.Patterns.Model;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main

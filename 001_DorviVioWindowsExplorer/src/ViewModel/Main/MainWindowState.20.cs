@@ -9,28 +9,15 @@ using DorviVio.Windows.Common;
 using DorviVio.Windows.Explorer.Extensions;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.UserControls;
-using DorviVio.Windows.Explorer.ViewModel.CloudPicker;
-using DorviVio.Windows.Explorer.VirtualFolders;
 using DorviVio.Windows.FileActivity.Interfaces;
-using DorviVio.Windows.FileActivity.Models;
-using DorviVio.Windows.FileActivity.Utility;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.FileActivity.ViewModel.Sorting;
-using DorviVio.Windows.Common.Native;
-using DorviVio.Windows.Preview.Services;
-using DorviVio.Windows.Sync.Models;
-using GalsaRio.Common.Threading;
 using GalsaRio.Common.Wpf;
 using PostSharp.Patterns.Model;
 using GongSolutions.Wpf.DragDrop;
 using static System.Collections.Specialized.NotifyCollectionChangedAction;
-using Action = DorviVio.Windows.FileActivity.ViewModel.Main.Action;
 using System.Windows;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.LocalStore.Messaging;
-using GalsaRio.Common.Collections;
-using GalsaRio.Common.Collections.Concrete;
 using GalsaRio.Log;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
@@ -46,7 +33,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             // than one drive matches.
             var folder = FoldersTree
                 .SingleOrDefault(f => 
-                    (f.Type == RootItemType.User || f.Type == RootItemType.Pool) && 
+                    (f.Type == RootItemType.Storage || f.Type == RootItemType.SharedStorage) && 
                     f.StorageInfo != null &&
                     (f.StorageInfo.Url == fileUrl || f.StorageInfo.Url == $"{fileUrl}{f.StorageInfo.PathSeparator}" || fileUrl.StartsWith(f.StorageInfo.Url)));
             if (folder == null)
@@ -99,7 +86,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         private void UpdateDriveMessageHandler(UpdateDriveMessage message)
         {
             var drive = message?.Drive;
-            if (drive == null || (drive.Type != RootItemType.User && drive.Type != RootItemType.Pool))
+            if (drive == null || (drive.Type != RootItemType.Storage && drive.Type != RootItemType.SharedStorage))
             {
                 return;
             }

@@ -1,54 +1,30 @@
 using DorviVio.Desktop.ApiClient;
 using DorviVio.Desktop.Core;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Api;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Exceptions;
-using DorviVio.Windows.Common.Export_Import;
-using DorviVio.Windows.Common.Logging;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Services;
-using DorviVio.Windows.Common.Storage;
-using DorviVio.Windows.Common.UI;
 using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.Explorer.Extensions;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Helpers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.ViewModel.CheckinOut;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
-using DorviVio.Windows.Explorer.ViewModel.QuickAccess.SearchFilters;
 using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
-using DorviVio.Windows.Explorer.ViewModel.Watch;
-using DorviVio.Windows.Explorer.Views.Controls.CheckinOut;
-using DorviVio.Windows.Explorer.Views.Controls.Watch;
-using DorviVio.Windows.Explorer.Views.Dialogs;
-using DorviVio.Windows.FileActivity.Config;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.FileActivity.ViewModel.Navigation;
-using DorviVio.Windows.FileActivity.ViewModel.QuickAccess;
 using DorviVio.Windows.Preview.Common;
-using DorviVio.Windows.Preview.Common.Helpers;
-using DorviVio.Windows.Sync.Helpers;
 using DorviVio.Windows.Sync.Services;
 using GongSolutions.Wpf.DragDrop;
 using GalsaRio.Common;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Interfaces;
-using GalsaRio.Common.Misc;
-using GalsaRio.Common.OsApi.Processes;
-using GalsaRio.Common.UI;
-using GalsaRio.Common.UI.Dialogs;
 using GalsaRio.Common.Utils;
-using GalsaRio.PostSharp.Aspects.WPF;
-using Microsoft.WindowsAPICodePack.Shell;
-using MvvmLight.Command;
-using MvvmLight.Messaging;
-using PostSharp.Patterns.Collections;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Generic;
@@ -156,7 +132,7 @@ public partial class MainWindowState : IWaitableFilesViewModel, IWaitableViewMod
             // been navigated to when both are given.
             if (urlToOpen != null)
             {
-                Application.Current.Dispatcher.InvokeAsync(() => { OpenUrl(urlToOpen); });
+                Application.Current.Dispatcher.InvokeAsync(() => { StarEsLink(urlToOpen); });
             }
         }
 
@@ -806,4 +782,24 @@ public partial class MainWindowState : IWaitableFilesViewModel, IWaitableViewMod
         {
             SendCommand = value;
         }
+
+        // Backing members the pieces of this class read and write (declared nowhere else).
+        private ICommand CopyCommand;
+        private ICommand DeleteCommand;
+        private ObservableCollection<FileActivityItem> FileActivityItems;
+        private ObservableCollection<HistoryItem> History;
+        private ICommand NavigateBackCommand;
+        private ICommand NavigateForwardCommand;
+        private ICommand NavigateUpCommand;
+        private ICommand NewFolderCommand2;
+        private ICommand OpenFileCommand;
+        private ICommand PasteCommand;
+        private RecycleBinUCState RecycleBinState2;
+        private ICommand RefreshCommand;
+        private ICommand RenameCommand;
+        private ICommand SendCommand;
+        private ICommand ShareCommand;
+        private StatusInfo Status;
+        private string StatusText;
+        private TaskbarItem TaskbarInfo;
     }

@@ -3,23 +3,14 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using Autofac;
 using Autofac.Core;
-using DorviVio.Windows.Explorer.Defs;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.ViewModel.Manage;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
-using DorviVio.Windows.Explorer.XmlStates;
-using DorviVio.Windows.FileActivity.Enums;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using GalaSoft.MvvmLight.Messaging;
 using GongSolutions.Wpf.DragDrop;
-using GalsaRio.Common.Core.Helpers;
-using GalsaRio.Common.Core.Infrastructure.Operations;
-using GalsaRio.Common.FileSystem;
-using GalsaRio.Common.Frameworks.UI.Helpers;
-using GalsaRio.Common.Frameworks.UI.ViewModel;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using PostSharp.Patterns.Model;
 
@@ -37,8 +28,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// </summary>
         public List<SearchModeItem> SearchModes = new List<SearchModeItem>()
         {
-            new SearchModeItem { Name = "Tags", IconSource = "\xE8EC" },
-            new SearchModeItem { Name = "Filename", IconSource = "\xE8E5" },
+            new SearchModeItem { Text = "Tags", Hint = "\xE8EC" },
+            new SearchModeItem { Text = "Filename", Hint = "\xE8E5" },
         };
         /// <summary>
         /// Index into SearchModes, so it must stay below that list's count. The starting value 0
@@ -63,7 +54,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// Starts as FilesView explicitly. ViewModeTracked and FilesSortModeTracked start at their
         /// enum's default value instead.
         /// </summary>
-        private FilesViewMode FilesViewModeTracked = FilesViewMode.FilesView;
+        private FilesViewMode FilesViewModeTracked = FilesViewMode.ListMode;
         private FilesSortMode FilesSortModeTracked;
 
         private ObservableCollection<RootItem> RootItemsTracked;

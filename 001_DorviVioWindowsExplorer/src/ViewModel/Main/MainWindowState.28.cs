@@ -31,28 +31,23 @@ using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.Explorer.WindowControllers;
-using DorviVio.Windows.Explorer.FileHelpers;
 using DorviVio.Windows.Explorer.ViewModel.FileVersions;
-using DorviVio.Windows.FileActivity.Handlers;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Services;
 using GalsaRio.Common.Tasks.Schedulers;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.FileDialogs;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.Common.Services;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GalsaRio.Common;
 using GalsaRio.Log;
-using DorviVio.Windows.Explorer.Enums;
 using GalsaRio.PostSharp.Logging;
-using DorviVio.Windows.FileActivity.Hdlr;
 using CommunityToolkit.Mvvm.Input;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
@@ -64,7 +59,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 	{
 		#region Properties
 
-		private bool? hasPendingChanges = false;
 		private MainWindowDebugState DebugState;
 		private FolderAutoRefresh folderAutoRefresh = new FolderAutoRefresh();
 		private string appTitle = sAppTitle;
@@ -88,17 +82,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 		private List<string> recentSearches = new List<string>();
 		private List<NewDocumentItem> newDocumentItems = new List<NewDocumentItem>();
 		private List<CancellationTokenSource> cancelTokenSources = new List<CancellationTokenSource>();
-		/// <summary>
-		/// Гарантированные паралелльные несколько потоков
-		/// </summary>
-		private TaskFactory thumbnailsTaskFactory;
 
 		#endregion
 
 		/// <summary>
 		/// конструктор
 		/// </summary>
-		protected MainWindowState(IView view, FolderItem initialPath, ILifetimeScope iocScope)
+		public MainWindowState(IView view, FolderItem initialPath, ILifetimeScope iocScope)
 		{
 			_messenger = iocScope.Resolve<IMessenger>();
 			_filesCacheService = iocScope.Resolve<FilesCacheService>();
@@ -167,7 +157,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 			{
 				return new FolderItem(sStringCheckedOut)
 				{
-					FolderType = FolderItemType.CheckedOutTasks,
+					FolderType = FolderItemType.CheckedOut,
 					Parent = sQuickAccessRoot.Value,
 					TaskFactory = thumbnailsTaskFactory
 				};
@@ -305,6 +295,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 			ShowManageWorkflowsCommand = iocScope.Resolve<ShowManageWorkflowsCommand>(new TypedParameter(typeof(IView), View));
 			ShowReviewShareRequestsCommand = iocScope.Resolve<ShowReviewShareRequestsCommand>(new TypedParameter(typeof(IView), View));
 			LoadedCommand = new DelegateCommand(Loaded);
+			ClosePreviewIfOpenedCommand = new RelayCommand(ClosePreviewIfOpened);
 			UnloadedCommand = new DelegateCommand(Unloaded);
 
 			AddToBackupCommand = iocScope.Resolve<AddToBackupCommand>(new TypedParameter(typeof(IView), View));

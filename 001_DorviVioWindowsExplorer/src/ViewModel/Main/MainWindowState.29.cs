@@ -25,7 +25,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
                 if (Regex.Match(path, GalsaRio.Common.Constants.CMD_LINE_URL_REGEX_ESLINK).Success)
                 {
-                    OpenUrl(path);
+                    StarEsLink(path);
                     return;
                 }
 
@@ -104,7 +104,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                         // Skip(1) removes the drive name; e.g. "Docs/a/b" with separator "/" gives
                         // "a/b".
                         var filePath = string.Join(rootItem.StorageInfo?.PathSeparator ?? "/", pathParts.Skip(1));
-                        navigationResult = await NavigateToFilePath(filePath, rootItem);
+                        navigationResult = await NavigateToFilePath(rootItem, filePath);
                         if (!navigationResult)
                         {
                             error = LocaleStrings.Instance.StringErrorPathNotFound;

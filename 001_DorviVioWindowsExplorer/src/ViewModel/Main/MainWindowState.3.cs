@@ -2,16 +2,11 @@ using DorviVio.Desktop.ApiClient.OpenApi;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Wpf;
 using DorviVio.Windows.Explorer.Commands;
-using DorviVio.Windows.Explorer.Core;
 using DorviVio.Windows.Explorer.Helpers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.Messages;
-using DorviVio.Windows.FileActivity.Providers;
-using DorviVio.Windows.FileActivity.Sorting;
-using DorviVio.Windows.FileActivity.Sorting.Comparers;
-using DorviVio.Windows.FileActivity.Syncronizers;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalaSoft.MvvmLight.Messaging;
 using GongSolutions.Wpf.DragDrop;
@@ -70,7 +65,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// the root storage's UploadRequests policy decides, otherwise the global
         /// IsUploadRequestSupported flag does.
         /// </summary>
-        public bool IsCanFileRequest => IsHasWriteAccess && IsStorageMode && CurrentFolder?.Root?.Type != RootItemType.Drive && (IsSupportFRonCommonDrive == true ? CurrentFolder?.Root?.StorageInfo?.PolicySettings?.UploadRequests == true : IsUploadRequestSupported);
+        public bool IsCanFileRequest => IsHasWriteAccess && IsStorageMode && CurrentFolder?.Root?.Type != RootItemType.DrivesGroup && (IsSupportFRonCommonDrive == true ? CurrentFolder?.Root?.StorageInfo?.PolicySettings?.UploadRequests == true : IsUploadRequestSupported);
         public bool IsCanEditFileRequest { get; set; }
         /// <summary>
         /// Groups the share menu: shown in storage mode when any of sharing, editing a share or

@@ -1,22 +1,8 @@
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Collections;
-using DorviVio.Windows.Common.Commands;
 using DorviVio.Windows.Common.SoapResults;
-using DorviVio.Windows.DownloadManager;
-using DorviVio.Windows.DownloadManager.TransferTask.AsyncTask;
-using DorviVio.Windows.DownloadManager.TransferTask.Job.AsyncTask;
-using DorviVio.Windows.Explorer.Bll;
-using DorviVio.Windows.Explorer.Commands.FileCommands;
 using DorviVio.Windows.Explorer.Commands.Main;
-using DorviVio.Windows.Explorer.Factory;
-using DorviVio.Windows.Explorer.Factory.SharedFilesFactory;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Models.Main;
 using DorviVio.Windows.Explorer.Resources;
-using DorviVio.Windows.Explorer.ViewModel.FileTransfer;
-using DorviVio.Windows.Explorer.ViewModel.FileTransfer.FileIncoming;
-using DorviVio.Windows.Explorer.ViewModel.FileTransfer.FileOutgoing;
-using DorviVio.Windows.Explorer.ViewModel.Login;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
@@ -35,31 +21,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     using System.Threading.Tasks;
     using Telerik.Windows;
     using Telerik.Windows.Data;
-    using Common.Collections;
-    using Common.Commands;
     using Common.SoapResults;
-    using DownloadManager;
-    using DownloadManager.TransferTask.AsyncTask;
-    using DownloadManager.TransferTask.Job.AsyncTask;
 
     using DorviVio.Windows.Common.Exceptions;
-    using DorviVio.Windows.Explorer.Bll;
-    using Commands.FileCommands;
     using Commands.Main;
     using Common.Interfaces;
-    using DorviVio.Windows.Explorer.Factory;
-    using DorviVio.Windows.Explorer.Factory.SharedFilesFactory;
     using Interfaces;
-    using Models.Main;
-    using DorviVio.Windows.Explorer.Models.Sharing;
     using Resources;
-    using ViewModel.FileTransfer;
-    using ViewModel.FileTransfer.FileIncoming;
-    using ViewModel.FileTransfer.FileOutgoing;
-    using ViewModel.Login;
     using ViewModel.SharedFiles;
-    using ViewModel.User;
-    using Login;
 
     using DorviVio.Windows.Common.Interfaces;
 
@@ -78,7 +47,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// up through the shared path API. A link that cannot be opened shows an informational
         /// message box and never throws; unexpected exceptions go to Handle.
         /// </summary>
-        private async void StarEsLink(string esUrl)
+        public async void StarEsLink(string esUrl)
         {
             try
             {
@@ -107,7 +76,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 {
                     // Only links for the server this client is connected to are accepted. The
                     // prefix test ignores case.
-                    String serverPath = CopyPathCommand.GetServerName();
+                    String serverPath = Commands.Main.CopyPathCommand.GetServerName();
                     if (esUrl.StartsWith(serverPath, StringComparison.InvariantCultureIgnoreCase))
                     {
                         //waiting 5 sec for load folder tree
@@ -139,16 +108,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                                 {
                                     // Roots without an Id are skipped, so only roots with a Guid
                                     // can match the drive.
-                                    RootItem root = this.FoldersTree.FirstOrDefault(f => f.Id != null && f.Id.Value == driveId);
+                                    RootItem root = this.FoldersTree.FirstOrDefault(f => f.StorageInfo != null && f.StorageInfo.DriveId == driveId);
                                     // The drive may be newly shared and not yet in the tree. The
                                     // tree is refreshed once, then the code waits a fixed second
                                     // before looking again. There is no further retry.
                                     if (root == null)
                                     {
                                         //refresh and wait for load folder tree
-                                        await Task.Run(() => this.RefreshStoragesExecute());
+                                        await Task.Run(() => this.RefreshSharedStorages());
                                         await Task.Delay(1000);
-                                        root = this.FoldersTree.FirstOrDefault(f => f.Id != null && f.Id.Value == driveId);
+                                        root = this.FoldersTree.FirstOrDefault(f => f.StorageInfo != null && f.StorageInfo.DriveId == driveId);
                                     }
                                     //navigate to share
                                     if (root != null)
@@ -256,7 +225,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                                     // root with no URL uses "-", which a link is not expected to
                                     // start with, so it is skipped. Only the first item decides
                                     // the drive.
-                                    RootItem parentToSelect = this.FoldersTree.FirstOrDefault(r => (r.Type == RootItemType.Onpremises || r.Type == RootItemType.Cloud) &&
+                                    RootItem parentToSelect = this.FoldersTree.FirstOrDefault(r => (r.Type == RootItemType.Storage || r.Type == RootItemType.SharedStorage) &&
                                                                                                    sharedLink0.StartsWith(r.StorageInfo?.Url ?? "-"));
                                     if (parentToSelect != null)
                                     {
@@ -399,22 +368,22 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                                     // numeric id or by a Guid.
                                     if (linkInfo != null && (linkInfo.DriveId > 0 || linkInfo.DriveGuid != null))
                                     {
-                                        // A root matches on numeric drive id, or on storage Guid
-                                        // for BeProtectedStorage roots. Every root must have
+                                        // A root matches on numeric drive id, or on its drive Guid.
+                                        // Every root must have
                                         // StorageInfo here, because it is dereferenced without a
                                         // null check.
-                                        driveItem = this.FoldersTree.FirstOrDefault(i => i.StorageInfo.DriveId == linkInfo.DriveId 
-                                                                                    || (i.StorageInfo is BeProtectedStorage && linkInfo.DriveGuid != null && ((BeProtectedStorage)i.StorageInfo).StorageGuidId == linkInfo.DriveGuid.Value));
+                                        driveItem = this.FoldersTree.FirstOrDefault(i => i.StorageInfo.Id == linkInfo.DriveId 
+                                                                                    || (linkInfo.DriveGuid != null && i.StorageInfo.DriveId == linkInfo.DriveGuid.Value));
                                         //if user don`t see share root
                                         if (driveItem == null && linkInfo.IsShared)
                                         {
                                             //refresh and wait for load folder tree
-                                            await Task.Run(() => this.RefreshStoragesExecute());
+                                            await Task.Run(() => this.RefreshSharedStorages());
                                             await Task.Delay(1000);
                                             // After the refresh, only a Shared root with the same
                                             // numeric drive id is accepted. A Guid-only link
                                             // cannot match at this point.
-                                            driveItem = this.FoldersTree.FirstOrDefault(i => i.StorageInfo.DriveId == linkInfo.DriveId && i.Type == RootItemType.Shared);
+                                            driveItem = this.FoldersTree.FirstOrDefault(i => i.StorageInfo.Id == linkInfo.DriveId && i.Type == RootItemType.Shared);
                                         }
 
                                         if (driveItem == null)
@@ -460,7 +429,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                             {
                                 // The navigation result decides success. No specific message is
                                 // set here, so a failure shows the generic text.
-                                isSuccess = await NavigateToFilePath(filePath, driveItem);
+                                isSuccess = await NavigateToFilePath(driveItem, filePath);
                             }
                             else
                             {
@@ -495,7 +464,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             }
             catch (Exception ex)
             {
-                Handle(ex);
+                HandleException(ex);
             }
             finally
             {

@@ -5,39 +5,22 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
-using DorviVio.Desktop.Core.Cfg;
-using DorviVio.Desktop.Core.Sync;
-using DorviVio.Windows.Common.Cfg;
-using DorviVio.Windows.Common.Helpers;
-using DorviVio.Windows.Explorer.CustomEventArgs;
 using DorviVio.Windows.Explorer.Helpers;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Misc;
-using DorviVio.Windows.Explorer.Services;
-using DorviVio.Windows.Explorer.ViewModel.Menus.Ribbon;
-using DorviVio.Windows.Explorer.ViewModel.Menus.TreeView;
-using DorviVio.Windows.Explorer.ViewModel.NotificationCenter;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
-using DorviVio.Windows.Explorer.ViewModels;
-using DorviVio.Windows.Explorer.Views;
-using DorviVio.Windows.Explorer.Views.Main;
-using DorviVio.Windows.FileActivity.FileDetails;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.LocalStore.Services;
-using DorviVio.Windows.Player;
 using DorviVio.Windows.Sync;
-using DorviVio.Windows.Sync.Data.Interfaces;
-using DorviVio.Windows.Sync.Uploads;
 using GongSolutions.Wpf.DragDrop;
 using Hardcodet.Wpf.TaskbarNotification;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using PostSharp.Patterns.Model;
 using Telerik.Windows.Controls;
+using GalsaRio.PostSharp.Aspects;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
@@ -63,11 +46,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 // A selection holding any drive is rejected whole: the message box is shown and
                 // the previous selection is kept, so the setter never stores a partial list. Every
                 // item must be a StorageItem or the cast throws; null is stored as is.
-                if (value is not null && value.Cast<StorageItem>().Any(item => item.IsDrive))
+                if (value is not null && value.Cast<StorageItem>().Any(item => item is RootItem { IsDrive: true }))
                 {
-                    DesktopMessageBox.Show(
+                    View.ShowMessageBox(
                         $"Error!{Environment.NewLine}{Environment.NewLine}A drive cannot be a part of a selection!",
-                        "Error!", (uint) TaskDialogCommonButtonClickResult.Ok, TaskDialogIcon.Error);
+                        "Error!", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 else
                 {
@@ -90,20 +73,20 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         [ImplicitTransaction(UiThread.Dispatcher, Transactional.No)]
         public FolderItem CurrentFolder
         {
-            get => storageItemsHostService.CurrentFolder; set
+            get => CurrentFolderTracked; set
             {
                 // The selection and the listed items are cleared before the folder changes, so
                 // nothing from the old folder stays selected or listed once the new one is set.
                 SelectedFiles?.Clear();
-                storageItemsHostService.ClearItems();
-                storageItemsHostService.CurrentFolder = value;
+                FilesList?.Clear();
+                CurrentFolderTracked = value;
                 // If the new folder's path contains the breadcrumb root's path, the breadcrumb bar
                 // keeps its root and only moves its current item; otherwise the root is replaced
                 // by the new folder's root folder. Breadcrumbs must be set before this test can
                 // pass, so the first folder always resets the root.
-                if (Breadcrumbs != null && storageItemsHostService.CurrentFolder.FullPath.Contains(
-                    Breadcrumbs.FullPath)) BreadcrumbsCurrentItem = storageItemsHostService.CurrentFolder;
-                else Breadcrumbs = storageItemsHostService.CurrentFolder.GetRootFolder();
+                if (Breadcrumbs != null && CurrentFolderTracked.FullPath.Contains(
+                    Breadcrumbs.FullPath)) BreadcrumbsCurrentItem = CurrentFolderTracked;
+                else Breadcrumbs = CurrentFolderTracked.Root;
             }
         }
 
@@ -167,8 +150,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                     if (FAOpenDownloadedFileCommand is null && FileMouseLeftDoubleClickCommand
                             is null)
                     {
-                        FAOpenDownloadedFileCommand = new RelayCommand<StorageItem>(FaOpenDownloadedFile);
-                        FileMouseLeftDoubleClickCommand = new RelayCommand<StorageItem>(FileMouseLeftDoubleClick);
+                        FAOpenDownloadedFileCommand = new RelayCommand<FileActivityItem>(FAOpenDownloadedFileExecute);
+                        FileMouseLeftDoubleClickCommand = new RelayCommand<StorageItem>(FileDoubleClickExecute);
                     }
                 }
             }

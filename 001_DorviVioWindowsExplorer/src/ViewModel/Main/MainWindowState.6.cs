@@ -59,5 +59,6 @@ public partial class MainWindowState : IWaitableFilesViewModel
     /// this state.
     /// </summary>
     public ICommand LoadedCommand { get; private set; }
+    public ICommand ClosePreviewIfOpenedCommand { get; private set; }
     public ICommand UnloadedCommand { get; private set; }
 }

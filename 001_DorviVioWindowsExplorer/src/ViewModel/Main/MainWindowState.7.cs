@@ -1,12 +1,9 @@
 using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.Explorer.Commands.SharedFiles;
-using DorviVio.Windows.Explorer.Events;
 using DorviVio.Windows.Explorer.Extensions;
 using DorviVio.Windows.Explorer.Helpers;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Views;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
-using DorviVio.Windows.FileActivity.Events;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalaSoft.MvvmLight.Messaging;
@@ -162,12 +159,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
 			// The first Drive or SharedWithMeRoot whose storage URL prefixes the file URL wins, so
 			// overlapping root URLs resolve in FoldersTree order.
-			var rootItem = FoldersTree.FirstOrDefault(r => (r.Type == RootItemType.Drive || r.Type == RootItemType.SharedWithMeRoot) && fileUrl.StartsWith(r.StorageInfo?.Url));
+			var rootItem = FoldersTree.FirstOrDefault(r => (r.Type == RootItemType.Storage || r.Type == RootItemType.SharedStorage) && fileUrl.StartsWith(r.StorageInfo?.Url));
 			if (rootItem == null)
 			{
 				// If no root's storage URL prefixes the address, try again with the address
 				// treated as starting with a root's DriveId.
-				rootItem = FoldersTree.FirstOrDefault(r => (r.Type == RootItemType.Drive || r.Type == RootItemType.SharedWithMeRoot)
+				rootItem = FoldersTree.FirstOrDefault(r => (r.Type == RootItemType.Storage || r.Type == RootItemType.SharedStorage)
 					&& fileUrl.StartsWith(r.StorageInfo?.DriveId.ToString()));
 
 				if (rootItem != null)

@@ -1,56 +1,36 @@
 using CommunityToolkit.Mvvm.Input;
-using DorviVio.Client.Api.Folders.Responses;
 using DorviVio.Desktop.Core;
 using DorviVio.Desktop.UI.Support;
-using DorviVio.Desktop.UI.Support.Utils;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Wpf;
-using DorviVio.Windows.Common.Wpf.Exceptions;
 using DorviVio.Windows.Common.Wpf.Messages;
-using DorviVio.Windows.Common.Wpf.Services;
-using DorviVio.Windows.Common.Wpf.Services.Ecm;
-using DorviVio.Windows.Common.Wpf.Setup;
-using DorviVio.Windows.Common.Wpf.ViewModel.Wizard;
 using DorviVio.Windows.Explorer.Exceptions;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.Provider.Windows;
 using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity;
-using DorviVio.Windows.FileActivity.Enums;
-using DorviVio.Windows.FileActivity.Helpers;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.Messages;
-using DorviVio.Windows.FileActivity.Responses.FileVersions;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.FileActivity.Views;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.LocalStore.Messaging;
 using DorviVio.Windows.LocalStore.Models;
 using DorviVio.Windows.Preview.Common;
-using DorviVio.Windows.ShellEx;
-using DorviVio.Windows.ShellEx.Receiver;
 using DorviVio.Windows.Sync;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Tasks;
 using GongSolutions.Wpf.DragDrop;
-using GalsaRio.Common.Engine;
 using GalsaRio.Common.Messages;
 using GalsaRio.Common.Utils;
-using GalsaRio.Common.Wpf.ExceptionHandling.Exceptions;
-using GalsaRio.Common.Wpf.Exceptions;
-using GalsaRio.Common.Wpf.Services;
 using GalsaRio.Log;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
-using MvvmLight.Messaging;
-using PostSharp.Patterns.Contracts;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using System;
@@ -68,6 +48,8 @@ using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using TaskbarIcon = Hardcodet.Wpf.TaskbarNotification.TaskbarIcon;
+using DorviVio.Windows.Explorer.Helpers;
+using DorviVio.Windows.Common.Utils;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main;
 
@@ -276,7 +258,7 @@ public partial class MainWindowState : IWaitableFilesViewModel, IDropTarget, IIs
             }
             if (urlToOpen != null)
             {
-                System.Windows.Application.Current.Dispatcher.InvokeAsync(() => OpenUrl(urlToOpen));
+                System.Windows.Application.Current.Dispatcher.InvokeAsync(() => StarEsLink(urlToOpen));
             }
         });
 
@@ -288,4 +270,13 @@ public partial class MainWindowState : IWaitableFilesViewModel, IDropTarget, IIs
         }
     }
     #endregion
+
+    /// <summary>
+    /// Logs a failure of a window action and shows its message in this window.
+    /// </summary>
+    private void HandleException(Exception ex)
+    {
+        Logger.Error(ex);
+        View?.ShowMessageBox(ExceptionUtil.GetExceptionMessage(ex), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+    }
 }

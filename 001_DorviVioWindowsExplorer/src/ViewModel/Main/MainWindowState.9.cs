@@ -2,52 +2,33 @@ using System.Windows;
 
 using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Common.Wpf.PostSharp;
-using DorviVio.Windows.Explorer.Models;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Messages;
+using DorviVio.Windows.Common.Config;
 
 using GalsaRio.Common.Messages;
 
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 
 using DorviVio.Windows.Sync.Messages;
 using System.Linq;
 using System.Collections.Generic;
-using DorviVio.Windows.Common.Wpf.ObjectModel;
 
 using PostSharp.Patterns.Model;
 using static PostSharp.Patterns.Diagnostics.LogLevel;
 using DorviVio.Windows.Common.Wpf;
-using DorviVio.Windows.Explorer.Models.Configuration;
-using DorviVio.Windows.Explorer.Backups.Views;
-using DorviVio.Windows.Explorer.ViewModels;
-using DorviVio.Windows.Explorer.Interfaces.ViewModels;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.Common.Wpf.Messages;
-using DorviVio.Desktop.Filters.ViewModels;
 using System.ComponentModel;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity;
 using DorviVio.Windows.LocalStore.Models;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.Properties;
-using DorviVio.Desktop.EasiverseDl;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Common.Services;
-using DorviVio.Windows.Command;
-using DorviVio.Windows.Common.Links.Messages;
 using DorviVio.Windows.LocalStore.Messaging;
-using DorviVio.Windows.Explorer.ViewModel.ValueConverters;
-using DorviVio.Windows.Explorer.ViewModel.TreeViewItems;
-using PostSharp.Patterns.Collections;
-using DorviVio.Desktop.Collections;
-using DorviVio.Windows.Explorer.ViewModels.Search;
 using GongSolutions.Wpf.DragDrop;
-using DorviVio.Windows.Explorer.ViewModel.ContextMenus;
-using DorviVio.Desktop.Core.Entities.Enums;
-using DorviVio.Windows.Explorer.Messages.ContextMenus;
-using DorviVio.Windows.FileActivity.Models;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
@@ -117,7 +98,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         {
             // Only Add is acted on here; any other BackupAction arriving on this message is
             // dropped.
-            if ( message.BackupAction == BackupAction.Add )
+            if ( message.BackupAction == BackupAction.AddToBackup )
             {
                 AddToBackupCommand.Execute( message.Paths );
             }
@@ -183,6 +164,18 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             _messenger.Register<BackupMessage>( this, AddToBackupMessageHandler );
             _messenger.Register<NotificationsStatusMessage>( this, NotificationsStatusMessageHandler );
             _messenger.Register<ApiVersionChangedMessage>( this, ApiVersionChangedMessageHandler );
+        }
+
+        /// <summary>
+        /// Closes the open preview and web-edit windows (WebEditDocumentWindow is a
+        /// PreviewDocumentWindow), so nothing stays open for editing once preview is not supported.
+        /// </summary>
+        private void ClosePreviewIfOpened()
+        {
+            foreach (var window in Application.Current?.Windows.OfType<DorviVio.Windows.Preview.Modules.PreviewDocument.PreviewDocumentWindow>().ToList() ?? new List<DorviVio.Windows.Preview.Modules.PreviewDocument.PreviewDocumentWindow>())
+            {
+                window.Close();
+            }
         }
 
         /// <summary>

@@ -1,13 +1,12 @@
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.FileActivity.ViewModel.Storage;
 using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using GongSolutions.Wpf.DragDrop;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Generic;
@@ -329,7 +328,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                     var task = System.Threading.Tasks.Task.Run(() => PostponedStarOfflineItems(item));
                 }
             }
-            else if (action == FileActivityTaskChange.Finished && item?.Status == FileActivityStatus.Error)
+            else if (action == FileActivityTaskChange.Finished && item?.Status == FileActivityStatus.Failed)
             {
                 TaskbarItem.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Error;
                 TaskbarItem.Description = string.IsNullOrEmpty(item.ErrorMessage) ? item.WarningMessage : item.ErrorMessage;
@@ -338,6 +337,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             {
                 TaskbarItem.ProgressState = System.Windows.Shell.TaskbarItemProgressState.None;
             }
+        }
+
+        /// <summary>
+        /// An item whose earlier actions already ran online holds only local steps now, so it may
+        /// go on offline: it is marked startable offline and the file activity queue starts it.
+        /// </summary>
+        private void PostponedStarOfflineItems(FileActivityItem item)
+        {
+            item.IsCanStartOffline = true;
         }
     }
 }

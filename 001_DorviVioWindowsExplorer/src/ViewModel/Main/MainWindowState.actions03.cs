@@ -1,28 +1,19 @@
 using DorviVio.Windows.Explorer.Interfaces;
 using GongSolutions.Wpf.DragDrop;
-using DorviVio.Windows.Explorer.ViewModel.Preview;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
-using DorviVio.Desktop.Core.Support;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Common.Support;
-using DorviVio.Windows.Common.Support.Encryption;
-using DorviVio.Windows.ContextMenu;
-using DorviVio.Windows.ContextMenu.ViewModel.Actions;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.Explorer.Views;
 using DorviVio.Windows.LocalStore;
-using DorviVio.Windows.Sync.Support;
 using DorviVio.Windows.Sync.Tasks.Service;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.FileActivity.Parameters;
-using DorviVio.Windows.Explorer.ViewModel.Services;
 using GalsaRio.Common.Wpf.Commands;
 using GalsaRio.PostSharp.Aspects;
 using Microsoft.WindowsAPICodePack.Dialogs;
@@ -30,18 +21,20 @@ using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using DorviVio.Desktop.UI.Core.ViewModel.Dialogs;
-using DorviVio.Windows.Common.PipeServices;
-using DorviVio.Windows.FileActivity.ViewModel.Main.RightPanel;
-using DorviVio.Windows.Common.EasiConfig.Soap;
-using DorviVio.Windows.Common.Runtime;
-using DorviVio.Windows.Explorer.Services;
-using DorviVio.Windows.Sync.Interface;
+using DorviVio.Windows.Common.Wpf.Messages;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
 	public partial class MainWindowState
 	{
+		/// <summary>
+		/// Rebuilds the folder tree from the changed storage list, on the UI thread.
+		/// </summary>
+		private void StoragesChangedMessageHandler(StoragesChangedMessage message)
+		{
+			System.Windows.Application.Current.Dispatcher.Invoke(() => RefreshStoragesListInternal(message.Storages));
+		}
+
 		[Log]
 		private void RefreshStoragesListInternal(List<StorageInfo> newStoragesList)
 		{
@@ -65,101 +58,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 			}
 		}
 
-		public async void OpenPath(string path)
-		{
-			WaitState waitState = null;
-			try
-			{
-				var storageItem = await PathServices.FindItem(path);
-				var rootItem = GetRootStorageItem(storageItem);
-				var rootIndex = FoldersTree.IndexOf(rootItem);
-
-				// The wait state is shown only after the path is resolved, so a lookup failure
-				// reaches the catch with nothing to dispose.
-				waitState = View.ShowInfo(ApplicationResource.INFO003LoadingFilesList);
-				IsSearchMode = false;
-
-				// When the root of the found item is not in FoldersTree, navigation goes ahead
-				// with the root as returned.
-				if (rootIndex > -1)
-				{
-					// Swaps in a deep clone of the root so the tree slot holds a new instance, and
-					// navigation below runs against that clone rather than the object found by
-					// GetRootStorageItem.
-					var newRootItem = (RootItem)FoldersTree[rootIndex].CloneAllLevels(true);
-					FoldersTree[rootIndex] = newRootItem;
-					rootItem = newRootItem;
-				}
-
-				NavigateToItem(storageItem, rootItem);
-			}
-			catch (Exception e)
-			{
-				View.ShowError(e.Message);
-			}
-			finally
-			{
-				waitState?.Dispose();
-			}
-		}
-
-		public async void OpenUrl(string esUrl)
-		{
-			WaitState waitState = null;
-			try
-			{
-				// The shared link is reduced to a file path first and then to a storage path; an
-				// empty result falls through to opening the link externally.
-				var path = EasiPath.GetPathFromEasiUrl(EasiPath.GetFilePathFromEasiUrl(esUrl));
-				if (!string.IsNullOrEmpty(path))
-				{
-					var rootItem = App.Instance.MainWindowState?.GetRootStorageItem(path);
-					waitState = View.ShowInfo(ApplicationResource.INFO003LoadingFilesList);
-					// A false result means the item could not be found and a warning was already
-					// shown, so the link is handed to the external opener as a fallback.
-					if (await NavigateToFilePath(path, rootItem))
-					{
-						return;
-					}
-				}
-
-				OpenExternalLink(esUrl);
-			}
-			catch (Exception e)
-			{
-				View.ShowError(e.Message);
-			}
-			finally
-			{
-				waitState?.Dispose();
-			}
-		}
-
-		private async Task<bool> NavigateToFilePath(string filePath, RootItem rootItem)
-		{
-			// A null or empty path throws instead of returning false, so the caller's catch shows
-			// an error and the external fallback is skipped.
-			if (string.IsNullOrEmpty(filePath))
-			{
-				throw new Exception(ApplicationResource.ERR069CannotFindFilePath);
-			}
-
-			using (View.ShowInfo(ApplicationResource.INF010SearchingFileMessage))
-			{
-				try
-				{
-					var storageItem = await PathServices.FindItem(filePath);
-					NavigateToItem(storageItem, rootItem);
-					return true;
-				}
-				catch (Exception e)
-				{
-					View.ShowWarning(e.Message);
-				}
-			}
-
-			return false;
-		}
+		// OpenPath, OpenUrl and NavigateToFilePath(string, RootItem) stood here too, written on a path
+		// service and wait-state API that exist nowhere; they repeat the built copies, which callers use:
+		// OpenBreadcrumbFromCommandLineAsync (MainWindowState.29.cs), StarEsLink (MainWindowState.30.cs)
+		// and NavigateToFilePath(RootItem, string) (MainWindowState.31.cs).
 
 		private void RefreshSharedStorages(int? sharedDriveId = null, Guid? sharedDriveGuid = null)
 		{
@@ -218,7 +120,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 		{
 			var parentSearchFolderItem = FindParentFolder(selectedFile, rootItem);
 
-			if (selectedFile is SharedRootItem || selectedFile is SharedFolderItem || rootItem?.Type == RootItemType.SharedDocuments)
+			if (selectedFile is SharedRootItem || selectedFile is SharedFolderItem || rootItem?.Type == RootItemType.Shared)
 			{
 				// Relative paths use backslashes and the first segment is the root itself, so the
 				// walk starts at index 1; for "Drive\A\B" it steps into A and then B.

@@ -1,39 +1,19 @@
 using DorviVio.Desktop.ApiClient;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Constants;
 using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
-using DorviVio.Windows.Common.Main;
-using DorviVio.Windows.Common.Messaging;
-using DorviVio.Windows.Common.Messaging.MessageData;
-using DorviVio.Windows.Common.Models;
-using DorviVio.Windows.Common.Models.Entity;
-using DorviVio.Windows.Common.Security;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.Explorer.Commands.FileActivity;
 using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Commands.SharedFiles;
-using DorviVio.Windows.Explorer.Core;
-using DorviVio.Windows.Explorer.Download;
-using DorviVio.Windows.Explorer.Factories;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Helpers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.Tasks.Clipboard;
 using DorviVio.Windows.Explorer.Tasks.SharedFiles;
-using DorviVio.Windows.Explorer.Upload;
-using DorviVio.Windows.Explorer.UserControls;
-using DorviVio.Windows.Explorer.UserControls.FileActivity;
-using DorviVio.Windows.Explorer.UserControls.Main;
-using DorviVio.Windows.Explorer.UserControls.Main.PathControl;
-using DorviVio.Windows.Explorer.ViewModel.Common;
 using DorviVio.Windows.Explorer.ViewModel.FileActivity;
-using DorviVio.Windows.Explorer.ViewModel.Main.BackStack;
-using DorviVio.Windows.Explorer.ViewModel.Main.Sorting;
-using DorviVio.Windows.Explorer.ViewModel.Main.View;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
@@ -43,23 +23,14 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Preview;
-using DorviVio.Windows.Preview.Interfaces;
-using DorviVio.Windows.Preview.Services;
-using DorviVio.Windows.Preview.Services.Preview_Explorer;
-using DorviVio.Windows.ShellEx;
 using DorviVio.Windows.Sync;
 using DorviVio.Windows.Sync.Exceptions;
 using DorviVio.Windows.Sync.Services;
-using DorviVio.Windows.Sync.Services.SyncExpected;
 using GongSolutions.Wpf.DragDrop;
 using GongSolutions.Wpf.DragDrop.Utilities;
 using GalsaRio.Common;
-using GalsaRio.Common.Extensions;
 using GalsaRio.Common.Utils;
-using GalsaRio.Core;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System;
 using System.Collections;
@@ -81,6 +52,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// Delay in milliseconds (3000 = 3 seconds) used by the shared cache refresh logic.
         /// </summary>
         private const int RefreshCacheDelay = 3000;
+
+        /// <summary>
+        /// Milliseconds a finished task stays in the queue after its progress bar is hidden, so its
+        /// success toast can still be seen.
+        /// </summary>
+        private const int ProgressBarMaxDelayWait = 3000;
 
         #region Internal Fields Fields
 
@@ -133,11 +110,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         bool isSelectedFilesChangedProcessing = false;
         bool isSelectedFolderChangeProcessing = false;
 
-        FolderAutoRefresh folderAutoRefresh;
         public TaskFactory thumbnailsTaskFactory;
         public FileSystemMonitor fileSystemMonitor;
 
-        string appTitle;
         FolderItem initialPath;
         string urlToOpen;
 
@@ -147,29 +122,29 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
         /// <summary>
         /// The display strings are computed properties rather than cached fields, so each read
-        /// reflects the current language of Strings.Current.
+        /// reflects the application resources loaded at that time.
         /// </summary>
-        static string sAppTitle => Strings.Current.AppTitle;
+        static string sAppTitle => GetAppTitleResource();
         /// <summary>
-        /// RootPath is null while Interactor is null.
+        /// RootPath is null while the common service is not resolved yet.
         /// </summary>
-        public string RootPath => Interactor?.GetRootPath();
+        public string RootPath => _commonService?.RootPath;
 
-        static string sStringShared => Strings.Current.FileActivity_TreeFolderShared;
-        static string sStringSharedIn => Strings.Current.FileActivity_TreeFolderIn;
-        static string sStringSharedOut => Strings.Current.FileActivity_TreeFolderOut;
+        static string sStringShared => GetSharedResource();
+        static string sStringSharedIn => GetSharedInResource();
+        static string sStringSharedOut => GetSharedOutResource();
 
-        static string sStringSearchAllDrives => Strings.Current.Main_Searchbox_AllDrives;
-        static string sStringSearchCurrentFolder => Strings.Current.Main_Searchbox_CurrentFolder;
+        static string sStringSearchAllDrives => GetSearchAllDrivesResource();
+        static string sStringSearchCurrentFolder => GetSearchCurrentFolderResource();
 
-        static string sStringQuickAccess => Strings.Current.FileActivity_TreeFolderQuickAccess;
-        static string sStringFavourites => Strings.Current.Main_QuickAccess_Favourites;
-        static string sStringHistory => Strings.Current.Main_QuickAccess_History;
-        static string sStringWatches => Strings.Current.Main_QuickAccess_Watches;
+        static string sStringQuickAccess => GetQuickAccessResource();
+        static string sStringFavourites => GetFavouritesResource();
+        static string sStringHistory => GetHistoryResource();
+        static string sStringWatches => GetWatchesResource();
 
-        protected static string sStringCreateWorkflow => Strings.Current.Main_Menu_New_Workflow;
-        static string sStringWatch => Strings.Current.Main_Menu_New_Watch;
-        static string sStringCheckedOut => Strings.Current.Main_QuickAccess_CheckedOut;
+        protected static string sStringCreateWorkflow => GetCreateWorkflowResource();
+        static string sStringWatch => GetWatchResource();
+        static string sStringCheckedOut => GetCheckedOutResource();
 
         /// <summary>
         /// The auto-properties below are set from outside. The computed selection and permission
@@ -336,7 +311,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         bool? hasWriteAccessOverride;
         bool isSyncEnabled;
         string currentPath;
-        string lastFolderPath;
         bool detailsView;
         bool isCopyRequested;
         bool isCutRequested;
@@ -366,7 +340,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         ViewMode currentViewMode;
         bool isBusy2;
         int searchResultCount;
-        List<SearchModeItem> searchModeItems;
         int pageCount;
         bool isCanNavigateBack;
         bool isCanNavigateForward;
@@ -376,8 +349,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         bool isCanDelete;
         bool isCanRename;
         bool isCanShare;
-        List<string> recentSearches;
-        List<NewDocumentItem> newDocumentItems;
         FilesViewMode filesViewMode;
         FilesSortMode filesSortMode;
         ObservableCollection<RootItem> rootItems;
@@ -402,7 +373,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         ObservableCollection<HistoryItem> historyItems;
         string statusText;
         TaskbarItem taskbarItem;
-        List<CancellationTokenSource> cancelTokenSources;
 
         MainWindowDebugState debugState;
 

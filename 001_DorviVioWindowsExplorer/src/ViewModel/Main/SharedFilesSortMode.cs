@@ -1,10 +1,8 @@
 using System;
 using System.ComponentModel;
-using DorviVio.Windows.Explorer.CommonWindow;
 using DorviVio.Windows.Explorer.Controls;
 using DorviVio.Windows.Explorer.Extensions;
 using DorviVio.Windows.Explorer.Properties;
-using DorviVio.Windows.Player.Common;
 using PostSharp.Patterns.Model;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main;

@@ -3,7 +3,7 @@ using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System;
 using System.Collections.ObjectModel;
@@ -22,6 +22,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         public ObservableCollection<SharedFileItem> SharedFiles { get; set; }
         public ObservableCollection<SharedFolderItem> SharedFolders { get; set; }
         public int RequestId { get; set; } = 0;
+
+        /// <summary>
+        /// The type also picks the folder's glyph (see GetIcon).
+        /// </summary>
+        public SharedFolderItem(string title, SharedFolderItemType type) : base(title)
+        {
+            Type = type;
+            Icon = GetIcon(type);
+        }
+
         /// <summary>
         /// Only SharedInOutUser counts as a recipient's folder here; FileRequestUser shares its
         /// user glyph in GetIcon but is not treated as a recipient folder.

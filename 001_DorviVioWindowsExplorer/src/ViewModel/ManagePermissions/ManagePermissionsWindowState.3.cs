@@ -9,31 +9,55 @@ using System.Timers;
 using System.Windows;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Data;
-using DorviVio.Windows.Common.Diagnostics;
 using DorviVio.Windows.Common.EsShare2;
-using DorviVio.Windows.Common.Extensions;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.Soap13;
-using DorviVio.Windows.Common.SoapTypesExtensions;
 using DorviVio.Windows.Common.Utils;
-using DorviVio.Windows.Common.Weblinks;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Models;
 using DorviVio.Windows.Explorer.Providers;
 using DorviVio.Windows.Explorer.Resources;
-using DorviVio.Windows.Explorer.Services;
 using DorviVio.Windows.Explorer.Utils;
-using DorviVio.Windows.Explorer.Utils.MessageFilters;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Services;
+using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
+using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
+using ShareSoapHandler = DorviVio.Windows.Common.Soap.ShareSoapHandler;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 {
     public partial class ManagePermissionsWindowState : INotifyDataErrorInfo, ICancelableViewModel
     {
+        /// <summary>
+        /// The window passes itself and the folder whose permissions it manages; the commands are
+        /// wired to this state's handlers and the apply command sends the list.
+        /// </summary>
+        public ManagePermissionsWindowState(IView view, FolderItem folder, SyncCommonService syncCommonService)
+        {
+            View = view;
+            Folder = folder;
+
+            LoadedCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand(Loaded);
+            AddPermissionCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand<UserItem>(AddPermission);
+            UpdateRecipientCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand<UserItem>(UpdateRecipient);
+            CancelRecipientCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand(CancelRecipient);
+            ChangePermissionCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand<StorageAccess>(ChangePermission);
+            CopyPermissionsFromCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand<CopyFromItem>(CopyPermissionsFromWrapper);
+            ApplyPermissionsCommand = new Commands.ManagePermissions.ApplyPermissionsCommand(view);
+            ShowUsersForGroupCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand(OnGetMembersCommand);
+            EditRecipientCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand<PermissionItem>(EditRecipient);
+            ResendEmailCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand<PermissionItem>(ResendPermissionEmailCommandaa);
+
+            // One-shot: a query runs once per pause in typing.
+            _autoCompleteTimer = new Timer(500) { AutoReset = false };
+            _autoCompleteTimer.Elapsed += AutoCompleteTimer_Elapsed;
+            _autoCompleteWaitSource = new ObservableCollection<UserItem> { new UserItem(null) { FullName = sStringCreateSharePleaseWait } };
+
+            Initialize(syncCommonService);
+        }
+
         private void PermissionsList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Creating an external recipient group is enabled only while the list holds at least
@@ -43,7 +67,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 
         protected async void Initialize(SyncCommonService syncCommonService)
         {
-            _manageApi = ApiClientManager.Instance.ManageApi;
+            _manageApi = SoapManager.Instance.ManageApi;
 
             PermissionsList = new ObservableCollection<PermissionItem>();
             PermissionsList.CollectionChanged += PermissionsList_CollectionChanged;
@@ -134,9 +158,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 
                     Recipient.FullName = AutoCompleteQuery;
 
-                    IAutoCompleteProvider<UserItem> autoCompleteProvider = CreateAutoCompleteProvider();
+                    var autoCompleteProvider = CreateAutoCompleteProvider();
 
-                    var recipients = autoCompleteProvider.QueryAsync(query);
+                    var recipients = autoCompleteProvider.GetSuggestions(query);
                 });
             });
         }
@@ -163,7 +187,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             // add permissions
             PermissionsList.Add(new PermissionItem
             {
-                Permission = Recipient.IsExternal || Recipient.IsExternalGroup ? StorageAccess.ReadOnly : StorageAccess.ReadWrite,
+                Permission = Recipient.IsExternal || Recipient.IsExternalGroup ? StorageAccess.Reader : StorageAccess.Contributor,
                 IsAllowDownload = this.IsDownloadPermissionSupported,
                 IsAllowWebEdit = this.IsWebEditSupported,
                 UserId = Recipient.UserId,
@@ -210,428 +234,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             CopyPermissionsFrom(copyFromItem);
         }
         
-        /// <summary>
-        /// Copy permissions from a selected path
-        /// </summary>
-        private async Task CopyPermissionsFrom(CopyFromItem copyFromItem)
-        {
-            try
-            {
-                // The current list is cleared before the source is read, so a failed or empty
-                // lookup leaves the dialog with no recipients.
-                PermissionsList.Clear();
-
-                var pathsUrl = copyFromItem.Url;
-
-                if (SoapManager.Instance.IsV13) // copy by drive id
-                {
-                    var driveId = new Guid(ApiDrivesProvider.GetDriveIdFromUrl(copyFromItem.Url));
-
-                    // The drive id taken from the URL is overridden by the one stored on the item
-                    // whenever the two differ.
-                    if (driveId != copyFromItem.DriveId) driveId = copyFromItem.DriveId;
-
-                    var driveInfo = _manageApi.GetDrive(driveId).Result;
-                    // A StatusCode of 0 means the drive lookup succeeded; otherwise the folder URL
-                    // is taken from the matching shared storage, and if none matches the source
-                    // URL is used unchanged.
-                    if (driveInfo != null && driveInfo.StatusCode == 0)
-                        pathsUrl = driveInfo.RootUrl + "/" + copyFromItem.FileName;
-                    else
-                    {
-                        var storages = ShareSoapHandler.Instance.GetCopyFromSharedStorages().Result;
-                        var storage = storages.FirstOrDefault(s => s.StorageUrl.Equals(copyFromItem.Url));
-                        if (storage != null) pathsUrl = storage.StorageFolderUrl;
-                    }
-
-                    // The storage lookup is by folder path, so a trailing slash is appended when
-                    // missing, for example "a/b" becomes "a/b/".
-                    if (pathsUrl.EndsWith("/", StringComparison.OrdinalIgnoreCase) == false)
-                    {
-                        pathsUrl += "/";
-                    }
-
-                    BusyLock.Using(BusyLock.DefaultTimeout, () =>
-                    {
-                        var storageItem = _manageApi.GetStorageByPath(pathsUrl).Result?.Result;
-
-                        // Nothing is copied when the source is not found, or when it belongs to a
-                        // tenant and the source's user id is 1 or it holds no reshared
-                        // permissions; the list has already been cleared by then.
-                        if (storageItem == null ||
-                            !string.IsNullOrEmpty(storageItem.Tenant) && (copyFromItem.UserId == 1 || !copyFromItem.IsResharedPermissions))
-                        {
-                            return;
-                        }
-
-                        // skip for external, manager or guest users
-                        if (storageItem.IsExternal || storageItem.StorageType == StorageType.Guest ||
-                            storageItem.SharedLocation != null && string.Equals(storageItem.SharedLocation.Category, "SAN"))
-                            return;
-
-                        foreach (var u in storageItem.LocationPolicy.UsersToShare)
-                        {
-                            // The storage owner is skipped unless that owner is user 1, because
-                            // the owner row is added separately at the end.
-                            if (storageItem.OwnerUser != null && u.UserId == storageItem.OwnerUser.UserId && storageItem.OwnerUser.UserId != 1)
-                            {
-                                continue;
-                            }
-
-                            if (u.Permission == StorageAccess.None) continue;
-
-                            bool isInitiator = storageItem.InitiatorInfo != null && u.UserId == storageItem.InitiatorInfo.UserId;
-                            // The share initiator is skipped unless the initiator is user 1; in
-                            // that case the row is kept and marked as initiator.
-                            if (isInitiator && storageItem.InitiatorInfo.UserId != 1) continue;
-
-                            if (u.RecipientType == RecipientType.External || u.RecipientType == RecipientType.ExternalGroup)
-                                continue; // #EAS-9863 : Copy permissions excludes external users < ver. 10.0
-                            
-                            // skip for already added users
-                            if (!this.IsUserNotShared(u)) continue;
-
-                            // The list is bound to the UI, so rows are added on the main window's
-                            // dispatcher while the loop runs on the caller's thread under the busy
-                            // lock.
-                            Application.Current.MainWindow.Dispatcher.Invoke(() =>
-                            {
-                                PermissionsList.Add(new PermissionItem
-                                {
-                                    Permission = u.Permission,
-                                    IsAllowDownload = this.IsDownloadPermissionSupported,
-                                    IsAllowWebEdit = this.IsWebEditSupported,
-                                    UserId = u.UserId,
-                                    UserType = (RecipientType)u.RecipientType,
-                                    UserFullname = u.Fullname,
-                                    Email = u.Email,
-                                    Mobile = u.Mobile,
-                                    IsLastPermission = false,
-                                    IsShareInitiator = isInitiator,
-                                    IsExternal = u.IsExternal,
-                                    IsGroup = u.IsGroup,
-                                    IsExternalGroup = ((UserToShareExtended)u).IsExternalGroup,
-                                });
-                            });
-                        }
-
-                        // The owner row with UserId 0 is always appended after the copied users,
-                        // even when none were copied, so the list ends with the storage owner at
-                        // ReadWrite.
-                        var lastItem = new PermissionItem()
-                        {
-                            UserId = 0,
-                            Permission = StorageAccess.ReadWrite,
-                            IsAllowDownload = this.IsDownloadPermissionSupported,
-                            IsAllowWebEdit = this.IsWebEditSupported,
-                            UserType = RecipientType.CurrentUser,
-                            UserFullname = storageItem.StorageOwnerUserName,
-                            IsLastPermission = true
-                        };
-
-                        Application.Current.MainWindow.Dispatcher.Invoke(() =>
-                        {
-                            PermissionsList.Add(lastItem);
-
-                            // Every row except the one just added is marked as a last permission
-                            // unless its UserId is 1, so user 1 never carries the flag from here.
-                            PermissionsList.Where(p => lastItem == null || !p.Equals(lastItem))
-                                .ForEach(p => p.IsLastPermission = p.UserId != 1);
-
-                            if (SoapManager.Instance.IsVersion_12_1())
-                            {
-                                if (storageItem.LocationPolicy != null)
-                                {
-                                    IsExpiry = storageItem.LocationPolicy.InvitationExpiredDate != 0;
-                                    // With no expiry date stored the form proposes one 7 days
-                                    // ahead, in UTC on version 8.1.1 servers and in local time
-                                    // otherwise.
-                                    ExpireAt = storageItem.LocationPolicy.InvitationExpiredDate != 0
-                                        ? storageItem.LocationPolicy.InvitationExpiredDate.ToDateTime()
-                                        : SoapManager.Instance.IsVersion_8_1_1()
-                                            ? DateTime.UtcNow.AddDays(7)
-                                            : DateTime.Now.AddDays(7);
-
-                                    // A quota of -1 means no quota, so the quota switch is turned
-                                    // off but the value is still copied.
-                                    IsQuota = storageItem.LocationPolicy.StorageQuota != -1;
-                                    Quota = storageItem.LocationPolicy.StorageQuota;
-                                }
-                            }
-                        });
-                    });
-                }
-                else
-                {
-
-                    // remove the starting slash ("/")
-                    if (pathsUrl.StartsWith("/"))
-                        pathsUrl = pathsUrl.Substring(1);
-
-                    await Task.Run(() =>
-                    {
-                        BusyLock.Using(BusyLock.DefaultTimeout, () =>
-                        {
-                            try
-                            {
-                                var storageItemFacade = new StorageItemFacade(pathsUrl);
-                                var storageItem = storageItemFacade.GetByPath();
-
-                                if (storageItem == null ||
-                                    !string.IsNullOrEmpty(storageItem.Tenant) && (copyFromItem.UserId == 1 || !copyFromItem.IsResharedPermissions))
-                                {
-                                    return;
-                                }
-
-                                foreach (var user in storageItem.UsersToShare)
-                                {
-                                    if (user.User.Permission == StorageAccess.None)
-                                        continue;
-
-                                    // On version 12.1 servers external users and external groups
-                                    // are left out when copying.
-                                    if (SoapManager.Instance.IsVersion_12_1() && (user.CtUserType == (int)RecipientType.External || user.CtUserType == (int)RecipientType.ExternalGroup))
-                                        continue;
-
-                                    // skip for already added users
-                                    if (!IsUserNotShared(user.User)) continue;
-
-                                    Application.Current.MainWindow.Dispatcher.Invoke(() =>
-                                    {
-                                        PermissionsList.Add(new PermissionItem
-                                        {
-                                            Permission = (user as EUserToShareExtended).Permission,
-                                            UserId = user.User.UserId,
-                                            UserType = (RecipientType)(user as EUserToShareExtended).CtUserType,
-                                            UserFullname = user.User.FullName,
-                                            Email = user.User.UserEmail,
-                                            Mobile = user.User.MobileNumber,
-                                            IsLastPermission = false,
-                                            IsExternal = (user.User as EUser).UserType == (int)RecipientType.External || (user as EUserToShareExtended).IsExternalGroup,
-                                            IsShareInitiator = storageItem.InitiatorInfo != null && user.User != null && user.User.ADUserID == storageItem.InitiatorInfo.ADUserID,
-                                            IsGroup = user.User is EGroup
-                                        });
-                                    });
-                                }
-
-                                var lastItem = new PermissionItem()
-                                {
-                                    UserId = 0,
-                                    Permission = StorageAccess.ReadWrite,
-                                    UserType = RecipientType.CurrentUser,
-                                    UserFullname = storageItem.StorageOwnerUserName,
-                                    IsLastPermission = true
-                                };
-
-                                Application.Current.MainWindow.Dispatcher.Invoke(() =>
-                                {
-                                    PermissionsList.Add(lastItem);
-
-                                    PermissionsList.Where(p => lastItem == null || !p.Equals(lastItem))
-                                        .ForEach(p => p.IsLastPermission = p.UserId != 1);
-
-                                    if (SoapManager.Instance.IsVersion_12_1())
-                                    {
-                                        if (storageItem.ExtendedInfo != null)
-                                        {
-                                            var policy = ((EStorageExtended)storageItem).ExtendedInfo;
-
-                                            IsExpiry = policy.InvitationExpiredDate != 0;
-                                            ExpireAt = policy.InvitationExpiredDate != 0
-                                                ? policy.InvitationExpiredDate.ToDateTime()
-                                                : SoapManager.Instance.IsVersion_8_1_1()
-                                                    ? DateTime.UtcNow.AddDays(7)
-                                                    : DateTime.Now.AddDays(7);
-
-                                            IsQuota = policy.StorageQuota != -1;
-                                            Quota = policy.StorageQuota;
-                                        }
-                                    }
-                                });
-                            }
-                            catch (Exception ex)
-                            {
-                                // Errors from the older server path are logged here so that the
-                                // background task does not fail.
-                                Logger.Error(ex);
-                            }
-                        });
-                    });
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(ex);
-            }
-        }
 
         private bool IsUserNotShared(UserToShareExtended e)
         {
             // Returns true when no row with a permission other than None matches by full name
             // ignoring case or by user id; a null row name compares as empty.
-            return PermissionsList.FirstOrDefault(p => ((p.UserFullname ?? "").Equals(e.Fullname, StringComparison.InvariantCultureIgnoreCase) || p.UserId == e.UserId) && p.Permission != StorageAccess.None) == null;
+            return PermissionsList.FirstOrDefault(p => ((p.UserFullname ?? "").Equals(e.Fullname, StringComparison.InvariantCultureIgnoreCase) || p.UserId == e.UserId) && p.Permission != StorageAccess.NoAccess) == null;
         }
 
-        /// <summary>
-        /// Show group users
-        /// </summary>
-        protected virtual async void ShowUsersForGroup(object oSelectedItem)
-        {
-            await Task.Run(() =>
-            {
-                BusyLock.Using(BusyLock.DefaultTimeout, () =>
-                {
-                    var pItem = oSelectedItem as PermissionItem;
-
-
-                    if (pItem == null) return;
-
-                    var extGroupsFactory = new ExternalGroupsFacade(SoapManager.Instance.SoapHandler.Provider.Session);
-
-                    var items = extGroupsFactory.GetMembersToShare(new ShareLocation { LocationItemId = this.Folder.StorageToShareId, LocationName = this.Folder.Name }, pItem.UserId);
-                    if (items == null)
-                        items = new List<SharingPermission>();
-
-                    var umExternalRecipientsHandler = new UManExternalRecipientsHandler(SoapManager.Instance.SoapHandler.Provider.Session);
-                    UManExternalRecipient uManRecipient = umExternalRecipientsHandler.GetUserByIdForUM(pItem.UserId);
-                    if (uManRecipient == null)
-                    {
-                        return;
-                    }
-
-                    // The group must still be listed, under its own id or its negated id, before
-                    // members are added; if it was removed while the lookups ran, nothing is
-                    // added.
-                    if (PermissionsList.Any(p => p.UserId == pItem.UserId || p.UserId == -pItem.UserId) == false)
-                    {
-                        return;
-                    }
-
-                    foreach (var item in items)
-                    {
-                        // The first two characters of each member's ADUserID are compared with the
-                        // external, OTP and SAML prefixes, and a match on any of them marks the
-                        // member as external.
-                        var external = string.CompareOrdinal(ConstDef.ADUserIDExternalPrefix, item.User.ADUserID.Substring(0, 2)) == 0 ||
-                                       string.CompareOrdinal(ConstDef.ADUserIDOTPPrefix, item.User.ADUserID.Substring(0, 2)) == 0 ||
-                                       string.CompareOrdinal(ConstDef.ADUserIDSAMLPrefix, item.User.ADUserID.Substring(0, 2)) == 0;
-
-                        pItem.Subscribers.Add(new ExternalSubscriber
-                        {
-                            User = item.User,
-                            Permission = item.Permission,
-                            IsExternal = external,
-                            IsAllowDownload = uManRecipient.ExternalGroupDefaultPermissionPolicy?.AllowedToDownload ?? false,
-                            IsAllowWebEdit = uManRecipient.ExternalGroupDefaultPermissionPolicy?.AllowedToEdit ?? false
-                        });
-                    }
-                });
-            });
-        }
         
-        /// <summary>
-        /// Resend invitation email
-        /// </summary>
-        public async void ResendEmail(PermissionItem pItem)
-        {
-            try
-            {
-                MessageBoxResult result;
-
-                if (pItem.IsExternal)
-                {
-                    result = MessageBox.Show(LocaleStrings.Instance.StringResendEmailInvitation,
-                         LocaleStrings.Instance.StringDorviVioVirtual, MessageBoxButton.YesNo);
-                }
-                else
-                {
-                    result = MessageBox.Show(LocaleStrings.Instance.StringResendNotificationEmail,
-                         LocaleStrings.Instance.StringDorviVioVirtual, MessageBoxButton.YesNo);
-                }
-
-                if (result == MessageBoxResult.Yes)
-                {
-                    var msg = LocaleStrings.Instance.StringEmailSentMessage;
-
-                    // The negated user id is what the external resend call below takes, so an item
-                    // with UserId 42 is resent with id -42.
-                    int id = -pItem.UserId;
-
-                    if (pItem.IsNew)
-                    {
-                        if (SoapManager.Instance.IsVersion_12_1())
-                        {
-                            // On version 12.1 servers groups are resent by name, and other
-                            // recipients by email, or by mobile when there is no email; a return
-                            // value of 1 means the message was sent.
-                            msg = await Task.Run(() => new ShareUsersFacade(SoapManager.Instance.SoapHandler.Provider.Session)
-                                .ResendInvitationEmail(DriveId, pItem.IsGroup ? pItem.UserFullname :  pItem.Email ?? pItem.Mobile, pItem.IsExternal) == 1
-                                    ? LocaleStrings.Instance.StringEmailSentMessage
-                                    : LocaleStrings.Instance.StringEmailNotSentMessage);
-                        }
-                        else if (pItem.IsExternal)
-                        {
-                            msg = await Task.Run(() => ExternalRecipientsFacade.Constructor(SoapManager.Instance.SoapHandler.Provider.Session)
-                                .ResendEmail(DriveId, pItem.Email, id) == 1
-                                    ? LocaleStrings.Instance.StringEmailSentMessage
-                                    : LocaleStrings.Instance.StringEmailNotSentMessage);
-                        }
-                        else
-                        {
-                            var users = pItem.UserFullname;
-
-                            msg = await Task.Run(() => ShareSoapHandler.Instance.SendInvitationEmails(users) == 1
-                                ? LocaleStrings.Instance.StringEmailSentMessage
-                                : LocaleStrings.Instance.StringEmailNotSentMessage);
-                        }
-                    }
-                    else
-                    {
-                        switch (pItem.UserType)
-                        {
-                            case RecipientType.Group:
-                            case RecipientType.ExternalGroup:
-                            case RecipientType.User:
-                                // Saved internal users and groups get a resend of their
-                                // notification, not a new invitation.
-                                msg = await new NotificationHandler(SoapManager.Instance.SoapHandler.Provider.Session).Resend(pItem.UserId)
-                                    ? LocaleStrings.Instance.StringNotificationResentMessage
-                                    : LocaleStrings.Instance.StringEmailNotSentMessage;
-                                break;
-
-                            case RecipientType.External:
-
-                                try
-                                {
-                                    // For saved external users the drive API is tried first, and
-                                    // if it throws, the user handler is called with the negated
-                                    // id.
-                                    msg = await Task.Run(() => ApiDrivesProvider.ResendInvitationEmail(DriveId, pItem.Email, pItem.Mobile) == 1
-                                        ? LocaleStrings.Instance.StringEmailSentMessage
-                                        : LocaleStrings.Instance.StringEmailNotSentMessage);
-                                }
-                                catch (Exception)
-                                {
-                                    msg = await Task.Run(() => new ManageUserHandler(SoapManager.Instance.SoapHandler.Provider.Session).ResendEmailExternal(pItem.Email, id) == 1
-                                        ? LocaleStrings.Instance.StringNotificationResentMessage
-                                        : LocaleStrings.Instance.StringEmailNotSentMessage);
-                                }
-                                
-                                break;
-
-                        }
-                    }
-
-                    var title = LocaleStrings.Instance.StringDorviVioVirtual;
-
-                    MessageBox.Show(msg, title, MessageBoxButton.OK);
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(ex);
-            }
-        }
 
         public void EditRecipient(PermissionItem pItem)
         {

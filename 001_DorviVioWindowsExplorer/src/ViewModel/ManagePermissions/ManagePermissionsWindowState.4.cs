@@ -9,6 +9,7 @@ using DorviVio.Windows.Explorer.ViewModel.TagDocuments;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Common.Utils;
 using Application = System.Windows.Application;
+using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 {
@@ -552,5 +553,17 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
         }
 
         #endregion
+
+        // Backing members the pieces of this class read and write (declared nowhere else).
+        private bool IsCopyMode;
+        private bool IsDirty;
+        private bool IsInitialized;
+        private bool IsRefreshing;
+        private bool IsSaveEnabled;
+        private ObservableCollection<StorageAccess> allStorageAccesses;
+        private ObservableCollection<StorageAccess> availableAccesses;
+        private FolderItem currentFolder;
+        private int pendingPermissionIndex;
+        private ObservableCollection<PermissionItem> permissionItems;
     }
 }

@@ -43,16 +43,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
         private ICommand DeleteCommand;
         private ICommand RefreshCommand;
         private ICommand ShowTagsCommand;
-        private string _autoCompleteQuery;
-        /// <summary>
-        /// Holds the recipient being picked, kept apart from the autocomplete text above it.
-        /// </summary>
-        private UserItem _recipient;
         private bool IsRecipientSelected;
         private bool IsSearching2;
         private bool IsPublic;
         private bool AllowEdit;
         private bool AllowDelete;
         private Guid ShareId;
+
+        // Held by ManagePermissionsWindowState.6.cs (PostSharp-woven glue, left out of the build).
+        protected bool hasErrors;
+        private EventHandler<DataErrorsChangedEventArgs> errorsChangedHandler;
+        System.Collections.ObjectModel.ObservableCollection<UserItem> Users { get; set; }
     }
 }

@@ -4,12 +4,7 @@ using System.ComponentModel;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using PostSharp.Aspects;
-using PostSharp.Aspects.Advices;
-using PostSharp.Aspects.Internals;
-using PostSharp.ImplementationDetails.AspectBindings;
 using PostSharp.Patterns.Model;
-using PostSharp.Patterns.Utilities;
-using PostSharp.Reflection;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 {

@@ -27,7 +27,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             CopyPermissionsFromIndex = -1;
             try
             {
-                List<SharedStorageExtended> ssListExtended = await Task.Run(() => _manageApi.SharedStoragesList(false));
+                List<SharedStorageExtended> ssListExtended = await Task.Run(() => ShareSoapHandler.Instance.GetSharedStorages(false, copyFromItem.Url, false).Result ?? new List<SharedStorageExtended>());
 
                 // Copying from the folder being managed means editing its existing share: rows
                 // keep their storage and drive ids and are not marked new, and the share initiator

@@ -2,11 +2,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 {
     using DorviVio.Windows.Common;
     using DorviVio.Windows.Common.Interfaces.ApiClient;
-    using DorviVio.Windows.Common.Logging;
     using DorviVio.Windows.Common.Provision;
-    using DorviVio.Windows.Common.ValidationAttributes;
     using DorviVio.Windows.Explorer.Interfaces;
-    using DorviVio.Windows.Explorer.Net;
     using DorviVio.Windows.Explorer.Providers;
     using DorviVio.Windows.Explorer.Utils;
     using DorviVio.Windows.Explorer.ViewModel.CreateShare;

@@ -5,6 +5,7 @@ using DorviVio.Windows.Common.Provision;
 using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Generic;
+using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 {
@@ -77,9 +78,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
                 // binding this property changes IsAllowDownload as a side effect. The result is
                 // false for the share initiator and for Full, so the checkbox locks in exactly the
                 // cases where the value is forced.
-                if (Permission == StorageAccess.Full)
+                if (Permission == StorageAccess.Owner)
                     IsAllowDownload = true;
-                return (!IsShareInitiator && Permission != StorageAccess.Full);
+                return (!IsShareInitiator && Permission != StorageAccess.Owner);
             }
         }
         public bool IsWebEditEnabled
@@ -89,11 +90,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
                 // Same side-effect pattern as IsDownloadEnabled: Full forces web edit on, Read or
                 // an external recipient forces it off. Only the remaining access levels for a
                 // non-initiator internal recipient leave it editable.
-                if (Permission == StorageAccess.Full)
+                if (Permission == StorageAccess.Owner)
                     IsAllowWebEdit = true;
-                else if (Permission == StorageAccess.Read || IsExternal)
+                else if (Permission == StorageAccess.Reader || IsExternal)
                     IsAllowWebEdit = false;
-                return (!IsShareInitiator && Permission != StorageAccess.Full && Permission != StorageAccess.Read && !IsExternal);
+                return (!IsShareInitiator && Permission != StorageAccess.Owner && Permission != StorageAccess.Reader && !IsExternal);
             }
         }
 

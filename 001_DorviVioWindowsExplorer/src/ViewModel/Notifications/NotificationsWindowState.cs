@@ -6,8 +6,9 @@ using System.Windows.Input;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Explorer.Messages;
 using GalsaRio.Common.Wpf.Commands;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Notifications
 {
@@ -72,9 +73,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.Notifications
             Notifications.Clear();
             // After clearing, the count is zero and Information is sent as the level, since no
             // notice remains to take a maximum from.
-            _messenger.Send(new NotificationsStatusMessage(Notifications.Count, NotificationLevel.Information));        }
+            _messenger.Send(new NotificationsStatusMessage(Notifications.Count, NotificationLevel.Info));        }
 
-        protected NotificationsWindowState(IMessenger messenger)
+        public NotificationsWindowState(IMessenger messenger)
         {
             _messenger = messenger;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Desktop.UI.Support;
-using DorviVio.Windows.Common.UI;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using GalsaRio.PostSharp;
@@ -74,7 +73,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 
         protected bool isSelectedFilesChangedProcessing;
 
-        protected CheckedOutFilesUCState(IMainWindowState parentViewModel)
+        public CheckedOutFilesUCState(IMainWindowState parentViewModel)
         {
             ParentViewModel = parentViewModel;
             

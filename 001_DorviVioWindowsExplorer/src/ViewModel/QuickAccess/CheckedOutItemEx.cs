@@ -11,7 +11,6 @@ using System.Windows;
 using GongSolutions.Wpf.DragDrop;
 using System.Threading.Tasks;
 using PostSharp.Patterns.Model;
-using GalsaRio.Common.Utils.Trans;
 using DorviVio.Windows.Common;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
@@ -24,6 +23,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
     [NotifyPropertyChanged]
     public class CheckedOutItemEx : INotifyPropertyChanged, INotifyChildPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         bool _isSelected = false;
         public bool IsSelected
         {

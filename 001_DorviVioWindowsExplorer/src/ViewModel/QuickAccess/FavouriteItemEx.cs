@@ -64,7 +64,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
         /// PreviewImage and IsShared are set only when a storage item is passed; otherwise they
         /// stay null and false.
         /// </summary>
-        protected FavouriteItemEx(FavoriteItem item, [Optional] StorageItem sItem)
+        public FavouriteItemEx(FavoriteItem item, [Optional] StorageItem sItem)
         {
             CreatedAt = item.CreatedAt;
             DriveInfo = item.DriveInfo;

@@ -6,23 +6,24 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using DorviVio.Desktop.UI.Base.Support;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Extension;
-using DorviVio.Windows.Common.Wpf.Async;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Logs;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using GalsaRio.Common;
-using GalsaRio.Common.Wpf.Extensions;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PostSharp.Patterns.Diagnostics;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
     public partial class FavouritesUCState :INotifyPropertyChanged
     {
+        /// <summary>
+        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
         #region Messaging
         private void Unloaded(object parameter)
         {

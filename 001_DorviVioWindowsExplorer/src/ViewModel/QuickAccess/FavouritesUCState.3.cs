@@ -343,5 +343,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 
         #endregion
 
+
+        // Backing members the pieces of this class read and write (declared nowhere else).
+        private ICommand changeSortModeCommand;
+        private ICommand changeViewModeCommand;
+        private ICommand clearSelectionCommandValue;
+        private ICommand deleteFavouriteItemsCommand;
+        private ICommand fileDoubleClickCommand;
+        private ICommand openFileLocationCommand;
+        private ICommand removeFavouriteCommandValue;
+        private ICommand selectedFileChangedCommand;
+        private ICommand selectedFilesChangedCommand;
     }
 }

@@ -1,14 +1,9 @@
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Desktop.Core;
-using DorviVio.Windows.Common.Wpf.Common;
-using DorviVio.Windows.Core;
-using DorviVio.Windows.Core.Share;
-using DorviVio.Windows.Explorer.I18N;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Logic;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Main;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Telerik.Windows.Controls;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,7 +11,6 @@ using System.Windows;
 using DorviVio.Windows.Common;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
-using PostSharp.Patterns.Utilities;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
@@ -26,7 +20,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
         /// Constructor
         /// </summary>
         /// <param name="parentViewModel">关联的父类（因为两个Bar复用，父类成员不能直引用）</param>
-        protected FavouritesUCState(IMainWindowState parentViewModel,IMessenger messenger)
+        public FavouritesUCState(IMainWindowState parentViewModel,IMessenger messenger)
         {
             _messenger = messenger;
             

@@ -1,10 +1,8 @@
 using DorviVio.Desktop.ApiClient;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.Models;
 using DorviVio.Windows.Explorer.ViewModel.Main;
-using DorviVio.Windows.Explorer.ViewModel.Recents;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using PostSharp.Patterns.Model;
 using System.Collections.Generic;

@@ -84,7 +84,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
         /// The updates are not awaited; the constructor returns before Icon and FileType are set,
         /// and they arrive later through change notification.
         /// </summary>
-        protected HistoryFileInfoEx(HistoryFileInfo item)
+        public HistoryFileInfoEx(HistoryFileInfo item)
         {
             HistoryFileInfo = item;
             UpdateFileIcon();

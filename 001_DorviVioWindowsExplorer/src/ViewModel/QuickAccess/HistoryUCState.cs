@@ -8,7 +8,6 @@ using Autofac;
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Windows.Explorer.Commands.History;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.Messaging;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;

@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
-using DorviVio.Desktop.UI.Core.Utilities;
-using DorviVio.Desktop.UserNotification.Interfaces;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.SoapResults;
@@ -17,10 +15,11 @@ using DorviVio.Windows.Common.EsTrackChanges;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Explorer.Interfaces;
 using GalsaRio.Common.Config;
-using GalsaRio.Common.Utilization;
 using PostSharp.Patterns.Model;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
+using GalsaRio.PostSharp.Aspects;
+using GalsaRio.Common;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 
@@ -98,7 +97,7 @@ public partial class MonitorActivityWindowState
 
     public bool CloseTrigger { get; set; }
     
-    protected MonitorActivityWindowState(
+    public MonitorActivityWindowState(
         TrackChangesSoapHandler trackChangesSoapHandler, 
         StorageSoapHandler storageSoapHandler,
         IMonitorApi monitorApi,
@@ -229,7 +228,7 @@ public partial class MonitorActivityWindowState
                     {
                         // Only the first drive item returned for the name is used.
                         var driveItem =
-                            _trackChangesSoapHandler.GetTrackChangesActivityDriveItems(name)?[0];
+                            _trackChangesSoapHandler.GetTrackChangesActivityDriveItems(name, null)?[0];
                         filterData.DriveItemId = driveItem.Id;
                     }
                 }
@@ -315,6 +314,11 @@ public partial class MonitorActivityWindowState
         }
     }
  
+    /// <summary>
+    /// First load when the window opens, with the filter the constructor seeded.
+    /// </summary>
+    private async void Initialize() => await LoadMonitorActivities(filterData, sortingData);
+
     /// <summary>
     /// Cancelling is always permitted, even while a load is running.
     /// </summary>

@@ -9,7 +9,6 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.FileWatch;
 using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using PostSharp.Patterns.Model;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
@@ -37,8 +36,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
         {
             get
             {
-                // The cast throws if the track item is not an ESFileInfo; null stays null.
-                return ((ESFileInfo)TrackItem)?.fileName;
+                return TrackItem?.fileName;
             }
         }
         public bool IsFolder
@@ -46,7 +44,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
             get
             {
                 // A missing track item counts as a file.
-                return ((ESFileInfo)TrackItem)?.isDirectory ?? false;
+                return TrackItem?.isDirectory ?? false;
             }
         }
         public string Drive
@@ -196,7 +194,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
             return StorageItem.IsFolder ? sTrackChangesActionDescrFolder[a] : sTrackChangesActionDescrFile[a];
         }
 
-        protected WatchesItemEx(TrackChangesItemInfo item, StorageItem storageItem)
+        public WatchesItemEx(TrackChangesItemInfo item, StorageItem storageItem)
         {
             TrackItem = item;
             StorageItem = storageItem;

@@ -4,8 +4,7 @@ using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Main;
-using DorviVio.Windows.Explorer.ViewModel.Workshops;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using Telerik.Windows.Controls;
 using System;
@@ -16,7 +15,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Application = System.Windows.Application;
-using DorviVio.Windows.Common.Watch;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
@@ -86,7 +84,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 		public ICommand LoadedCommand { get; private set; }
 		public ICommand UnloadedCommand { get; private set; }
 
-		protected WatchesUCState(ILifetimeScope resolver, IMainWindowState parentViewModel, IMessenger messenger)
+		public WatchesUCState(ILifetimeScope resolver, IMainWindowState parentViewModel, IMessenger messenger)
 		{
 			_messenger = messenger;
 			ParentViewModel = parentViewModel;

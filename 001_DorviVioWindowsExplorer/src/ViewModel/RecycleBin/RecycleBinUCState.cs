@@ -70,7 +70,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
 
     #endregion
 
-    protected RecycleBinUCState(ILifetimeScope resolver, IMainWindowState parentViewModel)
+    public RecycleBinUCState(ILifetimeScope resolver, IMainWindowState parentViewModel)
     {
       _parentViewModel = parentViewModel;
       // Collections and modes are initialised here so that bindings and ChangeFilesViewMode never

@@ -13,7 +13,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
 using Autofac;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Diagnostics;
 
@@ -26,7 +26,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Constant value, so automatic change notification has nothing to track.
         /// </summary>
         [IgnoreAutoChangeNotification]
-        public Version Version => Constants.APP_VERSION;
+        public Version Version => DorviVio.Windows.Common.Constants.APP_VERSION;
         public string VersionString { get; private set; }
         public bool IsUpdatesAvailable => UpdateInfo?.Version > Version;
         public bool IsUpdateDownloading => UpdateInfo?.IsDownloading == true;

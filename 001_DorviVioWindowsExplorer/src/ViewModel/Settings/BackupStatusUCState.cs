@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using DorviVio.Desktop.Core.Soap;
 using DorviVio.Desktop.UI.Core;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Soap;
@@ -16,7 +15,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Tasks.Backup;
 using GalsaRio.Common.Config;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using Telerik.Windows.Controls;
 
@@ -105,7 +104,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// </summary>
         private void BackupUploadStatusMessageHandler(BackupUploadStatusMessage message)
         {
-            if (BackupAction.Uploaded == message.BackupAction || BackupAction.FileStatusChanged == message.BackupAction)
+            if (BackupAction.EndUpload == message.BackupAction || BackupAction.StartUpload == message.BackupAction)
             {
                 foreach (var item in BackupItemsList)
                 {
@@ -127,12 +126,17 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// </summary>
         private void BackupMessageHandler(BackupMessage message)
         {
-            if (BackupAction.ItemChanged == message?.BackupAction)
+            if (BackupAction.AddToBackup == message?.BackupAction)
             {
                 Initialize();
             }
         }
         #endregion
+
+        /// <summary>
+        /// (Re)builds the list of backed-up folders.
+        /// </summary>
+        private void Initialize() => RefreshBackupPathsList();
 
         private void RefreshBackupPathsList()
         {

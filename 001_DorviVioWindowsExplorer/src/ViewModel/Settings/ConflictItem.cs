@@ -8,8 +8,15 @@ using GalsaRio.Common.Utils;
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
 	[PostSharp.Patterns.Model.NotifyPropertyChanged]
-	public class ConflictItem
+	public class ConflictItem : System.ComponentModel.INotifyPropertyChanged
 	{
+		/// <summary>
+		/// Raised for the three conflict choices, which ConflictsUCState listens to (nothing is woven).
+		/// </summary>
+		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+		void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+
 		public static readonly string LOCALCOPY_REGEX_TMPL = "_{0}(\\d{2})?$";
 		public static readonly int LOCALCOPY_MAX = 5;
 
@@ -23,7 +30,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
 		LocalStore.FilesConflict conflictFile;
 
-		FileActivity.ViewModel.Main.StorageItem storageItem;
+		DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem storageItem;
 
 		bool isTakeServerCopy;
 
@@ -49,7 +56,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
 		public LocalStore.FilesConflict ConflictFile { get => conflictFile; set => conflictFile = value; }
 
-		public FileActivity.ViewModel.Main.StorageItem StorageItem { get => storageItem; set => storageItem = value; }
+		public DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem StorageItem { get => storageItem; set => storageItem = value; }
 
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public DateTime LocalLMT
@@ -113,6 +120,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isTakeServerCopy; set
 			{
 				isTakeServerCopy = value;
+				OnPropertyChanged(nameof(IsTakeServerCopy));
 				if (isTakeServerCopy)
 				{
 					IsKeepLocalCopy = false;
@@ -126,6 +134,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isKeepLocalCopy; set
 			{
 				isKeepLocalCopy = value;
+				OnPropertyChanged(nameof(IsKeepLocalCopy));
 				if (isKeepLocalCopy)
 				{
 					IsTakeServerCopy = false;
@@ -139,6 +148,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isKeepBoth; set
 			{
 				isKeepBoth = value;
+				OnPropertyChanged(nameof(IsKeepBoth));
 				if (isKeepBoth)
 				{
 					IsTakeServerCopy = false;

@@ -95,12 +95,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         {
             // Unregisters with the same token and handler used at registration, so the view model
             // stops getting store changes after the page unloads.
-            MvvmLight.Messaging.Messenger.Default.Unregister<DbItemMessage<FilesConflict>>(this, DownloadsDbContext.TAG, ConflictFileChangedMessageHandler);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<DbItemMessage<FilesConflict>>(this, DownloadsDbContext.TAG, ConflictFileChangedMessageHandler);
         }
 
         private void ConflictFileChangedMessageHandler(DbItemMessage<FilesConflict> message)
         {
-            if (message.Change == DbItemChange.delete)
+            if (message.Change == DbItemChange.Deleted)
             {
                 // Messages may arrive off the UI thread, and ObservableCollection must be changed
                 // on the dispatcher thread.
@@ -110,7 +110,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             {
                 // Update and insert both go through the add path, which changes the row in place
                 // when it already exists.
-                Application.Current.Dispatcher.InvokeAsync(() => ConflictFileAdded(message.Item, (message.Change == DbItemChange.insert)));
+                Application.Current.Dispatcher.InvokeAsync(() => ConflictFileAdded(message.Item, (message.Change == DbItemChange.Added)));
             }
         }
 
@@ -163,7 +163,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
             // Registers before the first load, so changes to the store made while the list is
             // being built still reach the handler.
-            MvvmLight.Messaging.Messenger.Default.Register<DbItemMessage<FilesConflict>>(this, DownloadsDbContext.TAG, ConflictFileChangedMessageHandler);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<DbItemMessage<FilesConflict>>(this, DownloadsDbContext.TAG, ConflictFileChangedMessageHandler);
 
             Initialize();
         }

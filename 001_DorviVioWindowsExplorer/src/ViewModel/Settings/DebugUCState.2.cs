@@ -4,7 +4,6 @@ using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.EsUpdates;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Explorer.ViewModel.Info;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.Preview.Common;
 using DorviVio.Windows.Preview.Modules.PreviewDocument;
@@ -21,6 +20,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     public partial class DebugUCState : INotifyPropertyChanged, INotifyChildPropertyChanged
     {
+        /// <summary>
+        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
         #region === Properties ===
 
         // Preview
@@ -156,6 +160,32 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             // Loaded last so the channel list and selection reflect the configuration already read
             // above; UpdateChannelId depends on both.
             GetVersionChannels();
+        }
+
+        /// <summary>
+        /// Loads the update channels from the server and selects the configured one, or the
+        /// server's default channel when none is configured. A failed load is logged and leaves no
+        /// channels, which hides the choice.
+        /// </summary>
+        private async void GetVersionChannels()
+        {
+            try
+            {
+                UpdateChannels = await _updatesApi.GetUpdateChannels();
+                var configuredId = GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance.Debug.UpdateChannelId;
+                var index = UpdateChannels?.FindIndex(c => configuredId.HasValue ? c.Id == configuredId.Value : c.IsDefault) ?? -1;
+                SetUpdateChannelIndex(index < 0 ? 0 : index);
+                UpdateChannelSelectedIndex = _updateChannelSelectedIndex;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                UpdateChannels = null;
+            }
+
+            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(UpdateChannels));
+            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(HasUpdateChannels));
+            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(UpdateChannelSelectedIndex));
         }
 
         private void Cancel(object parameter)

@@ -20,7 +20,7 @@ using DorviVio.Windows.Sync.Messages;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.Tasks.Backup;
 using DorviVio.Windows.Sync.ViewModel.Backup.Parameters;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Messages;
 using GalsaRio.Common.Wpf.Utils;
@@ -60,7 +60,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
                 if (isChanged)
                 {
-                    Messenger.Default.Send(new BackupMessage { BackupAction = BackupAction.ResetBackupTimer });
+                    Messenger.Default.Send(new BackupMessage { BackupAction = BackupAction.Default });
                 }
 
 
@@ -120,7 +120,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
         private void Browse(object parameter)
         {
-            string path = new GalsaRio.Common.WinApi.BrowseForFolder().SelectFolder("Select a folder to map MELNOLIX Share into", Environment.SpecialFolder.MyComputer.ToString());
+            var dlg = new Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog { IsFolderPicker = true, Title = "Select a folder to map MELNOLIX Share into", InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyComputer) };
+            string path = dlg.ShowDialog() == Microsoft.WindowsAPICodePack.Dialogs.CommonFileDialogResult.Ok ? dlg.FileName : null;
 
             if (!String.IsNullOrEmpty(path))
             {
@@ -138,10 +139,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             }
         }
 
-        private async void ChangeHomeFolderPath(string finalPath)
-        {
-            await ProgressTask.RunProgressTask("Move home folder", this.ChangeHomeFolderPathProgressTask, finalPath, true);
-        }
 
         private bool ChangeHomeFolderPathProgressTask(ProgressWindow wnd, CancellationToken ct, object parameter)
         {
@@ -170,7 +167,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
                 wnd.SetMessage("Copy files to new location.");
 
-                var newPath = Windows.Common.Constants.GetDorviVioFolderForHome(finalPath);
+                var newPath = DorviVio.Windows.Common.Constants.GetDorviVioFolderForHome(finalPath);
                 try
                 {
                     // The total counts both files and folders, matching how DirectoryCopy raises
@@ -199,7 +196,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 });
 
                 CommonService.Instance.Process(null);
-                Windows.ShellEx.OverlayIconsBase.SHChangeNotify(0x08000000, 0x0000, IntPtr.Zero, IntPtr.Zero);
+                DorviVio.Windows.ShellEx.OverlayIconsBase.SHChangeNotify(0x08000000, 0x0000, IntPtr.Zero, IntPtr.Zero);
 
                 wnd.SetMessage("Delete files at old location.");
                 try

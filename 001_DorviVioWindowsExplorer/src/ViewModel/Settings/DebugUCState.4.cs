@@ -6,26 +6,17 @@ using System.Data.Entity.Core.Metadata.Edm;
 using System.Diagnostics;
 using System.Windows.Documents;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.SNMP;
 using DorviVio.Windows.Common.Provision;
-using DorviVio.Windows.Explorer.Business;
 using DorviVio.Windows.Preview.Modules.PreviewDocument.Utils;
 using DorviVio.Windows.LocalStore;
 using GalaSoft.MvvmLight.Messaging;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using DorviVio.Windows.Common.EmailNotification;
 using DorviVio.Windows.Common.EsUpdates;
-using DorviVio.Windows.Common.SupportLogs;
 using DorviVio.Windows.Common.Wpf;
-using DorviVio.Windows.Preview.Modules.Preview;
 using DorviVio.Windows.Preview.Modules.PreviewDocument;
-using DorviVio.Windows.Preview.Modules.PreviewImage;
-using DorviVio.Windows.Preview.Modules.PreviewMedia;
-using GalsaRio.Log.Logging;
-using Telerik.Windows.Controls.Fluent.Internal;
-using Telerik.Windows.Converters;
+using Application = System.Windows.Application;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
@@ -75,8 +66,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         {
             // Comparing against the enum's own ToString keeps this parse in step with
             // GetLogLevelText, so reading the text and setting it back gives the same level.
-            LogLevel = value.Equals(LoggerLevel.Information.ToString()) ? LoggerLevel.Information :
-                               value.Equals(LoggerLevel.Error.ToString()) ? LoggerLevel.Error :
+            LogLevel = value.Equals(LoggerLevel.Normal.ToString()) ? LoggerLevel.Normal :
+                               value.Equals(LoggerLevel.Production.ToString()) ? LoggerLevel.Production :
                                                                                      LoggerLevel.Debug;
         }
 
@@ -105,11 +96,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         {
             // The text is compared with the enum member names exactly, which is the form
             // GetTlsModeText produces from TlsModeConfigured.
-            TlsModeConfigured = value.Equals(TLSProtocolForClientAppsType.Default.ToString()) ?
-                                        TLSProtocolForClientAppsType.Default :
-                                            value.Equals(TLSProtocolForClientAppsType.SSL3_TLS10.ToString()) ?
-                                                        TLSProtocolForClientAppsType.SSL3_TLS10 :
-                                                            TLSProtocolForClientAppsType.NewOnly;
+            TlsModeConfigured = value.Equals(TLSProtocolForClientAppsType.Auto.ToString()) ?
+                                        TLSProtocolForClientAppsType.Auto :
+                                            value.Equals(TLSProtocolForClientAppsType.TLS10.ToString()) ?
+                                                        TLSProtocolForClientAppsType.TLS10 :
+                                                            TLSProtocolForClientAppsType.TLS12;
         }
 
         private string TextSettingOne;
@@ -424,5 +415,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         {
             StartBackupNowCommandSlot = value;
         }
+
+        // Backing members the pieces of this class read and write (declared nowhere else).
+        private ICommand BrowseCommandSlot;
+        private ICommand CancelCommandSlot;
+        private ICommand SaveCommandSlot;
+        private ICommand StartBackupNowCommandSlot;
     }
 }

@@ -21,7 +21,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     {
         public DebugUCState(IView view, IFileActivityHandler fileActivityHandler, IUpdatesApi updatesApi)
         {
-            logLevel = LoggerLevel.INFO;
+            logLevel = LoggerLevel.Normal;
             var proxy = DorviVio.Windows.Preview.Modules.PreviewDocument.Utils.BrowsersList.DefaultBrowser;
             defaultBrowserName = proxy.Key;
             downloadThreads = DownloadTask.DownloadThreads;

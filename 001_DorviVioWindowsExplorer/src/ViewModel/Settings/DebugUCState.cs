@@ -1,26 +1,17 @@
 using System.Runtime.DesignerServices;
 using System.Windows.Forms;
 using System.Windows.Input;
-using DorviVio.Windows.Common.Extensions;
 using GongSolutions.Wpf.DragDrop;
 using GalsaRio.Log;
 using GongSolutions.Wpf.DragDrop.Utilities;
-using Hardcodet.Wpf.TaskbarNotification.Interop;
 using System.Collections.Generic;
 using System;
-using DorviVio.Desktop.Core.Common;
-using DorviVio.Desktop.Core.Tools;
 using DorviVio.Desktop.UI.Core;
 using DorviVio.Desktop.UI.Support;
-using DorviVio.Windows.Common.Extensions.EsInterface;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.ViewModel.Main.Commands;
-using DorviVio.Windows.Explorer.ViewModel.Shared;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
-using DorviVio.Windows.Common.Logger;
-using DorviVio.Windows.Common.ApiClient.Structure;
 using DorviVio.Windows.Common.EsUpdates;
 using PostSharp.Patterns.Model;
 using DorviVio.Windows.Explorer.ViewModel.Main;
@@ -100,7 +91,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 // The field is stored first and then pushed to the logger service, so
                 // LogLevelString reflects the new level even though the getter reads through
                 // GetLogLevelValue.
-                EsInterfaceManager.LoggerService.SetLoggerLevel(new LoggerLevelInfo() {LoggerLevel = value});
+                GalsaRio.Log.Logger.SetLogDetailsLevel(value);
             }
         }
 
@@ -115,23 +106,25 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
         public TLSProtocolForClientAppsType TlsModeConfigured
         {
-            // The getter goes through GetTlsModeValue rather than the backing field, so the value
-            // read back can differ from the one just assigned.
             get { return GetTlsModeValue(); }
             set
             {
                 // Get the old value of property
                 TLSProtocolForClientAppsType oldVal = this.TlsModeConfigured;
                 //Update the new value to the property
-                this.tlsModeBacking = value;
+                SetTlsModeValue(value);
 
                 
                 // 1) Update the configuration to use selected mode
-                EsWinExpConfigurationListener.SetTLSConfigurationMode(TlsModeConfigured);
+                GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance.UpdateSettings(config =>
+                {
+                    config.UserSettings.TLSProtocolForClientApps = TlsModeConfigured;
+                    return true;
+                });
             
                 // 2) Show restart app message (but still connect and communicate). Do not let it be looped for decision not applied when restart app, all the time.
-                if (TlsModeConfigured != TlsModeInUse && (oldVal!=TLSProtocolForClientAppsType.TLS12_13
-                                                          && oldVal!=TLSProtocolForClientAppsType.InconclusiveUseDefault))
+                if (TlsModeConfigured != TlsModeInUse && (oldVal!=TLSProtocolForClientAppsType.TLS12
+                                                          && oldVal!=TLSProtocolForClientAppsType.Auto))
                     ShowRestartMessage();
             }
         }
@@ -160,6 +153,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         {
             get { return tlsModeFallbackBacking; }
             set { tlsModeFallbackBacking = value; }
+        }
+
+        /// <summary>
+        /// Tells the user that the configured TLS mode is used from the next start on.
+        /// </summary>
+        private void ShowRestartMessage()
+        {
+            _view?.ShowMessageBox("The selected TLS mode takes effect after the application restarts.", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
         }
 
         public string TlsModeSpmString
@@ -216,7 +217,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Fallback path taken from the documents folder, computed once when the type is first
         /// used.
         /// </summary>
-        private static string sStringNoHomeFolder = EsExplorerGlobals.GetDocumentsFolderPath();
+        private static string sStringNoHomeFolder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
         
         public string SystemNameString
         {

@@ -3,7 +3,7 @@ using DorviVio.Windows.Common.Wpf;
 using DorviVio.Windows.Common.Wpf.Messages;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Resources;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System;
 using System.Security.Cryptography;
@@ -72,9 +72,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         {
             var isDesktopSyncEnabled = await Task.Run(() =>
             {
-                if (message.Settings != null && message.Settings.Policies != null)
+                if (message.Settings != null)
                 {
-                    return message.Settings.Policies.LocalDevice.Sync.IsDesktopSyncEnabled;
+                    return message.Settings.DesktopSync;
                 }
                 // With no settings or no policies, desktop sync defaults to enabled.
                 return true;

@@ -2,8 +2,7 @@ using DorviVio.Windows.Explorer.Resources;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
-using MvvmLight.Messaging;
-using GalsaRio.Common.Log;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using System;
@@ -12,7 +11,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using DorviVio.Desktop.Core.Common;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
@@ -20,8 +18,6 @@ using DorviVio.Windows.Common.Wpf.Messages;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Common.Config;
-using GalsaRio.Common.Extensions;
-using Logger=GalsaRio.Common.Log.Logger;
 
     namespace DorviVio.Windows.Explorer.ViewModel.Settings {
     public partial class SyncStatusUCState {
@@ -93,7 +89,7 @@ using Logger=GalsaRio.Common.Log.Logger;
             if (IsSyncing && message.Folder?.Root != null) {
                 var storage = StoragesList.FirstOrDefault(s => s.Title.Equals(message.Folder.Root.Title, StringComparison.CurrentCultureIgnoreCase));
                 if (storage != null) {
-                    if (message.SyncingStatus == SyncingStatus.Enumerate) {
+                    if (message.SyncingStatus == SyncingStatus.Start) {
                         storage.SyncStatus.IsSyncing = true;
                         storage.SyncStatus.IsProcessingFolders = true;
                         storage.SyncStatus.FilePath = message.Folder.RelativePath;
@@ -158,6 +154,21 @@ using Logger=GalsaRio.Common.Log.Logger;
             catch {
             }
             return result;
+        }
+
+        /// <summary>
+        /// Loads the saved sync interval and the storage list (also used to drop unsaved edits).
+        /// </summary>
+        private void Initialize() {
+            InitValues();
+            InitializeStorages();
+        }
+
+        /// <summary>
+        /// Refreshes the storage list from the changed storages, on the UI thread.
+        /// </summary>
+        private void StoragesChangedMessageHandler(StoragesChangedMessage message) {
+            System.Windows.Application.Current.Dispatcher.Invoke((Action<List<StorageInfo>>)RefreshStoragesListInternal, message.Storages);
         }
 
         private void InitValues() {

@@ -10,7 +10,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
@@ -18,11 +18,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     public partial class SyncStatusUCState : INotifyPropertyChanged
     {
         /// <summary>
+        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
         /// Builds the panel state from injected services. The sync timer is resolved by name from
         /// the scope rather than injected, so the scope must have an ITimer registered as
         /// "MainSyncTimer" or construction fails.
         /// </summary>
-        protected SyncStatusUCState(IView view, ILifetimeScope container, IMessenger messenger, IDbContextHelper dbContextHelper, IFileActivityHandler fileActivityHandler, StorageListHandler storageListHandler, CommonService commonService)
+        public SyncStatusUCState(IView view, ILifetimeScope container, IMessenger messenger, IDbContextHelper dbContextHelper, IFileActivityHandler fileActivityHandler, StorageListHandler storageListHandler, CommonService commonService)
         {
             _view = view;
             _dbContextHelper = dbContextHelper;

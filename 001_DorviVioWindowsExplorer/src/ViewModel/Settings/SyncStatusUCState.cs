@@ -10,25 +10,20 @@ using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.Utils;
 using DorviVio.Windows.Common.Wpf.Utils;
-using DorviVio.Windows.Explorer.Constants;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.UserControls;
 using DorviVio.Windows.Explorer.Utils;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.FileActivity.ViewModel.StatusBar;
 using DorviVio.Windows.Sync;
 using DorviVio.Windows.Sync.Interfaces;
-using DorviVio.Windows.Sync.Models;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.Sync.Services;
 using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using PostSharp.Patterns.Model;
-using DorviVio.Windows.Sync.Watchers;
 using GalsaRio.Common.Config;
 using PostSharp.Patterns.Diagnostics;
 
@@ -44,10 +39,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         private CommonService commonService;
 
         #region Properties
-        private string RootPath => Path.Combine(DirectoryHelper.GetCommonApplicationFolder(), FolderForAllUserNames.STORAGE_STATUSES_INFO);
+        private string RootPath => _commonService.RootPath;
 
         [IgnoreAutoChangeNotification]
-        private DownloadsDbContext DownloadsDb => DownloadsDbContextFactory.GetInstance();
+        private DownloadsDbContext DownloadsDb => _dbContextHelper.DownloadsDb();
 
         public bool IsLoading { get; private set; }
 
@@ -72,14 +67,22 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                     // (timeSpan.Days), so a sync 30 hours ago yields 1 even though the date
                     // differs by two days at early morning.
                     var dayPhrase = (LastSyncTime.Date != now.Date) ? LocalizationUtils.GetDateStringByRelativeDays(timeSpan.Days) : "امروز";
-                    return $"آخرین زمان همگام سازی فایل{(StoragesList.Count(a => !a.IsUnauthorized) > 1 ? "‌ها" : "")}: {dayPhrase} ساعت {timeString}";
+                    return $"آخرین زمان همگام سازی فایل{(StoragesList.Count(a => !(a.StorageInfo?.LoginStatus is StorageLoginStatus.InvalidUsernameOrPassword or StorageLoginStatus.InvalidESToken or StorageLoginStatus.NoPermissions)) > 1 ? "‌ها" : "")}: {dayPhrase} ساعت {timeString}";
                 }
                 return "هنوز فایلی همگام‌سازی نشده";
             }
         }
 
         public ObservableCollection<RootItem> StoragesList { get; private set; } = new ObservableCollection<RootItem>();
-        public RootItem CurrentStorage { get; private set; } = new RootItem(RootType.None);
+
+        /// <summary>
+        /// Time of the last sync, hours and minutes, with the Persian before/after-noon marks.
+        /// </summary>
+        private string ChangeAMPMToPersian()
+        {
+            return LastSyncTime.ToString("hh:mm tt", System.Globalization.CultureInfo.InvariantCulture).Replace("AM", "ق.ظ").Replace("PM", "ب.ظ");
+        }
+        public RootItem CurrentStorage { get; private set; }
 
         public bool IsStartStopEnabled { get; set; } = true;
         public bool IsStartSyncDropDownOpen { get; set; }
@@ -139,7 +142,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 }
             }
             catch (ThreadAbortException) { }
-            catch (Exception ex) { UILogger.For<SyncStatusUC>().LogException(ex); }
+            catch (Exception ex) { GalsaRio.Log.Logger.Error(ex); }
         }
 
         /// <summary>
@@ -161,7 +164,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 }
             }
             catch (ThreadAbortException) { }
-            catch (Exception ex) { UILogger.For<SyncStatusUC>().LogException(ex); }
+            catch (Exception ex) { GalsaRio.Log.Logger.Error(ex); }
         }
         #endregion
     }

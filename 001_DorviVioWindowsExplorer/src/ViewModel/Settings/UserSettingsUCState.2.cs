@@ -168,25 +168,6 @@ public partial class UserSettingsUCState : INotifyDataErrorInfo
         SetOAuthProviders(null);
     }
 
-    protected void SetOAuthProvidersExec(object parameters)
-    {
-        var delay = DELAY;
-        try
-        {
-            // A null or non-numeric parameter makes int.Parse throw, and the empty catch keeps
-            // DELAY as the fallback.
-            delay = int.Parse(parameters as string);
-        }
-        catch
-        {
-        }
-
-        // The timer is created once and reused; each Change call restarts the single countdown, so
-        // rapid repeated calls coalesce into one SetOAuthProviders call after the last delay.
-        if (_changedTimer == null)
-            _changedTimer = new Timer(SetOAuthProviders, null, Timeout.Infinite, Timeout.Infinite);
-        _changedTimer.Change(delay, Timeout.Infinite);
-    }
 
     protected virtual async void SetOAuthProviders(object state)
     {

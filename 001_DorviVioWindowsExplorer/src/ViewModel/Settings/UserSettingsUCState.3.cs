@@ -24,7 +24,6 @@ using DorviVio.Windows.Explorer.Providers;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Sync;
-using DorviVio.Windows.Sync.Extensions;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Tasks.Service;
 using DorviVio.Windows.Sync.Timers;
@@ -32,11 +31,13 @@ using DorviVio.Windows.Sync.ViewModel.FileActivity.Parameters;
 using GalsaRio.Common.Config;
 using GalsaRio.Common.Utils;
 using GalsaRio.Common.Wpf.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using PostSharp.Patterns.Model;
 using PostSharp.Patterns.Diagnostics;
 using DorviVio.Windows.LocalStore;
+using ShareSoapHandler = DorviVio.Windows.Common.Soap.ShareSoapHandler;
+using RefreshResult = GalsaRio.Common.Wpf.Model.RefreshResult;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings {
     public partial class UserSettingsUCState : INotifyDataErrorInfo {
@@ -103,40 +104,34 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings {
                 var validPass = true;
                 string validationMessage = null;
 
-                using (var progressWindow = new ProgressWindow(view)) {
-                    progressWindow.Title = DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringTestingSettings;
+                // The settings are tried in a progress window started on the UI dispatcher while
+                // this worker thread waits for the outcome, with a 30-second cap. Cancelling the
+                // window or a failing test fails the check; a time-out alone does not.
+                var dispatcher = view.Window.Dispatcher;
+                var result = dispatcher.Invoke(() => new ProgressWindow(true, view.Window).StartProgressTask<RefreshResult?>(
+                    DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringTestingSettings, dispatcher, null, null,
+                    (wnd, ct, p) => RefreshSettingsInternal(wnd, ct).Wait(TimeSpan.FromSeconds(30))
+                        ? (ct.IsCancellationRequested ? RefreshResult.Canceled : RefreshResult.Success)
+                        : RefreshResult.TimeOut,
+                    null)).Result ?? RefreshResult.Failed;
+                if (result == RefreshResult.Canceled) {
+                    validPass = false;
+                }
 
-                    // The progress window runs on the UI dispatcher. ShowDialog blocks this worker
-                    // thread until the refresh ends, with a 30-second cap.
-                    view.Dispatcher.Invoke(() => {
-                        progressWindow.StopLoadingAfterNSeconds = 30;
+                // Save fails if the user cancels or the result is Failed. A TimeOut result
+                // alone does not fail the check here.
+                if (!validPass || result == RefreshResult.Failed) {
+                    validPass = false;
 
-                        progressWindow.CancelButtonClicked += (sender, args) => {
-                            if (args.Canceled) {
-                                validPass = false;
-                            }
-                        };
-                        progressWindow.RefreshAsync(RefreshSettingsInternal, progressWindow);
-                        progressWindow.ShowDialog();
-                    });
-
-                    // Save fails if the user cancels or the result is Failed. A TimeOut result
-                    // alone does not fail the check here.
-                    if (!validPass || progressWindow.Result is ProgressWindow.RefreshResult && ((ProgressWindow.RefreshResult)progressWindow.Result) == ProgressWindow.RefreshResult.Failed) {
-                        validPass = false;
-
-                        if (progressWindow.Result is ProgressWindow.RefreshResult) {
-                            switch (progressWindow.Result) {
-                                case ProgressWindow.RefreshResult.Failed:
-                                    validationMessage = DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringErrorWSResponse;
-                                    break;
-                                case ProgressWindow.RefreshResult.TimeOut:
-                                case ProgressWindow.RefreshResult.Canceled:
-                                default:
-                                    validationMessage = DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringErrorWSTestResponseError;
-                                    break;
-                            }
-                        }
+                    switch (result) {
+                        case RefreshResult.Failed:
+                            validationMessage = DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringErrorWSResponse;
+                            break;
+                        case RefreshResult.TimeOut:
+                        case RefreshResult.Canceled:
+                        default:
+                            validationMessage = DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringErrorWSTestResponseError;
+                            break;
                     }
                 }
 
@@ -151,7 +146,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings {
                     if (parameter is bool || view.ShowMessageBox(DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringSyncConfirmResetCache, MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No) == MessageBoxResult.Yes) {
                         Logger.Debug($"Resetting cache..");
 
-                        this.DownloadsDb.Update(RootPath);
+                        // The cache is every file record of the local store.
+                        this.DownloadsDb.RemoveFiles(f => true);
                     }
                     else {
                         validPass = false;
@@ -186,70 +182,60 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings {
         private async void RefreshSettings(object parameter) {
             // The settings view is closed before the server refresh starts, so the progress window
             // below is the only UI while waiting.
-            view.Close();
+            view.Window.Close();
 
-            var tcs = new TaskCompletionSource<string>();
+            // The refresh runs in a progress window; its outcome decides what is shown next. The
+            // window ends the wait after the same 30 seconds as the settings test.
+            var dispatcher = Application.Current.Dispatcher;
+            var progressWindow = new ProgressWindow(true);
+            RefreshResult refreshResult = RefreshResult.Failed;
+            var result = await progressWindow.StartProgressTask(DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringWaitingForServer, dispatcher, parameter, null,
+                (wnd, ct, p) => {
+                    var refresh = Task.Run(() => this.RefreshSettingsDelegate(wnd, ct, p));
+                    if (!refresh.Wait(TimeSpan.FromSeconds(30))) {
+                        refreshResult = RefreshResult.TimeOut;
+                        return null;
+                    }
 
-            await Task.Run(() => {
-                using (ProgressWindow progressWindow = new ProgressWindow(view)) {
-                    progressWindow.Title = DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringWaitingForServer;
-                    progressWindow.DelayMS = DELAY;
+                    refreshResult = ct.IsCancellationRequested ? RefreshResult.Canceled : RefreshResult.Success;
+                    return refresh.Result;
+                }, null);
 
-                    Func<object> function = () => {
-                        return this.RefreshSettingsDelegate(progressWindow, progressWindow.CancelationToken, parameter);
-                    };
+            {
+                string description = null;
 
-                    progressWindow.RefreshAsync(function, progressWindow.CancelationToken);
-
-                    progressWindow.StopLoadingAfterNSeconds = PopupSettings.Default.RefreshTimeout;
-
-                    progressWindow.ResultChanged += (sender, args) => {
-                        string description = null;
-
-                        switch (args.RefreshResult) {
-                            case GalsaRio.Common.Wpf.Model.RefreshResult.Canceled:
-                                // A bool parameter skips the prompt and shuts down straight away.
-                                // Otherwise the same Yes test applies to an OK-only box.
-                                if (parameter is bool || view.ShowMessageBox(DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringSyncCanceledByUser, MessageBoxButton.OK, MessageBoxImage.Information) == MessageBoxResult.Yes) {
-                                    Application.Current.Shutdown();
-                                }
-                                break;
-
-                            case GalsaRio.Common.Wpf.Model.RefreshResult.TimeOut:
-                                description = DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringSyncNetworkFisable;
-                                break;
-
-                            default:
-                                // With no exception, RefreshSettingsDelegate returns null, so no
-                                // message box is shown. With an exception it returns the exception
-                                // message.
-                                description = args.Result?.ToString();
-                                break;
-                        }
-
-                        // A non-empty description means the server could not be reached. The app
-                        // only shuts down if the box returns Yes, although it is shown with OK
-                        // buttons only.
-                        if (!string.IsNullOrEmpty(description) && view.ShowMessageBox(DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringErrorBlocked + "\n\n" + description + "\n\n" + DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringCleanExit, MessageBoxButton.OK, MessageBoxImage.Information) == MessageBoxResult.Yes) {
+                switch (refreshResult) {
+                    case RefreshResult.Canceled:
+                        // A bool parameter skips the prompt and shuts down straight away.
+                        // Otherwise the same Yes test applies to an OK-only box.
+                        if (parameter is bool || view.ShowMessageBox(DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringSyncCanceledByUser, MessageBoxButton.OK, MessageBoxImage.Information) == MessageBoxResult.Yes) {
                             Application.Current.Shutdown();
                         }
+                        break;
 
-                        // This completes tcs; the outer method waits on it before deciding whether
-                        // to shut down.
-                        tcs.SetResult(description);
-                    };
+                    case RefreshResult.TimeOut:
+                        description = DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringSyncNetworkFisable;
+                        break;
 
-                    progressWindow.ShowDialog();
+                    default:
+                        // With no exception, RefreshSettingsDelegate returns null, so no
+                        // message box is shown. With an exception it returns the exception
+                        // message.
+                        description = result;
+                        break;
                 }
-            });
 
-            // Waits until ResultChanged has fired. If the progress window closes without raising
-            // it, this await never completes.
-            await tcs.Task;
+                // A non-empty description means the server could not be reached. The app
+                // only shuts down if the box returns Yes, although it is shown with OK
+                // buttons only.
+                if (!string.IsNullOrEmpty(description) && view.ShowMessageBox(DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringErrorBlocked + "\n\n" + description + "\n\n" + DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringCleanExit, MessageBoxButton.OK, MessageBoxImage.Information) == MessageBoxResult.Yes) {
+                    Application.Current.Shutdown();
+                }
+            }
 
             // Shutting down is the fallback once the refresh dialog has closed: the app exits
             // unless the settings window reports DialogResult true.
-            if (view.GetWindow() != null && view.GetWindow().DialogResult != true) {
+            if (view.Window != null && view.Window.DialogResult != true) {
                 Application.Current.Shutdown();
             }
         }

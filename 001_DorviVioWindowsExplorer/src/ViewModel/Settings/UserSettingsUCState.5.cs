@@ -11,13 +11,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
     using Autofac;
 
-    using DorviVio.DomainModels;
     using DorviVio.Windows.Common;
     using DorviVio.Windows.Common.Data;
     using DorviVio.Windows.Common.Services;
     using DorviVio.Windows.Common.Soap;
-    using DorviVio.Windows.Explorer.Data;
-    using DorviVio.Windows.Explorer.Data.Services;
 	using DorviVio.Windows.Explorer.Interfaces;
     using DorviVio.Windows.Explorer.Resources;
     using DorviVio.Windows.FileActivity.Interfaces;
@@ -30,9 +27,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     using GalsaRio.Common.Services;
     using GalsaRio.Common.Wpf.Interfaces;
 
-    using MvvmLight.Messaging;
+    using GalaSoft.MvvmLight.Messaging;
     
-    using PostSharp.Patterns.Contracts;
     using PostSharp.Patterns.Model;
     using PostSharp.Patterns.Diagnostics;
 
@@ -45,7 +41,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     /// </summary>
     public partial class UserSettingsUCState : INotifyDataErrorInfo
     {
-        private CommonService _commonService { get; set; }
 
         /// <summary>
         /// Initializes a new instance of the UserSettingsUCState class.
@@ -152,11 +147,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 return;
             }
 
-            soapMgr.GetOAuthProvidersAsync();
-            // The providers are read from the handler's OAuthProvidersSoapResult task; Result
+            // The providers are read from the share handler's OAuth configuration task; Result
             // blocks the calling thread until that task completes.
-            var res = soapMgr.SoapHandler.OAuthProvidersSoapResult;
-            var x = res.Result;
+            var res = _shareSoapHandler.GetOAuthConfig();
+            var x = res.Result?.Result;
             // A null result adds nothing, so providers added by earlier runs stay as they are.
             if (x == null)
                 return;
@@ -174,33 +168,30 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 // makes provider null and ends in the catch below.
                 var provider = obj as OAuthProviderInfoEx;
 
-                var smgr = this._resolver.Resolve<SoapManager>();
-
                 // The login info request runs on a worker thread so the UI stays responsive; the
-                // browser dialog that follows is shown back on the calling context.
-                var loginInfo = await Task.Run(() => smgr.GetOAuthLogin(this.currentUserSettings.Email, provider.ProviderId));
-                var browserVm = new OAuthBrowserVM(loginInfo);
-                if (browserVm.ShowFormDialog())
+                // browser dialog that follows is shown back on the calling context. The info holds
+                // the provider's login page and the page it reaches once signed in.
+                var loginInfo = await Task.Run(() => _shareSoapHandler.GetOAuthLogin(provider));
+                var browserWindow = new DorviVio.Windows.Explorer.Windows.OAuthLoginWindow(loginInfo.LoginUrl, loginInfo.SuccessUrl) { Owner = view?.Window };
+                if (browserWindow.ShowDialog() == true)
                 {
-                    // The token is stored as "kind:value", joining the token kind name and the
-                    // token value with a colon.
-                    string values = $"{browserVm.OAuthLoginInfo.TokenValueKind.ToString()}:{ browserVm.OAuthLoginInfo.TokenValue}";
-                    // Only a confirmed dialog reaches this point; the server copy is written
-                    // first, then the local copy, and both use the same token string.
-                    smgr.UpdateUserOAuth2(this.currentUserSettings.Email, provider.ProviderId, values);
-                    // The local record takes the email returned by the OAuth login, while the
-                    // server update uses the email from the current settings.
-                    _dbContextHelper.UpdateLocalUserOauthToken(UserPASymmEncryption.TokenType.OAuth2Provider, values, browserVm.OAuthLoginInfo.Email, currentUserSettings.USerId);
-                    // The provider is shown as "ProviderName - TenantName".
-                    this.currentUserSettings.OAuthProvider = provider.ProviderName + " - " + provider.TenantName;
-                    // This save is not awaited, so the handler returns before the settings are
-                    // persisted.
-                    this.SaveSettingsChangesAsync(false, null);
+                    // The browser's login cookie is the token the server completes the OAuth
+                    // login with.
+                    loginInfo.Token = browserWindow.OAuthCookie;
+                    await Task.Run(() => _shareSoapHandler.CompleteOAuthLogin(loginInfo.Token));
+                    // The account signs in through OAuth from now on; the setting is saved at once.
+                    DorviVio.Windows.Common.Config.CommonSettings.Instance.UpdateSettings(config =>
+                    {
+                        config.IsOAuth = true;
+                        return true;
+                    });
+                    this.IsOAuth = true;
                 }
             }
             catch (Exception e)
             {
-                ErrorManager.HandleException(e);
+                Logger.Error(e);
+                view?.ShowMessageBox(e.Message, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
         }
     }

@@ -9,23 +9,16 @@ using DorviVio.Windows.Explorer.Providers;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.LocalStore;
 using GalsaRio.Common.Wpf.Utils;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.ComponentModel;
 using System.Threading;
+using ShareSoapHandler = DorviVio.Windows.Common.Soap.ShareSoapHandler;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     public partial class UserSettingsUCState : INotifyDataErrorInfo
     {
-        /// <summary>
-        /// async void so it can serve as a command handler; exceptions from Save are not observed
-        /// by the caller.
-        /// </summary>
-        private async void SaveAsync( object parameter )
-        {
-            await Save( parameter );
-        }
 
         /// <summary>
         /// Services for the temporary sign-in container; the handlers and manager are single
@@ -35,7 +28,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         {
             public Configuration tempConfig;
             public CredentialsProvider _creds;
-            public MvvmLight.Messaging.Messenger messenger;
+            public GalaSoft.MvvmLight.Messaging.Messenger messenger;
 
             internal void RegisterServices( ContainerBuilder builder )
             {

@@ -1,19 +1,12 @@
 #pragma warning disable PRISM0002,CS1998
 
 using CommunityToolkit.Mvvm.Input;
-using DorviVio.DataModel;
-using DorviVio.Desktop.UI.Core.Helpers;
-using DorviVio.Desktop.UI.Core.Services;
 using DorviVio.Desktop.UI.Support;
 using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Configuration;
 using DorviVio.Windows.Common.Data;
-using DorviVio.Windows.Common.Helpers;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Common.Views;
-using DorviVio.Windows.Common.Wpf.Helpers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Preview.Common;
@@ -23,10 +16,9 @@ using GalsaRio.Common;
 using GalsaRio.Common.ActiveDirectory;
 using GalsaRio.Common.Helpers.DeviceId;
 using GalsaRio.Common.Services;
-using GalsaRio.Common.Wpf.Helpers;
 using GalsaRio.Common.Wpf.Interfaces;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Generic;
@@ -65,7 +57,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         #endregion
 
         #region private members
-        private static NLog.Logger Logger = LogHelper.GetLogger();
+        private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
 
         #region 设置页面相关
         private bool isAutoConnect = false;
@@ -266,14 +258,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         }
 
         /// <summary>
-        /// Shared by every instance and filled once from the UI resources in this order: no proxy,
-        /// browser proxy, custom proxy. An index into this list matches the position of the entry.
+        /// Read from the UI resources ("ArrayProxyTypes") in this order: no proxy, browser proxy,
+        /// custom proxy. An index into this list matches the position of the entry.
         /// </summary>
-        private static List<string> sArrayProxyTypes = new List<string> {
-            DorviVio.Resource.UI.Resources.Str_ProxyTypeNoProxy,
-            DorviVio.Resource.UI.Resources.Str_ProxyTypeBrowserProxy,
-            DorviVio.Resource.UI.Resources.Str_ProxyTypeCustomeProxy,
-        };
+        private static List<string> sArrayProxyTypes => LoadProxyTypes();
 
         public List<string> ProxyTypeItems
         {
@@ -349,7 +337,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             protected set { isNotifying = value; }
         }
 
-        private static string sStringAdLoginError = DorviVio.Resource.UI.Resources.Str_AdLoginError;
+        private static string sStringAdLoginError => LoadAdLoginError();
 
 
         public ObservableCollection<OAuthProviderInfoEx> Providers 

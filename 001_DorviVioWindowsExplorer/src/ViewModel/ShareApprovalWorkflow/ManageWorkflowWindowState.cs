@@ -188,7 +188,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
                 _deleteWorkflowsCommand = value;
             }
         }
-        protected ManageWorkflowWindowState(IView view, ILifetimeScope resolver, IMainWindowState parentViewModel,
+        public ManageWorkflowWindowState(IView view, ILifetimeScope resolver, IMainWindowState parentViewModel,
             WorkflowsSoapHandler workflowSoapHandler)
         {
             _resolver = resolver;

@@ -24,7 +24,7 @@ public class RejectShareWindowState : ICancelableViewModel
    public ICommand RejectShareCommand { get; private set; }
    public IView View { get; private set; }
  
-   protected RejectShareWindowState(IView view, string commentsWatemark)
+   public RejectShareWindowState(IView view, string commentsWatemark)
    {
       View = view;
       CommentsWatemark = commentsWatemark;

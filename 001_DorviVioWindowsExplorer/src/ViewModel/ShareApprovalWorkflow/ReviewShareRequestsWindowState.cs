@@ -10,17 +10,13 @@ using Autofac;
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.EsWorkflows;
-using DorviVio.Windows.Common.Extensions;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Common.WatchFolders;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Main;
-using DorviVio.Windows.Explorer.ViewModel.SyncFolderWorkflow;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Common.Config;
-using GalsaRio.Common.SyncUpdate.Data;
 using NLog;
 using PostSharp.Patterns.Model;
 using Telerik.Windows.Controls;
@@ -66,7 +62,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         /// The constructor starts loading at once and does not wait for it. ShareRequestItems stays
         /// null until the first load finishes.
         /// </summary>
-        protected ReviewShareRequestsWindowState(IView view
+        public ReviewShareRequestsWindowState(IView view
             , ILifetimeScope resolver
             , IMainWindowState parentViewModel
             , WorkflowsSoapHandler workflowSoapHandler)

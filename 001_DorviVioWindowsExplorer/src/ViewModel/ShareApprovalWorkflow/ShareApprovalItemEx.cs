@@ -74,7 +74,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
                 Icon = await FileItem.GetFileIcon(Title);
         }
 
-        protected ShareApprovalItemEx(ShareApprovalItem item, StorageItem storageItem)
+        public ShareApprovalItemEx(ShareApprovalItem item, StorageItem storageItem)
         {
             ShareApprovalItem = item;
             StorageItem = storageItem;

@@ -9,10 +9,8 @@ using DorviVio.Windows.Common.Data;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.EsWorkflows;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Explorer.Global;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
-using DorviVio.Windows.FileActivity.Global;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
@@ -387,5 +385,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
             get { return footerTooltip; }
             set { footerTooltip = value; }
         }
+
+        // Backing members the pieces of this class read and write (declared nowhere else).
+        private ICommand AddApproverCommand;
+        private ICommand AddRecipientCommand;
+        private ObservableCollection<WorkflowApproverInfo> Approvers2;
+        private ICommand ConfirmCommand;
+        private ObservableCollection<ShareRecipientItem> Recipients;
+        private ICommand RemoveApproverCommand;
+        private ICommand RemoveRecipientCommand;
     }
 }

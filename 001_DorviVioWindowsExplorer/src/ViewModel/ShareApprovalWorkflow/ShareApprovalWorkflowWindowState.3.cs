@@ -20,7 +20,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 {
     public partial class ShareApprovalWorkflowWindowState : IWaitableViewModel, ICancelableViewModel
 	{
-        protected ShareApprovalWorkflowWindowState(
+        public ShareApprovalWorkflowWindowState(
             IView view,
             IList<object> storageItems,
             WorkflowType workflowType,

@@ -35,6 +35,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         /// Fills Owners with approvers and their group members; IsLoading stays true until the
         /// finally block, even if a call throws.
         /// </summary>
+        private Task Initialize() => DataInit();
+
         async public Task DataInit()
         {
             WorkflowApproverInfo[] approvers = null;

@@ -10,14 +10,15 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Properties;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using GalsaRio.Common.Wpf.Extensions;
 using PostSharp.Patterns.Model;
+using WorkflowApproverInfo = DorviVio.Windows.Common.EsShare2.WorkflowApproverInfo;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 {
     [NotifyPropertyChanged]
     public partial class ShareApprovalWorkflowWindowState : ICancelableViewModel, IWaitableViewModel
     {
+        private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
         private WorkflowsSoapHandler _workflowSoapHandler;
         private IView currentView;
         private List<StorageItem> storageItemList;
@@ -54,15 +55,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
         #region Static
 
-        private static string sStringActivate        => Resources.Activate;
-        private static string sStringWhen            => Resources.When;
-        private static string sStringShare           => Resources.Share;
-        private static string sStringManageFolder    => Resources.ManageFolder;
-        private static string sStringApprovalWorkflow => Resources.ApprovalWorkflow;
-        private static string sStringShareApprovalWorkflowHeaderTooltip => Resources.ShareApprovalWorkflowHeaderTooltip;
-        private static string sStringShareApprovalWorkflowFooterTooltip => Resources.ShareApprovalWorkflowFooterTooltip;
-        private static string sStringWorkflowShareTooltip => Resources.WorkflowShareTooltip;
-        private static string sStringWorkflowManageFolderTooltip => Resources.WorkflowManageFolderTooltip;
+        private static string sStringActivate        => GetActivateString();
+        private static string sStringWhen            => GetWhenString();
+        private static string sStringShare           => GetShareString();
+        private static string sStringManageFolder    => GetManageFolderString();
+        private static string sStringApprovalWorkflow => GetApprovalWorkflowString();
+        private static string sStringShareApprovalWorkflowHeaderTooltip => GetHeaderTooltipString();
+        private static string sStringShareApprovalWorkflowFooterTooltip => GetFooterTooltipString();
+        private static string sStringWorkflowShareTooltip => GetWorkflowShareTooltipString();
+        private static string sStringWorkflowManageFolderTooltip => GetWorkflowManageFolderTooltipString();
 
         #endregion
 
@@ -251,16 +252,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         {
             // With no approver list there is nothing to mirror, and the view model keeps its
             // current entries.
-            if (Approvers.IsNull())
+            if (Approvers == null)
             {
                 return;
             }
 
             // The cast yields null when the view is bound to some other type, and in that case
-            // nothing is copied.
-            var context = this.View.DataContext as ShareApprovalWorkflowViewModel;
+            // nothing is copied; the window bound to this very instance has nothing to mirror.
+            var context = this.View?.Window?.DataContext as ShareApprovalWorkflowWindowState;
 
-            if (context.IsNotNull())
+            if (context != null && context != this)
             {
                 // Clearing first makes the view model's list an exact copy of Approvers, in the
                 // same order and with any duplicates kept. Skipping the clear would append the
@@ -269,7 +270,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
                 foreach (var approver in this.Approvers)
                 {
-                    Logger.Debug($"ExpandGroupChangedExecute: approver.DisplayName == {approver.DisplayName}");
+                    Logger.Debug($"ExpandGroupChangedExecute: approver.Name == {approver.Name}");
 
                     context.Approvers.Add(approver);
                 }

@@ -23,13 +23,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
         public bool IsSelected { get; set; }
 
-        public string Title => _workflowItem?.fileName;
+        public string Title => _storageItem?.Title;
 
         public bool IsFolder => _workflowItem?.isDirectory == true;
 
-        public string Drive => _workflowItem?.DriveInfo?.Name;
+        public string Drive => _storageItem?.Drive;
         
-        public string Location => _workflowItem?.Location;
+        public string Location => _storageItem?.Location;
 
         public DateTime? Modified => _storageItem?.Modified;
 
@@ -74,7 +74,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         }
 
 
-        protected WorkflowItemEx(WorkflowItemInfo item, StorageItem storageItem)
+        public WorkflowItemEx(WorkflowItemInfo item, StorageItem storageItem)
         {
             WorkflowItem = item;
             StorageItem = storageItem;

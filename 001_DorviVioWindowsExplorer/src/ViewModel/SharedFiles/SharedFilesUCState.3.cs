@@ -9,12 +9,9 @@ using System.Windows.Controls;
 using Autofac;
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Desktop.ApiClient;
-using DorviVio.Desktop.Core.Platform;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Explorer.ViewModel.Main;
-using GalsaRio.Common.Bootstrap.Attributes;
-using PostSharp.Patterns.Contracts;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 #pragma warning disable 169
@@ -68,213 +65,24 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         /// <summary>
         /// Загрузить общие файлы с NAS в зависимости от режима
         /// </summary>
-        public async void LoadFiles() => await LoadFilesAsync();
-
-        /// <summary>
-        /// Загрузить общие файлы с NAS в зависимости от режима
-        /// </summary>
-        public async Task LoadFilesAsync()
+        public async void LoadFiles()
         {
-            try
+            // The Loader-based LoadFilesAsync2 (SharedFilesUCState.4.cs) fetches the files of the
+            // current path; they replace the list shown. No result (no loader, offline, or the
+            // root, which the main window reloads itself) leaves the list as it is.
+            var files = await LoadFilesAsync2();
+            if (files != null)
             {
-                // IsLoaded is set to true both before and after the fetch, so it reads true while
-                // the pages are still arriving.
-                path.IsLoaded = true;
-                switch (Mode)
-                {
-                    // Мои файлы/папки, к которым я дал доступ и от которых я жду файлы, к моим папкам
-                    case SharedFilesMode.SharedOut:
-                    {
-                        using (var c = ApiClient.LoadAll.FolderSearchShareRecipientsCall())
-                        {
-                            // Offset restarts at zero for every load and grows by each page's item
-                            // count.
-                            path.Offset = 0;
-                            await c.LoadAllAsync((unloadedItems) =>
-                            {
-                                foreach (var file in unloadedItems.Files)
-                                {
-                                    var sharedItem = new SharedFileItem(file, (f) =>
-                                    {
-                                        return Constants.ShowSharedFileNeInfo && !f.Flags.HasFlag(EsShare2.FileFlags.File);
-                                    });
-
-                                    SharedFiles.Add(sharedItem);
-                                }
-
-                                path.Offset += unloadedItems.Files.Count;
-                                // Each page callback asks the loader for the next 500 entries.
-                                return new CountSequenceResult { Count = 500 };
-                            }, new FolderSearchShareRecipientsRequest
-                            {
-                                IsFilterOutShareToSender = path.IsFilterOutShareToSender,
-                                Path = path.Path,
-                                Sort = path.SortFields,
-                                ShareId = path.ShareId,
-                                RecipientsInfo = false,
-                            });
-
-                            break;
-                        }
-                    }
-
-                    // Мои папки, к которым мне выдали доступ и от которых ждут файлы (НЕ запросы)
-                    case SharedFilesMode.SharedIn:
-                    case SharedFilesMode.ManagedFolders:
-                    {
-                        using (var c = ApiClient.LoadAll.FolderSearchManagedCall())
-                        {
-                            path.Offset = 0;
-                            await c.LoadAllAsync((unloadedItems) =>
-                            {
-                                foreach (var file in unloadedItems.Files)
-                                {
-                                    var sharedItem = new SharedFileItem(file, (f) =>
-                                    {
-                                        // The predicate here is the reverse of the other modes: it
-                                        // is true for entries flagged as files, where the other
-                                        // modes test for entries not flagged as files.
-                                        return Constants.ShowSharedFileNeInfo && f.Flags.HasFlag(EsShare2.FileFlags.File);
-                                    });
-
-                                    // Only ManagedFolders takes the view-only flag from the page
-                                    // response; SharedIn keeps whatever the item computed for
-                                    // itself.
-                                    sharedItem.IsViewOnly = Mode == SharedFilesMode.ManagedFolders
-                                        ? unloadedItems.ManagementViewOnly
-                                        : sharedItem.IsViewOnly;
-
-                                    SharedFiles.Add(sharedItem);
-                                }
-
-                                path.Offset += unloadedItems.Files.Count;
-                                return new CountSequenceResult { Count = 500 };
-                            }, new FolderSearchManagedRequest
-                            {
-                                IsFilterOutShareToSender = path.IsFilterOutShareToSender,
-                                Path = path.Path,
-                                Sort = path.SortFields,
-                                ShareId = path.ShareId
-                            });
-
-                            break;
-                        }
-                    }
-
-                    // Моё файлы/папки, запрошенные для закачки другими пользователяи
-                    case SharedFilesMode.UploadRequests:
-                    {
-                        using (var c = ApiClient.LoadAll.FolderSearchRequestedCall())
-                        {
-                            path.Offset = 0;
-                            await c.LoadAllAsync((unloadedItems) =>
-                            {
-                                foreach (var file in unloadedItems.Files)
-                                {
-                                    var sharedItem = new SharedFileItem(file, (f) =>
-                                    {
-                                        return Constants.ShowSharedFileNeInfo && !f.Flags.HasFlag(EsShare2.FileFlags.File);
-                                    });
-
-                                    SharedFiles.Add(sharedItem);
-                                }
-
-                                // Unlike the other modes this assigns instead of adding, so after
-                                // several pages Offset holds only the size of the last page, not
-                                // the running total.
-                                path.Offset = unloadedItems.Files.Count;
-                                return new CountSequenceResult { Count = 500 };
-                            }, new FolderSearchRequestedRequest
-                            {
-                                IsFilterOutShareToSender = path.IsFilterOutShareToSender,
-                                Path = path.Path,
-                                Sort = path.SortFields,
-                                ShareId = path.ShareId
-                            });
-
-                            break;
-                        }
-                    }
-
-                    // Файлы, ожидающие согласия администратора на шаринг
-                    case SharedFilesMode.ShareApprovalPending:
-                    {
-                        using (var c = ApiClient.LoadAll.FolderSearchSharePendingCall())
-                        {
-                            path.Offset = 0;
-                            await c.LoadAllAsync((unloadedItems) =>
-                            {
-                                foreach (var file in unloadedItems.Files)
-                                {
-                                    var sharedItem = new SharedFileItem(file, (f) =>
-                                    {
-                                        return Constants.ShowSharedFileNeInfo && !f.Flags.HasFlag(EsShare2.FileFlags.File);
-                                    });
-
-                                    SharedFiles.Add(sharedItem);
-                                }
-
-                                path.Offset += unloadedItems.Files.Count;
-                                return new CountSequenceResult { Count = 500 };
-                            }, new FolderSearchSharePendingRequest
-                            {
-                                IsFilterOutShareToSender = path.IsFilterOutShareToSender,
-                                Path = path.Path,
-                                Sort = path.SortFields,
-                                ShareId = path.ShareId
-                            });
-                            break;
-                        }
-                    }
-                }
-
-                // Выделение группы файлов всех или по одному
-                if (path.SelectedItems.Count > 1)
-                {
-                    SelectSharedItems(path.SelectedItems);
-                }
-                else if (path.SelectedItems.Count == 1)
-                {
-                    SelectedFile = path.SelectedItem;
-                }
-                else if (SharedFiles.Count > 0)
-                {
-                    IsAnyFileSelected = false;
-                    IsSingleFileSelected = false;
-
-                    if (SharedFiles.First().IsUpLevelItem)
-                    {
-                        SelectedFiles = new List<object> { SharedFiles.First() };
-                    }
-                }
-                else
-                {
-                    IsAnyFileSelected = false;
-                    IsSingleFileSelected = false;
-                }
-                path.IsLoaded = true;
-
-                // Switches the bootstrapper to active only when it reports idle; otherwise its
-                // state is left as it is.
-                if (parentViewModel.ParentViewModel.IsBootstrapperIdle)
-                {
-                    parentViewModel.ParentViewModel.IsBootstrapperActive = true;
-                }
-
-                // The status message is shown only for loads that were not marked as user actions,
-                // and the flag is then cleared so the next load reports again.
-                if (!path.IsUserAction)
-                {
-                    parentViewModel.StatusInfo.Display($"{SharedFiles.Count} shared file item(s) loaded");
-                }
-
-                path.IsUserAction = false;
+                SharedFiles.Clear();
+                files.ForEach(SharedFiles.Add);
             }
-            catch (Exception ex)
-            {
-                parentViewModel.ParentViewModel.InformationDialog.ShowError("Shared files failed to load.", ex.Message);
-            }
+
+            path.IsLoaded = true;
         }
+
+        // LoadFilesAsync stood here too: the same load written on a paged search client
+        // (ApiClient.LoadAll.FolderSearch*Call) that exists nowhere; LoadFiles uses the built
+        // Loader-based copy, LoadFilesAsync2 (SharedFilesUCState.4.cs).
 
         #endregion
 
@@ -304,7 +112,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
                     // the link, or whose FileUrl equals the link, ignoring case.
                     foreach (RootItem p in parentViewModel.FoldersTree)
                     {
-                        if (p.Type == RootItemType.PrimaryRoot || p.Type == RootItemType.SharedRoot)
+                        if (p.Type == RootItemType.Storage || p.Type == RootItemType.SharedStorage)
                         {
                             if (p.StorageInfo != null &&
                                 (selectedItem.Link.StartsWith(p.StorageInfo.Url,
@@ -540,7 +348,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
                                        IsSingleFileSelected && !single.IsPurging;
 
                 // определение доступности просмотра документа по его мимитипу 
-                IsCanView = IsSingleFileSelected && EsShare2.ViewSupportStatus.Supported == single.ViewSupportStatus;
+                IsCanView = IsSingleFileSelected && DorviVio.Windows.Common.EsShare2.ViewSupportStatus.Supported == single.ViewSupportStatus;
 
                 // определение доступности скачивания
                 IsCanDownloadSharedFiles = IsAnyFileSelected && selFiles.Where(s => s.IsViewOnly).Count() == 0;

@@ -22,7 +22,6 @@ using PostSharp.Extensibility;
 using PostSharp.Patterns.Diagnostics;
 using System.Threading.Tasks;
 using System.IO;
-using PostSharp.Aspects.Advices;
 
 namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 {

@@ -6,25 +6,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 {
     public partial class SharedFilesUCState
     {
-        /// <summary>
-        /// Each command stays null until something assigns it through its property, since none is
-        /// initialised in this part of the class.
-        /// </summary>
-        private ICommand firstCommand;
-        private ICommand secondCommand;
-        private ICommand acceptCommand;
-        private ICommand fourthCommand;
-        private ICommand fifthCommand;
-        private ICommand saveCommand;
-        private ICommand cancelCommand;
-        private ICommand clearSelectionCommand;
-        private ICommand ninthCommand;
-        private ICommand expandCommand;
-        private ICommand collapseCommand;
-        private ICommand sortCommand;
-        private ICommand thirteenthCommand;
 
-        private MainWindowState mainWindowState;
 
         private ICommand FirstCommand
         {

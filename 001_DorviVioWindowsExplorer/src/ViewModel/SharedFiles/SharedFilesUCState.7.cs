@@ -2,27 +2,21 @@ using Autofac;
 using CommunityToolkit.Mvvm.Input;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Messages;
-using DorviVio.Windows.Common.RestMessages.Models.SharedFiles;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Commands.SharedFiles;
-using DorviVio.Windows.Explorer.Events.SubState;
 using DorviVio.Windows.Explorer.Exceptions;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Tasks.SharedFiles;
-using DorviVio.Windows.Explorer.ViewCommands;
-using DorviVio.Windows.Explorer.ViewModel.Common;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
-using ExplorerCommon;
 using GongSolutions.Wpf.DragDrop;
 using GalsaRio.Common;
 using GalsaRio.Common.Wpf;
 using GalsaRio.Log;
-using MvvmLight.Messaging;
-using PostSharp.Patterns.Collections.Advised;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
@@ -37,10 +31,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 public partial class SharedFilesUCState : INotifyPropertyChanged
 {     
     /// <summary>
+    /// Raised for IsLoading, which MainWindowState listens to (nothing is woven).
+    /// </summary>
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    /// <summary>
     /// Sets up the pane's defaults and commands, then subscribes to login feature changes; the view
     /// model must be able to take a feature callback as soon as it is built.
     /// </summary>
-    protected SharedFilesUCState(
+    public SharedFilesUCState(
         ILifetimeScope resolver,
         IApiVersionProvider apiVersionProvider,
         SharedFilesLoaderFactory sharedFilesLoaderFactory,
@@ -70,7 +69,7 @@ public partial class SharedFilesUCState : INotifyPropertyChanged
         DownloadSharedFilesCommand      = new RelayCommand<SharedFileItem>(DownloadSharedFilesExecute);
         RemoveShareCommand              = new RemoveShareCommand(parentViewModel);
         ExpandGroupChangedCommand       = new DelegateCommand(ExpandGroupChangedExecute);
-        SendApproveReminderCommand      = new DelegateCommand(SendApproveReminderExecute);
+        SendApproveReminderCommand      = new DelegateCommand(ResendApproveReminderCommandHandler);
         // The create, edit and revoke file request commands are the same command type resolved
         // three times; only the CreateShareWindowMode parameter tells them apart.
         CreateFileRequestCommand        = resolver.Resolve<EditFileRequestCommand>(

@@ -3,6 +3,7 @@ using System.Windows.Input;
 using DorviVio.Windows.Explorer.Tasks.SharedFiles;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using GalsaRio.PostSharp.Aspects;
 
 namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 {
@@ -27,14 +28,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         [PBinding()]
         SharedFilesMode mode { get; set; }
 
-        [PBinding()]
-        SharedFilesPath path { get; set; }
 
         [PBinding()]
         bool showNoResultsFound { get; set; }
 
-        [PBinding()]
-        public bool isActive { get; set; }
 
         [PBinding()]
         public SharedFileItem focusedItem { get; set; }
@@ -54,17 +51,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         [PBinding()]
         public bool showQuickStartBanner { get; set; }
 
-        [PBinding()]
-        bool isSharedFilesLoaded { get; set; }
 
-        [PBinding()]
-        bool isSelectionChanging { get; set; }
 
-        [PBinding()]
-        bool isViewChanging { get; set; }
 
-        [PBinding()]
-        bool isNavigating { get; set; }
 
         /// <summary>
         /// The files and folders SharedFilesGridViewItems items. This can be either SharedFileItem or SharedFolderItem
@@ -98,21 +87,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         public DorviVio.Windows.FileActivity.ViewModel.IconInfo icon { get; set; }
 
 
-        [PBinding()]
-        SharedFilesSortMode sortMode { get; set; }
 
         [PBinding()]
         FilesViewMode filesViewMode { get; set; }
 
-        /// <summary>
-        /// Nullable, so this flag has a third value, null, beside true and false. Code that reads
-        /// it must handle null as well as the two plain values.
-        /// </summary>
-        [PBinding()]
-        bool? isAllFilesAndFoldersSelected { get; set; }
 
-        [PBinding()]
-        ICommand refreshCommand { get; set; }
 
         /// <summary>
         /// Unlike the other properties, this value is not kept in an auto-property of this class.

@@ -2,11 +2,11 @@ using PostSharp.Patterns.Model;
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using DorviVio.Desktop.Core.Infrastructure.FileActivity;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using GalsaRio.Log;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 {
@@ -18,6 +18,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
     public class SharedPreviewImage : PreviewImage<SharedFileItem>
     {
         public SharedFilesMode Mode { get; private set; }
+
+        public SharedPreviewImage(SharedFileItem storageItem, SharedFilesMode mode) : base(storageItem)
+        {
+            Mode = mode;
+        }
 
         protected override TaskFactory TaskFactory { get { return StorageItem.File.TaskFactory; } }
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DorviVio.Desktop.UI.Support;
 using DorviVio.Windows.Common.Data;
-using DorviVio.Windows.Player.Model;
-using DorviVio.Windows.Player.ViewModel;
 using PostSharp.Patterns.Model;
 
 namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments

@@ -55,7 +55,7 @@ public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel
 
     public IEnumerable<int> ClearCategoriesId { get; set; }
 
-    protected TagDocumentsWindowState(IView view, IList<object> fileItems, IEnumerable<string> fileNames,
+    public TagDocumentsWindowState(IView view, IList<object> fileItems, IEnumerable<string> fileNames,
         SyncCommonService syncCommonService, StorageSoapHandler storageSoapHandler, ILifetimeScope resolver)
     {
         this.syncCommonService = syncCommonService;

@@ -1,4 +1,3 @@
-using DorviVio.Windows.Common.NorbeVex2;
 using PostSharp.Patterns.Model;
 
 namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments
@@ -16,7 +15,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments
         public bool IsDefault { get; set; }
         public int CategoryId { get; set; }
 
-        public TagItem(DorviVio.Windows.Common.NorbeVex2.DocumentTag tag)
+        public TagItem(DorviVio.Windows.Common.EsShare2.DocumentTag tag)
         {
             Id = tag.Id;
             // The tag's Name becomes Title; a null tag throws here.

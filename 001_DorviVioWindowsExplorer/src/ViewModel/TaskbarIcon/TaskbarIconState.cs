@@ -2,7 +2,7 @@ using System.Windows.Input;
 using Autofac;
 using DorviVio.Windows.Explorer.Commands.App;
 using DorviVio.Windows.Explorer.Commands.Main;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
 
 namespace DorviVio.Windows.Explorer.ViewModel.TaskbarIcon;
@@ -52,7 +52,7 @@ public class TaskbarIconState
     /// Commands come from the lifetime scope once and stay fixed; the messenger is taken but not
     /// used here.
     /// </summary>
-    protected TaskbarIconState(ILifetimeScope resolver, IMessenger messenger)
+    public TaskbarIconState(ILifetimeScope resolver, IMessenger messenger)
     {
         this.ForceSyncAllEmptyFoldersCommand = resolver.Resolve<ForceSyncAllEmptyFoldersCommand>();
         this.SyncNowCommand = resolver.Resolve<SyncNowCommand>();

@@ -111,7 +111,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TempFiles
             {
                 List<Common.EsStorage.PartialUploadFileInfo> su = SelectedFiles.Cast<Common.EsStorage.PartialUploadFileInfo>().ToList();
 
-                var result = await progressWindow.StartProgressTask("Cancel uploading...", System.Windows.Application.Current.Dispatcher, su, null, CancelPartialUpload);
+                var result = await progressWindow.StartProgressTask("Cancel uploading...", System.Windows.Application.Current.Dispatcher, su, null, CancelPartialUpload, null);
                 // A null result, meaning no files were processed, shows no message.
                 if(result != null && !result.IsSuccess) View.ShowMessageBox(result.ErrorMessage);
                 // Closes the window whether or not an error was shown.

@@ -1,7 +1,7 @@
 namespace DorviVio.Windows.Explorer.ViewModel.UpdateNow {
     using System.Runtime.CompilerServices;
     using System.Windows.Input;
-    using MvvmLight.Messaging;
+    using GalaSoft.MvvmLight.Messaging;
     using DorviVio.Windows.Explorer.Commands.Settings;
     using DorviVio.Windows.Explorer.Interfaces;
     using DorviVio.Windows.FileActivity.ViewModel.Update;
@@ -30,7 +30,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.UpdateNow {
         public IView View { get; private set; }
 
 
-        protected UpdateNowWindowState(IView view,
+        public UpdateNowWindowState(IView view,
                                        IMessenger messenger,
                                        UpdateNowCommand updateNowCommand,
                                        UpdateInfo updateInfo) {

@@ -16,7 +16,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ViewDriveInfo
 	{
 		private static Logger Logger = LogManager.GetCurrentClassLogger();
 
-		protected ViewDriveInfoWindowState(RootItem driveItem)
+		public ViewDriveInfoWindowState(RootItem driveItem)
 		{
 			Drive = driveItem;
 			MyPermissionString = Drive?.StorageInfo?.Access.ToString() ?? "";
@@ -41,7 +41,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ViewDriveInfo
 		protected async void Initialize()
 		{
 			// Only local drives load usage on open; others keep the default quota values.
-			if (Drive?.Type == RootItemType.Local)
+			if (Drive?.Type == RootItemType.Storage)
 			{
 				await Load();
 			}

@@ -17,6 +17,7 @@ using DorviVio.Windows.Explorer.ViewModel.ManagePermissions;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;
+using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ViewPermissions;
 
@@ -83,7 +84,7 @@ public class ViewPermissionsWindowState : ICancelableViewModel
                 string copyFromUrl = copyFromItem.Url.TrimEnd('/', '\\');
                 // Only shares whose storage URL equals this folder's URL are kept; a null result
                 // from the server becomes an empty list, so the loops below run zero times.
-                return ShareSoapHandler.Instance.GetSharedStorages(true, copyFromItem.Url)
+                return ShareSoapHandler.Instance.GetSharedStorages(true, copyFromItem.Url, false)
                     .Result?.FindAll(s => copyFromUrl.Equals(s.StorageUrl.TrimEnd('/', '\\')));
             }) ?? new List<SharedStorageExtended>();
                 

@@ -1,6 +1,6 @@
 using System;
 using Autofac;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Messages;
 using GalsaRio.Common.Messages;

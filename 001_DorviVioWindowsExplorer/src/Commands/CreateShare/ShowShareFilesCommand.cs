@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.Explorer.ViewModel.CreateShare;
+using DorviVio.Windows.Explorer.Windows;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
+
+namespace DorviVio.Windows.Explorer.Commands.CreateShare
+{
+    /// <summary>
+    /// Shows the files a share is made of (the share window's files, or the storage items passed)
+    /// in the share files window, owned by the view.
+    /// </summary>
+    public class ShowShareFilesCommand : ICommand
+    {
+        private readonly IView _view;
+
+        public ShowShareFilesCommand(IView view)
+        {
+            _view = view;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            var files = (parameter as CreateShareWindowState)?.Files?.ToList()
+                ?? (parameter as IEnumerable<object>)?.OfType<StorageItem>().ToList();
+            if (files == null || files.Count == 0)
+            {
+                return;
+            }
+
+            var window = new ShareFilesWindow(files) { Owner = _view?.Window };
+            window.ShowDialog();
+        }
+    }
+}

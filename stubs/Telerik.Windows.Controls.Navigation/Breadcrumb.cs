@@ -1,0 +1,49 @@
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Navigation): RadBreadcrumb as a plain ItemsControl with the properties the code sets and watches.
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Telerik.Windows.Controls
+{
+    public class RadBreadcrumb : ItemsControl
+    {
+        public static readonly DependencyProperty CurrentItemProperty =
+            DependencyProperty.Register(nameof(CurrentItem), typeof(object), typeof(RadBreadcrumb),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public static readonly DependencyProperty IsTextModeProperty =
+            DependencyProperty.Register(nameof(IsTextMode), typeof(bool), typeof(RadBreadcrumb), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty IsHistoryOpenProperty =
+            DependencyProperty.Register(nameof(IsHistoryOpen), typeof(bool), typeof(RadBreadcrumb), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty IsTextModeEnabledProperty =
+            DependencyProperty.Register(nameof(IsTextModeEnabled), typeof(bool), typeof(RadBreadcrumb), new PropertyMetadata(true));
+
+        public object CurrentItem
+        {
+            get => GetValue(CurrentItemProperty);
+            set => SetValue(CurrentItemProperty, value);
+        }
+
+        public bool IsTextMode
+        {
+            get => (bool)GetValue(IsTextModeProperty);
+            set => SetValue(IsTextModeProperty, value);
+        }
+
+        public bool IsHistoryOpen
+        {
+            get => (bool)GetValue(IsHistoryOpenProperty);
+            set => SetValue(IsHistoryOpenProperty, value);
+        }
+
+        public bool IsTextModeEnabled
+        {
+            get => (bool)GetValue(IsTextModeEnabledProperty);
+            set => SetValue(IsTextModeEnabledProperty, value);
+        }
+
+        /// <summary>The path text of the current item (read by the code when text mode opens).</summary>
+        public string Path { get; set; }
+    }
+}
