@@ -27,6 +27,7 @@ using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Tasks;
 using DorviVio.Windows.Explorer.Tasks.SharedFiles;
 using DorviVio.Windows.Explorer.ViewModel.CheckInFile;
+using DorviVio.Windows.Explorer.ViewModel.FileVersions;
 using DorviVio.Windows.Explorer.ViewModel.CommonDialog;
 using DorviVio.Windows.Explorer.ViewModel.Notifications;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
@@ -147,6 +148,11 @@ namespace DorviVio.Windows.Explorer
             builder.RegisterType<ManageWorkflowsWindow>();
             builder.RegisterType<ReviewShareRequestsWindow>();
             builder.RegisterType<RejectShareWindow>();
+            builder.RegisterType<CreateShareWindow>();
+            builder.RegisterType<SettingsWindow>();
+            builder.RegisterType<NotificationsWindow>();
+            builder.RegisterType<MonitorActivityWindow>();
+            builder.RegisterType<WorkflowTypeSelectDialog>();
 
             #endregion
 
@@ -174,6 +180,10 @@ namespace DorviVio.Windows.Explorer
             builder.RegisterType<ManageWorkflowWindowState>();
             builder.RegisterType<ReviewShareRequestsWindowState>();
             builder.RegisterType<RejectShareWindowState>();
+            builder.RegisterType<FileVersionsWindowState>();
+            builder.RegisterType<SettingsWindowState>();
+            builder.RegisterType<MonitorActivityWindowState>();
+            builder.RegisterType<WorkflowTypeSelectDialogState>();
 
             builder.RegisterType<RecycleBinUCState>();
             builder.RegisterType<CheckInFileWindowState>();

@@ -17,9 +17,11 @@ using GalsaRio.Common.Utils;
 using GalsaRio.Common.Wpf.Comparers;
 using GalsaRio.Log;
 using PostSharp.Patterns.Diagnostics;
+using PostSharp.Patterns.Model;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -216,12 +218,42 @@ namespace DorviVio.Windows.Explorer.Handlers
                 }
             });
 
+            // The folder gets its subfolders and files (the folder tree and FilesOverwriteDialogState
+            // read them). The open folder's list shows the content, unless a later navigation has
+            // cancelled this load (CancelCacheRefresh), which would show another folder's content.
+            folderItem.Folders.Clear();
+            folders.OrderBy(f => f.Title, StringComparer.CurrentCultureIgnoreCase).ToList().ForEach(folderItem.Folders.Add);
+            folderItem.Files.Clear();
+            files2.OrderBy(f => f.Title, StringComparer.CurrentCultureIgnoreCase).ToList().ForEach(folderItem.Files.Add);
+            if (IsCurrent && !cancelToken.IsCancellationRequested)
+            {
+                ShowFilesList(filesList);
+                if (sMainWindowState.IsRecycleBinMode)
+                    sMainWindowState.RecycleBinState.SetFiles(filesList.OfType<RecycleBinItem>());
+                SelectStorageItems(selectItems);
+            }
+
+            // A server listing is what the files cache shows next time (when the cache is on).
+            if (IsLoadedFromBackend)
+                _filesCacheService.SaveFilesCacheToDb(folderItem.FileUrl, filesList.ToList());
+
             // Overlays run fire-and-forget, so the caller's await does not wait for them.
             // Exceptions from them are not observed here.
             if (IsLoadedFromBackend)
                 _ = Task.Run(() => ProcessOverlays(sMainWindowState.FilesList));
 
             return true;
+        }
+
+        /// <summary>
+        /// Shows the items in the main window's file list, folders first, each by title. Nothing
+        /// is woven, so the views bound to the list (FilesListLV, FilesListIV) are told by hand.
+        /// </summary>
+        private void ShowFilesList(IEnumerable<StorageItem> items)
+        {
+            sMainWindowState.FilesList = new ObservableCollection<StorageItem>(items.OrderBy(f => !(f is FolderItem)).ThenBy(f => f.Title, StringComparer.CurrentCultureIgnoreCase));
+            NotifyPropertyChangedServices.SignalPropertyChanged(sMainWindowState, nameof(MainWindowState.FilesListLV));
+            NotifyPropertyChangedServices.SignalPropertyChanged(sMainWindowState, nameof(MainWindowState.FilesListIV));
         }
 
         private void SelectStorageItems(List<StorageItem> selectItems)
@@ -857,6 +889,8 @@ namespace DorviVio.Windows.Explorer.Handlers
                 });
             }
 
+            ShowFilesList(filesList);
+
             // Overlays start for the current FilesList regardless of where the results came from.
             _ = Task.Run(() => ProcessOverlays(sMainWindowState.FilesList));
         }
@@ -982,6 +1016,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             }
 
             var filesList = result.Result.Select(f => new HistoryFileInfoEx(f));
+            sMainWindowState.HistoryState.SetFiles(filesList);
 
             Logger.Info("Finish processing files ...");
         }

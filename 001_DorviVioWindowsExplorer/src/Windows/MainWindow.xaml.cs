@@ -7,6 +7,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -74,6 +75,8 @@ namespace DorviVio.Windows.Explorer.Windows
             // Two-way, so clicking a breadcrumb updates BreadcrumbsCurrentItem in the view model.
             brCrumbs.SetBinding(RadBreadcrumb.CurrentItemProperty, new Binding("BreadcrumbsCurrentItem") { Mode = BindingMode.TwoWay });
             lbTasksQueue.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("TasksQueue"));
+            // NewFolderCommand takes the views and the folder the new one goes in: [grid, list view, folder].
+            NewFolder.Click += (s, e) => _viewModel?.NewFolderCommand?.Execute(new List<object> { dgFiles, lvFiles, _viewModel.CurrentFolder });
 
             dgFiles.Loaded += DgFiles_Loaded;
             dgFiles.Unloaded += DgFiles_Unloaded;

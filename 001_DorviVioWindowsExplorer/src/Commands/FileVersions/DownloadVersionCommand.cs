@@ -1,7 +1,9 @@
 using GalsaRio.PostSharp.Aspects;
 using System.Threading.Tasks;
 using DorviVio.Windows.Explorer.Commands.Main;
+using DorviVio.Windows.Explorer.ViewModel.FileVersions;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.Explorer.Commands.FileVersions
 {
@@ -28,5 +30,13 @@ namespace DorviVio.Windows.Explorer.Commands.FileVersions
         {
             await base.ExecuteAsync(parameter);
         }
+
+        /// <summary>
+        /// A version in the grid stands for its file at that version: the download task asks the
+        /// server for the StorageItem's Version.
+        /// </summary>
+        protected override StorageItem StorageItemOf(object selected) => selected is VersionItem version
+            ? new FileItem(version.File.Title) { Parent = version.File.Parent, FileUrl = version.File.FileUrl, Version = version.VersionNo, Size = version.Size, Modified = version.Modified }
+            : base.StorageItemOf(selected);
     }
 }

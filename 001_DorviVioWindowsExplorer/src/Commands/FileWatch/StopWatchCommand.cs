@@ -3,6 +3,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.FileWatch;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
+using DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
 using DorviVio.Windows.FileActivity.Messages;
 using GalaSoft.MvvmLight.Messaging;
 using System;
@@ -28,22 +29,25 @@ namespace DorviVio.Windows.Explorer.Commands.FileWatch
         public bool CanExecute(object parameter) => true;
 
         /// <summary>
-        /// The parameter must be a FileWatchWindowState; any other value fails when its items are
-        /// read.
+        /// The parameter is the window's state: a FileWatchWindowState or a
+        /// ShareApprovalWorkflowWindowState (both hold the items and the OkTrigger); any other value
+        /// fails when its items are read.
         /// </summary>
         public async override Task ExecuteAsync(object parameter)
         {
             var viewModel = parameter as FileWatchWindowState;
+            var workflowState = parameter as ShareApprovalWorkflowWindowState;
+            var storageItems = viewModel?.StorageItems ?? workflowState?.StorageItems;
             // Items with no tracking id are dropped by OfType<int>, so only items currently
             // tracked go to the delete call.
-            var ids = viewModel.StorageItems.Select(t => t.TrackChangesReferenceId).OfType<int>().ToArray();
+            var ids = storageItems.Select(t => t.TrackChangesReferenceId).OfType<int>().ToArray();
             var result = await _monitorApi.DeleteMonitorItem(ids);
             // A null result counts as failure, and on failure no view is told and the window stays
             // open.
             if (result?.IsSuccess ?? false)
             {
                 // Update the active watch windows items to show we're not watching this item..
-                foreach (var item in viewModel.StorageItems)
+                foreach (var item in storageItems)
                 {
                     // Work the state of the item to make it NOT active, this updates the explorer windows quickly
                     _messenger.Send(new UpdateStorageItemMessage(item, _item => _item.TrackChangesReferenceId = null, item.Title));
@@ -55,7 +59,7 @@ namespace DorviVio.Windows.Explorer.Commands.FileWatch
 
                 // Set only after every item has been announced, so the window closes once the
                 // other views are updated.
-                viewModel.OkTrigger = true;
+                if (viewModel != null) viewModel.OkTrigger = true; else workflowState.OkTrigger = true;
             }
 
         }

@@ -55,7 +55,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             // target folder.
             if (selectedItems.Count == 1)
             {
-                dlg = new CommonSaveFileDialog { DefaultFileName = (selectedItems[0] as StorageItem)?.Title };
+                dlg = new CommonSaveFileDialog { DefaultFileName = StorageItemOf(selectedItems[0])?.Title };
             }
             else
             {
@@ -76,7 +76,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
 
                 if (selectedItems.Count == 1)
                 {
-                    var item = selectedItems[0] as StorageItem;
+                    var item = StorageItemOf(selectedItems[0]);
                     var fileName = dlg.FileName;
 
                     var newFileExt = Path.GetExtension(fileName);
@@ -89,7 +89,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                         fileName += itemFileExt;
                     }
 
-                    downloads.Add(CreateFileActivityitem(item, fileName, action));
+                    downloads.Add(CreateFileActivityitem(selectedItems[0], fileName, action));
                 }
                 else
                 {
@@ -97,7 +97,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
 
                     foreach (var si in selectedItems)
                     {
-                        var item = si as StorageItem;
+                        var item = StorageItemOf(si);
                         var destName = Path.Combine(dlg.FileName, item.Title);
                         // Folders arrive as zip archives, so their target is "Title.zip" unless
                         // the title already ends in ".zip"; this must match the name built in the
@@ -149,13 +149,13 @@ namespace DorviVio.Windows.Explorer.Commands.Main
 
                     foreach (var item in selectedItems)
                     {
-                        var dest = Path.Combine(dlg.FileName, (item as StorageItem).Title);
-                        if ((item as StorageItem).IsFolder && !(item as StorageItem).Title.EndsWith(".zip", StringComparison.InvariantCultureIgnoreCase))
+                        var dest = Path.Combine(dlg.FileName, StorageItemOf(item).Title);
+                        if (StorageItemOf(item).IsFolder && !StorageItemOf(item).Title.EndsWith(".zip", StringComparison.InvariantCultureIgnoreCase))
                         {
                             dest += ".zip";
                         }
 
-                        downloads.Add(CreateFileActivityitem(item as StorageItem, dest, action));
+                        downloads.Add(CreateFileActivityitem(item, dest, action));
                     }
                 }
 
@@ -167,11 +167,18 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         }
 
         /// <summary>
+        /// The storage item a selected entry stands for (its title names the download); commands
+        /// whose lists hold other entries (shared items, versions) map them here.
+        /// </summary>
+        protected virtual StorageItem StorageItemOf(object selected) => selected as StorageItem;
+
+        /// <summary>
         /// Returns null for a null item; folders also get IncludeSubFolders so their contents are
         /// fetched.
         /// </summary>
-        private static FileActivityItem CreateFileActivityitem(StorageItem storageItem, string localPath, FileActivityAction action)
+        protected virtual FileActivityItem CreateFileActivityitem(object selected, string localPath, FileActivityAction action)
         {
+            var storageItem = StorageItemOf(selected);
             if (storageItem != null)
             {
                 var item = new FileActivityItem(storageItem) { LocalPath = localPath };

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using DorviVio.Windows.Explorer.ViewModel.FileVersions;
 using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.Explorer.WindowControllers;
+using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.Interfaces;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
 using Autofac;
 
 namespace DorviVio.Windows.Explorer.Commands.Main
@@ -40,7 +44,14 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         /// </summary>
         public void Execute(object parameter)
         {
-            var window = _iocScope.Resolve<WindowController<FileVersionsWindow, FileVersionsWindowState>>();
+            // The file comes first in the list passed (as the app's ShowFileVersionsMessage hands it
+            // over); the state of the main window shown, if any, is the versions window's parent.
+            var file = (parameter as IList<object>)?.FirstOrDefault() as StorageItem;
+            IMainWindowState parent = null;
+            _application.DispatchToView(v => parent = v.Window?.DataContext as IMainWindowState);
+            var scope = _iocScope.BeginLifetimeScope(b => b.RegisterType<FileVersionsWindowState>()
+                .WithParameter(new TypedParameter(typeof(StorageItem), file)).WithParameter(new TypedParameter(typeof(IMainWindowState), parent)));
+            var window = scope.Resolve<WindowController<FileVersionsWindow, FileVersionsWindowState>>();
             var wnd = window.CreateWindow();
 
             _application.DispatchToView(v =>

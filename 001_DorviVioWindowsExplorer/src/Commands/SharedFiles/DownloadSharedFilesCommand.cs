@@ -1,6 +1,7 @@
 using DorviVio.Windows.Explorer.ViewModel.FileActivity;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Sync.Interfaces;
 using System.Threading.Tasks;
@@ -33,11 +34,17 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
         }
 
         /// <summary>
+        /// A shared item is named and checked (folder or not) by its file.
+        /// </summary>
+        protected override StorageItem StorageItemOf(object selected) => (selected as SharedFileItem)?.File;
+
+        /// <summary>
         /// Returns null for a null shared item; folders also get EditShareRequest before the
         /// requested action is added.
         /// </summary>
-        private static FileActivityItem CreateFileActivityitem(SharedFileItem sharedItem, string localPath, FileActivityAction action)
+        protected override FileActivityItem CreateFileActivityitem(object selected, string localPath, FileActivityAction action)
         {
+            var sharedItem = selected as SharedFileItem;
             if (sharedItem != null)
             {
                 var fileActivityItem =

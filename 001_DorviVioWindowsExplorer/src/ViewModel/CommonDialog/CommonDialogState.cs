@@ -16,7 +16,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
     /// 来自标准窗体的对话框当前状态
     /// </summary>
     [NotifyPropertyChanged]
-    public class CommonDialogState : ICancelableViewModel, ICloseableViewModel
+    public class CommonDialogState : ICancelableViewModel, ICloseableViewModel, System.ComponentModel.INotifyPropertyChanged
     {
         #region 私有属性实现
         /// <summary>
@@ -45,7 +45,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         /// <summary>
         /// 关闭对话框标志
         /// </summary>
-        public bool CloseTrigger { get; set; }
+        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
+        private bool closeTrigger;
+
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// 子窗体传来的View

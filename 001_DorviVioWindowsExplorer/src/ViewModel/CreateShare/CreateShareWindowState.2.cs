@@ -17,13 +17,20 @@ using Microsoft.Win32;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
     public partial class CreateShareWindowState : INotifyDataErrorInfo, IWaitableViewModel, ICancelableViewModel,
-        ICancelableEditViewModel {
+        ICancelableEditViewModel, INotifyPropertyChanged {
 
         #region Bindable Properties
 
         public bool IsSupportEditShareNumberOfDownloads { get; private set; }
 
-        public bool CloseTrigger { get; set; }
+        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
+        private bool closeTrigger;
+
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close trigger the window's behavior
+        /// binds, and by NotifyPropertyChangedServices.SignalPropertyChanged for the rest.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public UserItem Recipient {
             get;

@@ -31,6 +31,14 @@ public partial class FileActivityWindowState : ICancelableViewModel, IWaitableVi
     public ICommand ClearFailCommand { get; private set; }
 
     /// <summary>
+    /// Cancel and Retry of one item of the lists (the item is the parameter), as the main
+    /// window's ItemCancelCommand.
+    /// </summary>
+    public ICommand ItemCancelCommand => GetCancelCommand();
+
+    public ICommand ItemRetryCommand => GetRetryCommand();
+
+    /// <summary>
     /// Set only inside this class, since the setter is private.
     /// </summary>
     public IView View { get; private set; }

@@ -25,7 +25,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
     /// empty list shows a message and sets CloseTrigger.
     /// </summary>
     [NotifyPropertyChanged]
-    public class FileVersionsWindowState : IWaitableViewModel, ICancelableViewModel
+    public class FileVersionsWindowState : IWaitableViewModel, ICancelableViewModel, INotifyPropertyChanged
     {
         private static Logger Logger = LogManager.GetCurrentClassLogger();
         private IFileVersionsApi _fileVersions;
@@ -110,7 +110,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
             }
         }
 
-        public bool CloseTrigger { get; set; }
+        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
+        private bool closeTrigger;
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public FileVersionsWindowState(
                 ILifetimeScope resolver,

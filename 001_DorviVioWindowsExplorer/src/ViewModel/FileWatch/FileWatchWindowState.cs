@@ -21,7 +21,7 @@ using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
     [NotifyPropertyChanged]
-    public class FileWatchWindowState : ICancelableViewModel, IWaitableViewModel {
+    public class FileWatchWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged {
         private readonly IMonitorApi _monitorApi;
 
         public IView View { get; private set; }
@@ -63,8 +63,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
         public bool IsStopButtonEnabled => StorageItems?.Any(s => s.TrackChangesReferenceId != null ) ?? false ;
 
 
-        public bool OkTrigger { get; set; }
-        public bool CancelTrigger { get; set; }
+        public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
+        public bool CancelTrigger { get => cancelTrigger; set { cancelTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); } }
+        private bool okTrigger, cancelTrigger;
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public List<EnumerationMember> WatchActions { get; set; }
         public EnumerationExtension NotificationTypes { get; set; }

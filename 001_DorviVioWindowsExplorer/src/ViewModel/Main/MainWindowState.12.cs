@@ -84,10 +84,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                     // overriding the argument passed in.
                     IsLoadFromBackend = associationFolder.IsLoadFromBackend;
                 }
-                CurrentFolder = await NavigateToFolder(oSelectedItem as StorageItem, forceRefresh, waitForPrevious, IsLoadFromBackend);
+                await NavigateToFolder(oSelectedItem as StorageItem, forceRefresh, waitForPrevious, IsLoadFromBackend, selectItems);
                 IsAnyInPendingCheckIn();
                 CheckShowPermissionNotification();
                 UpdatePolicyRelatedProperties(CurrentFolder.Root, CurrentFolder);
+                // Nothing is woven: the window's panels and file views follow ViewMode, the folder
+                // and the rights set above, so the bindings are told that all of them changed.
+                NotifyPropertyChangedServices.SignalPropertyChanged(this, string.Empty);
                 LogMessage.Enqueue(new Desktop.ApiClient.OpenApi.Message()
                 {
                     LogMessage = $"Selected path is {CurrentFolder.FullPath}",
@@ -113,10 +116,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// follows the folder; its content is then loaded by mode: the shared areas through
         /// LoadSharedContent, the history through LoadHistoryContent, a drive or recycle bin folder
         /// through LoadFolderContent (from the files cache unless a refresh or a backend load is asked
-        /// for). Each load has a cancellation source that CancelCacheRefresh cancels. The opened
-        /// folder is pushed to the navigation history.
+        /// for). Each load has a cancellation source that CancelCacheRefresh cancels. The folder
+        /// becomes CurrentFolder before its content loads (the setter empties the list of the one
+        /// before), and selectItems are selected again in the loaded list. The opened folder is
+        /// pushed to the navigation history.
         /// </summary>
-        private async Task<FolderItem> NavigateToFolder(StorageItem storageItem, bool forceRefresh = false, bool waitForPrevious = false, bool IsLoadFromBackend = false)
+        private async Task<FolderItem> NavigateToFolder(StorageItem storageItem, bool forceRefresh = false, bool waitForPrevious = false, bool IsLoadFromBackend = false, List<StorageItem> selectItems = null)
         {
             var folderItem = storageItem as FolderItem ?? storageItem?.Parent;
             if (folderItem == null)
@@ -129,6 +134,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 await folderLoadTask;
             }
 
+            CurrentFolder = folderItem;
             SetViewMode(folderItem);
             var cancelSource = new System.Threading.CancellationTokenSource();
             cancelTokenSources.Add(cancelSource);
@@ -150,7 +156,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                         break;
                     case ViewMode.Storage:
                     case ViewMode.RecycleBin:
-                        folderLoadTask = _loadContentHelper.LoadFolderContent(folderItem, null, cancelSource.Token, IsLoadFromBackend || forceRefresh);
+                        folderLoadTask = _loadContentHelper.LoadFolderContent(folderItem, selectItems, cancelSource.Token, IsLoadFromBackend || forceRefresh);
                         await folderLoadTask;
                         break;
                 }

@@ -27,14 +27,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     public partial class MainWindowState : IWaitableFilesViewModel, IWaitableViewModel, IDropTarget, IIsOnlineProvider, IMainWindowState, ISortableViewModel
     {
         /// <summary>
-        /// Backs the list view of the current folder.
+        /// Backs the list view of the current folder: FilesList in list mode, else null.
         /// </summary>
-        public ObservableCollection<StorageItem> FilesListLV { get; } = new();
+        public ObservableCollection<StorageItem> FilesListLV => GetListModeFiles();
 
         /// <summary>
-        /// Backs the icon view of the current folder.
+        /// Backs the icon view of the current folder: FilesList in icons mode, else null.
         /// </summary>
-        public ObservableCollection<StorageItem> FilesListIV { get; } = new();
+        public ObservableCollection<StorageItem> FilesListIV => GetIconsModeFiles();
 
         private IList<object> _selectedFiles = new List<object>();
 

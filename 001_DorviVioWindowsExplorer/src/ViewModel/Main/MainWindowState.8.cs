@@ -225,6 +225,8 @@ public partial class MainWindowState : IWaitableFilesViewModel, IDropTarget, IIs
         _messenger.Register<UpdateOverlayMessage>(this, UpdateOverlayMessageHandler);
         _messenger.Register<UpdateStorageItemMessage>(this, UpdateStorageItemMessageHandler);
         _messenger.Register<StoragesChangedMessage>(this, StoragesChangedMessageHandler);
+        // The drives the settings already hold are listed now; the message brings later changes.
+        RefreshStoragesListInternal(DorviVio.Windows.Common.Config.Configuration.Instance.Storages.ConvertAll(s => s.ToStorageInfo()));
         _messenger.Register<UpdateSharedInVisibilityMessage>(this, UpdateSharedInVisibilityMessageHandler);
         _messenger.Register<SharedOutItemUpdatedMessage>(this, SharedOutItemUpdatedMessageHandler);
         _messenger.Register<FileRequestCreatedMessage>(this, FileRequestCreatedMessageHandler);

@@ -25,7 +25,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 
 [NotifyPropertyChanged]
 public partial class MonitorActivityWindowState 
- : IWaitableViewModel, ICancelableViewModel
+ : IWaitableViewModel, ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
 {
     private readonly StorageSoapHandler _storageSoapHandler;
     private readonly TrackChangesSoapHandler _trackChangesSoapHandler;
@@ -95,7 +95,12 @@ public partial class MonitorActivityWindowState
     
     public IView View { get; set; }
 
-    public bool CloseTrigger { get; set; }
+    public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
+    private bool closeTrigger;
+    /// <summary>
+    /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
+    /// </summary>
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
     
     public MonitorActivityWindowState(
         TrackChangesSoapHandler trackChangesSoapHandler, 

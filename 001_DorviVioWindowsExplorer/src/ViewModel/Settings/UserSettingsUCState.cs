@@ -38,7 +38,7 @@ using EasiCloudsApi = DorviVio.Desktop.ApiClient.OpenApi;
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     [NotifyPropertyChanged]
-    public partial class UserSettingsUCState : INotifyDataErrorInfo
+    public partial class UserSettingsUCState : INotifyDataErrorInfo, INotifyPropertyChanged
     {
         #region private members
         /// <summary>
@@ -77,7 +77,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         private bool isProvidersLoaded = false;
         private bool autoUpdate = false;
         private bool isNotifying = false;
-        private ObservableCollection<OAuthProviderInfoEx> oAuthProviders;
+        private ObservableCollection<OAuthProviderInfoEx> oAuthProviders = new ObservableCollection<OAuthProviderInfoEx>();
         private bool isLoginInProgress = false;
 
         private string defaultFolder;
@@ -171,8 +171,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             set
             {
                 isAutoConnect = value;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger)));
             }
         }
+
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close trigger the activation window's
+        /// behavior binds, and by NotifyPropertyChangedServices.SignalPropertyChanged for the rest.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public bool IsUrlEditable
         {

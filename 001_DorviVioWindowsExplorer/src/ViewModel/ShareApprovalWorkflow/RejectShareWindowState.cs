@@ -11,16 +11,22 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
 /// the command updates the dialog without manual notification.
 /// </summary>
 [NotifyPropertyChanged]
-public class RejectShareWindowState : ICancelableViewModel
+public class RejectShareWindowState : ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
 {
    private static Logger Logger;
  
    public string Comments { get; set; }
    public string CommentsWatemark { get; set; }
  
-   public bool OkTrigger { get; set; }
+   public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
+   private bool okTrigger;
    public bool CancelTrigger { get; set; }
   
+   /// <summary>
+   /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
+   /// </summary>
+   public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
    public ICommand RejectShareCommand { get; private set; }
    public IView View { get; private set; }
  

@@ -16,7 +16,7 @@ using WorkflowApproverInfo = DorviVio.Windows.Common.EsShare2.WorkflowApproverIn
 namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 {
     [NotifyPropertyChanged]
-    public partial class ShareApprovalWorkflowWindowState : ICancelableViewModel, IWaitableViewModel
+    public partial class ShareApprovalWorkflowWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged
     {
         private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
         private WorkflowsSoapHandler _workflowSoapHandler;
@@ -34,9 +34,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
         private bool isWorking;
         /// <summary>
-        /// Starting this as true makes CancelTrigger read true until something sets it.
+        /// Backs CancelTrigger, so it starts false like the other close triggers.
         /// </summary>
-        private bool approversLoaded = true;
+        private bool approversLoaded;
 
         private ObservableCollection<ShareRecipientItem> ownerItems;
         private ObservableCollection<WorkflowApproverInfo> approverItems;
@@ -163,14 +163,19 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         public bool OkTrigger
         {
             get => isWorking;
-            set => isWorking = value;
+            set { isWorking = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); }
         }
 
         public bool CancelTrigger
         {
             get => approversLoaded;
-            set => approversLoaded = value;
+            set { approversLoaded = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); }
         }
+
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
 
         public ObservableCollection<ShareRecipientItem> Owners

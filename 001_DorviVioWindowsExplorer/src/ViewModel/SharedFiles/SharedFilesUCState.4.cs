@@ -172,7 +172,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
             }
             else
             {
-                DownloadSharedFileCommand.Execute(selectedItem);
+                DownloadSharedFileCommand.Execute(new[] { selectedItem }.ToList<object>());
             }
         }
 

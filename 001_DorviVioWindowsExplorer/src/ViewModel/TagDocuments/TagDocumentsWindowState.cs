@@ -15,7 +15,7 @@ using Telerik.Windows.Controls;
 namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments;
 
 [NotifyPropertyChanged]
-public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel
+public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged
 {
     private SyncCommonService syncCommonService;
 
@@ -47,9 +47,16 @@ public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel
 
     public bool IsNotSingleFileMode { get; set; }
 
-    public bool OkTrigger { get; set; }
+    public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
 
-    public bool CancelTrigger { get; set; }
+    public bool CancelTrigger { get => cancelTrigger; set { cancelTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); } }
+
+    private bool okTrigger, cancelTrigger;
+
+    /// <summary>
+    /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
+    /// </summary>
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
     public IEnumerable<int> DocumentTagsId { get; set; }
 

@@ -24,7 +24,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TempFiles
     /// queued uploads are dropped locally, then the server is asked to discard each one.
     /// </summary>
     [NotifyPropertyChanged]
-    public class TempFilesWindowState : IWaitableViewModel, ICancelableViewModel
+    public class TempFilesWindowState : IWaitableViewModel, ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
     {
         #region  Fields
 
@@ -77,7 +77,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.TempFiles
         }
 
         public IView View { get; private set; }
-        public bool CloseTrigger { get; set; } = false;
+        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
+        private bool closeTrigger = false;
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public bool IsLoadingFiles { get; set; } = false;
 
         #endregion

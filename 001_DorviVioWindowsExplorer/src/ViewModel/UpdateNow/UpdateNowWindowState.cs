@@ -14,7 +14,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.UpdateNow {
     /// VersionString and ReleaseNotes, which derive from UpdateInfo.
     /// </summary>
     [NotifyPropertyChanged]
-    public class UpdateNowWindowState : ICancelableViewModel, ICloseableViewModel {
+    public class UpdateNowWindowState : ICancelableViewModel, ICloseableViewModel, System.ComponentModel.INotifyPropertyChanged {
         private readonly IMessenger _messenger;
 
         private bool _closeTrigger;
@@ -25,8 +25,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.UpdateNow {
 
         public bool CloseTrigger {
             get => _closeTrigger;
-            set => _closeTrigger = value;
+            set { _closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); }
         }
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public IView View { get; private set; }
 
 

@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using DorviVio.Windows.Explorer.Handlers;
+using DorviVio.Windows.Explorer.Tasks.SharedFiles;
+using DorviVio.Windows.Explorer.ViewModel.Main;
+using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
+using Xunit;
+
+namespace DorviVio.Windows.Explorer.Tests
+{
+    /// <summary>
+    /// Opening a folder: the main window's LoadContentHelper, made as MainWindowState makes it (from
+    /// the container, with the window state), loads the folder from a SOAP answerer on this machine
+    /// (007's ProgramHost signs in to it). The window state's constructor builds WPF parts Mono
+    /// lacks, so the state here is one whose constructor has not run, online as after sign-in; the
+    /// app counts as started, as it is once ApplicationInitHandler has run.
+    /// </summary>
+    [Collection("Program")]
+    public class BrowseTests : IDisposable
+    {
+        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
+
+        private readonly LocalServer _server = new LocalServer();
+        private readonly ILifetimeScope _scope;
+        private readonly MainWindowState _window;
+
+        public BrowseTests(ProgramHost host)
+        {
+            host.SignIn(_server);
+            StartedApp();
+            // As ExplorerModule registers the helper and what it needs beyond the parts' modules.
+            _scope = host.Container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterType<LoadContentHelper>();
+                builder.RegisterType<FilesCacheService>().SingleInstance();
+                builder.RegisterType<SharedFilesLoaderFactory>().SingleInstance();
+            });
+            _window = (MainWindowState)FormatterServices.GetUninitializedObject(typeof(MainWindowState));
+            typeof(MainWindowState).GetProperty(nameof(MainWindowState.IsOnline)).SetValue(_window, true);
+        }
+
+        public void Dispose()
+        {
+            _scope.Dispose();
+            _server.Dispose();
+        }
+
+        // The app on the Mono-only WPF application stand-in, keeping the resources already put in
+        // the application's, with a start handler that has finished (IsInitialized).
+        private static void StartedApp()
+        {
+            var resources = System.Windows.Application.Current?.Resources;
+            var app = new App();
+            if (resources != null)
+            {
+                app.Resources = resources;
+            }
+
+            var start = (ApplicationInitHandler)FormatterServices.GetUninitializedObject(typeof(ApplicationInitHandler));
+            typeof(ApplicationInitHandler).GetProperty(nameof(ApplicationInitHandler.IsInitialized)).SetValue(start, true);
+            typeof(App).GetField("initHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(app, start);
+        }
+
+        [Fact]
+        public async Task An_opened_folders_content_goes_to_the_folder_and_to_the_windows_file_list()
+        {
+            _server.On("storage.asmx", "GetFiles", $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result>" +
+                "<ESFileInfo><fileUrl>https://files.example/docs/plan.docx</fileUrl><fileName>plan.docx</fileName><fileSize>10</fileSize></ESFileInfo>" +
+                "<ESFileInfo><fileUrl>https://files.example/docs/Old</fileUrl><fileName>Old</fileName><isDirectory>true</isDirectory></ESFileInfo>" +
+                "<ESFileInfo><fileUrl>https://files.example/docs/budget.xlsx</fileUrl><fileName>budget.xlsx</fileName><fileSize>20</fileSize></ESFileInfo>" +
+                "</Result></GetFilesResult></GetFilesResponse>");
+            var drive = new RootItem(ProgramHost.Drive());
+            var helper = _scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), _window));
+
+            // As NavigateToFolder opens a drive folder.
+            await helper.LoadFolderContent(drive, null, CancellationToken.None, true);
+
+            Assert.Equal(new[] { "Old" }, drive.Folders.Select(f => f.Title).ToArray());
+            Assert.Equal(new[] { "budget.xlsx", "plan.docx" }, drive.Files.Select(f => f.Title).ToArray());
+            Assert.Equal(new[] { "Old", "budget.xlsx", "plan.docx" }, _window.FilesList.Select(f => f.Title).ToArray());
+            Assert.Same(drive, _window.FilesList[0].Parent);
+        }
+    }
+}

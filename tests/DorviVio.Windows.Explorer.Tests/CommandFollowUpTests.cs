@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Autofac;
+using DorviVio.Windows.Common.EsWorkflows;
+using DorviVio.Windows.Explorer.Commands.FileVersions;
+using DorviVio.Windows.Explorer.Commands.FileWatch;
+using DorviVio.Windows.Explorer.Commands.SharedFiles;
+using DorviVio.Windows.Explorer.Commands.Workflows;
+using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.Explorer.Tasks;
+using DorviVio.Windows.Explorer.ViewModel.FileActivity;
+using DorviVio.Windows.Explorer.ViewModel.FileVersions;
+using DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
+using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
+using DorviVio.Windows.FileActivity.Tasks;
+using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using Xunit;
+
+namespace DorviVio.Windows.Explorer.Tests
+{
+    /// <summary>
+    /// The jobs of the commands that were handed the wrong kind of item: a version or a shared
+    /// item queued for download (the item the command builds, run by the task the activity queue
+    /// picks for it) and Stop in the share approval workflow window.
+    /// </summary>
+    [Collection("Program")]
+    public class CommandFollowUpTests : IDisposable
+    {
+        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
+
+        private readonly ProgramHost _host;
+        private readonly LocalServer _server = new LocalServer();
+        private readonly ILifetimeScope _scope;
+
+        public CommandFollowUpTests(ProgramHost host)
+        {
+            _host = host;
+            _host.SignIn(_server);
+            _scope = _host.Container.BeginLifetimeScope(builder => builder.RegisterTypes(
+                typeof(DownloadSharedFileTask), typeof(StopWatchCommand), typeof(CreateWorkflowCommand), typeof(ShareApprovalWorkflowWindowState)));
+        }
+
+        public void Dispose()
+        {
+            _scope.Dispose();
+            _server.Dispose();
+        }
+
+        /// <summary>
+        /// The download commands after the save dialog (which the test run can't show): the item
+        /// each queues for a selected entry.
+        /// </summary>
+        private class VersionDownload : DownloadVersionCommand
+        {
+            public VersionDownload() : base(null, null) { }
+            public FileActivityItem Queued(object selected, string localPath) => CreateFileActivityitem(selected, localPath, FileActivityAction.Download);
+        }
+
+        private class SharedDownload : DownloadSharedFilesCommand
+        {
+            public SharedDownload() : base(null, null) { }
+            public FileActivityItem Queued(object selected, string localPath) => CreateFileActivityitem(selected, localPath, FileActivityAction.Download);
+        }
+
+        [Fact]
+        public void VersionChosenInTheVersionsListDownloadsThatVersion()
+        {
+            var content = Encoding.UTF8.GetBytes("The offer as first sent.");
+            _server.OnPage("DownloadStorageFile.ashx", LocalServer.Content(content));
+            var version = new VersionItem { VersionNo = "1.0", Size = content.Length, File = ProgramHost.File("offer.docx") };
+
+            var item = new VersionDownload().Queued(version, Path.Combine(_host.Downloads, "offer-1.0.docx"));
+            Assert.Equal(FileActivityAction.Download, item.Action);
+            _host.Container.Resolve<DownloadStorageFileTask>(new TypedParameter(typeof(FileActivityItem), item)).ProcessMain();
+
+            Assert.True(FileActivityStatus.Completed == item.Status, item.ErrorMessage);
+            Assert.Equal(content, File.ReadAllBytes(item.LocalPath));
+            var request = _server.Requests.Single(r => r.Path.EndsWith("/DownloadStorageFile.ashx"));
+            Assert.Contains("version=1.0", request.Query);
+            Assert.Contains("path=" + Uri.EscapeDataString("https://files.example/docs/offer.docx"), request.Query);
+        }
+
+        [Fact]
+        public void SharedFileIsDownloadedThroughItsShare()
+        {
+            var content = Encoding.UTF8.GetBytes("Minutes shared by a colleague.");
+            _server.OnPage("GetFile.ashx", LocalServer.Content(content));
+            var shared = new SharedFileItem("minutes.txt", SharedFilesMode.SharedIn) { ShareId = "42" };
+            // As the shared-files loader fills it in: the share's link and size.
+            shared.File.FileUrl = "https://files.example/s/42/minutes.txt";
+            shared.File.ServerSize = shared.File.Size = content.Length;
+
+            var item = new SharedDownload().Queued(shared, Path.Combine(_host.Downloads, "minutes.txt"));
+            Assert.Equal(FileActivityAction.Download, item.Action);
+            _scope.Resolve<DownloadSharedFileTask>(new TypedParameter(typeof(FileActivityItem), item)).ProcessMain();
+
+            Assert.Same(shared, ((SharedFileActivityItem)item).SharedItem);
+            Assert.True(FileActivityStatus.Completed == item.Status, item.ErrorMessage);
+            Assert.Equal(content, File.ReadAllBytes(item.LocalPath));
+            Assert.Contains("shareId=42", _server.Requests.Single(r => r.Path.EndsWith("/GetFile.ashx")).Query);
+        }
+
+        [Fact]
+        public void StopInTheWorkflowWindowEndsTheWatchOfItsItemsAndClosesIt()
+        {
+            var resources = System.Windows.Application.Current.Resources;
+            resources["StringShareApprovalWorkflowHeaderTooltip"] = "{0} {1}";
+            resources["StringShareApprovalWorkflowFooterTooltip"] = "{0}";
+            _server.On("Workflows.asmx", "GetApproverList", $"<GetApproverListResponse{Tempuri}><GetApproverListResult><ResultCode>0</ResultCode></GetApproverListResult></GetApproverListResponse>")
+                   .On("TrackChanges.asmx", "UpdateTrackChangesItems", $"<UpdateTrackChangesItemsResponse{Tempuri}><UpdateTrackChangesItemsResult><ResultCode>0</ResultCode><Result>true</Result></UpdateTrackChangesItemsResult></UpdateTrackChangesItemsResponse>");
+            var file = ProgramHost.File("policy.docx");
+            file.TrackChangesReferenceId = 7;
+            var state = _scope.Resolve<ShareApprovalWorkflowWindowState>(new TypedParameter(typeof(IView), null),
+                new TypedParameter(typeof(IList<object>), new List<object> { file }), new TypedParameter(typeof(WorkflowType), WorkflowType.Approval));
+
+            ((StopWatchCommand)state.StopWatchCommand).ExecuteAsync(state).Wait();
+
+            Assert.Contains("<int>7</int>", _server.Requests.Single(r => r.Action == "UpdateTrackChangesItems").Text);
+            Assert.True(state.OkTrigger);
+        }
+    }
+}
