@@ -1,5 +1,7 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
@@ -7,6 +9,7 @@ using Autofac;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Tasks.SharedFiles;
 using DorviVio.Windows.Explorer.ViewModel.Main;
+using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using Xunit;
@@ -81,9 +84,34 @@ namespace DorviVio.Windows.Explorer.Tests
             await helper.LoadFolderContent(drive, null, CancellationToken.None, true);
 
             Assert.Equal(new[] { "Old" }, drive.Folders.Select(f => f.Title).ToArray());
+            Assert.True(drive.Folders[0].IsFolder);
             Assert.Equal(new[] { "budget.xlsx", "plan.docx" }, drive.Files.Select(f => f.Title).ToArray());
             Assert.Equal(new[] { "Old", "budget.xlsx", "plan.docx" }, _window.FilesList.Select(f => f.Title).ToArray());
             Assert.Same(drive, _window.FilesList[0].Parent);
+        }
+
+        [Fact]
+        public async Task Opening_the_Shared_root_shows_its_sections_files_in_the_shared_panel()
+        {
+            // The window's shared root with its shared-out section (as MainWindowState makes them),
+            // the section holding a file, and the shared panel still showing the previous view.
+            var root = new SharedRootItem("Shared") { ShowSharedOut = true };
+            var sharedOut = new SharedFolderItem("Shared out", SharedFolderItemType.SharedOut) { Parent = root };
+            var file = new SharedFileItem("plan.docx", SharedFilesMode.SharedOut);
+            sharedOut.SharedFiles.Add(file);
+            _window.sSharedRoot = new Lazy<SharedRootItem>(() => root);
+            _window.sSharedOutFolderItem = new Lazy<SharedFolderItem>(() => sharedOut);
+            var panel = (SharedFilesUCState)FormatterServices.GetUninitializedObject(typeof(SharedFilesUCState));
+            typeof(SharedFilesUCState).GetField("fileItems", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, new ObservableCollection<SharedFileItem> { new SharedFileItem("old.txt", SharedFilesMode.SharedIn) });
+            typeof(SharedFilesUCState).GetField("_sharedFilesLoaderFactory", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, _scope.Resolve<SharedFilesLoaderFactory>());
+            _window.SharedFilesState = panel;
+            var helper = _scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), _window));
+
+            // As NavigateToFolder opens the Shared root.
+            await helper.LoadSharedContent(root);
+
+            Assert.True(panel.IsActive);
+            Assert.Equal(new[] { file }, panel.SharedFiles.ToArray());
         }
     }
 }

@@ -530,6 +530,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             {
                 var newFolder = new FolderItem(f.FileName)
                 {
+                    IsFolder = true,
                     Parent = folder as FolderItem,
                     Modified = modified,
                     ModifiedBy = f.ModifiedBy,
@@ -648,17 +649,17 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                 if (rootItem != null)
                 {
-                    // The mode follows the node type. Any other type, a plain RootItem included,
-                    // gives None.
+                    // The mode follows the node type. Any other type, the Shared root included
+                    // (no SharedFolderItem, so sharedFolderItem is null), gives Unknown.
                     sMainWindowState.SharedFilesState.Mode = sharedFolderItem?.Type ==SharedFolderItemType.SharedIn 
                         ? SharedFilesMode.SharedIn 
                         : sharedFolderItem?.Type ==SharedFolderItemType.SharedOut 
                             ? SharedFilesMode.SharedOut 
-                            : sharedFolderItem.Type ==SharedFolderItemType.FileRequest
+                            : sharedFolderItem?.Type ==SharedFolderItemType.FileRequest
                                 ? SharedFilesMode.UploadRequests 
-                                : sharedFolderItem.Type ==SharedFolderItemType.ManagedFolders
+                                : sharedFolderItem?.Type ==SharedFolderItemType.ManagedFolders
                                     ? SharedFilesMode.ManagedFolders 
-                                    : sharedFolderItem.Type ==SharedFolderItemType.ShareApprovalPending
+                                    : sharedFolderItem?.Type ==SharedFolderItemType.ShareApprovalPending
                                         ? SharedFilesMode.ShareApprovalPending 
                                         : sharedFolderItem?.Type ==SharedFolderItemType.Shared
                                             ? SharedFilesMode.Shared
@@ -694,9 +695,10 @@ namespace DorviVio.Windows.Explorer.Handlers
                         {
                             //добавление всех нужных разделов на корневом уровне Shared
                             var _sharedRoot = folderItem as SharedRootItem;
-                            // The root sections are rebuilt on each load. The Lazy section items
-                            // keep the same instances across reloads.
-                            sharedFolderItem.SharedFolders.Clear();
+                            // The root is no SharedFolderItem: its sections go into a new nameless
+                            // holder on each load (as the loaders return theirs). The Lazy section
+                            // items keep the same instances across reloads.
+                            sharedFolderItem = new SharedFolderItem(null, SharedFolderItemType.Shared);
 
                             // The pending-approval section is shown only when the workflow is
                             // supported and the loader returns at least one folder.
@@ -795,6 +797,10 @@ namespace DorviVio.Windows.Explorer.Handlers
                     folders.AddRange(sharedFolderItem.SharedFolders);
                 }
             });
+
+            // The shared panel shows the gathered files (as SharedFilesUCState.LoadFiles fills it).
+            sMainWindowState.SharedFilesState.SharedFiles.Clear();
+            files.ForEach(sMainWindowState.SharedFilesState.SharedFiles.Add);
 
             // f.IsSelected is set before the null check, so a null entry throws here.
             Parallel.ForEach(files, f =>

@@ -117,6 +117,7 @@ namespace DorviVio.Windows.Explorer.Commands.CheckInFile
                         fileItem.IsSelected = true;
                         fileItem.UpdateOverlayIcon(false);
                         _messenger.Send(new RefreshCurrentFolderMessage());
+                        windowState.CloseTrigger = true;
                     }
                 });
             }

@@ -46,9 +46,16 @@ public class ActivationWindowState : UserSettingsUCState
 
     }
 
+    /// <summary>
+    /// A stored sign-in closes the activation window; ApplicationInitHandler then finds the app
+    /// configured and goes on to the main window.
+    /// </summary>
     protected override async Task<bool> Save(object parameter)
     {
-        return await base.Save(parameter);
+        var saved = await base.Save(parameter);
+        if (saved)
+            CloseTrigger = true;
+        return saved;
     }
 
     protected override void Cancel(object obj)

@@ -19,7 +19,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CheckInFile
     /// getters such as IsNotLoadingFiles and FileNameForView.
     /// </summary>
     [NotifyPropertyChanged]
-    public class CheckInFileWindowState : IWaitableViewModel, ICloseableViewModel, INotifyDataErrorInfo, ICancelableViewModel
+    public class CheckInFileWindowState : IWaitableViewModel, ICloseableViewModel, INotifyDataErrorInfo, ICancelableViewModel, INotifyPropertyChanged
     {
         private static NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
@@ -141,8 +141,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.CheckInFile
         public bool CloseTrigger
         {
             get { return _closeTrigger; }
-            set { _closeTrigger = value; }
+            set { _closeTrigger = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CloseTrigger))); }
         }
+
+        /// <summary>
+        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public ICommand LoadedCommand
         {

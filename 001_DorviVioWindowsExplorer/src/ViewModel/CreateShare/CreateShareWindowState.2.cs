@@ -68,16 +68,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
         public ICommand ShowCreateExternalRecipientGroupCommand { get; private set; }
         public ICommand DeleteExternalRecipientCommand { get; private set; }
 
-        public string AutoCompleteQuery { get; set; }
+        public string AutoCompleteQuery { get => GetAutoCompleteQuery(); set => SetAutoCompleteQuery(value); }
 
         public bool IsAutoCompleteLoading { get; private set; }
         public bool IsShowAutoComplete { get; set; }
         public bool IsAutoCompleteFocused { get; set; }
         public Guid DriveId { get; set; }
         public ObservableCollection<UserItem> AutoCompleteSource {
-            get;
-            private set;
-        } = new ObservableCollection<UserItem>();
+            get => GetAutoCompleteSource();
+            private set { SetAutoCompleteSource(value); PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(AutoCompleteSource))); }
+        }
 
         #endregion Commands
 

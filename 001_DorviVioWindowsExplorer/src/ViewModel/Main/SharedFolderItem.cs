@@ -19,8 +19,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         public string ShareId { get; set; }
         public UserItem Recipient { get; set; }
         public FileRequestOptionsItem Options { get; set; }
-        public ObservableCollection<SharedFileItem> SharedFiles { get; set; }
-        public ObservableCollection<SharedFolderItem> SharedFolders { get; set; }
+        public ObservableCollection<SharedFileItem> SharedFiles { get; set; } = new ObservableCollection<SharedFileItem>();
+        public ObservableCollection<SharedFolderItem> SharedFolders { get; set; } = new ObservableCollection<SharedFolderItem>();
         public int RequestId { get; set; } = 0;
 
         /// <summary>

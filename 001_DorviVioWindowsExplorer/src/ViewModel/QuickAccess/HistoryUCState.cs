@@ -16,7 +16,7 @@ using Telerik.Windows.Controls;
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 
 [NotifyPropertyChanged]
-public class HistoryUCState
+public class HistoryUCState : INotifyPropertyChanged
 {
     #region Private Fields
 
@@ -41,7 +41,14 @@ public class HistoryUCState
 
     public FilesSortMode FilesSortMode { get; private set; }
 
-    public ObservableCollection<HistoryFileInfoEx> HistoryFiles { get; set; }
+    /// <summary>
+    /// Nothing is woven: the history panel binds HistoryFiles, which SetFiles replaces, so its
+    /// setter tells the panel.
+    /// </summary>
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    private ObservableCollection<HistoryFileInfoEx> historyFiles;
+    public ObservableCollection<HistoryFileInfoEx> HistoryFiles { get => historyFiles; set { historyFiles = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(HistoryFiles))); } }
 
     public IList<object> SelectedFiles { get; set; }
 

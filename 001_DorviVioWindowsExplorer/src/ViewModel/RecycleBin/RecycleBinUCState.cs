@@ -23,7 +23,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
   /// </summary>
   [NotifyPropertyChanged]
   [Log(AttributeExclude = true)]
-  public class RecycleBinUCState : ISortableViewModel
+  public class RecycleBinUCState : ISortableViewModel, INotifyPropertyChanged
   {
     #region Private data members
 
@@ -95,6 +95,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     #region Public data members
 
     /// <summary>
+    /// Nothing is woven: the panel binds RbFilesLV and RbFilesIV, which follow RbFiles (replaced
+    /// by SetFiles) and FilesViewMode, so their setters tell the panel.
+    /// </summary>
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    /// <summary>
     /// Gets and sets value that indicates whether user control is being loading.
     /// </summary>
     public bool IsLoading
@@ -118,7 +124,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     public FilesViewMode FilesViewMode
     {
       get { return filesViewMode; }
-      private set { filesViewMode = value; }
+      private set { filesViewMode = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesLV))); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesIV))); }
     }
 
     /// <summary>
@@ -142,7 +148,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     public ObservableCollection<RecycleBinItem> RbFiles
     {
       get { return rbFiles; }
-      set { rbFiles = value; }
+      set { rbFiles = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesLV))); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesIV))); }
     }
 
     /// <summary>

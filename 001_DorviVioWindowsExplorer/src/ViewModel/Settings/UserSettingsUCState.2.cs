@@ -20,7 +20,7 @@ public partial class UserSettingsUCState : INotifyDataErrorInfo
     #region Properties
 
     [IgnoreAutoChangeNotification]
-    protected string ProxyPassword { get; set; }
+    protected string ProxyPassword { get => GetProxyPassword2(); set => SetProxyPassword(value); }
 
     [IgnoreAutoChangeNotification]
     public bool ImportantFieldsChanged

@@ -104,10 +104,19 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings {
                 var validPass = true;
                 string validationMessage = null;
 
+                // The typed settings are signed in to first (SignIn), in a progress window on the UI
+                // dispatcher; a refused sign-in ends the save here, and nothing is stored.
+                var dispatcher = view.Window.Dispatcher;
+                if (!Validate() || !dispatcher.Invoke(() => new ProgressWindow(true, view.Window).StartProgressTask<bool>(
+                    DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringTestingSettings, dispatcher, parameter, null, SignIn, null)).Result) {
+                    if (!string.IsNullOrEmpty(DorviVioError))
+                        view.ShowMessageBox(DorviVioError, MessageBoxButton.OK, MessageBoxImage.Error);
+                    return false;
+                }
+
                 // The settings are tried in a progress window started on the UI dispatcher while
                 // this worker thread waits for the outcome, with a 30-second cap. Cancelling the
                 // window or a failing test fails the check; a time-out alone does not.
-                var dispatcher = view.Window.Dispatcher;
                 var result = dispatcher.Invoke(() => new ProgressWindow(true, view.Window).StartProgressTask<RefreshResult?>(
                     DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringTestingSettings, dispatcher, null, null,
                     (wnd, ct, p) => RefreshSettingsInternal(wnd, ct).Wait(TimeSpan.FromSeconds(30))
@@ -155,6 +164,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings {
                 }
 
                 Logger.Debug($"validPass: {validPass}");
+
+                // What was signed in to is stored and applied to the app's handlers (StoreSettings).
+                if (validPass) {
+                    var error = dispatcher.Invoke(() => new ProgressWindow(true, view.Window).StartProgressTask<string>(
+                        DorviVio.Windows.Explorer.Resources.LocaleStrings.Instance.StringWaitingForServer, dispatcher, parameter, null, StoreSettings, null)).Result;
+                    if (!string.IsNullOrEmpty(error))
+                        view.ShowMessageBox(error, MessageBoxButton.OK, MessageBoxImage.Error);
+                }
                 return validPass;
             });
         }
@@ -361,7 +378,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings {
                         validateRes = false;
                         // Errors are raised only for fields that fail, so the UI marks them even
                         // if the user never edited them.
-                        errorsChangedHandler?.Invoke(this, new System.ComponentModel.DataErrorsChangedEventArgs(propertyInfo));
+                        ErrorsChanged?.Invoke(this, new System.ComponentModel.DataErrorsChangedEventArgs(propertyInfo));
                     }
                 }
 

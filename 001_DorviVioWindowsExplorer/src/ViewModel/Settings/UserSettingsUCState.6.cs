@@ -3,9 +3,11 @@ using DorviVio.Desktop.ApiClient.Interface;
 using DorviVio.Desktop.ApiClient.OpenApi;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
+using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.Soap13;
 using DorviVio.Windows.Explorer.Providers;
+using DorviVio.Windows.Explorer.Tasks.Settings;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.LocalStore;
 using GalsaRio.Common.Wpf.Utils;
@@ -19,6 +21,81 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     public partial class UserSettingsUCState : INotifyDataErrorInfo
     {
+        /// <summary>
+        /// Signs in with the typed URL, user name, password and proxy in a scope of their own
+        /// (RunWithTempConfig), through LoginTask's step, so a refused sign-in leaves the app's
+        /// handlers and stored settings as they are; its reason is left in DorviVioError. Save runs
+        /// it in a progress window.
+        /// </summary>
+        public bool SignIn( ProgressWindow window, CancellationToken ct, object parameter )
+        {
+            var settings = Configuration.Instance.UserSettings;
+            var commonSettings = CommonSettings.Instance;
+            var pswd = ( Password ?? "" ).Equals( FAKE_PSWD ) ? settings.Password : Password;
+            var proxyPswd = ( ProxyPassword ?? "" ).Equals( FAKE_PSWD ) ? commonSettings.Proxy.PasswordDecrypted : ProxyPassword;
+            // UserSettings keeps its URL in CommonSettings, so the stored one is put back afterwards.
+            var storedUrl = commonSettings.Url;
+            var tempConfig = new Configuration();
+            tempConfig.UserSettings.Url = Url?.Trim() ?? "";
+            tempConfig.UserSettings.UserName = Username?.Trim() ?? "";
+            tempConfig.UserSettings.Password = pswd;
+            try
+            {
+                using( var scope = RunWithTempConfig( tempConfig ) )
+                {
+                    scope.Resolve<ShareSoapHandler>().AdSoapHandler = scope.Resolve<AdSoapHandler>();
+                    var soapManager = scope.Resolve<SoapManager>();
+                    soapManager.SetUseProxy( (SoapProxyType)ProxyTypeIndex, ProxyUrl?.Trim(), IsProxyUseDefaultCredentials, ProxyUsername?.Trim(), proxyPswd );
+                    soapManager.ReInit( tempConfig.UserSettings.Url, tempConfig.UserSettings.UserName, pswd, IsSSO, IsOAuth, null, settings.ApiVersion );
+                    var loginTask = new LoginTask( soapManager, false, false );
+                    var signedIn = loginTask.LoginProgressTask( window, ct, parameter );
+                    DorviVioError = signedIn ? "" : loginTask.ErrorMessage ?? soapManager.LoginErrorMessageForUI;
+                    return signedIn;
+                }
+            }
+            finally
+            {
+                commonSettings.Url = storedUrl;
+            }
+        }
+
+        /// <summary>
+        /// Stores what was signed in to where the app reads it at start (UserSettings and
+        /// CommonSettings, saved with Configuration), tells the credentials provider, then applies it
+        /// to the app's handlers (ApplySettingsChanges), which clears the drives of another server or
+        /// user. Returns the error met in applying, or null.
+        /// </summary>
+        public string StoreSettings( ProgressWindow window, CancellationToken ct, object parameter )
+        {
+            var context = new RefreshSettingsContext { Owner = this, config = Configuration.Instance, syncSet = SyncStateSettings.Instance, cmnSet = CommonSettings.Instance };
+            var uSet = context.uSet = context.config.UserSettings;
+            var url = Url?.Trim() ?? "";
+            var userId = Username?.Trim() ?? "";
+            var pswd = Password ?? "";
+            var proxyPswd = ProxyPassword ?? "";
+            context.urlChanged = !url.Equals( uSet.Url, StringComparison.InvariantCultureIgnoreCase );
+            context.userChanged = IsSSO != uSet.IsUsingAD || !IsSSO && !userId.Equals( uSet.UserName ?? "" );
+            context.needRefreshStorages = context.urlChanged || context.userChanged;
+            context.tlsError = ShareSoapHandler.Instance.LoginStatus == ShareLoginStatus.TlsProtocolError;
+
+            uSet.Url = url;
+            uSet.IsUsingAD = IsSSO;
+            uSet.UserName = userId;
+            if( !pswd.Equals( FAKE_PSWD ) )
+                uSet.Password = pswd;
+            uSet.ShowNotifications = IsShowNotifications;
+            uSet.ShowMainWindow = IsAutoStartWhenLogon;
+            context.cmnSet.Proxy.Type = (SoapProxyType)ProxyTypeIndex;
+            context.cmnSet.Proxy.Url = ProxyUrl?.Trim();
+            context.cmnSet.Proxy.UseDefaultCredentials = IsProxyUseDefaultCredentials;
+            context.cmnSet.Proxy.Username = ProxyUsername?.Trim();
+            if( !proxyPswd.Equals( FAKE_PSWD ) )
+                context.cmnSet.Proxy.PasswordDecrypted = proxyPswd;
+            Configuration.Save();
+            _messenger.Send( new UserSettingsChangedMessage( uSet ) );
+
+            return context.ApplySettingsChanges( window, ct, parameter );
+        }
 
         /// <summary>
         /// Services for the temporary sign-in container; the handlers and manager are single

@@ -409,19 +409,19 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// PropertyChanged.
         /// </summary>
         [IgnoreAutoChangeNotification]
-        protected DorviVio.Windows.LocalStore.DownloadsDbContext DownloadsDb { get; }
+        protected DorviVio.Windows.LocalStore.DownloadsDbContext DownloadsDb => GetDownloadsDb();
 
         /// <summary>
         /// The root path.
         /// </summary>
-        protected string RootPath { get; }
+        protected string RootPath => GetRootPath();
 
         /// <summary>
         /// Left out of the automatic change notification, so a set raises no PropertyChanged and
         /// the real password is never sent to bindings.
         /// </summary>
         [IgnoreAutoChangeNotification]
-        protected string Password { get; set; }
+        protected string Password { get => GetPassword2(); set => SetPassword(value); }
 
         protected IView view;
     }

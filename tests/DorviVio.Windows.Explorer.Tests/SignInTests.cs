@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Autofac;
+using DorviVio.Windows.Common.Config;
+using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.Explorer.Providers;
+using DorviVio.Windows.Explorer.ViewModel.Activation;
+using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.Sync.Services;
+using GalaSoft.MvvmLight.Messaging;
+using GalsaRio.Common.Wpf.Interfaces;
+using Xunit;
+
+namespace DorviVio.Windows.Explorer.Tests
+{
+    /// <summary>
+    /// The first sign-in of the activation window, as its Save runs it past the progress windows:
+    /// SignIn with what was typed against the SOAP answerer on this machine, then StoreSettings;
+    /// what the start reads (the settings files, the credentials provider) is checked afterwards.
+    /// </summary>
+    [Collection("Program")]
+    public class SignInTests : IDisposable
+    {
+        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
+
+        private readonly LocalServer _server = new LocalServer();
+        private readonly ILifetimeScope _scope;
+        private readonly TypedPasswords _typed = new TypedPasswords();
+        private readonly ActivationWindowState _state;
+
+        public SignInTests(ProgramHost host)
+        {
+            // Not configured yet: no server, no user, no drives (the start opens the activation window).
+            CommonSettings.Instance.Url = "";
+            var settings = Configuration.Instance.UserSettings;
+            settings.UserName = null;
+            settings.Password = null;
+            Configuration.Instance.Storages.Clear();
+            Configuration.Save();
+            System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
+
+            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
+                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>");
+
+            // As ActivationWindow makes its view model: from a scope holding the window's settings
+            // control (the password boxes); no activity queue runs in this host.
+            _scope = host.Container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterType<ActivationWindowState>();
+                builder.RegisterType<SyncProvisionService>();
+                builder.RegisterInstance(_typed).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
+            });
+            _state = _scope.Resolve<ActivationWindowState>(new TypedParameter(typeof(IView), null),
+                new TypedParameter(typeof(System.Windows.Threading.Dispatcher), null),
+                new TypedParameter(typeof(DorviVio.Windows.Sync.Interfaces.IFileActivityHandler), null));
+            _state.Url = _server.BaseUrl;
+            _state.Username = "jdoe";
+            _typed.Password = "typed-secret";
+        }
+
+        public void Dispose()
+        {
+            _scope.Dispose();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void An_accepted_sign_in_stores_the_typed_url_user_and_password_where_the_start_reads_them()
+        {
+            _server.On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result></LoginResult></LoginResponse>");
+            // The credentials provider the program's container made while nothing was configured.
+            var credentials = new CredentialsProvider(Configuration.Instance, Messenger.Default);
+
+            Assert.True(_state.SignIn(null, CancellationToken.None, null));
+            _state.StoreSettings(null, CancellationToken.None, null);
+
+            Assert.Contains("typed-secret", _server.Requests.Single(r => r.Action == "Login").Text);
+            Assert.Equal(_server.BaseUrl, credentials.Url);
+            Assert.Equal("jdoe", credentials.Credentials.UserName);
+            Assert.Equal("typed-secret", credentials.Credentials.Password);
+            Messenger.Default.Unregister(credentials);
+            CommonSettings.Reload();
+            Configuration.Reload();
+            var settings = Configuration.Instance.UserSettings;
+            Assert.True(settings.IsConfigured);
+            Assert.Equal(_server.BaseUrl, settings.Url);
+            Assert.Equal("jdoe", settings.UserName);
+            Assert.Equal("typed-secret", settings.Password);
+        }
+
+        [Fact]
+        public void A_refused_sign_in_stores_nothing()
+        {
+            _server.On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>-97</ResultCode><ErrorMessage>Invalid password</ErrorMessage></LoginResult></LoginResponse>");
+
+            Assert.False(_state.SignIn(null, CancellationToken.None, null));
+
+            Assert.False(string.IsNullOrEmpty(_state.DorviVioError));
+            Assert.Equal("", CommonSettings.Instance.Url);
+            CommonSettings.Reload();
+            Configuration.Reload();
+            Assert.False(Configuration.Instance.UserSettings.IsConfigured);
+            Assert.Null(Configuration.Instance.UserSettings.Password);
+        }
+
+        /// <summary>
+        /// The settings control's password boxes, as typed.
+        /// </summary>
+        private class TypedPasswords : IPasswordSupplier, IProxyPasswordSupplier
+        {
+            public string Password = "";
+            public string ProxyPassword = "";
+            public event Action PasswordChanged;
+            public event Action ProxyPasswordChanged;
+            public string GetPassword() => Password;
+            public void SetPassword(string value) { Password = value ?? ""; PasswordChanged?.Invoke(); }
+            public string GetProxyPassword() => ProxyPassword;
+            public void SetProxyPassword(string value) { ProxyPassword = value ?? ""; ProxyPasswordChanged?.Invoke(); }
+        }
+    }
+}
