@@ -32,7 +32,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 
         IconInfo Icon;
 
-        ObservableCollection<SharedFileItem> FileItems;
+        ObservableCollection<SharedFileItem> FileItems = new ObservableCollection<SharedFileItem>();
         /// <summary>
         /// SelectedItems and ExcludedItems are typed as object lists, so their entries are not
         /// restricted to SharedFileItem.

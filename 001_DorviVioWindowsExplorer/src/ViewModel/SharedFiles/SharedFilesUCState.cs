@@ -144,14 +144,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles {
         public bool IsPreviewSupported => parentViewModel.IsPreviewSupported;
         public bool IsCanView { get => IsEmpty; set => IsEmpty = value; }
         public IconInfo ParentIcon { get => iconInfo; set => SetParentIcon(value); }
-        public ObservableCollection<SharedFileItem> SharedFiles { get => fileItems; set => SetSharedFiles(value); }
+        public ObservableCollection<SharedFileItem> SharedFiles { get => GetSharedFiles(); set => SetSharedFiles(value); }
         /// <summary>
         /// Both the list and icon views bind to the same collection, so items and changes are
         /// shared between them.
         /// </summary>
         public ObservableCollection<SharedFileItem> SharedFilesLV => SharedFiles;
         public ObservableCollection<SharedFileItem> SharedFilesIV => SharedFiles;
-        public IList<object> SelectedFiles { get => selectedFileItems; set => SetSelectedFiles(value); }
+        public IList<object> SelectedFiles { get => GetSelectedFiles(); set => SetSelectedFiles(value); }
         /// <summary>
         /// Despite the field name, this exposes the items that are to be selected, and setting it
         /// goes through SetSelectedItems.
