@@ -102,7 +102,7 @@ namespace DorviVio.Windows.Explorer.Tests
             _window.sSharedRoot = new Lazy<SharedRootItem>(() => root);
             _window.sSharedOutFolderItem = new Lazy<SharedFolderItem>(() => sharedOut);
             var panel = (SharedFilesUCState)FormatterServices.GetUninitializedObject(typeof(SharedFilesUCState));
-            typeof(SharedFilesUCState).GetField("fileItems", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, new ObservableCollection<SharedFileItem> { new SharedFileItem("old.txt", SharedFilesMode.SharedIn) });
+            typeof(SharedFilesUCState).GetField("FileItems", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, new ObservableCollection<SharedFileItem> { new SharedFileItem("old.txt", SharedFilesMode.SharedIn) });
             typeof(SharedFilesUCState).GetField("_sharedFilesLoaderFactory", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, _scope.Resolve<SharedFilesLoaderFactory>());
             _window.SharedFilesState = panel;
             var helper = _scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), _window));
