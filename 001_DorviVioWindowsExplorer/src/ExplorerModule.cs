@@ -158,7 +158,7 @@ namespace DorviVio.Windows.Explorer
 
             #region register future windows
 
-            builder.RegisterType<OAuthLoginWindow>();
+            builder.RegisterType<OAuthLoginWindow>().SingleInstance();
             builder.RegisterType<FileActivityWindow>().SingleInstance();
             builder.RegisterType<CheckInFileWindow>();
             builder.RegisterType<CommonDialog>();

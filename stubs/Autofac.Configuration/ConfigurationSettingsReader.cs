@@ -1,8 +1,8 @@
 // Stand-in for Autofac.Configuration (not served; its 4.x API has no ConfigurationSettingsReader):
-// the ConfigurationSettingsReader of its 3.x API, over Autofac 4.9.4. It reads the named section of
-// the application's config file ("autofac" by default) and registers the modules listed there:
+// the ConfigurationSettingsReader of its 3.x API, over Autofac 4.9.4. It reads the "autofac" section
+// of the application's config file and registers the modules listed there:
 //   <section name="autofac" type="Autofac.Configuration.SectionHandler, Autofac.Configuration" />
-//   <autofac defaultAssembly="..."><modules><module type="Ns.SomeModule, Assembly" /></modules></autofac>
+//   <autofac><modules><module type="Ns.SomeModule, Assembly" /></modules></autofac>
 // Components, parameters and properties of the real reader are not read.
 using System;
 using System.Configuration;
@@ -14,63 +14,39 @@ namespace Autofac.Configuration
 {
     public class ConfigurationSettingsReader : Module
     {
-        public const string DefaultSectionName = "autofac";
+        private const string SectionName = "autofac";
+
+        private readonly SectionHandler _sectionHandler;
 
         public ConfigurationSettingsReader()
-            : this(DefaultSectionName)
         {
-        }
-
-        public ConfigurationSettingsReader(string sectionName)
-        {
-            if (sectionName == null)
-            {
-                throw new ArgumentNullException(nameof(sectionName));
-            }
-
-            SectionHandler = ConfigurationManager.GetSection(sectionName) as SectionHandler;
-            if (SectionHandler == null)
+            _sectionHandler = ConfigurationManager.GetSection(SectionName) as SectionHandler;
+            if (_sectionHandler == null)
             {
                 throw new ConfigurationErrorsException(string.Format(CultureInfo.CurrentCulture,
-                    "The configuration section '{0}' could not be read.", sectionName));
+                    "The configuration section '{0}' could not be read.", SectionName));
             }
         }
-
-        public SectionHandler SectionHandler { get; }
 
         protected override void Load(ContainerBuilder builder)
         {
-            foreach (ModuleElement element in SectionHandler.Modules)
+            foreach (ModuleElement element in _sectionHandler.Modules)
             {
-                var type = LoadType(element.Type, SectionHandler.DefaultAssembly);
+                var type = Type.GetType(element.Type);
+                if (type == null)
+                {
+                    throw new ConfigurationErrorsException(string.Format(CultureInfo.CurrentCulture,
+                        "The type '{0}' could not be found.", element.Type));
+                }
+
                 builder.RegisterModule((IModule)Activator.CreateInstance(type));
             }
         }
-
-        private static Type LoadType(string typeName, string defaultAssembly)
-        {
-            var type = Type.GetType(typeName);
-            if (type == null && !string.IsNullOrEmpty(defaultAssembly))
-            {
-                type = Type.GetType(typeName + ", " + defaultAssembly);
-            }
-
-            if (type == null)
-            {
-                throw new ConfigurationErrorsException(string.Format(CultureInfo.CurrentCulture,
-                    "The type '{0}' could not be found.", typeName));
-            }
-
-            return type;
-        }
     }
 
-    /// <summary>The "autofac" config section: the default assembly and the modules to register.</summary>
+    /// <summary>The "autofac" config section: the modules to register.</summary>
     public class SectionHandler : ConfigurationSection
     {
-        [ConfigurationProperty("defaultAssembly", IsRequired = false)]
-        public string DefaultAssembly => (string)this["defaultAssembly"];
-
         [ConfigurationProperty("modules", IsRequired = false)]
         public ModuleElementCollection Modules => (ModuleElementCollection)this["modules"];
     }

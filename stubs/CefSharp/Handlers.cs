@@ -4,7 +4,7 @@ using System;
 
 namespace CefSharp
 {
-    public enum CefErrorCode { Aborted = -3, NameNotResolved = -105 }
+    public enum CefErrorCode { NameNotResolved = -105 }
 
     public interface ILoadHandler
     {

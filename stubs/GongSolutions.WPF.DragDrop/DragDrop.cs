@@ -21,17 +21,7 @@ namespace GongSolutions.Wpf.DragDrop
         /// <summary>Drops sooner than this after the drag started are taken for clicks.</summary>
         public static readonly TimeSpan MIN_DROP_INTERVAL = TimeSpan.FromMilliseconds(300);
 
-        public DragInfo(object data)
-        {
-            Data = data;
-            StartTime = DateTime.Now;
-        }
-
-        public object Data { get; set; }
-
-        public DateTime StartTime { get; set; }
-
-        public DragDropEffects Effects { get; set; }
+        public DateTime StartTime { get; } = DateTime.Now;
     }
 
     /// <summary>Where and what is dropped; the target sets Effects, the adorner and its label.</summary>
@@ -54,8 +44,6 @@ namespace GongSolutions.Wpf.DragDrop
         public object VisualTargetCellItem { get; set; }
 
         public int InsertCellIndex { get; set; }
-
-        public int InsertIndex { get; set; }
 
         public DragDropEffects Effects { get; set; }
 

@@ -1,7 +1,6 @@
 // Stand-in for Hardcodet.NotifyIcon.Wpf (not served; H.NotifyIcon.Wpf, which is, holds other types):
 // the TaskbarIcon with the members the code sets, and BalloonIcon. Nothing is put in the tray:
 // no icon shows and no tray events are raised.
-using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -16,7 +15,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         Error
     }
 
-    public class TaskbarIcon : FrameworkElement, IDisposable
+    public class TaskbarIcon : FrameworkElement
     {
         public ImageSource IconSource { get; set; }
 
@@ -36,10 +35,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
         /// <summary>Shows no balloon here.</summary>
         public void ShowBalloonTip(string title, string message, BalloonIcon symbol)
-        {
-        }
-
-        public void Dispose()
         {
         }
     }

@@ -1,7 +1,5 @@
 // Stand-in for the Office primary interop assembly Microsoft.Office.Interop.Excel (not served): the
 // COM interfaces and events the code uses. Nothing implements them here; on Windows Excel does.
-using System.Collections;
-
 namespace Microsoft.Office.Interop.Excel
 {
     public delegate void AppEvents_WorkbookBeforeSaveEventHandler(Workbook Wb, bool SaveAsUI, ref bool Cancel);
@@ -25,7 +23,7 @@ namespace Microsoft.Office.Interop.Excel
         event AppEvents_WindowDeactivateEventHandler WindowDeactivate;
     }
 
-    public interface Workbooks : IEnumerable
+    public interface Workbooks
     {
         int Count { get; }
 
@@ -40,7 +38,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         string FullName { get; }
 
-        bool Saved { get; set; }
+        bool Saved { get; }
 
         Application Application { get; }
     }

@@ -39,7 +39,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         string FullName { get; }
 
-        MsoTriState Saved { get; set; }
+        MsoTriState Saved { get; }
 
         Application Application { get; }
     }

@@ -4,9 +4,7 @@ namespace Microsoft.Office.Interop.Word
 {
     public enum WdSaveOptions
     {
-        wdDoNotSaveChanges = 0,
-        wdSaveChanges = -1,
-        wdPromptToSaveChanges = -2
+        wdDoNotSaveChanges = 0
     }
 
     public delegate void ApplicationEvents4_DocumentBeforeSaveEventHandler(Document Doc, ref bool SaveAsUI, ref bool Cancel);
@@ -41,7 +39,7 @@ namespace Microsoft.Office.Interop.Word
     {
         string FullName { get; }
 
-        bool Saved { get; set; }
+        bool Saved { get; }
 
         Application Application { get; }
 

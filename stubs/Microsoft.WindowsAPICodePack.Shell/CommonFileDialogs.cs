@@ -8,7 +8,6 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 {
     public enum CommonFileDialogResult
     {
-        None = 0,
         Ok = 1,
         Cancel = 2
     }
@@ -17,13 +16,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
     {
         public CommonFileDialogFilter(string displayName, string extensionList)
         {
-            DisplayName = displayName;
-            ExtensionList = extensionList;
         }
-
-        public string DisplayName { get; set; }
-
-        public string ExtensionList { get; set; }
     }
 
     public class CommonFileDialogFilterCollection : Collection<CommonFileDialogFilter>
@@ -107,13 +100,5 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
     public sealed class CommonSaveFileDialog : CommonFileDialog
     {
-        public CommonSaveFileDialog()
-        {
-        }
-
-        public CommonSaveFileDialog(string name)
-            : base(name)
-        {
-        }
     }
 }

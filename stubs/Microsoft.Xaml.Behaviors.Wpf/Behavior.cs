@@ -14,11 +14,19 @@ using System.Windows.Media.Animation;
 
 namespace Microsoft.Xaml.Behaviors
 {
-    public abstract class Behavior : Animatable
+    /// <summary>What an attachable collection attaches to its element: a behavior or a trigger.</summary>
+    public interface IAttachedObject
     {
-        internal abstract void Attach(DependencyObject dependencyObject);
+        void Attach(DependencyObject dependencyObject);
 
-        internal abstract void Detach();
+        void Detach();
+    }
+
+    public abstract class Behavior : Animatable, IAttachedObject
+    {
+        public abstract void Attach(DependencyObject dependencyObject);
+
+        public abstract void Detach();
 
         protected override Freezable CreateInstanceCore()
         {
@@ -34,42 +42,51 @@ namespace Microsoft.Xaml.Behaviors
 
         protected virtual void OnDetaching() { }
 
-        internal override void Attach(DependencyObject dependencyObject)
+        public override void Attach(DependencyObject dependencyObject)
         {
             AssociatedObject = (T)dependencyObject;
             OnAttached();
         }
 
-        internal override void Detach()
+        public override void Detach()
         {
             OnDetaching();
             AssociatedObject = null;
         }
     }
 
-    public sealed class BehaviorCollection : FreezableCollection<Behavior>
+    /// <summary>The behaviors or triggers of an element: an item added is attached to it, one removed detached.</summary>
+    public abstract class AttachableCollection<T> : FreezableCollection<T> where T : DependencyObject, IAttachedObject
     {
-        private readonly DependencyObject _associatedObject;
-
-        internal BehaviorCollection(DependencyObject associatedObject)
+        internal AttachableCollection(DependencyObject associatedObject)
         {
-            _associatedObject = associatedObject;
+            AssociatedObject = associatedObject;
             ((INotifyCollectionChanged)this).CollectionChanged += OnCollectionChanged;
         }
+
+        internal DependencyObject AssociatedObject { get; }
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.OldItems != null)
-                foreach (Behavior behavior in e.OldItems)
-                    behavior.Detach();
+                foreach (T item in e.OldItems)
+                    item.Detach();
             if (e.NewItems != null)
-                foreach (Behavior behavior in e.NewItems)
-                    behavior.Attach(_associatedObject);
+                foreach (T item in e.NewItems)
+                    item.Attach(AssociatedObject);
+        }
+    }
+
+    public sealed class BehaviorCollection : AttachableCollection<Behavior>
+    {
+        internal BehaviorCollection(DependencyObject associatedObject)
+            : base(associatedObject)
+        {
         }
 
         protected override Freezable CreateInstanceCore()
         {
-            return new BehaviorCollection(_associatedObject);
+            return new BehaviorCollection(AssociatedObject);
         }
     }
 

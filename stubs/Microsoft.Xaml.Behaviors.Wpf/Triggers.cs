@@ -2,7 +2,6 @@
 // InvokeCommandAction, the members XAML sets. The trigger subscribes to the named event of the
 // element it is attached to and invokes its actions with the event's arguments.
 using System;
-using System.Collections.Specialized;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
@@ -30,7 +29,7 @@ namespace Microsoft.Xaml.Behaviors
     }
 
     [ContentProperty("Actions")]
-    public abstract class TriggerBase : Animatable
+    public abstract class TriggerBase : Animatable, IAttachedObject
     {
         private static readonly DependencyProperty ActionsProperty =
             DependencyProperty.Register("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new FrameworkPropertyMetadata(null));
@@ -54,13 +53,13 @@ namespace Microsoft.Xaml.Behaviors
 
         protected virtual void OnDetaching() { }
 
-        internal void Attach(DependencyObject dependencyObject)
+        public void Attach(DependencyObject dependencyObject)
         {
             AssociatedObject = dependencyObject;
             OnAttached();
         }
 
-        internal void Detach()
+        public void Detach()
         {
             OnDetaching();
             AssociatedObject = null;
@@ -76,13 +75,6 @@ namespace Microsoft.Xaml.Behaviors
     {
         private EventInfo _event;
         private Delegate _handler;
-
-        public EventTrigger() { }
-
-        public EventTrigger(string eventName)
-        {
-            EventName = eventName;
-        }
 
         /// <summary>Name of the element's event; set before the trigger is attached.</summary>
         public string EventName { get; set; }
@@ -113,29 +105,16 @@ namespace Microsoft.Xaml.Behaviors
         }
     }
 
-    public sealed class TriggerCollection : FreezableCollection<TriggerBase>
+    public sealed class TriggerCollection : AttachableCollection<TriggerBase>
     {
-        private readonly DependencyObject _associatedObject;
-
         internal TriggerCollection(DependencyObject associatedObject)
+            : base(associatedObject)
         {
-            _associatedObject = associatedObject;
-            ((INotifyCollectionChanged)this).CollectionChanged += OnCollectionChanged;
-        }
-
-        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (e.OldItems != null)
-                foreach (TriggerBase trigger in e.OldItems)
-                    trigger.Detach();
-            if (e.NewItems != null)
-                foreach (TriggerBase trigger in e.NewItems)
-                    trigger.Attach(_associatedObject);
         }
 
         protected override Freezable CreateInstanceCore()
         {
-            return new TriggerCollection(_associatedObject);
+            return new TriggerCollection(AssociatedObject);
         }
     }
 

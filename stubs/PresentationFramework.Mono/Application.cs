@@ -48,6 +48,5 @@ namespace System.Windows
 
     public class ExitEventArgs : EventArgs
     {
-        public int ApplicationExitCode { get; set; }
     }
 }

@@ -15,7 +15,6 @@ namespace System.Windows
     {
         None = 0,
         Hand = 16,
-        Stop = 16,
         Error = 16,
         Question = 32,
         Exclamation = 48,
@@ -38,8 +37,6 @@ namespace System.Windows
     {
         None = 0,
         DefaultDesktopOnly = 0x20000,
-        RightAlign = 0x80000,
-        RtlReading = 0x100000,
         ServiceNotification = 0x200000,
     }
 

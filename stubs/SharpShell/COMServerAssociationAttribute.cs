@@ -15,14 +15,8 @@ namespace SharpShell.Attributes
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class COMServerAssociationAttribute : Attribute
     {
-        public COMServerAssociationAttribute(AssociationType associationType, params string[] associations)
+        public COMServerAssociationAttribute(AssociationType associationType)
         {
-            AssociationType = associationType;
-            Associations = associations;
         }
-
-        public AssociationType AssociationType { get; private set; }
-
-        public string[] Associations { get; private set; }
     }
 }

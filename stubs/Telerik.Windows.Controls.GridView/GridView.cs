@@ -48,7 +48,6 @@ namespace Telerik.Windows.Controls.GridView
 
     public class EditorCreatedEventArgs : RoutedEventArgs
     {
-        public FrameworkElement Editor { get; set; }
     }
 }
 

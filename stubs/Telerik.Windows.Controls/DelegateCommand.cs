@@ -1,4 +1,4 @@
-// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls): its DelegateCommand, a command over an action and an optional predicate.
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls): its DelegateCommand, a command over an action; it can always execute.
 using System;
 using System.Windows.Input;
 
@@ -7,25 +7,16 @@ namespace Telerik.Windows.Controls
     public class DelegateCommand : ICommand
     {
         private readonly Action<object> execute;
-        private readonly Predicate<object> canExecute;
 
         public DelegateCommand(Action<object> execute)
-            : this(execute, null)
-        {
-        }
-
-        public DelegateCommand(Action<object> execute, Predicate<object> canExecute)
         {
             this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            this.canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
-        public bool CanExecute(object parameter) => canExecute == null || canExecute(parameter);
+        public bool CanExecute(object parameter) => true;
 
         public void Execute(object parameter) => execute(parameter);
-
-        public void InvalidateCanExecute() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }

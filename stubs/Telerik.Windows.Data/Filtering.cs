@@ -6,21 +6,9 @@ namespace Telerik.Windows.Data
     public enum FilterOperator
     {
         IsLessThan,
-        IsLessThanOrEqualTo,
         IsEqualTo,
-        IsNotEqualTo,
-        IsGreaterThanOrEqualTo,
         IsGreaterThan,
-        StartsWith,
-        EndsWith,
-        Contains,
-        DoesNotContain,
-        IsContainedIn,
-        IsNotContainedIn,
-        IsNull,
-        IsNotNull,
-        IsEmpty,
-        IsNotEmpty
+        StartsWith
     }
 
     public interface IFilterDescriptor
@@ -36,13 +24,9 @@ namespace Telerik.Windows.Data
         public object Value { get; set; }
     }
 
-    /// <summary>The grid's filters; SuspendNotifications holds change notices until ResumeNotifications.</summary>
+    /// <summary>The grid's filters; no filter UI listens here, so suspending its notices changes nothing.</summary>
     public class FilterDescriptorCollection : ObservableCollection<IFilterDescriptor>
     {
-        public bool IsSuspended { get; private set; }
-
-        public void SuspendNotifications() => IsSuspended = true;
-
-        public void ResumeNotifications() => IsSuspended = false;
+        public void SuspendNotifications() { }
     }
 }

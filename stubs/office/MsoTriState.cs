@@ -4,9 +4,6 @@ namespace Microsoft.Office.Core
     public enum MsoTriState
     {
         msoTrue = -1,
-        msoFalse = 0,
-        msoCTrue = 1,
-        msoTriStateToggle = -3,
-        msoTriStateMixed = -2
+        msoFalse = 0
     }
 }

@@ -7,6 +7,7 @@ using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Messages;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Soap;
+using DorviVio.Windows.FileActivity.Tests;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 
@@ -23,7 +24,7 @@ namespace DorviVio.Windows.Common.Tests
         private const string StorageToken = "0f8fad5b-d9cb-469f-a165-70867728950e";
         private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
 
-        private readonly SoapServer _server = new SoapServer();
+        private readonly LocalServer _server = new LocalServer();
         private readonly IContainer _container;
         private readonly SoapManager _manager;
         private readonly List<LoginFeaturesMessage> _features = new List<LoginFeaturesMessage>();
@@ -81,8 +82,8 @@ namespace DorviVio.Windows.Common.Tests
             Assert.True(_features.Last().LoginFeatures.IsSupportFavourites);
             var login = _server.Requests.Single(r => r.Action == "Login");
             Assert.EndsWith("/esws/share.asmx", login.Path);
-            Assert.Contains("<Username>jroe</Username>", login.Body);
-            Assert.Contains(Token, _server.Requests.Last(r => r.Action == "GetDeviceStatus").Body);
+            Assert.Contains("<Username>jroe</Username>", login.Text);
+            Assert.Contains(Token, _server.Requests.Last(r => r.Action == "GetDeviceStatus").Text);
         }
 
         [Fact]
@@ -117,7 +118,7 @@ namespace DorviVio.Windows.Common.Tests
             Assert.Equal(42, files.LastEventId);
             Assert.Equal(new[] { @"Docs\plan.docx", @"Docs\Old" }, files.Files.Select(f => f.RelativePath).ToArray());
             Assert.Equal(new[] { false, true }, files.Files.Select(f => f.IsFolder).ToArray());
-            Assert.Contains(StorageToken, _server.Requests.Single(r => r.Action == "GetFiles").Body);
+            Assert.Contains(StorageToken, _server.Requests.Single(r => r.Action == "GetFiles").Text);
         }
 
         [Fact]

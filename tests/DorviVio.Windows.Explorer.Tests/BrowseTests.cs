@@ -53,17 +53,11 @@ namespace DorviVio.Windows.Explorer.Tests
             _server.Dispose();
         }
 
-        // The app on the Mono-only WPF application stand-in, keeping the resources already put in
-        // the application's, with a start handler that has finished (IsInitialized).
+        // The app as the start container's tests make it, with a start handler that has finished
+        // (IsInitialized).
         private static void StartedApp()
         {
-            var resources = System.Windows.Application.Current?.Resources;
-            var app = new App();
-            if (resources != null)
-            {
-                app.Resources = resources;
-            }
-
+            var app = StartContainerTests.NewApp();
             var start = (ApplicationInitHandler)FormatterServices.GetUninitializedObject(typeof(ApplicationInitHandler));
             typeof(ApplicationInitHandler).GetProperty(nameof(ApplicationInitHandler.IsInitialized)).SetValue(start, true);
             typeof(App).GetField("initHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(app, start);

@@ -18,6 +18,7 @@ using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
 using Xunit;
 
 namespace DorviVio.Windows.Explorer.Tests
@@ -25,7 +26,7 @@ namespace DorviVio.Windows.Explorer.Tests
     /// <summary>
     /// The jobs of the commands that were handed the wrong kind of item: a version or a shared
     /// item queued for download (the item the command builds, run by the task the activity queue
-    /// picks for it) and Stop in the share approval workflow window.
+    /// picks for it) and Stop in the share approval workflow window; and Cancel in that window.
     /// </summary>
     [Collection("Program")]
     public class CommandFollowUpTests : IDisposable
@@ -64,6 +65,19 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             public SharedDownload() : base(null, null) { }
             public FileActivityItem Queued(object selected, string localPath) => CreateFileActivityitem(selected, localPath, FileActivityAction.Download);
+        }
+
+        /// <summary>
+        /// The share approval workflow window's state for the file, as the window makes it.
+        /// </summary>
+        private ShareApprovalWorkflowWindowState WorkflowWindow(StorageItem file)
+        {
+            var resources = System.Windows.Application.Current.Resources;
+            resources["StringShareApprovalWorkflowHeaderTooltip"] = "{0} {1}";
+            resources["StringShareApprovalWorkflowFooterTooltip"] = "{0}";
+            _server.On("Workflows.asmx", "GetApproverList", $"<GetApproverListResponse{Tempuri}><GetApproverListResult><ResultCode>0</ResultCode></GetApproverListResult></GetApproverListResponse>");
+            return _scope.Resolve<ShareApprovalWorkflowWindowState>(new TypedParameter(typeof(IView), null),
+                new TypedParameter(typeof(IList<object>), new List<object> { file }), new TypedParameter(typeof(WorkflowType), WorkflowType.Approval));
         }
 
         [Fact]
@@ -107,20 +121,33 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void StopInTheWorkflowWindowEndsTheWatchOfItsItemsAndClosesIt()
         {
-            var resources = System.Windows.Application.Current.Resources;
-            resources["StringShareApprovalWorkflowHeaderTooltip"] = "{0} {1}";
-            resources["StringShareApprovalWorkflowFooterTooltip"] = "{0}";
-            _server.On("Workflows.asmx", "GetApproverList", $"<GetApproverListResponse{Tempuri}><GetApproverListResult><ResultCode>0</ResultCode></GetApproverListResult></GetApproverListResponse>")
-                   .On("TrackChanges.asmx", "UpdateTrackChangesItems", $"<UpdateTrackChangesItemsResponse{Tempuri}><UpdateTrackChangesItemsResult><ResultCode>0</ResultCode><Result>true</Result></UpdateTrackChangesItemsResult></UpdateTrackChangesItemsResponse>");
+            _server.On("TrackChanges.asmx", "UpdateTrackChangesItems", $"<UpdateTrackChangesItemsResponse{Tempuri}><UpdateTrackChangesItemsResult><ResultCode>0</ResultCode><Result>true</Result></UpdateTrackChangesItemsResult></UpdateTrackChangesItemsResponse>");
             var file = ProgramHost.File("policy.docx");
             file.TrackChangesReferenceId = 7;
-            var state = _scope.Resolve<ShareApprovalWorkflowWindowState>(new TypedParameter(typeof(IView), null),
-                new TypedParameter(typeof(IList<object>), new List<object> { file }), new TypedParameter(typeof(WorkflowType), WorkflowType.Approval));
+            var state = WorkflowWindow(file);
 
             ((StopWatchCommand)state.StopWatchCommand).ExecuteAsync(state).Wait();
 
             Assert.Contains("<int>7</int>", _server.Requests.Single(r => r.Action == "UpdateTrackChangesItems").Text);
             Assert.True(state.OkTrigger);
+        }
+
+        /// <summary>
+        /// A dialog closes when its view model flips the close trigger the window's behavior binds;
+        /// the binding only hears of it through PropertyChanged.
+        /// </summary>
+        [Fact]
+        public void CancelInTheWorkflowDialogTellsTheWindowToClose()
+        {
+            var state = WorkflowWindow(ProgramHost.File("policy.docx"));
+            var announced = new List<string>();
+            state.PropertyChanged += (s, e) => announced.Add(e.PropertyName);
+
+            Assert.False(state.CancelTrigger);
+            state.CancelDialogCommand.Execute(null);
+
+            Assert.True(state.CancelTrigger);
+            Assert.Contains(nameof(state.CancelTrigger), announced);
         }
     }
 }

@@ -18,13 +18,12 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             var handler = new CommandLineParametersHandler(null);
 
-            handler.Parse(new[] { "-instance", "Team", "-Hide", "-Url", Link, "-UpdateSerial" });
+            handler.Parse(new[] { "-instance", "Team", "-Hide", "-Url", Link });
 
             Assert.Equal("Team", handler.InstanceName);
             Assert.Equal("Sample Files (Team)", handler.InstanceTitle);
             Assert.True(handler.IsHide);
             Assert.Equal(Link, handler.UrlToOpen);
-            Assert.True(handler.UpdateSerial);
             Assert.Null(handler.Errors);
         }
 

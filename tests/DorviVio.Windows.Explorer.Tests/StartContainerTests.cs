@@ -29,7 +29,7 @@ namespace DorviVio.Windows.Explorer.Tests
     {
         // The app on the Mono-only WPF application stand-in; it keeps the resources already put in
         // the application's (the program host's), which the modules merge their own into.
-        private static App NewApp()
+        internal static App NewApp()
         {
             var resources = System.Windows.Application.Current?.Resources;
             var app = new App();

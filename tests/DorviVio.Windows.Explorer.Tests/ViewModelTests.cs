@@ -1,16 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using Autofac;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
-using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.ThirdSight.Tests;
 using Xunit;
 
 namespace DorviVio.Windows.Explorer.Tests
@@ -24,7 +22,7 @@ namespace DorviVio.Windows.Explorer.Tests
     public class ViewModelTests
     {
         private readonly ProgramHost _host;
-        private readonly RecordingView _view = new RecordingView();
+        private readonly TestView _view = new TestView();
 
         public ViewModelTests(ProgramHost host)
         {
@@ -120,41 +118,6 @@ namespace DorviVio.Windows.Explorer.Tests
 
             Assert.Empty(state.Recipients);
             Assert.Single(_view.Messages);
-        }
-
-        /// <summary>
-        /// A window of the test: it records each message and answers OK (Yes for questions).
-        /// </summary>
-        private sealed class RecordingView : IView
-        {
-            public List<string> Messages { get; } = new List<string>();
-
-            public Window Window => null;
-
-            private MessageBoxResult Record(string message, MessageBoxButton buttons = MessageBoxButton.OK)
-            {
-                Messages.Add(message);
-                return buttons == MessageBoxButton.YesNo || buttons == MessageBoxButton.YesNoCancel ? MessageBoxResult.Yes : MessageBoxResult.OK;
-            }
-
-            public MessageBoxResult ShowDialog(string message) => Record(message);
-            public MessageBoxResult ShowDialog(string message, MessageBoxButton buttons) => Record(message, buttons);
-            public MessageBoxResult ShowDialog(string message, MessageBoxButton buttons, MessageBoxImage image) => Record(message, buttons);
-            public MessageBoxResult ShowDialog(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) => Record(message, buttons);
-            public MessageBoxResult ShowDialog(string message, string title) => Record(message);
-            public MessageBoxResult ShowDialog(string message, string title, MessageBoxButton buttons) => Record(message, buttons);
-            public MessageBoxResult ShowDialog(string message, string title, MessageBoxButton buttons, MessageBoxImage image) => Record(message, buttons);
-            public MessageBoxResult ShowDialog(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) => Record(message, buttons);
-            public MessageBoxResult ShowMessageBox(string message) => Record(message);
-            public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons) => Record(message, buttons);
-            public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image) => Record(message, buttons);
-            public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) => Record(message, buttons);
-            public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult, MessageBoxOptions options) => Record(message, buttons);
-            public MessageBoxResult ShowMessageBox(string message, string title) => Record(message);
-            public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons) => Record(message, buttons);
-            public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image) => Record(message, buttons);
-            public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) => Record(message, buttons);
-            public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult, MessageBoxOptions options) => Record(message, buttons);
         }
     }
 }

@@ -1,22 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Windows;
 using Autofac;
-using Autofac.Core;
 using DorviVio.Desktop.ApiClient.Interface;
-using DorviVio.Desktop.ApiClient.OpenApi;
 using DorviVio.Desktop.Core.Interface;
 using DorviVio.Desktop.Core.Model;
-using DorviVio.Desktop.Services;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
+using DorviVio.Windows.Common.Tests;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel;
@@ -24,9 +21,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using GalaSoft.MvvmLight.Messaging;
-using GalsaRio.Common.ActiveDirectory;
 using GalsaRio.Common.Helpers.DeviceId;
-using GalsaRio.Common.Services;
 using Xunit;
 using LocalStoreHelper = DorviVio.Windows.LocalStore.Helpers.DbContextHelper;
 
@@ -39,7 +34,7 @@ namespace DorviVio.Windows.FileActivity.Tests
     /// builds it, with 007's FileActivityModule among the modules. 001's own providers (IApplication,
     /// the IDbContextHelper wrapper, credentials) are stood in for.
     /// </summary>
-    public sealed class ProgramHost : IDisposable
+    public class ProgramHost : IDisposable
     {
         public const string StorageToken = "0f8fad5b-d9cb-469f-a165-70867728950e";
         private const string Token = "6f9619ff-8b86-d011-b42d-00cf4fc964ff";
@@ -51,6 +46,7 @@ namespace DorviVio.Windows.FileActivity.Tests
         public DownloadsDbContext Db => LocalStoreHelper.Instance.DownloadsDb;
         public string Downloads { get; } = Path.Combine(Dir, "downloads");
         public string Uploads { get; } = Path.Combine(Dir, "uploads");
+        public string Root { get; } = Path.Combine(Dir, "root") + Path.DirectorySeparatorChar;
 
         static ProgramHost()
         {
@@ -76,63 +72,30 @@ namespace DorviVio.Windows.FileActivity.Tests
             var store = new LocalStoreHelper(Path.Combine(Dir, "Explorer.exe"), Messenger.Default);
             Assert.True(store.DoInitializeDb());
 
-            var builder = new ContainerBuilder();
-            builder.Register(c => CommonSettings.Instance);
-            builder.Register(c => SyncStateSettings.Instance);
-            builder.Register(c => Configuration.Instance);
-            builder.Register(c => Messenger.Default).As<IMessenger>();
-            builder.RegisterInstance(store);
-
-            // ExplorerModule (001)
-            builder.RegisterType<ADConnectionValidator>().SingleInstance();
-            builder.RegisterType<NetworkStatusService>().SingleInstance();
-            builder.RegisterType<UpdatesSoapHandler>().SingleInstance();
-            builder.RegisterType<AdSoapHandler>().SingleInstance();
-            builder.RegisterType<StorageSoapHandler>().SingleInstance();
-            builder.RegisterType<ShareSoapHandler>().SingleInstance();
-            builder.RegisterType<SearchSoapHandler>().SingleInstance();
-            builder.RegisterType<HistorySoapHandler>().SingleInstance();
-            builder.RegisterType<TrackChangesSoapHandler>().SingleInstance();
-            builder.RegisterType<WorkflowsSoapHandler>().SingleInstance();
-            builder.RegisterType<BackupsSoapHandler>().SingleInstance();
-            builder.RegisterType<SoapManager>().AsSelf().As<IApiVersionProvider>().SingleInstance()
-                .FindConstructorsWith(type => type.GetConstructors().Where(c => c.GetParameters().All(p => !p.ParameterType.Equals(typeof(ShareSoapHandler)))).ToArray());
-            builder.RegisterType<LoginStatusProvider>().As<ILoginStatusProvider>().SingleInstance();
-            builder.RegisterInstance(new ProgramProviders()).As<ICredentialsStore>().As<IApplicationInfoProvider>().As<IApplicationSettings>().As<IApplication>().As<IDbContextHelper>();
-
-            // Modules loaded by configuration
-            builder.RegisterModule<CommonModule>();
-            builder.RegisterModule<OpenApiModule>();
-            builder.RegisterModule<ServicesModule>();
-            builder.RegisterModule((IModule)Activator.CreateInstance(Type.GetType("GalsaRio.Log.LoggerModule, GalsaRio.Log", true)));
-            builder.RegisterModule<FileActivityModule>();
-
-            Container = builder.Build();
-
-            // The handlers first, as InitSoapIocServices does, then the manager.
-            Container.Resolve<NetworkStatusService>();
-            Container.Resolve<UpdatesSoapHandler>();
-            Container.Resolve<AdSoapHandler>();
-            Container.Resolve<ShareSoapHandler>();
-            Container.Resolve<StorageSoapHandler>();
-            Container.Resolve<SearchSoapHandler>();
-            Container.Resolve<HistorySoapHandler>();
-            Container.Resolve<TrackChangesSoapHandler>();
-            Container.Resolve<WorkflowsSoapHandler>();
-            Container.Resolve<BackupsSoapHandler>();
-            Container.Resolve<SoapManager>();
+            Container = ProgramContainer.Build(new ProgramProviders(), builder =>
+            {
+                builder.RegisterInstance(store);
+                builder.RegisterModule<FileActivityModule>();
+                Register(builder);
+            });
 
             // At start the program makes the sync root through the Windows shell
             // (CommonService.Process); here the root is a folder of this run.
-            var root = Path.Combine(Dir, "root") + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(root);
-            typeof(CommonService).GetProperty(nameof(CommonService.RootPath)).SetValue(Container.Resolve<CommonService>(), root);
+            Directory.CreateDirectory(Root);
+            typeof(CommonService).GetProperty(nameof(CommonService.RootPath)).SetValue(Container.Resolve<CommonService>(), Root);
+        }
+
+        /// <summary>
+        /// What a test project adds to the program's container (the parts' modules it tests).
+        /// </summary>
+        protected virtual void Register(ContainerBuilder builder)
+        {
         }
 
         /// <summary>
         /// Points the settings at the server and signs in to it (v12) with the drive "Docs".
         /// </summary>
-        public void SignIn(LocalServer server)
+        public virtual void SignIn(LocalServer server)
         {
             CommonSettings.Instance.Url = server.BaseUrl;
             CommonSettings.Save();

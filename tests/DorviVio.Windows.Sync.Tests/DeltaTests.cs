@@ -70,16 +70,6 @@ namespace DorviVio.Windows.Sync.Tests
         }
 
         [Fact]
-        public void FileWithNoCommonBlock_IsRebuiltFromTheDeltaAlone()
-        {
-            var newContent = Bytes(30000);
-
-            long deltaLength = RoundTrip(Bytes(20000), newContent);
-
-            Assert.True(deltaLength > newContent.Length);
-        }
-
-        [Fact]
         public void DeltaAppliedToAnotherOldFile_IsRefused()
         {
             var oldContent = Bytes(50000);

@@ -2,20 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows;
 using Autofac;
 using Autofac.Core;
 using DorviVio.Desktop.Core.Configuration;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Services;
-using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
-using DorviVio.Windows.Sync.Timers;
+using DorviVio.Windows.Sync.Tests;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 using LocalStoreHelper = DorviVio.Windows.LocalStore.Helpers.DbContextHelper;
@@ -35,7 +32,7 @@ namespace DorviVio.Windows.ThirdSight.Tests
 
         public IContainer Container { get; }
         public List<Type> OptionalModules { get; } = new List<Type>();
-        public RecordingQueue Queue { get; } = new RecordingQueue();
+        public SyncQueue Queue { get; } = new SyncQueue();
         public IMessenger Messenger { get; } = new Messenger();
         public DownloadsDbContext Db => LocalStoreHelper.Instance.DownloadsDb;
         public string Root { get; } = Path.Combine(Dir, "root") + Path.DirectorySeparatorChar;
@@ -106,70 +103,6 @@ namespace DorviVio.Windows.ThirdSight.Tests
 
             public T GetDbContext<T>(int threadId) where T : FileCacheDbContext => LocalStoreHelper.Instance.DownloadsDb as T;
         }
-    }
-
-    /// <summary>
-    /// Stands in for 001's activity queue: AddToQueue records the items, nothing runs them.
-    /// </summary>
-    public class RecordingQueue : IFileActivityHandler
-    {
-        public List<FileActivityItem> Items { get; } = new List<FileActivityItem>();
-
-        public IReadOnlyCollection<FileActivityItem> QueueItems => Items.ToList();
-        public IReadOnlyCollection<FileActivitySyncItem> FSWQueueItems => new FileActivitySyncItem[0];
-
-        public event Action<IEnumerable<FileActivityItem>> TaskAdded;
-        public event Action<IEnumerable<FileActivityItem>> TaskRemoved;
-        public event Action<FileActivityItem> TaskStatusChanged;
-        public event Action<FileActivityTask> TaskStarted;
-        public event Action<FileActivityTask> TaskFinished;
-
-        public bool IsAnyTaskRunning => false;
-        public bool IsAnySyncTaskRunning => false;
-        public bool IsFolderSyncTaskRunning(string path) => false;
-        public void Pause() { }
-        public void Resume() { }
-        public void PauseSync(bool isCancelRunningTasks = false) { }
-        public void ResumeSync() { }
-        public void AddToQueue(FileActivityItem item) => Items.Add(item);
-        public void AddToQueue(IEnumerable<FileActivityItem> items) => Items.AddRange(items);
-        public bool RemoveFromQueue(FileActivityItem item, bool cancelTask = true) => Items.Remove(item);
-        public Task<bool> CancelAllTaskAndWait(bool isShowProgress, string path = null) => Task.FromResult(true);
-    }
-
-    /// <summary>
-    /// A window's view: records what it is asked to show and answers every box with Answer.
-    /// </summary>
-    public class TestView : IView
-    {
-        public List<string> Messages { get; } = new List<string>();
-        public MessageBoxResult Answer { get; set; } = MessageBoxResult.OK;
-        public Window Window => null;
-
-        private MessageBoxResult Show(string message)
-        {
-            Messages.Add(message);
-            return Answer;
-        }
-
-        public MessageBoxResult ShowDialog(string message) => Show(message);
-        public MessageBoxResult ShowDialog(string message, MessageBoxButton buttons) => Show(message);
-        public MessageBoxResult ShowDialog(string message, MessageBoxButton buttons, MessageBoxImage image) => Show(message);
-        public MessageBoxResult ShowDialog(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) => Show(message);
-        public MessageBoxResult ShowDialog(string message, string title) => Show(message);
-        public MessageBoxResult ShowDialog(string message, string title, MessageBoxButton buttons) => Show(message);
-        public MessageBoxResult ShowDialog(string message, string title, MessageBoxButton buttons, MessageBoxImage image) => Show(message);
-        public MessageBoxResult ShowDialog(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult, MessageBoxOptions options) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, string title) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) => Show(message);
-        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult, MessageBoxOptions options) => Show(message);
     }
 
     [CollectionDefinition("ThirdSight")]

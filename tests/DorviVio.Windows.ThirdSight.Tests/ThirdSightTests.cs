@@ -103,12 +103,12 @@ namespace DorviVio.Windows.ThirdSight.Tests
         {
             var view = new TestView();
             var command = Command(view);
-            _host.Queue.Items.Clear();
+            _host.Queue.Clear();
 
             command.Execute(new List<object>());
 
             Assert.Equal(new[] { "Please select at least one file!" }, view.Messages);
-            Assert.Empty(_host.Queue.Items);
+            Assert.Empty(_host.Queue.QueueItems);
         }
 
         [Fact]
@@ -116,7 +116,7 @@ namespace DorviVio.Windows.ThirdSight.Tests
         {
             var view = new TestView();
             var command = Command(view);
-            _host.Queue.Items.Clear();
+            _host.Queue.Clear();
             var synced = File("synced.txt");
             var unsynced = File("unsynced.txt");
             _host.Db.AddSyncOptions(new SyncOptions { FileUrl = synced.FileUrl, IsSynced = true });
@@ -126,7 +126,7 @@ namespace DorviVio.Windows.ThirdSight.Tests
             command.Execute(new List<object> { synced, unsynced });
 
             // Only the file that is not synced is downloaded, into a new folder of its own.
-            var download = Assert.Single(_host.Queue.Items);
+            var download = Assert.Single(_host.Queue.QueueItems);
             Assert.Same(unsynced, download.StorageItem);
             Assert.Equal(FileActivityAction.Download, download.Action);
             var folder = Path.GetDirectoryName(download.LocalPath);
@@ -136,7 +136,7 @@ namespace DorviVio.Windows.ThirdSight.Tests
                 download.Status = FileActivityStatus.Failed;
 
                 Assert.Equal(new[] { "Not all files are successfuly downloaded!" }, view.Messages);
-                var batch = Assert.IsType<MultiFileFileActivityItem>(_host.Queue.Items.Last());
+                var batch = Assert.IsType<MultiFileFileActivityItem>(_host.Queue.QueueItems.Last());
                 Assert.Equal(FileActivityAction.Custom, batch.Action);
                 Assert.Equal(folder, batch.LocalPath);
                 Assert.Equal(new StorageItem[] { synced, unsynced }, batch.Files);
@@ -158,10 +158,10 @@ namespace DorviVio.Windows.ThirdSight.Tests
         public void SendRefusesAFileNameLeadingOutOfItsFolder()
         {
             var command = Command(new TestView());
-            _host.Queue.Items.Clear();
+            _host.Queue.Clear();
 
             Assert.Throws<ArgumentException>(() => command.Execute(new List<object> { File(Path.Combine("..", "escaped.txt")) }));
-            Assert.Empty(_host.Queue.Items);
+            Assert.Empty(_host.Queue.QueueItems);
         }
 
         /// <summary>

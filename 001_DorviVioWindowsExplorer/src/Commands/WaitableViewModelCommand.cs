@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.Interfaces;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.Explorer.Commands
 {
@@ -73,6 +76,31 @@ namespace DorviVio.Windows.Explorer.Commands
 
             await ShowMessageBoxAsync(DorviVio.Windows.Common.LocaleStrings.Instance.NetworkError, DorviVio.Windows.Common.MessageBoxEs.Title);
             return false;
+        }
+
+        /// <summary>
+        /// The storage items a command is given: those of a list, or the one item passed.
+        /// </summary>
+        protected static List<StorageItem> StorageItemsOf(object parameter)
+        {
+            var items = (parameter as IEnumerable<object>)?.OfType<StorageItem>().ToList() ?? new List<StorageItem>();
+            if (parameter is StorageItem storageItem)
+            {
+                items.Add(storageItem);
+            }
+
+            return items;
+        }
+
+        /// <summary>
+        /// Asks the question (Yes/No, No the default) over the titles of the items, folders ending
+        /// in "/"; true when the answer is Yes.
+        /// </summary>
+        protected async Task<bool> ConfirmItemsAsync(Dispatcher dispatcher, string question, IEnumerable<StorageItem> items)
+        {
+            var titles = string.Join("\n - ", items.Select(i => i.Title + (i is FolderItem ? "/" : "")));
+            var answer = await dispatcher.InvokeAsync(() => View.ShowMessageBox($"{question}:\n - {titles}", DorviVio.Windows.Common.MessageBoxEs.Title, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No));
+            return answer == MessageBoxResult.Yes;
         }
 
         public bool CanExecute(object parameter)

@@ -50,8 +50,8 @@ namespace DorviVio.Windows.Explorer.Handlers
 
         /// <summary>
         /// The switches the app reads (each with the prefix "-"): Profile, Config and LogPath
-        /// (folders, created when missing), Instance, Hide, Url (an app or web link) and
-        /// UpdateSerial.
+        /// (folders, created when missing), Instance, Hide and Url (an app or web link). No switch
+        /// re-saves the device serial that the start checks.
         /// </summary>
         public CommandLineParametersHandler(Application application) : base(new List<CommandLineParameterDescriptor>())
         {
@@ -65,7 +65,6 @@ namespace DorviVio.Windows.Explorer.Handlers
                 new CommandLineParameterDescriptor { Name = "Instance", HasValue = true, ProcessCommandLineParameter = OnInstance },
                 new CommandLineParameterDescriptor { Name = "Hide", ProcessCommandLineParameter = OnHide },
                 new UrlCommandLineParameterDescriptor { Name = "Url", HasValue = true, ProcessCommandLineParameter = OnUrl },
-                new CommandLineParameterDescriptor { Name = "UpdateSerial", ProcessCommandLineParameter = OnUpdateSerial },
             };
 
             ApplyDescriptors(descriptors);

@@ -12,17 +12,6 @@ namespace DorviVio.Windows.Explorer.Helpers
         private static readonly object sLock = new object();
         private static readonly Dictionary<string, CommandRegistryModel> sPolicySettings = new Dictionary<string, CommandRegistryModel>();
 
-        public static IReadOnlyCollection<CommandRegistryModel> PolicySettings
-        {
-            get
-            {
-                lock (sLock)
-                {
-                    return new List<CommandRegistryModel>(sPolicySettings.Values);
-                }
-            }
-        }
-
         public static void AddPolicySetting(CommandRegistryModel model)
         {
             if (model == null)

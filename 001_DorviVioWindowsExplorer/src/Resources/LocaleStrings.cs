@@ -131,13 +131,6 @@ namespace DorviVio.Windows.Explorer.Resources
         public string VersionRestorePrompt => sLocaleStrings["VersionRestorePrompt"] as string;
         public string VersionRestoreSuccess => sLocaleStrings["VersionRestoreSuccess"] as string;
         public string StringLabelRestoreVersion => sLocaleStrings["StringLabelRestoreVersion"] as string;
-        public string StringDorviVioVirtual => sLocaleStrings["StringDorviVioVirtual"] as string;
-        public string StringEmailNotSentMessage => sLocaleStrings["StringEmailNotSentMessage"] as string;
-        public string StringEmailSentMessage => sLocaleStrings["StringEmailSentMessage"] as string;
-        public string StringNotificationResentMessage => sLocaleStrings["StringNotificationResentMessage"] as string;
-        public string StringResendEmailInvitation => sLocaleStrings["StringResendEmailInvitation"] as string;
-        public string StringResendNotificationEmail => sLocaleStrings["StringResendNotificationEmail"] as string;
-        public string ValidToNotLimitWord => sLocaleStrings["ValidToNotLimitWord"] as string;
         public string StringErrorRestoreVersion => sLocaleStrings["StringErrorRestoreVersion"] as string;
         public string WarningExitForm => sLocaleStrings["WarningExitForm"] as string;
         public string WarningShareApprovalRequest => sLocaleStrings["WarningShareApprovalRequest"] as string;

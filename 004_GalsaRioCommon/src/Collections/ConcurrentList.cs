@@ -1,22 +1,16 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace GalsaRio.Common.Collections
 {
     /// <summary>
-    /// Lock-guarded list. Enumeration and ToReadOnlyCollection work on a snapshot, so the list may
-    /// change while a caller walks it.
+    /// Lock-guarded list. ToReadOnlyCollection works on a snapshot, so the list may change while a
+    /// caller walks it.
     /// </summary>
-    public class ConcurrentList<T> : IEnumerable<T>
+    public class ConcurrentList<T>
     {
         protected readonly object _lock = new object();
         protected readonly List<T> _list = new List<T>();
-
-        public int Count
-        {
-            get { lock (_lock) { return _list.Count; } }
-        }
 
         public void Add(T item)
         {
@@ -41,9 +35,5 @@ namespace GalsaRio.Common.Collections
                 return new ReadOnlyCollection<T>(_list.ToArray());
             }
         }
-
-        public IEnumerator<T> GetEnumerator() => ToReadOnlyCollection().GetEnumerator();
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -16,11 +16,6 @@ namespace GalsaRio.Common.Collections
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
-        public int Count
-        {
-            get { lock (_lock) { return _list.Count; } }
-        }
-
         public void Add(T item)
         {
             int index;

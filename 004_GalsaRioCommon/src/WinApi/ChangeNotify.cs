@@ -14,15 +14,7 @@ namespace GalsaRio.Common.WinApi
         [Flags]
         public enum HChangeNotifyEventID : int
         {
-            SHCNE_RENAMEITEM = 0x00000001,
-            SHCNE_CREATE = 0x00000002,
-            SHCNE_DELETE = 0x00000004,
-            SHCNE_MKDIR = 0x00000008,
-            SHCNE_RMDIR = 0x00000010,
-            SHCNE_ATTRIBUTES = 0x00000800,
             SHCNE_UPDATEDIR = 0x00001000,
-            SHCNE_UPDATEITEM = 0x00002000,
-            SHCNE_ASSOCCHANGED = 0x08000000,
         }
 
         /// <summary>
@@ -31,10 +23,7 @@ namespace GalsaRio.Common.WinApi
         [Flags]
         public enum HChangeNotifyFlags : uint
         {
-            SHCNF_IDLIST = 0x0000,
-            SHCNF_PATHA = 0x0001,
             SHCNF_PATHW = 0x0005,
-            SHCNF_FLUSH = 0x1000,
         }
 
         [DllImport("shell32.dll", EntryPoint = "SHChangeNotify", CharSet = CharSet.Unicode)]

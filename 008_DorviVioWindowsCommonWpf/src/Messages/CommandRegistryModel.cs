@@ -9,8 +9,6 @@ namespace DorviVio.Windows.Common.Wpf.Messages
     {
         public string Name { get; set; }
 
-        public string Value { get; set; }
-
         public bool IsCommandForPC { get; set; }
     }
 }

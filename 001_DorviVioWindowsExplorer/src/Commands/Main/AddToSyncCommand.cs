@@ -2,10 +2,7 @@ using DorviVio.Windows.Explorer.Commands;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Interfaces;
 using NLog.Fluent;
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
-using DorviVio.Windows.Common;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Explorer.Interfaces;
 using System.Windows.Threading;
@@ -40,25 +37,15 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         /// </summary>
         public override async Task ExecuteAsync(object parameter)
         {
-            var items = (parameter as IEnumerable<object>)?.OfType<StorageItem>().ToList() ?? new List<StorageItem>();
-            if (parameter is StorageItem storageItem)
-            {
-                items.Add(storageItem);
-            }
-
+            var items = StorageItemsOf(parameter);
             if (items.Count == 0)
             {
                 return;
             }
 
-            if (!IsSkipPrompt)
+            if (!IsSkipPrompt && !await ConfirmItemsAsync(_dispatcher, "Are you sure to sync", items))
             {
-                var titles = string.Join("\n - ", items.Select(i => i.Title + (i is FolderItem ? "/" : "")));
-                var answer = await _dispatcher.InvokeAsync(() => View.ShowMessageBox($"Are you sure to sync:\n - {titles}", MessageBoxEs.Title, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No));
-                if (answer != MessageBoxResult.Yes)
-                {
-                    return;
-                }
+                return;
             }
 
             var syncItem = new MultiItemsFileActivityItem(items) { Action = FileActivityAction.AddToSync };

@@ -18,7 +18,6 @@ using _Interface = DorviVio.Windows.Explorer.Interfaces;
 
 using System.Windows.Threading;
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -62,11 +61,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         /// </summary>
         public override async Task ExecuteAsync(object parameter)
         {
-            var files = (parameter as IEnumerable<object>)?.OfType<StorageItem>().Where(i => !i.IsFolder).ToList() ?? new List<StorageItem>();
-            if (parameter is StorageItem storageItem && !storageItem.IsFolder)
-            {
-                files.Add(storageItem);
-            }
+            var files = StorageItemsOf(parameter).Where(i => !i.IsFolder).ToList();
 
             foreach (var fileItem in files)
             {

@@ -173,7 +173,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         protected virtual StorageItem StorageItemOf(object selected) => selected as StorageItem;
 
         /// <summary>
-        /// Returns null for a null item; folders also get IncludeSubFolders so their contents are
+        /// Returns null for a null item; folders also get Zip so their contents are
         /// fetched.
         /// </summary>
         protected virtual FileActivityItem CreateFileActivityitem(object selected, string localPath, FileActivityAction action)

@@ -1,11 +1,6 @@
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
-using System.Windows;
 using System.Windows.Threading;
-using DorviVio.Windows.Common;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
-using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Sync.Interfaces;
 
@@ -33,20 +28,8 @@ namespace DorviVio.Windows.Explorer.Commands.Main
         /// </summary>
         public override async Task ExecuteAsync(object parameter)
         {
-            var items = (parameter as IEnumerable<object>)?.OfType<StorageItem>().ToList() ?? new List<StorageItem>();
-            if (parameter is StorageItem storageItem)
-            {
-                items.Add(storageItem);
-            }
-
-            if (items.Count == 0)
-            {
-                return;
-            }
-
-            var titles = string.Join("\n - ", items.Select(i => i.Title + (i is FolderItem ? "/" : "")));
-            var answer = await _dispatcher.InvokeAsync(() => View.ShowMessageBox($"Are you sure to remove from sync (the local copies are deleted):\n - {titles}", MessageBoxEs.Title, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No));
-            if (answer != MessageBoxResult.Yes)
+            var items = StorageItemsOf(parameter);
+            if (items.Count == 0 || !await ConfirmItemsAsync(_dispatcher, "Are you sure to remove from sync (the local copies are deleted)", items))
             {
                 return;
             }

@@ -81,7 +81,7 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
                 SharedFileActivityItem fileActivityItem = new SharedFileActivityItem(file);
                 fileActivityItem.LocalPath = dialog.FileName;
 
-                // DownloadFolder is always added before Download or Open, so folder handling runs
+                // Zip is always added before Download or Open, so folder handling runs
                 // before the final action.
                 fileActivityItem.AddAction(FileActivityAction.Zip);
                 var action = openFileAfterDownload ? FileActivityAction.Open : FileActivityAction.Download;

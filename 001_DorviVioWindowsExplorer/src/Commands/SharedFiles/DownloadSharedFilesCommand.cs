@@ -39,7 +39,7 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
         protected override StorageItem StorageItemOf(object selected) => (selected as SharedFileItem)?.File;
 
         /// <summary>
-        /// Returns null for a null shared item; folders also get EditShareRequest before the
+        /// Returns null for a null shared item; folders also get Zip before the
         /// requested action is added.
         /// </summary>
         protected override FileActivityItem CreateFileActivityitem(object selected, string localPath, FileActivityAction action)

@@ -9,9 +9,7 @@ using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -56,12 +54,8 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
         /// </summary>
         public override async Task ExecuteAsync(object parameter)
         {
-            var items = (parameter as IEnumerable<object>)?.OfType<StorageItem>().ToList() ?? new List<StorageItem>();
-            if (parameter is StorageItem storageItem)
-            {
-                items.Add(storageItem);
-            }
-            else if (parameter is SharedFileItem sharedFileItem && sharedFileItem.File != null)
+            var items = StorageItemsOf(parameter);
+            if (parameter is SharedFileItem sharedFileItem && sharedFileItem.File != null)
             {
                 items.Add(sharedFileItem.File);
             }

@@ -22,8 +22,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
     {
         CreateShareWindowMode mode = CreateShareWindowMode.Create;
 
-
-
+        // EsShareConfiguration, ContactsManager, EsShareApiClient, ContactsApi, AppViewModel and
+        // AddCustomizedRecipientsDialog stood here too, on view models and clients that exist nowhere
+        // (ConfigurationViewModel, ContactsManagerViewModel, EsShareApiClient, IContactsApi,
+        // MainAppViewModel, AddCustomizedRecipientsDialog); nothing reads them.
 
 
 

@@ -128,7 +128,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         protected virtual async void CheckLoadSharedFileInfo()
         {
             // File info is only loaded for a single recipient on a single shared item.
-            if (Recipients.Count == 1 && Files?.Count == 1)
+            if (Recipients.Count == 1 && Files.Count == 1)
             {
                 var shareItem = Files.FirstOrDefault();
                 await LoadSharedFileInfo(shareItem);

@@ -310,8 +310,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
     protected virtual void SelectedUsersChangedExecute(object oSelectedItem)
     {
-      // Picking a row loads that recipient's options and user only outside CreateShare mode. In
-      // CreateShare mode selection changes nothing here.
+      // Picking a row loads that recipient's options and user only outside Create mode. In
+      // Create mode selection changes nothing here.
       if (Mode != CreateShareWindowMode.Create)
       {
         ShareRecipientItem item = oSelectedItem as ShareRecipientItem;

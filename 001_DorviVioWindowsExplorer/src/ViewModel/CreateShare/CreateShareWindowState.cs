@@ -91,7 +91,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
 
         private ICommand autoCompleteCommand;
 
-        private System.Timers.Timer _autoCompleteTimer = new System.Timers.Timer(500);
+        private System.Timers.Timer _autoCompleteTimer = new System.Timers.Timer();
 
         private string autoCompleteQuery;
 

@@ -13,11 +13,11 @@ using DorviVio.Windows.Explorer.Commands.FileWatch;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
+using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
 using StorageItem = DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem;
-using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
     [NotifyPropertyChanged]

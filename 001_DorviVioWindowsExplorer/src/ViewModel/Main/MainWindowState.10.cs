@@ -92,7 +92,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                     RefreshCurrentFolder(null);
                 else
                 {
-                    // Only the first Computer root whose storage URL is a prefix of the new
+                    // Only the first Storage root whose storage URL is a prefix of the new
                     // folder's URL is used; if none matches, the tree is left unchanged.
                     fileSource = FoldersTree.FirstOrDefault(f => f.Type == RootItemType.Storage && f.StorageInfo != null && body.FolderUrl.StartsWith(f.StorageInfo.Url));
                     if (fileSource != null)

@@ -194,8 +194,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         }
 
         /// <summary>
-        /// Sets ViewMode from the folder and its root. Storage is set first for MyStorage and
-        /// Collaboration roots, then the chain below may override it; if nothing matches, ViewMode
+        /// Sets ViewMode from the folder and its root. Storage is set first for Storage and
+        /// SharedStorage roots, then the chain below may override it; if nothing matches, ViewMode
         /// keeps its previous value.
         /// </summary>
         private void SetViewMode(FolderItem folderItem)
@@ -207,7 +207,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             }
 
             // Order matters: the recycle bin and root-level checks come before the FolderType
-            // checks, so a RecycleBinRootItem or a QuickAccess or SharedNetworked root wins over
+            // checks, so a RecycleBinRootItem or a QuickAccess or Shared root wins over
             // any folder type it also carries.
             if (folderItem is RecycleBinRootItem)
             {
@@ -264,7 +264,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         }
 
         /// <summary>
-        /// The view-only banner shows only on a Collaboration root with View access whose root has
+        /// The view-only banner shows only on a SharedStorage root with Viewer access whose root has
         /// the notification enabled; in every other case it is cleared.
         /// </summary>
         private void CheckShowPermissionNotification()

@@ -195,7 +195,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 if (string.IsNullOrEmpty(item.FileUrl))
                 {
                     // An empty parent path means the folder is created at the root.
-                    string parentPath = string.IsNullOrEmpty(item.Parent?.FullPath) ? @"" : item.Parent.FullPath + @"";
+                    string parentPath = string.IsNullOrEmpty(item.FullPath) ? @"\" : item.FullPath + "/";
 
                     if (FilesList.Any(f => f != item && f.IsFolder && f.Title.Equals(item.Title, StringComparison.InvariantCultureIgnoreCase)))
                     {

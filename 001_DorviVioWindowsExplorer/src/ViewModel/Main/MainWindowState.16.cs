@@ -103,7 +103,7 @@
           if (folderItem != null && rootItem != null && 
               (rootItem.Type == RootItemType.Storage || rootItem.Type == RootItemType.SharedStorage))
           {
-            // User backup roots never accept drops. Only MyDrive and MyGroup roots get an effect,
+            // User backup roots never accept drops. Only Storage and SharedStorage roots get an effect,
             // and without one the drop is refused.
             if (rootItem.StorageInfo?.IsUserBackup != true)
             {

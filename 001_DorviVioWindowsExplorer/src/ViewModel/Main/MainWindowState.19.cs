@@ -81,7 +81,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                     // check the frequency for showing
                     switch (settings.UploadFileNotification.FrequencyType)
                     {
-                        // OnceOnly matches on any day. The later cases match only on their
+                        // Daily matches on any day. The later cases match only on their
                         // calendar day, and any other frequency shows nothing.
                         case NotificationFrequencyType.Daily:
                         case NotificationFrequencyType.Weekly when current.DayOfWeek == DayOfWeek.Monday:

@@ -28,7 +28,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         {
 
             var fileUrl = message.Item.FileUrl;
-            // Picks the User or Pool drive whose storage URL equals the changed item's URL, equals
+            // Picks the Storage or SharedStorage drive whose storage URL equals the changed item's URL, equals
             // it plus a trailing separator, or is a prefix of it. SingleOrDefault throws if more
             // than one drive matches.
             var folder = FoldersTree

@@ -51,7 +51,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         private List<string> SearchHistoryTermsTracked;
         private List<NewDocumentItem> NewDocumentItemsTracked;
         /// <summary>
-        /// Starts as FilesView explicitly. ViewModeTracked and FilesSortModeTracked start at their
+        /// Starts as ListMode explicitly. ViewModeTracked and FilesSortModeTracked start at their
         /// enum's default value instead.
         /// </summary>
         private FilesViewMode FilesViewModeTracked = FilesViewMode.ListMode;

@@ -48,7 +48,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
         public async Task<bool> NavigateToFilePath(RootItem rootItem, string filePath)
         {
-            // Path lookup is supported only for OneDriveBusiness and SharePoint roots. Any other
+            // Path lookup is supported only for Storage and SharedStorage roots. Any other
             // type returns false without a server call.
             if (rootItem.Type != RootItemType.Storage && rootItem.Type != RootItemType.SharedStorage)
             {

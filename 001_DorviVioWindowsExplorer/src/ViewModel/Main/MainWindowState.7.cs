@@ -157,7 +157,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 			// end of the chain, so its own IsFolder decides.
 			var isFolder = favouriteItem != null ? favouriteItem.IsFolder : historyItem != null ? historyItem.IsFolder : watchItem != null ? watchItem.IsFolder : checkedOutItem == null ? sharedItem.IsFolder : false;
 
-			// The first Drive or SharedWithMeRoot whose storage URL prefixes the file URL wins, so
+			// The first Storage or SharedStorage root whose storage URL prefixes the file URL wins, so
 			// overlapping root URLs resolve in FoldersTree order.
 			var rootItem = FoldersTree.FirstOrDefault(r => (r.Type == RootItemType.Storage || r.Type == RootItemType.SharedStorage) && fileUrl.StartsWith(r.StorageInfo?.Url));
 			if (rootItem == null)

@@ -55,7 +55,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
         /// <summary>
         /// Milliseconds a finished task stays in the queue after its progress bar is hidden, so its
-        /// success toast can still be seen.
+        /// success toast can still be seen. The sources read it from a MainWindowViewModel that
+        /// exists nowhere and give no value; 3000 is RefreshCacheDelay's.
         /// </summary>
         private const int ProgressBarMaxDelayWait = 3000;
 

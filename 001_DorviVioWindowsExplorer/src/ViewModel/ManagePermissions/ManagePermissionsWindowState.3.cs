@@ -51,7 +51,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             ResendEmailCommand = new GalsaRio.Common.Wpf.Commands.DelegateCommand<PermissionItem>(ResendPermissionEmailCommandaa);
 
             // One-shot: a query runs once per pause in typing.
-            _autoCompleteTimer = new Timer(500) { AutoReset = false };
+            _autoCompleteTimer = new Timer() { AutoReset = false };
             _autoCompleteTimer.Elapsed += AutoCompleteTimer_Elapsed;
             _autoCompleteWaitSource = new ObservableCollection<UserItem> { new UserItem(null) { FullName = sStringCreateSharePleaseWait } };
 
@@ -234,6 +234,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             CopyPermissionsFrom(copyFromItem);
         }
         
+        // A CopyPermissionsFrom(CopyFromItem) stood here too, with the signature of the built one
+        // (ManagePermissionsWindowState.7.cs), written on facades that exist nowhere (StorageItemFacade,
+        // IManageApi.GetStorageByPath, EUserToShareExtended, EStorageExtended).
 
         private bool IsUserNotShared(UserToShareExtended e)
         {
@@ -242,7 +245,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             return PermissionsList.FirstOrDefault(p => ((p.UserFullname ?? "").Equals(e.Fullname, StringComparison.InvariantCultureIgnoreCase) || p.UserId == e.UserId) && p.Permission != StorageAccess.NoAccess) == null;
         }
 
-        
+        // ShowUsersForGroup(object) and ResendEmail(PermissionItem) stood here too, written on SOAP
+        // facades that exist nowhere (ExternalGroupsFacade, UManExternalRecipientsHandler,
+        // ShareUsersFacade, ExternalRecipientsFacade, NotificationHandler, ManageUserHandler); the
+        // window's commands use OnGetMembersCommand and ResendPermissionEmailCommandaa
+        // (ManagePermissionsWindowState.7.cs).
 
         public void EditRecipient(PermissionItem pItem)
         {

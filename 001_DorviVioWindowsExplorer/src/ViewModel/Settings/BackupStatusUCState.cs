@@ -122,7 +122,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
 
         /// <summary>
-        /// Only ItemChanged rebuilds the list; other backup actions and a null message are ignored.
+        /// Only AddToBackup rebuilds the list; other backup actions and a null message are ignored.
         /// </summary>
         private void BackupMessageHandler(BackupMessage message)
         {

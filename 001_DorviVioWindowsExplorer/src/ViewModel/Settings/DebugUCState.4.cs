@@ -89,8 +89,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         }
 
         /// <summary>
-        /// Any text that matches neither Default nor SSL3_TLS10 falls through to NewOnly, so a
-        /// misspelled or empty value picks NewOnly. A null value throws on Equals.
+        /// Any text that matches neither Auto nor TLS10 falls through to TLS12, so a
+        /// misspelled or empty value picks TLS12. A null value throws on Equals.
         /// </summary>
         private void SetTlsModeFromText(string value)
         {

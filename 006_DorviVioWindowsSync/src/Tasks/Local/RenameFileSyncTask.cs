@@ -198,8 +198,8 @@ namespace DorviVio.Windows.Sync.Tasks.Local
 
         public static void RenameAllFileInfo(ESFiles ESFile, DownloadsDbContext dFiles, string oldFileUrl, string fileUrl, bool doCommit = false)
         {
-            // The file renames pass false for isFolder. Everything is saved only when doCommit is
-            // true, otherwise the caller must save.
+            // The file renames pass false for their final argument. Everything is saved only when
+            // doCommit is true, otherwise the caller must save.
             dFiles.RenameAllFiles(ESFile.OldName, ESFile.Name, oldFileUrl, fileUrl, false);
             dFiles.RenameAllFilesInProgress(ESFile.OldName, ESFile.Name, oldFileUrl, fileUrl, false);
 
