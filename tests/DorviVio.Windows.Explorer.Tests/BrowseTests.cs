@@ -87,12 +87,15 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public async Task Opening_the_Shared_root_shows_its_sections_files_in_the_shared_panel()
         {
+            // The server's shared-out list: one file shared with a user.
+            _server.On("share.asmx", "GetSharedList", $"<GetSharedListResponse{Tempuri}><GetSharedListResult><ResultCode>0</ResultCode><Result>" +
+                "<FileProperty><share_id>7</share_id><file_name>plan.docx</file_name><link>https://files.example/docs/plan.docx</link><isFolder>false</isFolder><isExternal>false</isExternal>" +
+                "<owner>jroe</owner><recipientId>12</recipientId></FileProperty>" +
+                "</Result></GetSharedListResult></GetSharedListResponse>");
             // The window's shared root with its shared-out section (as MainWindowState makes them),
-            // the section holding a file, and the shared panel still showing the previous view.
+            // and the shared panel still showing the previous view.
             var root = new SharedRootItem("Shared") { ShowSharedOut = true };
             var sharedOut = new SharedFolderItem("Shared out", SharedFolderItemType.SharedOut) { Parent = root };
-            var file = new SharedFileItem("plan.docx", SharedFilesMode.SharedOut);
-            sharedOut.SharedFiles.Add(file);
             _window.sSharedRoot = new Lazy<SharedRootItem>(() => root);
             _window.sSharedOutFolderItem = new Lazy<SharedFolderItem>(() => sharedOut);
             var panel = (SharedFilesUCState)FormatterServices.GetUninitializedObject(typeof(SharedFilesUCState));
@@ -101,11 +104,17 @@ namespace DorviVio.Windows.Explorer.Tests
             _window.SharedFilesState = panel;
             var helper = _scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), _window));
 
-            // As NavigateToFolder opens the Shared root.
+            // As NavigateToFolder opens the shared-out section, then the Shared root.
+            await helper.LoadSharedContent(sharedOut);
             await helper.LoadSharedContent(root);
 
+            // The root's sections, where RefreshSharedInOut looks for them.
+            Assert.Equal(new[] { SharedFolderItemType.SharedOut, SharedFolderItemType.ManagedFolders }, root.Folders.Cast<SharedFolderItem>().Select(f => f.Type).ToArray());
+            Assert.Same(sharedOut, root.Folders[0]);
+            Assert.Equal(new[] { "jroe" }, sharedOut.Folders.Select(f => f.Title).ToArray());
+            Assert.Same(sharedOut, sharedOut.Folders[0].Parent);
             Assert.True(panel.IsActive);
-            Assert.Equal(new[] { file }, panel.SharedFiles.ToArray());
+            Assert.Equal(new[] { "plan.docx" }, panel.SharedFiles.Select(f => f.FileTitle).ToArray());
         }
     }
 }

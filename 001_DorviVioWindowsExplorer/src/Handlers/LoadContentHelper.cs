@@ -798,6 +798,18 @@ namespace DorviVio.Windows.Explorer.Handlers
                 }
             });
 
+            // The node holds what was gathered: its folders in the tree, each under it (the Shared
+            // root its sections, where RefreshSharedInOut looks for them; a section its user
+            // folders, whose own loads read the section as their parent), and a section its files,
+            // which the Shared root's list gathers from its sections.
+            folderItem.Folders.Clear();
+            folders.ForEach(f => { f.Parent = folderItem; folderItem.Folders.Add(f); });
+            if (folderItem is SharedFolderItem shared)
+            {
+                shared.SharedFiles.Clear();
+                files.ForEach(shared.SharedFiles.Add);
+            }
+
             // The shared panel shows the gathered files (as SharedFilesUCState.LoadFiles fills it).
             sMainWindowState.SharedFilesState.SharedFiles.Clear();
             files.ForEach(sMainWindowState.SharedFilesState.SharedFiles.Add);

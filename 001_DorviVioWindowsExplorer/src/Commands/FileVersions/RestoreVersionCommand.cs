@@ -19,8 +19,7 @@ using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 namespace DorviVio.Windows.Explorer.Commands.FileVersions
 {
     /// <summary>
-    /// Restores an earlier version on the server and, when it is the working version, moves the
-    /// local file path onto the latest sync record.
+    /// Restores an earlier version on the server and reloads the version list.
     /// </summary>
     public class RestoreVersionCommand : WaitableViewModelCommand
     {
@@ -46,7 +45,9 @@ namespace DorviVio.Windows.Explorer.Commands.FileVersions
             try
             {
                 // The version is switched on the server through the versions API, on the drive the
-                // view model read the versions from (the storage named by the file's root).
+                // view model read the versions from (the storage named by the file's root). Which
+                // service answers (the REST versions API or the SOAP storage service) is
+                // SoapManager's choice; the drive files API resolves to the same handler type.
                 result = await _fileVersionsApi.RestoreVersion(item.File?.Root?.Title, item.File?.FileUrl, item.VersionNo);
 
                 // A failed result is raised as a fault so the catch below reports it like any

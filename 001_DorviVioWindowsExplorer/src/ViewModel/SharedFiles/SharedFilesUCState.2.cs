@@ -77,7 +77,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles {
             }
         }
 
-        public SharedFilesPath Path { get; set; }
+        public SharedFilesPath Path { get => GetPath(); set => SetPath(value); }
 
         public SharedFilesLoaderTask Loader { get; private set; }
 
