@@ -96,9 +96,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
         private void AddToBackupMessageHandler( BackupMessage message )
         {
-            // Only Add is acted on here; any other BackupAction arriving on this message is
-            // dropped.
-            if ( message.BackupAction == BackupAction.AddToBackup )
+            // Only a request to add is acted on here (the shell extension sends its paths with the
+            // default action); AddToBackup, sent once folders were added, and the other actions
+            // are dropped.
+            if ( message.BackupAction == BackupAction.Default )
             {
                 AddToBackupCommand.Execute( message.Paths );
             }

@@ -72,7 +72,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             PermissionsList = new ObservableCollection<PermissionItem>();
             PermissionsList.CollectionChanged += PermissionsList_CollectionChanged;
 
-            CopyFromItems = LoadCopyFromSources();
+            CopyPermissionsFromList = LoadCopyFromSources();
         }
 
         private ObservableCollection<CopyFromItem> LoadCopyFromSources()

@@ -198,9 +198,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
         {
             TrackItem = item;
             StorageItem = storageItem;
-            // Links the stored item back to this watch through the track item's id; item and
-            // storageItem must both be non-null here.
-            StorageItem.TrackChangesReferenceId = item.TrackChangesItemId;
+            // Links the stored item back to this watch through the track item's id. An updated
+            // watch hands on no track item (FileWatchCommand), so the stored id stays as it is.
+            if (item != null)
+                StorageItem.TrackChangesReferenceId = item.TrackChangesItemId;
             // Not awaited: the constructor returns before a file icon is loaded, and Icon is
             // filled in later.
             UpdateFileIcon();

@@ -1,4 +1,5 @@
 using Autofac;
+using CommunityToolkit.Mvvm.Input;
 using DorviVio.Windows.Common.EsTrackChanges;
 using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Interfaces;
@@ -91,6 +92,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 			SelectedFiles = new List<object>();
 			FilesViewMode = FilesViewMode.ListMode;
 			FilesSortMode = new FilesSortMode();
+			WatchesItems = new ObservableCollection<WatchesItemEx>();
+			FileMouseLeftDoubleClickCommand = new RelayCommand<WatchesItemEx>(FileDoubleClickExecute);
 			SelectedFilesChangedCommand = new DelegateCommand(SelectedFilesChangedExecute);
 			SelectedFileChangedCommand = new DelegateCommand(SelectedFileChanged);
 			ChangeFilesSortModeCommand = new DelegateCommand(ChangeFilesSortMode);

@@ -93,6 +93,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             _messenger.Register<BackupMessage>(this, BackupMessageHandler);
             _messenger.Register<BackupUploadStatusMessage>(this, BackupUploadStatusMessageHandler);
 
+            IsEnableUserBackupDrive = SettingsBase<Configuration>.Instance.IsEnableUserBackupDrive;
+            IsUserBackupEnabled = SettingsBase<Configuration>.Instance.Debug.IsUserBackupEnabled;
+
             Initialize();
         }
         #endregion
@@ -145,12 +148,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             {
                 List<BackupStatusItem> backupItems = new List<BackupStatusItem>();
                 // Admin folders are always listed, whatever the user backup option says.
-                _backupService.AdminFolders.ToList().ForEach(p => backupItems.Add(new BackupStatusItem() { Path = System.IO.Path.Combine(p.MappedFolderNewPath, p.FileName), BackupType = BackupType.Admin }));
+                _backupService.AdminFolders.ToList().ForEach(p => backupItems.Add(new BackupStatusItem() { Path = System.IO.Path.Combine(p.MappedFolderNewPath, p.Name), BackupType = BackupType.Admin }));
 
                 // User folders appear only while user backup is enabled, so turning it off hides
-                // them without deleting them.
+                // them without deleting them. They are read again from the database, so an added or
+                // removed folder shows at once.
                 if (IsUserBackupEnabled)
-                    _backupService.UserFolders.ToList().ForEach(p => backupItems.Add(new BackupStatusItem() { Path = System.IO.Path.Combine(p.MappedFolderNewPath, p.FileName), BackupType = BackupType.User }));
+                {
+                    _backupService.RefreshUserBackupPaths();
+                    _backupService.UserFolders.ToList().ForEach(p => backupItems.Add(new BackupStatusItem() { Path = System.IO.Path.Combine(p.MappedFolderNewPath, p.Name), BackupType = BackupType.User }));
+                }
 
                 // Replaces the whole collection rather than editing it, so the in-progress flags
                 // are reset until the next upload status message arrives.

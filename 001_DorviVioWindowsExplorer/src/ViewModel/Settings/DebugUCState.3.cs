@@ -60,7 +60,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
                 if (isChanged)
                 {
-                    Messenger.Default.Send(new BackupMessage { BackupAction = BackupAction.Default });
+                    Messenger.Default.Send(new BackupMessage { BackupAction = BackupAction.AddToBackup });
                 }
 
 

@@ -85,11 +85,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
 
         /// <summary>
-        /// This property is read-only and has no setter to notify from, so it is kept out of the
-        /// woven notification.
+        /// The first of StorageItems; read-only with no setter to notify from, so it is kept out of
+        /// the woven notification.
         /// </summary>
         [IgnoreAutoChangeNotification]
-        public StorageItem StorageItem { get; }
+        public StorageItem StorageItem => GetFirstStorageItem();
 
 
         public List<WorkflowItemInfo> WorkflowInitInfo

@@ -161,6 +161,7 @@ namespace DorviVio.Windows.Sync.Tasks.Backup
 
         public void RefreshUserBackupPaths()
         {
+            _userFolders = new List<ESFiles>();
             var paths = _backupDbService.LoadBackupPathsFromDB();
             if (paths != null && paths.Count() > 0)
             {
