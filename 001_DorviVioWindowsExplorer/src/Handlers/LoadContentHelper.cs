@@ -1039,6 +1039,20 @@ namespace DorviVio.Windows.Explorer.Handlers
             Logger.Info("Finish processing files ...");
         }
 
+        public async Task LoadWatchesContent(FolderItem folderItem)
+        {
+            var result = await _monitorApi.GetMonitorItems();
+
+            if (result == null)
+            {
+                Logger.Warn("Not success");
+
+                return;
+            }
+
+            sMainWindowState.WatchesState.SetFiles(result.Result.Select(f => new WatchesItemEx(f, BuildStorageItem(f.fileUrl, f.isDirectory))));
+        }
+
         /// <summary>
         /// Builds a detached item from a full URL. The title is the text after the last site
         /// separator. Example: "x/y/z.doc" with "/" gives "z.doc". The parent chain comes from

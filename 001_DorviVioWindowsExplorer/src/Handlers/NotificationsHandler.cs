@@ -25,6 +25,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         private IMessenger _messenger;
         private readonly INotificationService _notificationService;
         public bool IsNotificationSupported { get; private set; }
+        public IEnumerable<NotificationItem> Notifications => _notifications;
 
         public NotificationsHandler(IMessenger messenger, ILifetimeScope resolver)
         {

@@ -49,11 +49,14 @@ namespace DorviVio.Windows.Explorer.Commands.FileWatch
                 // Update the active watch windows items to show we're not watching this item..
                 foreach (var item in storageItems)
                 {
+                    // Built first: its constructor writes the id 0 to the stored item, which the
+                    // message below then clears to null.
+                    var watchItem = new WatchesItemEx(new DorviVio.Windows.Common.EsTrackChanges.TrackChangesItemInfo { TrackChangesItemId = 0, fileUrl = item.FileUrl }, item);
+
                     // Work the state of the item to make it NOT active, this updates the explorer windows quickly
                     _messenger.Send(new UpdateStorageItemMessage(item, _item => _item.TrackChangesReferenceId = null, item.Title));
 
                     // Send a message with our item to update it, this updates the quick access window
-                    var watchItem = new WatchesItemEx(new DorviVio.Windows.Common.EsTrackChanges.TrackChangesItemInfo { TrackChangesItemId = 0, fileUrl = item.FileUrl }, item);
                     _messenger.Send(new UpdateMonitorItemMessage(watchItem));
                 }
 

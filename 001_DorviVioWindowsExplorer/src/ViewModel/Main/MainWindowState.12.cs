@@ -114,7 +114,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// <summary>
         /// Opens a folder: the item itself when it is a folder, else its parent folder. The view mode
         /// follows the folder; its content is then loaded by mode: the shared areas through
-        /// LoadSharedContent, the history through LoadHistoryContent, a drive or recycle bin folder
+        /// LoadSharedContent, the history through LoadHistoryContent, the watches through
+        /// LoadWatchesContent, a drive or recycle bin folder
         /// through LoadFolderContent (from the files cache unless a refresh or a backend load is asked
         /// for). Each load has a cancellation source that CancelCacheRefresh cancels. The folder
         /// becomes CurrentFolder before its content loads (the setter empties the list of the one
@@ -153,6 +154,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                         break;
                     case ViewMode.History:
                         await _loadContentHelper.LoadHistoryContent(folderItem);
+                        break;
+                    case ViewMode.Watches:
+                        await _loadContentHelper.LoadWatchesContent(folderItem);
                         break;
                     case ViewMode.Storage:
                     case ViewMode.RecycleBin:

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DorviVio.Windows.Common.Messages;
+using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Messages;
 using GalsaRio.Common.Wpf.Commands;
 using GalaSoft.MvvmLight.Messaging;
@@ -16,6 +17,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Notifications
     public class NotificationsWindowState
     {
         private IMessenger _messenger;
+        private NotificationsHandler _notificationsHandler;
         private bool _isLoadingFiles;
         private ObservableCollection<NotificationItem> _notifications;
         private ICommand _clearAllCommand;
@@ -65,24 +67,32 @@ namespace DorviVio.Windows.Explorer.ViewModel.Notifications
 
         public Task LoadNotifications()
         {
+            // The notices the handler kept before this window was first made, newest first.
+            foreach (var item in _notificationsHandler.Notifications)
+            {
+                Notifications.Add(item);
+            }
             return Task.CompletedTask;
         }
 
         private void ClearAll()
         {
             Notifications.Clear();
+            _notificationsHandler.ClearAll();
             // After clearing, the count is zero and Information is sent as the level, since no
             // notice remains to take a maximum from.
             _messenger.Send(new NotificationsStatusMessage(Notifications.Count, NotificationLevel.Info));        }
 
-        public NotificationsWindowState(IMessenger messenger)
+        public NotificationsWindowState(IMessenger messenger, NotificationsHandler notificationsHandler)
         {
             _messenger = messenger;
+            _notificationsHandler = notificationsHandler;
 
             Notifications = new ObservableCollection<NotificationItem>();
             _clearAllCommand = new DelegateCommand(ClearAll);
 
             messenger.Register<NotificationMessage>(this, NotificationMessageHandler);
+            Initialize();
         }
 
         private void NotificationMessageHandler(NotificationMessage message)

@@ -20,7 +20,7 @@ using Application = System.Windows.Application;
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
 	[NotifyPropertyChanged]
-	public class WatchesUCState
+	public class WatchesUCState : INotifyPropertyChanged
 	{
 		[NotNavigable] static NLog.Logger Logger;
 		static WatchesUCState()
@@ -43,7 +43,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 
 		public FilesSortMode FilesSortMode { get; private set; }
 
-		public ObservableCollection<WatchesItemEx> WatchesItems { get; set; }
+		/// <summary>
+		/// Nothing is woven: the watches panel binds WatchesItems, which SetFiles replaces, so its
+		/// setter tells the panel.
+		/// </summary>
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		private ObservableCollection<WatchesItemEx> watchesItems;
+		public ObservableCollection<WatchesItemEx> WatchesItems { get => watchesItems; set { watchesItems = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(WatchesItems))); } }
 		public IList<object> SelectedFiles { get; set; }
 
 		public object SelectedFile { get; set; }
