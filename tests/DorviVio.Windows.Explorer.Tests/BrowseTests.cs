@@ -55,7 +55,7 @@ namespace DorviVio.Windows.Explorer.Tests
 
         // The app as the start container's tests make it, with a start handler that has finished
         // (IsInitialized).
-        private static void StartedApp()
+        internal static void StartedApp()
         {
             var app = StartContainerTests.NewApp();
             var start = (ApplicationInitHandler)FormatterServices.GetUninitializedObject(typeof(ApplicationInitHandler));

@@ -223,6 +223,10 @@ namespace DorviVio.Windows.Explorer.Handlers
             // cancelled this load (CancelCacheRefresh), which would show another folder's content.
             folderItem.Folders.Clear();
             folders.OrderBy(f => f.Title, StringComparer.CurrentCultureIgnoreCase).ToList().ForEach(folderItem.Folders.Add);
+            // A drive whose storage has a recycle bin offers it as its first folder, where
+            // NavigateToItem and CancelSearchInStorage look for it.
+            if (folderItem is RootItem driveItem && driveItem.StorageInfo?.IsRecycleBinSupported == true)
+                folderItem.Folders.Insert(0, new RecycleBinRootItem() { Parent = folderItem });
             folderItem.Files.Clear();
             files2.OrderBy(f => f.Title, StringComparer.CurrentCultureIgnoreCase).ToList().ForEach(folderItem.Files.Add);
             if (IsCurrent && !cancelToken.IsCancellationRequested)
@@ -1051,6 +1055,34 @@ namespace DorviVio.Windows.Explorer.Handlers
             }
 
             sMainWindowState.WatchesState.SetFiles(result.Result.Select(f => new WatchesItemEx(f, BuildStorageItem(f.fileUrl, f.isDirectory))));
+        }
+
+        public async Task LoadFavouritesContent(FolderItem folderItem)
+        {
+            var result = await _favoritesApi.GetFavoriteItems();
+
+            if (result == null)
+            {
+                Logger.Warn("Not success");
+
+                return;
+            }
+
+            sMainWindowState.FavouritesState.SetFiles(result.Result.Select(f => new FavouriteItemEx(f, BuildStorageItem(f.URL, f.IsFolder))));
+        }
+
+        public async Task LoadCheckedOutContent(FolderItem folderItem)
+        {
+            var result = await _checkedOutApi.GetCheckedOutItems();
+
+            if (result == null)
+            {
+                Logger.Warn("Not success");
+
+                return;
+            }
+
+            sMainWindowState.CheckedOutState.SetFiles(result.Result.Select(f => new CheckedOutItemEx(f, BuildStorageItem(f.Url, false))));
         }
 
         /// <summary>

@@ -50,6 +50,14 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             var selectedItems = parameter as IList<object>;
             if (selectedItems == null || selectedItems.Count == 0) return;
 
+            // A preview asks for no destination: the preview tasks pick their own local path (an
+            // empty one is what they fill in).
+            if (viewFileAfterDownload)
+            {
+                await Task.Run(() => _fileActivityHandler?.AddToQueue(selectedItems.Select(s => CreateFileActivityitem(s, string.Empty, FileActivityAction.Preview)).Where(item => item != null).ToList()));
+                return;
+            }
+
             CommonFileDialog dlg;
             // A single item gets a save dialog so it can be renamed; several items only need a
             // target folder.
@@ -70,8 +78,8 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             await Task.Run(async () =>
             {
                 List<FileActivityItem> downloads = new List<FileActivityItem>();
-                // View and web edit post actions still queue a plain download here; only
-                // download-and-open is passed on.
+                // A web edit post action still queues a plain download here; download-and-open is
+                // passed on, and a preview never comes here.
                 var action = openFileAfterDownload ? FileActivityAction.Open : FileActivityAction.Download;
 
                 if (selectedItems.Count == 1)

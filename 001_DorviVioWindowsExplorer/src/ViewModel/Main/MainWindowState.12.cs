@@ -115,7 +115,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// Opens a folder: the item itself when it is a folder, else its parent folder. The view mode
         /// follows the folder; its content is then loaded by mode: the shared areas through
         /// LoadSharedContent, the history through LoadHistoryContent, the watches through
-        /// LoadWatchesContent, a drive or recycle bin folder
+        /// LoadWatchesContent, the favourites through LoadFavouritesContent, the checked-out files
+        /// through LoadCheckedOutContent, a drive or recycle bin folder
         /// through LoadFolderContent (from the files cache unless a refresh or a backend load is asked
         /// for). Each load has a cancellation source that CancelCacheRefresh cancels. The folder
         /// becomes CurrentFolder before its content loads (the setter empties the list of the one
@@ -157,6 +158,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                         break;
                     case ViewMode.Watches:
                         await _loadContentHelper.LoadWatchesContent(folderItem);
+                        break;
+                    case ViewMode.Favourite:
+                        await _loadContentHelper.LoadFavouritesContent(folderItem);
+                        break;
+                    case ViewMode.CheckedOut:
+                        await _loadContentHelper.LoadCheckedOutContent(folderItem);
                         break;
                     case ViewMode.Storage:
                     case ViewMode.RecycleBin:

@@ -1,3 +1,8 @@
+using DorviVio.Windows.Common.EsShare2;
+using DorviVio.Windows.Common.SoapResults;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
 namespace DorviVio.Windows.Common.Interfaces.ApiClient
 {
     /// <summary>
@@ -5,5 +10,6 @@ namespace DorviVio.Windows.Common.Interfaces.ApiClient
     /// </summary>
     public interface ICheckedOutApi
     {
+        Task<SoapResult<IEnumerable<CheckedOutUserFileInfo>>> GetCheckedOutItems();
     }
 }

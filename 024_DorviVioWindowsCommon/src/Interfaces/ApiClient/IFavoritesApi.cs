@@ -1,3 +1,4 @@
+using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.SoapResults;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -10,6 +11,8 @@ namespace DorviVio.Windows.Common.Interfaces.ApiClient
     /// </summary>
     public interface IFavoritesApi
     {
+        Task<SoapResult<IEnumerable<FavoriteItem>>> GetFavoriteItems();
+
         Task<SoapResult<IEnumerable<ESFileInfo>>> AddFavouriteItems(string driveName, IEnumerable<string> items, string relPath);
 
         Task<YesNoSoapResult> DeleteFavouriteItems(int[] favouritesIds);
