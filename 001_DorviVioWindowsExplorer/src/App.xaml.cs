@@ -375,7 +375,7 @@ public partial class App : IApplication, IApplicationSettings, IServicesProvider
         if (mainWindow == null && isCreateWindow)
         {
             var controller = container.Resolve<MainWindowController>(
-                new TypedParameter(typeof(string), storageItem?.Parent));
+                new TypedParameter(typeof(FolderItem), storageItem?.Parent));
             mainWindow = controller.CreateWindow() as MainWindow;
             controller.ShowWindow();
         }

@@ -263,7 +263,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 			}
 			catch (Exception e)
 			{
-				throw new ApplicationStartException(LocaleStrings.Instance.ApplicationCriticalErrorTitle, e.Message, e);
+				throw new ApplicationStartException(e.Message, LocaleStrings.Instance.ApplicationCriticalErrorTitle, e);
 			}
 		}
 
@@ -318,7 +318,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             }
 			catch (Exception e)
 			{
-				throw new ApplicationStartException(LocaleStrings.Instance.ApplicationCriticalErrorTitle, e.Message, e);
+				throw new ApplicationStartException(e.Message, LocaleStrings.Instance.ApplicationCriticalErrorTitle, e);
 			}
 		}
 
@@ -357,7 +357,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 			}
 			catch (Exception e)
 			{
-				throw new ApplicationStartException(LocaleStrings.Instance.ApplicationCriticalErrorTitle, e.Message, e);
+				throw new ApplicationStartException(e.Message, LocaleStrings.Instance.ApplicationCriticalErrorTitle, e);
 			}
 		}
 

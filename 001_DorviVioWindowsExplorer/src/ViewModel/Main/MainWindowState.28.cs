@@ -86,6 +86,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 		#endregion
 
 		/// <summary>
+		/// конструктор: a start with a link opens it once the window is ready
+		/// </summary>
+		public MainWindowState(IView view, string urlToOpen, ILifetimeScope iocScope) : this(view, (FolderItem)null, iocScope)
+		{
+			this.urlToOpen = urlToOpen;
+		}
+
+		/// <summary>
 		/// конструктор
 		/// </summary>
 		public MainWindowState(IView view, FolderItem initialPath, ILifetimeScope iocScope)

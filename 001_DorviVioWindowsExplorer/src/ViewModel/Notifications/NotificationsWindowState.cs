@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -92,7 +93,18 @@ namespace DorviVio.Windows.Explorer.ViewModel.Notifications
             _clearAllCommand = new DelegateCommand(ClearAll);
 
             messenger.Register<NotificationMessage>(this, NotificationMessageHandler);
+            notificationsHandler.NotificationsRemoved += NotificationsRemovedHandler;
             Initialize();
+        }
+
+        private void NotificationsRemovedHandler(IEnumerable<NotificationItem> removed)
+        {
+            // Notices that came by message are this window's own copies of the handler's items,
+            // so they are matched by what they hold.
+            foreach (var item in Notifications.Where(n => removed.Any(r => r.When == n.When && r.Level == n.Level && r.Message == n.Message)).ToList())
+            {
+                Notifications.Remove(item);
+            }
         }
 
         private void NotificationMessageHandler(NotificationMessage message)

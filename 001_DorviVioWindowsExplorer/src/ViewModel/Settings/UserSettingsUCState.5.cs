@@ -132,14 +132,40 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             this.Initialize();
         }
 
+        /// <summary>
+        /// The scope of the typed address that the last provider lookup ran in; OAuthLogin goes on
+        /// in it.
+        /// </summary>
+        private ILifetimeScope _oAuthScope;
+
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "The exception is logged, and the task should continue.")]
         [Log(Level = LogLevel.Trace)]
         public void SetOAuthProvidersExec(object obj)
         {
-            // A fresh SoapManager is resolved from the lifetime scope here, rather than using the
-            // injected _soapManager field.
-            SoapManager soapMgr = _resolver.Resolve<SoapManager>();
-            var v = soapMgr.CheckWSVersion();
+            // The lookup asks the typed address (and proxy) through handlers of its own
+            // (RunWithTempConfig), as SignIn does: the app's have no address before the first
+            // sign-in. UserSettings keeps its URL in CommonSettings, so the stored one is put back.
+            var commonSettings = DorviVio.Windows.Common.Config.CommonSettings.Instance;
+            var storedUrl = commonSettings.Url;
+            var tempConfig = new DorviVio.Windows.Common.Config.Configuration();
+            tempConfig.UserSettings.Url = Url?.Trim() ?? "";
+            _oAuthScope?.Dispose();
+            _oAuthScope = RunWithTempConfig(tempConfig);
+            var shareSoapHandler = _oAuthScope.Resolve<ShareSoapHandler>();
+            shareSoapHandler.AdSoapHandler = _oAuthScope.Resolve<AdSoapHandler>();
+            SoapManager soapMgr = _oAuthScope.Resolve<SoapManager>();
+            var proxyPswd = (ProxyPassword ?? "").Equals(FAKE_PSWD) ? commonSettings.Proxy.PasswordDecrypted : ProxyPassword;
+            shareSoapHandler.SetUseProxy((SoapProxyType)ProxyTypeIndex, ProxyUrl?.Trim(), IsProxyUseDefaultCredentials, ProxyUsername?.Trim(), proxyPswd);
+            shareSoapHandler.Init(tempConfig.UserSettings.Url);
+            Version v;
+            try
+            {
+                v = soapMgr.CheckWSVersion();
+            }
+            finally
+            {
+                commonSettings.Url = storedUrl;
+            }
             // Provider lookup needs web service version 7.3 or later; a null version, any major
             // below 7, or 7.0 to 7.2 leaves the provider list untouched.
             if (v == null || v.Major < 7 || (v.Major == 7 && v.Minor < 3))
@@ -149,7 +175,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
             // The providers are read from the share handler's OAuth configuration task; Result
             // blocks the calling thread until that task completes.
-            var res = _shareSoapHandler.GetOAuthConfig();
+            var res = shareSoapHandler.GetOAuthConfig();
             var x = res.Result?.Result;
             // A null result adds nothing, so providers added by earlier runs stay as they are.
             if (x == null)
@@ -171,14 +197,17 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 // The login info request runs on a worker thread so the UI stays responsive; the
                 // browser dialog that follows is shown back on the calling context. The info holds
                 // the provider's login page and the page it reaches once signed in.
-                var loginInfo = await Task.Run(() => _shareSoapHandler.GetOAuthLogin(provider));
+                // The sign-in goes on with the lookup's share handler, at the typed address, which
+                // holds the key the providers were asked with.
+                var shareSoapHandler = _oAuthScope.Resolve<ShareSoapHandler>();
+                var loginInfo = await Task.Run(() => shareSoapHandler.GetOAuthLogin(provider));
                 var browserWindow = new DorviVio.Windows.Explorer.Windows.OAuthLoginWindow(loginInfo.LoginUrl, loginInfo.SuccessUrl) { Owner = view?.Window };
                 if (browserWindow.ShowDialog() == true)
                 {
                     // The browser's login cookie is the token the server completes the OAuth
                     // login with.
                     loginInfo.Token = browserWindow.OAuthCookie;
-                    await Task.Run(() => _shareSoapHandler.CompleteOAuthLogin(loginInfo.Token));
+                    await Task.Run(() => shareSoapHandler.CompleteOAuthLogin(loginInfo.Token));
                     // The account signs in through OAuth from now on; the setting is saved at once.
                     DorviVio.Windows.Common.Config.CommonSettings.Instance.UpdateSettings(config =>
                     {

@@ -42,10 +42,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     {
         #region private members
         /// <summary>
-        /// Static and readonly, so it is assigned once per process, in a static constructor if
-        /// anywhere, and shared by every instance.
+        /// The placeholder a password box shows for a stored password (never the password itself);
+        /// a box still holding it counts as left unchanged.
         /// </summary>
-        private static readonly string FAKE_PSWD;
+        private static readonly string FAKE_PSWD = "**********";
 
         private static readonly int DELAY;
 
