@@ -77,6 +77,8 @@ namespace DorviVio.Windows.Explorer.Windows
             lbTasksQueue.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("TasksQueue"));
             // NewFolderCommand takes the views and the folder the new one goes in: [grid, list view, folder].
             NewFolder.Click += (s, e) => _viewModel?.NewFolderCommand?.Execute(new List<object> { dgFiles, lvFiles, _viewModel.CurrentFolder });
+            // FileRenameCommand takes [grid, list view] and renames in the one shown.
+            Rename.CommandParameter = new List<object> { dgFiles, lvFiles };
 
             dgFiles.Loaded += DgFiles_Loaded;
             dgFiles.Unloaded += DgFiles_Unloaded;

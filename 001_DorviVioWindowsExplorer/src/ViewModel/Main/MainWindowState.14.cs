@@ -77,7 +77,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main {
 
                 var storageItem = e.Row.DataContext as StorageItem;
                 if (storageItem == null) return;
-                var textBox = e.EditingElement.FindChildByType<TextBox>();
+                // A text column's editing element is the TextBox itself; a templated cell holds one.
+                var textBox = e.EditingElement as TextBox ?? e.EditingElement.FindChildByType<TextBox>();
                 if (textBox == null) return;
 
                 if (e.EditAction == DataGridEditAction.Commit) {
@@ -93,36 +94,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main {
                         e.Cancel = true;
                     }
                     else {
-                        // Trailing dots and spaces are dropped before the duplicate check. For
-                        // example, "Report. " becomes "Report".
-                        var newFileName = storageItem.Title.TrimEnd('.', ' ');
-
-                        // The duplicate check ignores case and skips the item being edited, so
-                        // renaming only the case of its own title is allowed.
-                        var findedStorageItem = (from f in FilesList
-                            where f.Title.Equals(newFileName, StringComparison.InvariantCultureIgnoreCase) && f != storageItem
-                            select f).FirstOrDefault();
-
-                        if (findedStorageItem != null) {
-                            View.ShowMessageBox(storageItem is FolderItem ? LocaleStrings.Instance.StringErrorFolderExist : LocaleStrings.Instance.StringErrorFileExist);
-                            e.Cancel = true;
-                        }
-                        else {
-                            Logger.Debug("Renaming from DataGrid, Commiting: textBox.Tag - {0}", textBox.Tag);
-                            // A null Tag marks an item created for a new folder. A set Tag holds
-                            // the title from before the edit, so a rename is sent only when the
-                            // title actually changed.
-                            if (textBox.Tag == null) {
-                                storageItem.Title = newFileName;
-                                NewFolderAsync(storageItem);
-                            }
-                            else if (!textBox.Tag.Equals(storageItem.Title)) {
-                                // The old title is put back on the item, and the new name travels
-                                // with the queued rename item.
-                                storageItem.Title = textBox.Tag?.ToString() ?? "";
-                                RenameFileAsync(storageItem, newFileName);
-                            }
-
+                        e.Cancel = !CommitGridTitleEdit(storageItem, textBox.Tag);
+                        if (!e.Cancel) {
                             e.Column.IsReadOnly = true;
                         }
                     }
@@ -146,6 +119,45 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main {
                     IsEditing = false;
                 }
             }
+        }
+
+        /// <summary>
+        /// The grid's commit of an edited title, which the cell has already written to the item;
+        /// preTitle is the edit box's Tag, the title before the edit (null for a new folder).
+        /// False when the name is taken, so the cell stays open.
+        /// </summary>
+        private bool CommitGridTitleEdit(StorageItem storageItem, object preTitle) {
+            // Trailing dots and spaces are dropped before the duplicate check. For
+            // example, "Report. " becomes "Report".
+            var newFileName = storageItem.Title.TrimEnd('.', ' ');
+
+            // The duplicate check ignores case and skips the item being edited, so
+            // renaming only the case of its own title is allowed.
+            var findedStorageItem = (from f in FilesList
+                where f.Title.Equals(newFileName, StringComparison.InvariantCultureIgnoreCase) && f != storageItem
+                select f).FirstOrDefault();
+
+            if (findedStorageItem != null) {
+                View.ShowMessageBox(storageItem is FolderItem ? LocaleStrings.Instance.StringErrorFolderExist : LocaleStrings.Instance.StringErrorFileExist);
+                return false;
+            }
+
+            Logger.Debug("Renaming from DataGrid, Commiting: textBox.Tag - {0}", preTitle);
+            // A null Tag marks an item created for a new folder. A set Tag holds
+            // the title from before the edit, so a rename is sent only when the
+            // title actually changed.
+            if (preTitle == null) {
+                storageItem.Title = newFileName;
+                NewFolderAsync(storageItem);
+            }
+            else if (!preTitle.Equals(storageItem.Title)) {
+                // The old title is put back on the item, and the new name travels
+                // with the queued rename item.
+                storageItem.Title = preTitle?.ToString() ?? "";
+                RenameFileAsync(storageItem, newFileName);
+            }
+
+            return true;
         }
 
         private void RenameFileAsync(DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem storageItem, string newName) {
