@@ -645,10 +645,12 @@ namespace DorviVio.Windows.Explorer.Handlers
         private FAITM GetNextQueueItem(bool isHighPriority = false)
         {
             // Offline, only items marked IsCanStartOffline are eligible. While sync starts are
-            // disabled, sync items are filtered out but other queue items remain eligible.
+            // disabled, sync items are filtered out but other queue items remain eligible; while
+            // sync is paused (PauseSync), every sync action waits in the queue until ResumeSync.
             var query = IsOnline ? QueueItems : QueueItems.Where(i => i.IsCanStartOffline);
 
             query = IsCanStartSyncTask ? query.Where(i => i.IsQueue) : query.Where(i => i.IsQueue && i is not FileActivitySyncItem);
+            query = IsSyncPaused ? query.Where(i => !i.IsSyncAction) : query;
             if (isHighPriority)
             {
                 return query
@@ -662,6 +664,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         private FAITM GetNextRetryItem()
         {
             var query = IsOnline ? QueueItems : QueueItems.Where(i => i.IsCanStartOffline);
+            query = IsSyncPaused ? query.Where(i => !i.IsSyncAction) : query;
             // Picks the first Retrying item whose next attempt time has already passed.
             var item = query.Where(i => i.IsRetrying && i.NextAttempTime < DateTime.Now).FirstOrDefault();
             return item;
@@ -1166,10 +1169,11 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                 Logger.Info("task: {0}", task);
                 Logger.Info("item: {0}", item);
-                // A Retrying item that still has another action continues in place. Its task is
-                // dropped, and a new task is started for the next action without going through the
-                // queue or the MaxTasks check. EndTime and TaskFinished are skipped in that case.
-                if (item.Status == FileActivityStatus.Retrying)
+                // A Completed item that still has another action (a save's check-in, a close's
+                // save) continues in place. Its task is dropped, and a new task is started for the
+                // next action without going through the queue or the MaxTasks check. EndTime and
+                // TaskFinished are skipped in that case.
+                if (item.Status == FileActivityStatus.Completed)
                 {
                     if (item.MoveToNextAction())
                     {

@@ -491,7 +491,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                         try
                         {
                             Logger.Info(" +++++ Undoing checkout file - {0}...", fileInfo.LocalPath);
-                            _driveFilesApi.UndoCheckOutFile(fileInfo.ServerPath, storageSettings?.Name ?? ((StorageItem)Item.StorageItem.Root)?.Title).Wait();
+                            _driveFilesApi.UndoCheckOutFile(storageSettings?.Name ?? ((StorageItem)Item.StorageItem.Root)?.Title, fileInfo.ServerPath).Wait();
 
                             Messenger.Default.Send(new UpdateStorageItemMessage(Item.StorageItem, item =>
                             {

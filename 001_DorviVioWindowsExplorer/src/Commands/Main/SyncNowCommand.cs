@@ -25,13 +25,14 @@ namespace DorviVio.Windows.Explorer.Commands.Main
 {
     /// <summary>
     /// Starts an immediate sync. With selected items, it marks their folders for forced sync and
-    /// queues them. With none, it broadcasts a SyncNowMessage.
+    /// queues them. With none, it restarts the main sync timer and broadcasts a SyncNowMessage.
     /// </summary>
     public class SyncNowCommand : ICommand
     {
         IFileActivityHandler _fileActivityHandler;
         IDbContextHelper _dbContextHelper;
         IMessenger _messenger;
+        ILifetimeScope _resolver;
 
         public SyncNowCommandMode Mode { get; set; }
 
@@ -40,6 +41,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             _fileActivityHandler = fileActivityHandler;
             _dbContextHelper = dbContextHelper;
             _messenger = messenger;
+            _resolver = resolver;
         }
 
         public event EventHandler CanExecuteChanged;
@@ -125,7 +127,11 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                 });
                 return;
             }
-            // Reached only when no items were supplied.
+            // Reached only when no items were supplied: stopping then starting the main sync timer
+            // runs its sync at once, as the settings' Start sync does.
+            var syncTimer = _resolver.ResolveNamed<ITimer>("MainSyncTimer");
+            syncTimer.Stop();
+            syncTimer.Start();
             _messenger.Send(new SyncNowMessage());
         }
     }

@@ -367,6 +367,10 @@ namespace DorviVio.Windows.Explorer.Tasks.FileOpen
 
                     FilesInProgressUtil.Instance.RemoveFileInProgressFullPath(LocalPath);
 
+                    // The closed document is handed to the activity queue: its close job uploads
+                    // the edits, releases the check-out and drops the opened-file record.
+                    CreateSaveTask();
+
                     if (string.IsNullOrEmpty(_finishedFilePath) == false)
                     {
                         Messenger.Default.Send(new FileFinishedMessage(StorageItem, Parameters.IsFileReopen, _finishedFilePath));
@@ -1065,7 +1069,7 @@ namespace DorviVio.Windows.Explorer.Tasks.FileOpen
         {
             var item = new FileActivityItem(StorageItem)
             {
-                Action = FileActivityAction.Save,
+                Action = FileActivityAction.Close,
                 IsCanStartOffline = true,
                 LocalPath = LocalPath,
                 Parameters = new CloseFileParameters
