@@ -227,8 +227,6 @@ namespace DorviVio.Windows.Explorer.Tasks
             {
                 if (fsParams.IsModified)
                 {
-                    // The FileCheckout value set here is always overwritten by the upload
-                    // assignment just below it.
                     if (fsParams.WasCheckedOut && !fsParams.IsSavedAs && isFileExist && !isCheckedOutNow)
                     {
                         Item.Action = FileActivityAction.CheckOut;
