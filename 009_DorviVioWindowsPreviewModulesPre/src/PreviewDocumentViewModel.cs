@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Input;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.Preview.Modules.PreviewDocument.Commands;
 using GalsaRio.Log;
 using System.IO;
@@ -14,6 +15,7 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument
     /// derived from DocumentUri.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class PreviewDocumentViewModel
     {
         /// <summary>
@@ -22,6 +24,7 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument
         /// </summary>
         private static string sPreviewString => Application.Current.Resources["StringPreview"] as string;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification] protected virtual string TitlePrefix => sPreviewString;
 
         public string WindowTitle { get; }

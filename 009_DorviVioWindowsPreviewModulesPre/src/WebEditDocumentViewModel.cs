@@ -5,10 +5,12 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using GalsaRio.Log;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Preview.Modules.PreviewDocument
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class WebEditDocumentViewModel : PreviewDocumentViewModel
     {
         private static string sWebEditString
@@ -20,6 +22,7 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument
             }
         }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         protected override string TitlePrefix => sWebEditString;
 

@@ -18,6 +18,7 @@ using GalsaRio.Log;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Explorer.Exceptions.FileActivity;
@@ -40,10 +41,12 @@ using LocaleStrings = DorviVio.Windows.Explorer.Resources.LocaleStrings;
 namespace DorviVio.Windows.Explorer.Handlers
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FileActivityHandler : DorviVio.Windows.FileActivity.Interfaces.IIsOnlineProvider, DorviVio.Windows.Sync.Interfaces.IFileActivityHandler
     {
         private Autofac.ILifetimeScope Container { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsPaused
         {
@@ -68,6 +71,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             }
         }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsSyncPaused
         {
@@ -115,11 +119,13 @@ namespace DorviVio.Windows.Explorer.Handlers
 
         public bool IsInitialized { get; private set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public IReadOnlyCollection<FAITM> QueueItems => _queue.ToReadOnlyCollection();
 
         private ConcurrentList<FileActivityTask> _tasks = new ConcurrentList<FileActivityTask>();
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public IReadOnlyCollection<FileActivityTask> TaskItems => _tasks.ToReadOnlyCollection();
 
@@ -127,12 +133,15 @@ namespace DorviVio.Windows.Explorer.Handlers
         /// Lists only unfinished FileSystemWatcher sync items. The list is a snapshot taken at the
         /// time of the call.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public IReadOnlyCollection<FileActivitySyncItem> FSWQueueItems => _queue.Where(item => item is FileActivityFSWSyncItem && !item.IsFinished).Cast<FileActivitySyncItem>().ToList().AsReadOnly();
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAnyTaskRunning => QueueItems.Any(item => item.IsProgress);
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAnySyncTaskRunning => QueueItems.Any(item => item.IsProgress && item.IsSyncAction);
 
@@ -271,6 +280,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             return QueueItems.Any(i => i.IsSyncAction && i.IsProgress && !string.IsNullOrEmpty(i.LocalPath) && i.LocalPath.StartsWith(path, StringComparison.CurrentCultureIgnoreCase));
         }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         private bool IsCanStartSyncTask
         {

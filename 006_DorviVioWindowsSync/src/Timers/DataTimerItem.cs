@@ -1,8 +1,10 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Sync.Timers
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class DataTimerItem<T> : FileActivityTimerItem
     {
         public DataTimerItem(System.Type taskType, T data) : base(taskType)

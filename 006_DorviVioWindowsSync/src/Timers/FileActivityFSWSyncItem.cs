@@ -1,5 +1,6 @@
 using DorviVio.Windows.Sync.Tasks.Local;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Sync.Timers
 {
@@ -7,6 +8,7 @@ namespace DorviVio.Windows.Sync.Timers
     /// PostSharp adds property change notification; the class itself declares only its constructor.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FileActivityFSWSyncItem : FileActivitySyncItem
     {
         public FileActivityFSWSyncItem(System.Type taskType, DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem storageItem) : base(taskType, storageItem)

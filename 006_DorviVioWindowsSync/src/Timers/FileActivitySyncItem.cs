@@ -1,4 +1,5 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Sync.Timers
 {
@@ -15,6 +16,7 @@ namespace DorviVio.Windows.Sync.Timers
     using DorviVio.Windows.Sync.ViewModel.FileActivity;
 
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FileActivitySyncItem : FileActivityItem
     {
         public FileActivitySyncItem(Type taskType) : this(taskType, null)
@@ -43,9 +45,11 @@ namespace DorviVio.Windows.Sync.Timers
 
         public SyncType SyncType { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public override string ActionDescription => TaskType == null || !sActionDescriptions.ContainsKey(TaskType) ? TaskType?.Name ?? "Not defined!" : (sActionDescriptions[TaskType].Description ?? "Not defined!");
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public override string ActionName => TaskType?.FullName;
         protected override void UpdateActionIcon()

@@ -5,6 +5,7 @@ using DorviVio.Windows.ThirdSight.Messages;
 using GalsaRio.Common.Wpf.Commands;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System.Windows;
 using System.Windows.Input;
 
@@ -15,6 +16,7 @@ namespace DorviVio.Windows.ThirdSight.ViewModel
     /// PropertyChanged for two-way binding without a hand-written setter.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ThirdSightSettingsState : System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
@@ -77,6 +79,7 @@ namespace DorviVio.Windows.ThirdSight.ViewModel
         /// dependencies; the non-short-circuit | always queries the parent, and a null callback
         /// counts as unchanged.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAnyFieldsChanged => _thirdSightConfig.IsEnabled != IsThirdSightEnabled | (_getParentIsAnyFieldsChanged?.Invoke() ?? false);
 

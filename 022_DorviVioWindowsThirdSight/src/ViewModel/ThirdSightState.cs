@@ -2,11 +2,13 @@ using Autofac;
 using DorviVio.Windows.ThirdSight.Commands;
 using DorviVio.Windows.Explorer.Interfaces;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System.Windows.Input;
 
 namespace DorviVio.Windows.ThirdSight.ViewModel
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ThirdSightState
     {
         public ICommand SendToThirdSightCommand { get; private set; }

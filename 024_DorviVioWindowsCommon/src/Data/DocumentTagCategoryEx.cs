@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DorviVio.Windows.Common.EsShare2;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Common.Data
 {
@@ -9,6 +10,7 @@ namespace DorviVio.Windows.Common.Data
     /// PostSharp raises PropertyChanged for these properties, including TagsSelectedIndex.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class DocumentTagCategoryEx : DocumentTagCategory
     {
         /// <summary>

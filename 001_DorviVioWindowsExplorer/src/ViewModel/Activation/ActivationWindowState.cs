@@ -2,6 +2,7 @@ using DorviVio.Windows.Explorer.ViewModel.Settings;
 using GalsaRio.Common;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Threading;
@@ -22,6 +23,7 @@ using GalaSoft.MvvmLight.Messaging;
 namespace DorviVio.Windows.Explorer.ViewModel.Activation;
 
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public class ActivationWindowState : UserSettingsUCState
 {
     /// <summary>

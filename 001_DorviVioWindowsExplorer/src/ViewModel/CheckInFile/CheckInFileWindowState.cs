@@ -5,6 +5,7 @@ using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +20,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CheckInFile
     /// getters such as IsNotLoadingFiles and FileNameForView.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class CheckInFileWindowState : IWaitableViewModel, ICloseableViewModel, INotifyDataErrorInfo, ICancelableViewModel, INotifyPropertyChanged
     {
         private static NLog.Logger Logger = LogManager.GetCurrentClassLogger();

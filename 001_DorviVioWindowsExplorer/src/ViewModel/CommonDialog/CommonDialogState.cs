@@ -11,11 +11,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
     using GalsaRio.Common.Wpf.Utils;
     using DorviVio.Windows.Explorer.Interfaces;
     using PostSharp.Patterns.Model;
+using PropertyChanged;
 
     /// <summary>
     /// 来自标准窗体的对话框当前状态
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class CommonDialogState : ICancelableViewModel, ICloseableViewModel, System.ComponentModel.INotifyPropertyChanged
     {
         #region 私有属性实现

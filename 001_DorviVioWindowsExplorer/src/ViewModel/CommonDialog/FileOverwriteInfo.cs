@@ -1,6 +1,7 @@
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
@@ -10,6 +11,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
     /// fields they read change, so the plain setters need no manual notification.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FileOverwriteInfo
     {
 
@@ -116,6 +118,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         /// IsSame is excluded from automatic notification, so the view is not told when it changes
         /// and reads it only on first binding or on a full refresh.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsSame
         {

@@ -13,10 +13,12 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Common.Wpf.Commands;
 using GalsaRio.Common.Wpf.Utils;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FilesOverwriteDialogState : ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
     {
         #region Private Member
@@ -71,10 +73,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         /// Folders merge into the target while files are replaced, so the label switches once any
         /// folder clashes.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string StringOverwriteWerge => HasFolderForCopy ? sStringMerge : sStringOverwrite;
         public bool IsLoading { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool? IsAllSelected
         {
@@ -91,6 +95,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         /// <summary>
         /// True when no row differs from its target; an empty list also gives true.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAllItemsSame => FilesOverwrite?.Any(f => !f.IsSame) == false;
 

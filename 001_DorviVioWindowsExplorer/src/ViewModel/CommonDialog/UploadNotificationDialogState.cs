@@ -1,12 +1,14 @@
 using DorviVio.Desktop.UI.Core;
 using DorviVio.Windows.Explorer.Interfaces;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Windows;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class UploadNotificationDialogState : CommonDialogState
     {
         public UploadNotificationDialogState(IView view, string message, string footer)
@@ -25,9 +27,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
 
         private static string sStringDontShowAgain => Application.Current.Resources["StringDontShowAgain"] as string;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification()]
         public string MessageString => MessageParsed;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification()]
         public string[] UploadNotificationLink => FooterMsgArr;
 

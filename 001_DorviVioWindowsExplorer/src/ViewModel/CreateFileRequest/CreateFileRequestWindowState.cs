@@ -7,6 +7,7 @@ using DorviVio.Windows.Common.EsShare2;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using NLog;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.Common.Data;
@@ -30,6 +31,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 namespace DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public class CreateFileRequestWindowState : CreateShareWindowState
 {
     private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateFileRequest
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FileRequestOptionsItem : ShareOptionsItem
     {
         #region Properties

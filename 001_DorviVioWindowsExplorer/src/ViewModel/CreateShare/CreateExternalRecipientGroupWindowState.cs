@@ -9,6 +9,7 @@ using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Resources;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
@@ -18,6 +19,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
     /// triggers reach the view.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class CreateExternalRecipientGroupWindowState : INotifyDataErrorInfo, IWaitableViewModel, ICancelableViewModel, INotifyPropertyChanged
     {
         private bool _isLoading;

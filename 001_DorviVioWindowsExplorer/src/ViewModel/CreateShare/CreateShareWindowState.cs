@@ -15,8 +15,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
     using NLog;
 
     using PostSharp.Patterns.Model;
+using PropertyChanged;
 
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class CreateShareWindowState : INotifyDataErrorInfo, IWaitableViewModel, ICancelableViewModel, ICancelableEditViewModel {
         /// <summary>
         /// Class state for the create/edit share window. PostSharp's [NotifyPropertyChanged] raises
@@ -307,6 +309,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
         /// Excluded from automatic notification; the setter is private, so any refresh of bindings
         /// must be raised by the code that sets it.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsSupportExternalGroups { get => supportsExternalGroups; private set => supportsExternalGroups = value; }
 

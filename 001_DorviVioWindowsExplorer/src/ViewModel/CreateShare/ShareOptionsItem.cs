@@ -2,6 +2,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 {
     using System;
     using PostSharp.Patterns.Model;
+using PropertyChanged;
     using DorviVio.Windows.Common.EsShare2;
     using System.Collections;
     using System.Collections.Generic;
@@ -10,6 +11,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
     using DorviVio.Windows.Explorer.Resources;
 
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ShareOptionsItem : INotifyDataErrorInfo
     {
         #region Private Fields
@@ -60,6 +62,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         /// <summary>
         /// Derived text, e.g. NumberOfDownload 5 shows as "/5".
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string NumberOfDownloadForUI => "/" + NumberOfDownload.ToString();
         public int RemainingDownloads { get => remainingDownloads; set => remainingDownloads = value; }

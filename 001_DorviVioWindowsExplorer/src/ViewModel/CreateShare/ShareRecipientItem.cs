@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.Common.Data;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
@@ -9,6 +10,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
     /// changes made inside the cached list itself are not announced.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ShareRecipientItem
     {
         /// <summary>

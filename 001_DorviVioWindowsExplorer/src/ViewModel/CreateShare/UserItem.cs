@@ -1,5 +1,6 @@
 using GalsaRio.Common.Wpf.Validators;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ using DorviVio.Windows.Common.EsShare2;
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class UserItem : INotifyDataErrorInfo
     {
         // 为 -1 代表是选择群成员列表

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
 {
@@ -10,6 +11,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
     /// refreshes bound UI.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class RemoveRecycleBinItemsFileActivityItem : FileActivityItem
     {
         /// <summary>

@@ -1,5 +1,6 @@
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
@@ -9,6 +10,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
     /// views.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class RenameFileActivityItem : FileActivityItem
     {
         public string NewName { get; set; }

@@ -3,6 +3,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Explorer.Tasks;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System.Collections.Generic;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
@@ -13,6 +14,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
     /// </summary>
     [FileActivityTaskType(typeof(RestoreRecycleBinItemsTask))]
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class RestoreRecycleBinItemsFileActivityItem : FileActivityItem
     {
         public IEnumerable<RecycleBinItem> RecycleBinItems { get; set; }

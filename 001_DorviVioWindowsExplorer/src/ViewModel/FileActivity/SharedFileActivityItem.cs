@@ -1,10 +1,12 @@
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SharedFileActivityItem : FileActivityItem
     {
         public SharedFileActivityItem()

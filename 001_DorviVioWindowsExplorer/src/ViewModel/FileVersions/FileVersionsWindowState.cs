@@ -8,6 +8,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -25,6 +26,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
     /// empty list shows a message and sets CloseTrigger.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FileVersionsWindowState : IWaitableViewModel, ICancelableViewModel, INotifyPropertyChanged
     {
         private static Logger Logger = LogManager.GetCurrentClassLogger();

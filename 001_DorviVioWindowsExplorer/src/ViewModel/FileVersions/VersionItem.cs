@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using GalsaRio.Common.Utils;
 
@@ -10,6 +11,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions {
     /// change.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class VersionItem
     {
         public string VersionNo { get; set; }

@@ -17,10 +17,12 @@ using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using StorageItem = DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FileWatchWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged {
         private readonly IMonitorApi _monitorApi;
 
@@ -28,12 +30,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
 
         public List<StorageItem> StorageItems { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public StorageItem StorageItem => StorageItems?.First();
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string WindowHeader => StorageItem?.Title + (StorageItems?.Count > 1 ? @" ..." : "" );
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string WindowHeaderTooltip =>
             String.Join(@", ", StorageItems?.Select(s => s.Title));
@@ -59,6 +64,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
 
         public bool IsWatchButtonEnabled { get; private set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsStopButtonEnabled => StorageItems?.Any(s => s.TrackChangesReferenceId != null ) ?? false ;
 

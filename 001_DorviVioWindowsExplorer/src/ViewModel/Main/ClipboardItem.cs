@@ -1,6 +1,7 @@
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System.Collections.ObjectModel;
 using System.Windows;
 
@@ -10,6 +11,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     /// PostSharp raises PropertyChanged for each setter and for IsNotEmpty when its inputs change.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ClipboardItem : System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>

@@ -1,10 +1,12 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.ComponentModel;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public sealed class FilesSortMode : SortModeBase
     {
         public FilesSortModeType Type { get; set; }

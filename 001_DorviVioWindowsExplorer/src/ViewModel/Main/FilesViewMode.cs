@@ -3,6 +3,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 #endregion
 
@@ -14,6 +15,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     /// constructor.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FilesViewMode
     {
         #region Fields

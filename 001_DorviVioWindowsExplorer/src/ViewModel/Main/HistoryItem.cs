@@ -1,5 +1,6 @@
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
@@ -8,6 +9,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     /// auto-properties, so bound views refresh without explicit OnPropertyChanged calls.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class HistoryItem
     {
         private bool isSelected;

@@ -1,5 +1,6 @@
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System.Collections.Generic;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
@@ -9,6 +10,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     /// replaced.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class HistorySearchResultItem : HistoryItem
     {
         public SearchModeItem SearchModeItem { get; set; }

@@ -18,6 +18,7 @@ using GalsaRio.Common.Models;
 using GalsaRio.Common.Wpf;
 using DorviVio.Windows.LocalStore;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
@@ -27,6 +28,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     /// they need no hand-written setters.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
 	public class MainWindowDebugState
 	{
 		#region Private Members

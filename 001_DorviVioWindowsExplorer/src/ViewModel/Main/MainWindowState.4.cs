@@ -7,6 +7,7 @@ using DorviVio.Windows.Explorer.ViewModel.CommonDialog;
 using GongSolutions.Wpf.DragDrop;
 using GalsaRio.Common.Config;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -284,6 +285,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// Read live from user settings rather than stored here, so automatic change notification
         /// is turned off; bindings see a new value only after the change is raised elsewhere.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsShowUploadFileNotificationBanner
         {
@@ -317,10 +319,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// A null category list gives null &gt; 0, which is false, so a missing list counts as
         /// unsupported just like an empty one.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsDriveCategoriesSupported =>
             SettingsBase<Configuration>.Instance.DriveCategories?.Count() > 0;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public List<DriveCategory> DriveCategories => SettingsBase<Configuration>.Instance.DriveCategories;
 

@@ -19,6 +19,7 @@ using GongSolutions.Wpf.DragDrop;
 using Hardcodet.Wpf.TaskbarNotification;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 using GalsaRio.PostSharp.Aspects;
 
@@ -117,6 +118,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// The clipboard keeps one instance for the life of the window, so it raises no change
         /// notification of its own.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification] public ClipboardItem Clipboard { get; } = new();
 
         public ObservableCollection<FileActivityItem> TasksQueue { get; set; } = new();
@@ -165,6 +167,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
         public MainWindowDebugState Debug { get; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification] public string WindowTitle { get; }
 
         public ICommand FAOpenDownloadedFileCommand { get; private set; }

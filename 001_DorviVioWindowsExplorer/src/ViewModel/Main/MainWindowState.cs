@@ -32,6 +32,7 @@ using GalsaRio.Common;
 using GalsaRio.Common.Utils;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,6 +47,7 @@ using System.Windows.Threading;
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class MainWindowState : IWaitableFilesViewModel, IWaitableViewModel, IDropTarget, IIsOnlineProvider, IMainWindowState, ISortableViewModel
     {
         /// <summary>

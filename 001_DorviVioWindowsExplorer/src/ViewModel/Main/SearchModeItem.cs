@@ -1,4 +1,5 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System.Runtime.CompilerServices;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
@@ -8,6 +9,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     /// manual event raising.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SearchModeItem
     {
         public SearchMode Id { get; set; }

@@ -4,6 +4,7 @@ using DorviVio.Windows.Explorer.Controls;
 using DorviVio.Windows.Explorer.Extensions;
 using DorviVio.Windows.Explorer.Properties;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main;
 
@@ -12,6 +13,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main;
 /// updates bound views without explicit raise calls.
 /// </summary>
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public sealed class SharedFilesSortMode : SortModeBase
 {
     public SharedFilesSortModeType Type { get; set; } = SharedFilesSortModeType.ByName;

@@ -5,6 +5,7 @@ using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -12,6 +13,7 @@ using System.Windows;
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SharedFolderItem : FolderItem
     {
         public SharedFolderItemType Type { get; private set; }

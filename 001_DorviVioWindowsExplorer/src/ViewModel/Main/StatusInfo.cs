@@ -1,9 +1,11 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using GalsaRio.Common.Utils;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class StatusInfo
     {
         private int _totalCount = 0;

@@ -1,11 +1,13 @@
 using System.Windows.Shell;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Main {
     /// <summary>
     /// 为窗口任务栏添加进度
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class TaskbarItem {
         /// <summary>
         /// 进度条模式

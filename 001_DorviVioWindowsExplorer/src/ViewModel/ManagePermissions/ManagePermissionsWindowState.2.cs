@@ -9,6 +9,7 @@ using DorviVio.Windows.Explorer.ViewModel.TagDocuments;
 using GalsaRio.Log;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 {
@@ -42,6 +43,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
         /// Excluded from PostSharp's automatic change notification, so a binding to QuotaStr is not
         /// refreshed when Quota changes unless a notification is raised for it by hand.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string QuotaStr { get => _quotaStr; set => _quotaStr = value; }
         public bool IsAutoDelete { get => _isAutoDelete; set => _isAutoDelete = value; }
@@ -73,6 +75,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
         /// Excluded from automatic notification and has no setter, so only code in this partial
         /// class can assign _capacityUsedStr, and any UI refresh must be raised explicitly.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string CapacityUsedStr => _capacityUsedStr;
 

@@ -13,6 +13,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
     using NLog;
     using PostSharp.Patterns.Diagnostics;
     using PostSharp.Patterns.Model;
+using PropertyChanged;
     using System;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
@@ -24,6 +25,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
     /// The manage permissions window state.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class ManagePermissionsWindowState : INotifyDataErrorInfo, ICancelableViewModel
     {
         /// <summary>
@@ -109,6 +111,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
         /// <summary>
         /// Gets the string manage web edit header tooltip.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string StringManageWebEditHeaderTooltip { get; }
 
@@ -217,6 +220,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
         /// <summary>
         /// Gets or sets the max file size str.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string MaxFileSizeStr { get; set; }
 

@@ -3,6 +3,7 @@ using DorviVio.Windows.Common.Data;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.Provision;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
@@ -14,6 +15,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
     /// views refresh without hand-written notifications.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class PermissionItem
     {
         public int UserId { get; set; }

@@ -1,5 +1,6 @@
 using DorviVio.Windows.Common.Messages;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Notifications
@@ -9,6 +10,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Notifications
     /// level, text, time or read state change without any hand-written notification code.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class NotificationItem
     {
         /// <summary>

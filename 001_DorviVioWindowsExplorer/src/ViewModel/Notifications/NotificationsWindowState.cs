@@ -9,11 +9,13 @@ using DorviVio.Windows.Explorer.Messages;
 using GalsaRio.Common.Wpf.Commands;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Notifications
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class NotificationsWindowState
     {
         private IMessenger _messenger;

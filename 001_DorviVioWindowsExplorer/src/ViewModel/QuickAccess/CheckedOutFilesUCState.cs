@@ -11,11 +11,13 @@ using DorviVio.Windows.Explorer.ViewModel.Main;
 using GalsaRio.PostSharp;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
     [NotifyPropertyChangedAttribute]
+    [AddINotifyPropertyChangedInterface]
     public class CheckedOutFilesUCState
     {
         private static Logger Logger = LogManager.GetCurrentClassLogger();

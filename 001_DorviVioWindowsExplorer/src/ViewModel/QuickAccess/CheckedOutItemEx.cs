@@ -11,6 +11,7 @@ using System.Windows;
 using GongSolutions.Wpf.DragDrop;
 using System.Threading.Tasks;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.Common;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
@@ -21,6 +22,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
     /// dates.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class CheckedOutItemEx : INotifyPropertyChanged, INotifyChildPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
@@ -51,9 +53,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
         /// <summary>
         /// Excluded from automatic notification, so the view is not told when Size changes.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public long Size => CheckedOutItem?.Size ?? 0;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public virtual string HrSize
         {

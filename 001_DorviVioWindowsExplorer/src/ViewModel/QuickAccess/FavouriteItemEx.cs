@@ -2,6 +2,7 @@ using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
@@ -13,6 +14,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
     /// event code.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FavouriteItemEx : FavoriteItem
     { 
         #region Public Properties

@@ -5,6 +5,7 @@ using DorviVio.Windows.Explorer.ViewModel.Main;
 using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -13,6 +14,7 @@ using System.Windows.Input;
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class FavouritesUCState
     {
         private static Logger Logger;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using GalsaRio.Common.Utils;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Common.Wpf.Utils;
 using DorviVio.Windows.FileActivity.ViewModel;
@@ -13,6 +14,7 @@ using DorviVio.Windows.Common.EsHistory;
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class HistoryFileInfoEx
     {
         /// <summary>
@@ -43,6 +45,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
         public string Drive => HistoryFileInfo?.DriveInfo?.Name;
         public string URL => HistoryFileInfo?.fileUrl;
         public DateTime LastAccessedAt => HistoryFileInfo.LastAccessedAt;
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public HistoryGrouping Grouping
         {
@@ -59,11 +62,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
                 return HistoryGrouping.Older;
             }
         }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string GroupingName => GetEnumDescription(Grouping);
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public DateTime Modified => DateTimeUtil.DateTimeFromUnixTimestamp(DateTimeUtil.DateTimeToUnixTimestamp(HistoryFileInfo.lastModificationTime)).ToLocalTime();
         public string FileType { get; set; }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public long Size
         {
@@ -72,8 +78,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
                 return HistoryFileInfo == null ? 0 : HistoryFileInfo.fileSize;
             }
         }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public virtual string HrSize => FSUtil.FormatSize(long.TryParse(HistoryFileInfo?.fileSize.ToString(), out var fileSize) ? fileSize : 0);
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string Tags => string.Join(",", HistoryFileInfo?.Tags?.OrderBy(t => t.CategoryId)?.Select(t => t.Name) ?? new[] { "" });
         public HistoryFileInfo HistoryFileInfo { get; set; }

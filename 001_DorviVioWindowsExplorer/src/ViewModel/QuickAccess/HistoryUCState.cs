@@ -11,11 +11,13 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public class HistoryUCState : INotifyPropertyChanged
 {
     #region Private Fields

@@ -16,6 +16,7 @@ using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Explorer.Interfaces;
 using GalsaRio.Common.Config;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using GalsaRio.PostSharp.Aspects;
@@ -24,6 +25,7 @@ using GalsaRio.Common;
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public partial class MonitorActivityWindowState 
  : IWaitableViewModel, ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
 {
@@ -48,6 +50,7 @@ public partial class MonitorActivityWindowState
         set => fileName = value;
     }
 
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     public string WindowTitle => $"{sStringMonitor} {sStringActivity}";
     /// <summary>

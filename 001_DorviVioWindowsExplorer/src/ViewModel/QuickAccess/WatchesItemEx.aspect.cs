@@ -10,6 +10,7 @@ using DorviVio.Windows.Explorer.ViewModel.FileWatch;
 using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
@@ -17,6 +18,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
     /// PostSharp raises property change notifications for the members not marked as ignored.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class WatchesItemEx : IFolderColumnComparer
     {
         private bool _IsSelected = false;
@@ -65,6 +67,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
         /// Excluded from automatic change notification because the value is read through static
         /// resource tables rather than tracked fields.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string Changes
         {
@@ -75,6 +78,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
                 return string.Join(", ", (IEnumerable<string>)TrackItem?.Actions.ToList().ConvertAll(a => StorageItem.IsFolder ? sTrackChangesActionDescrFolder[a] : sTrackChangesActionDescrFile[a]));
             }
         }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string ChangesType
         {
@@ -121,6 +125,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
             get => _Icon;
             set => _Icon = value;
         }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string StringWatchAction => StorageItem?.StringWatchAction;
 

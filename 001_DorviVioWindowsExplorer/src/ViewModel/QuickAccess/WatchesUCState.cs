@@ -7,6 +7,7 @@ using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;
@@ -20,6 +21,7 @@ using Application = System.Windows.Application;
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
 	[NotifyPropertyChanged]
+	[AddINotifyPropertyChangedInterface]
 	public class WatchesUCState : INotifyPropertyChanged
 	{
 		[NotNavigable] static NLog.Logger Logger;

@@ -8,6 +8,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,6 +23,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
   /// This is state view model of one of recycle bin user control.
   /// </summary>
   [NotifyPropertyChanged]
+  [AddINotifyPropertyChangedInterface]
   [Log(AttributeExclude = true)]
   public class RecycleBinUCState : ISortableViewModel, INotifyPropertyChanged
   {

@@ -15,16 +15,19 @@ using System.Windows.Input;
 using Autofac;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using PostSharp.Patterns.Diagnostics;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class AboutUCState
     {
         /// <summary>
         /// Constant value, so automatic change notification has nothing to track.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public Version Version => DorviVio.Windows.Common.Constants.APP_VERSION;
         public string VersionString { get; private set; }

@@ -1,6 +1,7 @@
 using System;
 
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 
@@ -12,6 +13,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     /// Represents a single item in the backup status list
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class BackupStatusItem
     {
         /// <summary>
@@ -60,6 +62,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Gets the title
         /// </summary>
         /// <returns>Title</returns>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string Title
         {

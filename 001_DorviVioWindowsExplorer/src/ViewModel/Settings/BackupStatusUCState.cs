@@ -17,11 +17,13 @@ using DorviVio.Windows.Sync.Tasks.Backup;
 using GalsaRio.Common.Config;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class BackupStatusUCState
     {
         private readonly IFileActivityHandler _fileActivityHandler;

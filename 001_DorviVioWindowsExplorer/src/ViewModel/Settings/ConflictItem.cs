@@ -4,10 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GalsaRio.Common.Utils;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
 	[PostSharp.Patterns.Model.NotifyPropertyChanged]
+	[AddINotifyPropertyChangedInterface]
 	public class ConflictItem : System.ComponentModel.INotifyPropertyChanged
 	{
 		/// <summary>
@@ -42,6 +44,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
 		#region Property
 
+		[DoNotNotify]
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public string StorageName
 		{
@@ -58,6 +61,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
 		public DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem StorageItem { get => storageItem; set => storageItem = value; }
 
+		[DoNotNotify]
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public DateTime LocalLMT
 		{
@@ -65,6 +69,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => ConflictFile.LocalLMT != DateTime.MinValue ? ConflictFile.LocalLMT.ToLocalTime() : DateTime.MinValue;
 		}
 
+		[DoNotNotify]
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public DateTime RemoteLMT
 		{
@@ -102,6 +107,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => (ConflictFile.ConflictType == LocalStore.ConflictType.RemoteRecoveryDeleted || !IsKeepLocalEnabled);
 		}
 
+		[DoNotNotify]
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public string LocalCopyName
 		{

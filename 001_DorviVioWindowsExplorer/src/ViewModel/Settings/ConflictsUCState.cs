@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.LocalStore.Helpers;
@@ -19,6 +20,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     /// </summary>
     [Log]
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ConflictsUCState
     {
         static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
@@ -34,6 +36,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Derived from the items, so the aspect cannot see when it changes; every place that
         /// alters a choice or the list signals it by hand.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAnyFieldsChanged { get { return ConflictItems.Where(c => c.IsKeepBoth || c.IsKeepLocalCopy || c.IsTakeServerCopy).Count () > 0; }}
 

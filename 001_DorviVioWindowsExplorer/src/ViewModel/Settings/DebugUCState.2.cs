@@ -9,6 +9,7 @@ using DorviVio.Windows.Preview.Common;
 using DorviVio.Windows.Preview.Modules.PreviewDocument;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -75,6 +76,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Excluded from automatic change tracking because it reads live configuration; Initialize
         /// raises its change notification by hand.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAnyFieldsChanged
         {

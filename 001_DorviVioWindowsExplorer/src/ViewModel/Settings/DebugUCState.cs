@@ -14,6 +14,7 @@ using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.EsUpdates;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using GongSolutions.Wpf.DragDrop.Utilities;
 using GalsaRio.Log;
@@ -25,6 +26,7 @@ using Telerik.Windows.Controls;
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class DebugUCState
     {
         private static NLog.Logger Logger = LogManager.GetCurrentClassLogger();
@@ -77,6 +79,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Filled in place and never reassigned, so the list is excluded from automatic change
         /// notification.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public List<string> SupportedBrowsers { get; } = new List<string>();
 
@@ -200,6 +203,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Read-only and derived from a private property, so automatic notification is turned off
         /// here.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string StartedAtString
         {

@@ -5,6 +5,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Resources;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
@@ -19,6 +20,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     /// confirmation before closing with unsaved changes.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SettingsWindowState : ICancelableViewModel
     {
         public SettingsWindowPage SelectedPage { get; set; }
@@ -31,6 +33,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         public bool IsDebugMode { get; private set; } = false;
         public bool IsBackupSupported { get; private set; } = false;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public AboutUCState AboutVM { get; private set; }
 

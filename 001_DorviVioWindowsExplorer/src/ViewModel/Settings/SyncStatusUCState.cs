@@ -24,12 +24,14 @@ using DorviVio.Windows.Sync.Services;
 using GalaSoft.MvvmLight.Messaging;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using GalsaRio.Common.Config;
 using PostSharp.Patterns.Diagnostics;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class SyncStatusUCState
     {
         private ITimer _syncTimer;
@@ -41,6 +43,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         #region Properties
         private string RootPath => _commonService.RootPath;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         private DownloadsDbContext DownloadsDb => _dbContextHelper.DownloadsDb();
 
@@ -50,6 +53,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
         public DateTime LastSyncTime { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string LastSyncText
         {
@@ -88,6 +92,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         public bool IsStartSyncDropDownOpen { get; set; }
         public bool IsSyncing { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAnyFieldsChanged =>
             CommonSettings.Instance.SyncInterval != SyncInterval;

@@ -9,6 +9,7 @@ using DorviVio.Windows.Common.Config;
 using GalsaRio.Common.ActiveDirectory;
 using GalsaRio.Common.Config;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings;
 
@@ -19,9 +20,11 @@ public partial class UserSettingsUCState : INotifyDataErrorInfo
 {
     #region Properties
 
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     protected string ProxyPassword { get => GetProxyPassword2(); set => SetProxyPassword(value); }
 
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     public bool ImportantFieldsChanged
     {
@@ -61,6 +64,7 @@ public partial class UserSettingsUCState : INotifyDataErrorInfo
         }
     }
 
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     public bool IsAnyFieldsChanged
     {

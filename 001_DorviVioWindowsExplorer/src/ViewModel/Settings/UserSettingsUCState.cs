@@ -20,6 +20,7 @@ using GalsaRio.Common.Wpf.Interfaces;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -38,6 +39,7 @@ using EasiCloudsApi = DorviVio.Desktop.ApiClient.OpenApi;
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class UserSettingsUCState : INotifyDataErrorInfo, INotifyPropertyChanged
     {
         #region private members
@@ -408,6 +410,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Left out of the automatic change notification, so replacing this property raises no
         /// PropertyChanged.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         protected DorviVio.Windows.LocalStore.DownloadsDbContext DownloadsDb => GetDownloadsDb();
 
@@ -420,6 +423,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Left out of the automatic change notification, so a set raises no PropertyChanged and
         /// the real password is never sent to bindings.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         protected string Password { get => GetPassword2(); set => SetPassword(value); }
 

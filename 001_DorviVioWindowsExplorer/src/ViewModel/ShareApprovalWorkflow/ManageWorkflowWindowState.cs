@@ -8,6 +8,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -24,6 +25,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
     /// such as IsNotLoading, IsListMode and IsIconsMode.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ManageWorkflowWindowState
     {
         private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();

@@ -2,6 +2,7 @@ using System.Windows.Input;
 using DorviVio.Windows.Explorer.Interfaces;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
  
 namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
@@ -11,6 +12,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
 /// the command updates the dialog without manual notification.
 /// </summary>
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public class RejectShareWindowState : ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
 {
    private static Logger Logger;

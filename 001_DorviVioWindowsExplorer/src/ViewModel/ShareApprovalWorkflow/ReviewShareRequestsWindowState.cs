@@ -19,6 +19,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Common.Config;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
@@ -29,6 +30,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
     /// bindings.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ReviewShareRequestsWindowState
     {
         #region properties        

@@ -3,6 +3,7 @@ using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Explorer.Interfaces;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -14,6 +15,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
     /// IgnoreAutoChangeNotification are left out of that automatic dependency tracking.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class ShareApprovalItemEx : IFolderColumnComparer
     {
         public bool IsSelected { get; set; }
@@ -29,9 +31,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
         public bool IsDownLevelItem { get; set; } = true;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string Title { get => string.Join(", ", ShareApprovalItem?.Items?.Select(i => i.Name) ?? Enumerable.Empty<string>()); }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         /// <summary>
         /// Calculated from (our) children's IsFolder.
@@ -41,6 +45,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
         public string Drive => ShareApprovalItem?.DriveInfo?.Name;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public DateTime? ExpireAt => ShareApprovalItem?.ExpiryAt?.ToLocalTime();
 
@@ -50,9 +55,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
         public string UserFullName => ShareApprovalItem?.Username;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string Recipients => string.Join(", ", ShareApprovalItem?.Recipients);
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public DateTime? CreatedAt => ShareApprovalItem?.CreatedAt.ToLocalTime();
 

@@ -11,11 +11,13 @@ using DorviVio.Windows.Explorer.Properties;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using WorkflowApproverInfo = DorviVio.Windows.Common.EsShare2.WorkflowApproverInfo;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class ShareApprovalWorkflowWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged
     {
         private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
@@ -88,6 +90,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         /// The first of StorageItems; read-only with no setter to notify from, so it is kept out of
         /// the woven notification.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public StorageItem StorageItem => GetFirstStorageItem();
 
@@ -132,6 +135,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         /// is excluded from auto notification. It is false when StorageItems is null or when no
         /// item has a TrackChangesReferenceId.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsStopButtonEnabled => StorageItems?.Any(s => s.TrackChangesReferenceId.HasValue) ?? false;
 

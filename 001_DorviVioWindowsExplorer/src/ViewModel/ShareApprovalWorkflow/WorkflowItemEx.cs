@@ -4,6 +4,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -15,6 +16,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
     /// sees changes without explicit notification code.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class WorkflowItemEx : IFolderColumnComparer
     {
         private WorkflowItemInfo _workflowItem;

@@ -3,6 +3,7 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.CommonDialog;
 using System.Windows;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 {
@@ -11,6 +12,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
     /// when WorkflowType changes.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class WorkflowTypeSelectDialogState : CommonDialogState
     {
         /// <summary>

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Documents;
+using PropertyChanged;
 using AvFolderItem = DorviVio.Windows.FileActivity.ViewModel.Main.FolderItem;
 using AvStorageItem = DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem;
 using SharedFolderItem = DorviVio.Windows.Explorer.ViewModel.Main.SharedFolderItem;
@@ -13,6 +14,7 @@ using SharedFolderItem = DorviVio.Windows.Explorer.ViewModel.Main.SharedFolderIt
 namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 {
     [PostSharp.Patterns.Model.NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SharedFileItem : ICloneable
     {
         public SharedFileItem(string title, SharedFilesMode mode)
@@ -65,6 +67,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 
         [PostSharp.Patterns.Model.SafeForDependencyAnalysis]
         public bool IsPurging => Status == UploadRequestStatus.purging;
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         public string StringFRPurging { get { if (IsPurging) { return StorageItem.sStringFRPurging; } else { return string.Empty; } } }
 
@@ -94,6 +97,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         public string Guid { get; set; }
 
         // for integrity issue
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         public string FullPath
         {
@@ -122,6 +126,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         /// </summary>
         /// <returns></returns>
         /// 
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         private List<string> PathItems
         {
@@ -150,6 +155,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         /// gets or sets the upper parent item, item without any parent is root item
         /// </summary>
 
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         public SharedFileItem Root
         {
@@ -171,9 +177,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         /// </summary>
         /// <returns></returns>
         /// 
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         public string Path => string.Join("/", PathItems);
 
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         public string PathWithTitle
         {
@@ -186,6 +194,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
             }
         }
 
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         public string DownloadPathWithTitle
         {

@@ -1,5 +1,6 @@
 using System.Windows;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 {
@@ -8,6 +9,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
 	/// bindings.
 	/// </summary>
 	[NotifyPropertyChanged]
+	[AddINotifyPropertyChangedInterface]
 	public class SharedFilesPath
 	{
 		public string Owner { get; set; }

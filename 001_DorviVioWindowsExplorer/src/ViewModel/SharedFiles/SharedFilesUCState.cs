@@ -5,6 +5,7 @@ using DorviVio.Windows.FileActivity.ViewModel;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,6 +13,7 @@ using System.Windows.Input;
 
 namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles {
     [NotifyPropertyChanged, Log]
+    [AddINotifyPropertyChangedInterface]
     public partial class SharedFilesUCState {
         private const string EXPANDED_EVENT_NAME = "Expanded";
         private static Logger Logger = LogManager.GetCurrentClassLogger();

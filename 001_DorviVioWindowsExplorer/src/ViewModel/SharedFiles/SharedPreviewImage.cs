@@ -1,4 +1,5 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Net;
 using System.Threading.Tasks;
@@ -15,6 +16,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
     /// requests.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SharedPreviewImage : PreviewImage<SharedFileItem>
     {
         public SharedFilesMode Mode { get; private set; }

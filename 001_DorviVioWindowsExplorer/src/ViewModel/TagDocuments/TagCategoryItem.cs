@@ -4,6 +4,7 @@ using System.Linq;
 using DorviVio.Desktop.UI.Support;
 using DorviVio.Windows.Common.Data;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments
 {
@@ -11,6 +12,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments
     /// Property setters raise change notifications for the UI.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class TagCategoryItem
     {
         public int Id { get; set; }

@@ -10,11 +10,13 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Services;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments;
 
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged
 {
     private SyncCommonService syncCommonService;

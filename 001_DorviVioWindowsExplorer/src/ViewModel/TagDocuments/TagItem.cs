@@ -1,4 +1,5 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments
 {
@@ -7,6 +8,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments
     /// later updates bound WPF views without hand-written notification code.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class TagItem
     {
         public int Id { get; set; }

@@ -4,6 +4,7 @@ using DorviVio.Windows.Explorer.Commands.App;
 using DorviVio.Windows.Explorer.Commands.Main;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.TaskbarIcon;
 
@@ -13,6 +14,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TaskbarIcon;
 /// negations.
 /// </summary>
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public class TaskbarIconState
 {
     public bool IsDiagnostics { get; set; }

@@ -8,6 +8,7 @@ using GalsaRio.Common.Wpf.Utils;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +25,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TempFiles
     /// queued uploads are dropped locally, then the server is asked to discard each one.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class TempFilesWindowState : IWaitableViewModel, ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
     {
         #region  Fields

@@ -8,12 +8,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.UpdateNow {
     using DorviVio.Windows.Sync.Messages;
     using GalsaRio.Common.Wpf.Commands;
     using PostSharp.Patterns.Model;
+using PropertyChanged;
 
     /// <summary>
     /// The [NotifyPropertyChanged] aspect raises change notifications for properties such as
     /// VersionString and ReleaseNotes, which derive from UpdateInfo.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class UpdateNowWindowState : ICancelableViewModel, ICloseableViewModel, System.ComponentModel.INotifyPropertyChanged {
         private readonly IMessenger _messenger;
 

@@ -7,11 +7,13 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ViewDriveInfo
 {
 	[NotifyPropertyChanged]
+	[AddINotifyPropertyChangedInterface]
 	public class ViewDriveInfoWindowState : ICancelableViewModel
 	{
 		private static Logger Logger = LogManager.GetCurrentClassLogger();

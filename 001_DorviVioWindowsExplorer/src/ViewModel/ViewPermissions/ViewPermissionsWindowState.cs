@@ -17,11 +17,13 @@ using DorviVio.Windows.Explorer.ViewModel.ManagePermissions;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
 
 namespace DorviVio.Windows.Explorer.ViewModel.ViewPermissions;
 
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public class ViewPermissionsWindowState : ICancelableViewModel
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

@@ -6,6 +6,7 @@ using System.Windows;
 using DorviVio.Windows.Common;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 
@@ -13,6 +14,7 @@ public partial class FileActivityItem
 {
     public DateTime? EndTime { get; set; }
 
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     public TimeSpan? Duration => EndTime != null && StartTime != null && EndTime > StartTime
         ? EndTime.Value.Subtract(StartTime.Value)
@@ -21,11 +23,13 @@ public partial class FileActivityItem
     /// <summary>
     /// Gets ChildItems
     /// </summary>
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     public ReadOnlyCollection<FileActivityItem> ChildItems => _childItems.AsReadOnly();
 
     public bool HasChildItems => _childItems.Count > 0;
 
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     public CustomActionItem? CustomAction { get; set; }
 
@@ -76,6 +80,7 @@ public partial class FileActivityItem
 
     /* -------------------------------------------------------------------- */
 
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     public FileActivityAction? NextAction => fActions.Count > 1 ? fActions.ElementAt(1) : null;
 

@@ -4,12 +4,14 @@ using System.Linq;
 using DorviVio.Windows.FileActivity.Exceptions.FileActivity;
 using DorviVio.Windows.FileActivity.Interfaces;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System.Windows;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class FileActivityItem {
         private FileActivityStatus fStatus;
         private int fProgressPercent;
@@ -31,6 +33,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity {
         /// The setter signals Status and StatusDescription itself, so automatic notification is
         /// switched off.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityStatus Status {
             get {
@@ -52,12 +55,14 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity {
                 NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(StatusDescription));
             }
         }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public virtual string StatusDescription => GetStatusDescription();
         public DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityFailureKind FailureKind { get; set; }
         public int FailedAttempts { get; set; }
         public System.DateTime LastFailedAttemptTime { get; set; }
         public System.DateTime NextAttempTime { get; set; }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public int ProgressPercent {
             get {
@@ -82,6 +87,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity {
                 }
             }
         }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public DorviVio.Windows.FileActivity.ViewModel.FileActivity.FileActivityAction Action {
             get {
@@ -100,8 +106,10 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity {
                 NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(Action));
             }
         }
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public virtual string ActionDescription => BuildActionDescription();
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public virtual string ActionName => GetActionName();
         public IconInfo ActionIcon { get; protected set; }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
@@ -9,6 +10,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
     /// raising is needed.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class MultiFileFileActivityItem : FileActivityItem
     {
         private List<StorageItem> files;

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class MultiItemsFileActivityItem : FileActivityItem
     {
         public MultiItemsFileActivityItem(List<Main.StorageItem> storageItems) : base()

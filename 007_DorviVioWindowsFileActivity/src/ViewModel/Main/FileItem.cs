@@ -10,12 +10,14 @@ using System.Xaml;
 using DorviVio.Windows.Common.EsStorage;
 using GalsaRio.Common;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 #endregion
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class FileItem : StorageItem
     {
         static FileTypeIconInfo[] sFileTypeIcons
@@ -53,6 +55,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
 
         #region Public
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public override string Extension { get { return Path.GetExtension(Title ?? string.Empty); } }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using PostSharp.Aspects;
 using PostSharp.Serialization;
 using DorviVio.Windows.Common.Soap;
@@ -14,6 +15,7 @@ using DorviVio.Windows.LocalStore.Helpers;
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class FolderItem : StorageItem
     {
         public FolderItem(string title) : base(title)
@@ -54,9 +56,11 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         public virtual bool IsCanMoveDown { get => false; set { } }
         public bool IsCanMove => IsCanMoveUp || IsCanMoveDown;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsCanCopyPath => this is not RecycleBinRootItem && IsGenericFolder && Root.Type is RootItemType.SharedStorage or RootItemType.Storage && Root.StorageInfo?.IsUserBackup != true;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public virtual bool IsCanShareFolder
         {
@@ -71,6 +75,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
             }
         }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsCanShowDriveInfo
         {
@@ -81,6 +86,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
             }
         }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsStorageDrive
         {
@@ -91,6 +97,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
             }
         }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public virtual bool IsCanShowPermissions
         {
@@ -102,6 +109,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
             }
         }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public virtual bool IsCanShareOrShowPermissions =>
             IsCanShareFolder || IsCanShowPermissions || IsCanShowDriveInfo;

@@ -8,11 +8,13 @@ using GalsaRio.Common.Messages;
 using GalsaRio.Log;
 using PostSharp.Patterns;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public abstract class PreviewImage<T>
     {
         #region Properties
@@ -26,6 +28,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         /// Excluded from automatic notification because the image is built lazily from downloaded
         /// bytes; LoadThumbnailSource raises the change itself once data arrives.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public BitmapImage ThumbnailImage
         {

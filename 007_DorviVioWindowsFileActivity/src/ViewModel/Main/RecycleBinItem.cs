@@ -1,4 +1,5 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Threading.Tasks;
 
@@ -9,6 +10,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// hand-written setters.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class RecycleBinItem : FileItem
     {
         public RecycleBinItem(string title, bool isFolder) : base(title)

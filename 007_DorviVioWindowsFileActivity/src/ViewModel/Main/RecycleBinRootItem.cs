@@ -4,6 +4,7 @@ using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Messages;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using GalsaRio.Log;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
@@ -13,6 +14,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// overrides of FolderItem behavior.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class RecycleBinRootItem :
         FolderItem
     {

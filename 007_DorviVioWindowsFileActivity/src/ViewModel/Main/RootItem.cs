@@ -4,6 +4,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main {
 	using DorviVio.Windows.Common.Soap;
 	using DorviVio.Windows.FileActivity.Messages;
 	using PostSharp.Patterns.Model;
+using PropertyChanged;
 	using DorviVio.Windows.Common.Provision;
 	using System.Windows;
 
@@ -13,6 +14,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main {
     /// Base class of those root items on files and folders pane
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
 	public class RootItem : FolderItem {
         /// <summary>
         /// Resources are looked up on each access, so a missing key or wrong type yields null
@@ -114,24 +116,28 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main {
 		/// <summary>
 		/// Flag indicating if this item is drives group
 		/// </summary>
+		[DoNotNotify]
 		[IgnoreAutoChangeNotification]
 		public bool  IsDrivesGroup   => (Order4UI == ORDER_PINNED || Order4UI == ORDER_YOUR || Order4UI == ORDER_HIDDEN);
 
 		/// <summary>
 		/// Flag indicating if this item is pinned group
 		/// </summary>
+		[DoNotNotify]
 		[IgnoreAutoChangeNotification]
 		public bool  IsPinnedGroup   => (Order4UI == ORDER_PINNED);
 
 		/// <summary>
 		/// Flag indicating if this item is your group
 		/// </summary>
+		[DoNotNotify]
 		[IgnoreAutoChangeNotification]
 		public bool  IsYourGroup     => (Order4UI == ORDER_YOUR);
 
 		/// <summary>
 		/// Flag indicating if this item is hidden group
 		/// </summary>
+		[DoNotNotify]
 		[IgnoreAutoChangeNotification]
 		public bool  IsHiddenGroup   => (Order4UI == ORDER_HIDDEN);
 
@@ -139,18 +145,21 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main {
 		/// <summary>
 		/// Flag indicating if this drive item is pinned
 		/// </summary>
+		[DoNotNotify]
 		[IgnoreAutoChangeNotification]
 		public bool  IsPinned    => (Order4UI >  ORDER_PINNED && Order4UI <  ORDER_YOUR);
 
 		/// <summary>
 		/// Flag indicating if this drive item is hidden
 		/// </summary>
+		[DoNotNotify]
 		[IgnoreAutoChangeNotification]
 		public bool  IsHidden    => (Order4UI >  ORDER_HIDDEN);
 
 		/// <summary>
 		/// Flag indicating if this drive item is in your group
 		/// </summary>
+		[DoNotNotify]
 		[IgnoreAutoChangeNotification]
 		public bool  IsYour      => (Order4UI >  ORDER_YOUR   && Order4UI < ORDER_HIDDEN);
 
@@ -238,6 +247,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main {
 		/// <summary>
 		/// Tooltip string of the drive category
 		/// </summary>
+		[DoNotNotify]
 		[IgnoreAutoChangeNotification]
 		public string  DriveTooltip { 
 			get {

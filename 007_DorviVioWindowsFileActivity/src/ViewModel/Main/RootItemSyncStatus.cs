@@ -1,4 +1,5 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
 {
@@ -8,6 +9,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// properties, not to the backing fields directly.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class RootItemSyncStatus
     {
         private bool _isSyncing;

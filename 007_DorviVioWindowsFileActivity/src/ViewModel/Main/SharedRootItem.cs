@@ -1,4 +1,5 @@
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
 {
@@ -6,6 +7,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// Tree root that records whether incoming and outgoing shares are shown.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class SharedRootItem : RootItem
     {
         #region Fields

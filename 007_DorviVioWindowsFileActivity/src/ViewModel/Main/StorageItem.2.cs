@@ -6,6 +6,7 @@ using DorviVio.Windows.LocalStore.Helpers;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Extensibility;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -115,6 +116,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
             private set;
         } = null;
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsJustDownloaded { get; set; } = false;
 

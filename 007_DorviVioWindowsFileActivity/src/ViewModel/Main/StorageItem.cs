@@ -4,6 +4,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     using System.Threading.Tasks;
 
     using PostSharp.Patterns.Model;
+using PropertyChanged;
 
     using System.Windows;
 
@@ -22,6 +23,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// Base class for <see cref="DorviVio.Windows.FileActivity.ViewModel.Main.FileItem"/> and <see cref="DorviVio.Windows.FileActivity.ViewModel.Main.FolderItem"/>.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class StorageItem
     {
         # region Const
@@ -43,12 +45,14 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         /// <summary>
         /// Margin for favourite icon.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string MarginForFavourites { get; }
 
         /// <summary>
         /// Margin for changes items.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string MarginForTrackChanges { get; }
 
@@ -56,6 +60,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         /// This and the other get-only strings never change after construction, so they are kept
         /// out of automatic change notification.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string PaddingForTitle { get; }
 
@@ -175,6 +180,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         /// </summary>
         public bool IsCanPreview { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string StringFRPurging => GetPurgingText();
 
@@ -198,9 +204,11 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         /// </summary>
         public int? WorkflowPermissionReferenceId { get; set; }
 
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         public string StringWorkflowAction => GetWorkflowText();
 
+        [DoNotNotify]
         [PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
         public string StringWatchAction => GetWatchText2();
 

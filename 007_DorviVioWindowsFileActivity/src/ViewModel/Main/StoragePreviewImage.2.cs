@@ -1,5 +1,6 @@
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.FileActivity.ViewModel.Main
 {
@@ -7,6 +8,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// Empty holder whose added properties raise change notification through the attribute.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class StoragePreviewImage
     {
     }

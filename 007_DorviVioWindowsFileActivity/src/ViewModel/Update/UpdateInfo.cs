@@ -1,5 +1,6 @@
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.ComponentModel;
 
@@ -10,6 +11,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Update
     /// reach the view without explicit code.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class UpdateInfo : INotifyPropertyChanged
     {
         #region 字段

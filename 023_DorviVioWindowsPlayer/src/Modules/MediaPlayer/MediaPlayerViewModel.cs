@@ -8,10 +8,12 @@ using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.Player.Modules.MediaPlayer.Services;
 using GalsaRio.Common.Wpf.Commands;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Player.Modules.MediaPlayer
 {
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class MediaPlayerViewModel : INotifyPropertyChanged
     {
         private bool _isBuffering;
