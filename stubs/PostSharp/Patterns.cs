@@ -1,5 +1,7 @@
 // Stand-in for PostSharp (not served): the PostSharp.Patterns attributes the code applies.
-// Nothing is woven: a class that must raise PropertyChanged implements INotifyPropertyChanged itself.
+// This stand-in weaves nothing. PropertyChanged.Fody weaves the change notification of the classes
+// that carry [NotifyPropertyChanged] (each also carries [AddINotifyPropertyChangedInterface], and its
+// [IgnoreAutoChangeNotification] members carry [DoNotNotify]); the other attributes only mark the code.
 using System;
 using PostSharp.Extensibility;
 
@@ -35,7 +37,7 @@ namespace PostSharp.Patterns.Model
 
     /// <summary>
     /// Raises PropertyChanged of an object for a named property, as the woven aspect would: the
-    /// object's own PropertyChanged event (declared by the class, since nothing is woven) is
+    /// object's PropertyChanged event (woven by PropertyChanged.Fody, or declared by the class) is
     /// invoked when it has handlers.
     /// </summary>
     public static class NotifyPropertyChangedServices

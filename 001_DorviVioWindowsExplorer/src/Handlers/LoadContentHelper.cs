@@ -246,14 +246,11 @@ namespace DorviVio.Windows.Explorer.Handlers
         }
 
         /// <summary>
-        /// Shows the items in the main window's file list, folders first, each by title. Nothing
-        /// is woven, so the views bound to the list (FilesListLV, FilesListIV) are told by hand.
+        /// Shows the items in the main window's file list, folders first, each by title.
         /// </summary>
         private void ShowFilesList(IEnumerable<StorageItem> items)
         {
             sMainWindowState.FilesList = new ObservableCollection<StorageItem>(items.OrderBy(f => !(f is FolderItem)).ThenBy(f => f.Title, StringComparer.CurrentCultureIgnoreCase));
-            NotifyPropertyChangedServices.SignalPropertyChanged(sMainWindowState, nameof(MainWindowState.FilesListLV));
-            NotifyPropertyChangedServices.SignalPropertyChanged(sMainWindowState, nameof(MainWindowState.FilesListIV));
         }
 
         private void SelectStorageItems(List<StorageItem> selectItems)

@@ -17,13 +17,8 @@ namespace DorviVio.Windows.ThirdSight.ViewModel
     /// </summary>
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class ThirdSightSettingsState : System.ComponentModel.INotifyPropertyChanged
+    public class ThirdSightSettingsState
     {
-        /// <summary>
-        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
         #region Private members
 
         private IView _view;

@@ -21,7 +21,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CheckInFile
     /// </summary>
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class CheckInFileWindowState : IWaitableViewModel, ICloseableViewModel, INotifyDataErrorInfo, ICancelableViewModel, INotifyPropertyChanged
+    public class CheckInFileWindowState : IWaitableViewModel, ICloseableViewModel, INotifyDataErrorInfo, ICancelableViewModel
     {
         private static NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
@@ -143,13 +143,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.CheckInFile
         public bool CloseTrigger
         {
             get { return _closeTrigger; }
-            set { _closeTrigger = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CloseTrigger))); }
+            set { _closeTrigger = value; }
         }
-
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public ICommand LoadedCommand
         {

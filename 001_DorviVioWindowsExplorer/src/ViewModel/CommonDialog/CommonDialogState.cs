@@ -11,14 +11,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
     using GalsaRio.Common.Wpf.Utils;
     using DorviVio.Windows.Explorer.Interfaces;
     using PostSharp.Patterns.Model;
-using PropertyChanged;
+    using PropertyChanged;
 
     /// <summary>
     /// 来自标准窗体的对话框当前状态
     /// </summary>
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class CommonDialogState : ICancelableViewModel, ICloseableViewModel, System.ComponentModel.INotifyPropertyChanged
+    public class CommonDialogState : ICancelableViewModel, ICloseableViewModel
     {
         #region 私有属性实现
         /// <summary>
@@ -47,13 +47,7 @@ using PropertyChanged;
         /// <summary>
         /// 关闭对话框标志
         /// </summary>
-        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-        private bool closeTrigger;
-
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool CloseTrigger { get; set; }
 
         /// <summary>
         /// 子窗体传来的View

@@ -19,7 +19,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
 {
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class FilesOverwriteDialogState : ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
+    public class FilesOverwriteDialogState : ICancelableViewModel
     {
         #region Private Member
 
@@ -45,12 +45,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         public static ImageSource ERROR_QUESTION => BitmapUtil.ImageSourceFromBitmap(System.Drawing.SystemIcons.Question.ToBitmap());
         #region Public Member       
 
-        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-        private bool closeTrigger;
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool CloseTrigger { get; set; }
         public IView View { get; private set; }
         public String Title { get; set; }
         public String Message { get; set; }

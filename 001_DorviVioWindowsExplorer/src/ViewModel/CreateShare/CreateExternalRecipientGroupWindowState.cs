@@ -20,7 +20,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
     /// </summary>
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class CreateExternalRecipientGroupWindowState : INotifyDataErrorInfo, IWaitableViewModel, ICancelableViewModel, INotifyPropertyChanged
+    public class CreateExternalRecipientGroupWindowState : INotifyDataErrorInfo, IWaitableViewModel, ICancelableViewModel
     {
         private bool _isLoading;
         private string _externalGroupName;
@@ -34,17 +34,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         private IView _view;
         private bool _hasErrors;
         public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public bool IsLoading { get => _isLoading; set => _isLoading = value; }
         public string ExternalGroupName { get => _externalGroupName; set => _externalGroupName = value; }
         public ExternalRecipient[] ExternalRecipients { get => _externalRecipients; set => _externalRecipients = value; }
         public bool CloseTrigger { get => _closeTrigger; set => _closeTrigger = value; }
-        public bool OkTrigger { get => _okTrigger; set { _okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
-        public bool CancelTrigger { get => _cancelTrigger; set { _cancelTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); } }
+        public bool OkTrigger { get => _okTrigger; set => _okTrigger = value; }
+        public bool CancelTrigger { get => _cancelTrigger; set => _cancelTrigger = value; }
         public int ExternalGroupId { get => _externalGroupId; set => _externalGroupId = value; }
         public ICommand CancelDialogCommand { get => _cancelDialogCommand; private set => _cancelDialogCommand = value; }
         public ICommand SaveCommand { get => _saveCommand; private set => _saveCommand = value; }

@@ -17,20 +17,13 @@ using Microsoft.Win32;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
     public partial class CreateShareWindowState : INotifyDataErrorInfo, IWaitableViewModel, ICancelableViewModel,
-        ICancelableEditViewModel, INotifyPropertyChanged {
+        ICancelableEditViewModel {
 
         #region Bindable Properties
 
         public bool IsSupportEditShareNumberOfDownloads { get; private set; }
 
-        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-        private bool closeTrigger;
-
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior
-        /// binds, and by NotifyPropertyChangedServices.SignalPropertyChanged for the rest.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool CloseTrigger { get; set; }
 
         public UserItem Recipient {
             get;
@@ -76,7 +69,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
         public Guid DriveId { get; set; }
         public ObservableCollection<UserItem> AutoCompleteSource {
             get => GetAutoCompleteSource();
-            private set { SetAutoCompleteSource(value); PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(AutoCompleteSource))); }
+            private set => SetAutoCompleteSource(value);
         }
 
         #endregion Commands

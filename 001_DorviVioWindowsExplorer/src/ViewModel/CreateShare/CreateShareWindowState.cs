@@ -15,7 +15,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
     using NLog;
 
     using PostSharp.Patterns.Model;
-using PropertyChanged;
+    using PropertyChanged;
 
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]

@@ -2,7 +2,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 {
     using System;
     using PostSharp.Patterns.Model;
-using PropertyChanged;
+    using PropertyChanged;
     using DorviVio.Windows.Common.EsShare2;
     using System.Collections;
     using System.Collections.Generic;

@@ -37,7 +37,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
         public void NotifyEmailResent()
         {
             IsEmailResent = true;
-            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(IsEmailResent));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
     /// </summary>
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class FileVersionsWindowState : IWaitableViewModel, ICancelableViewModel, INotifyPropertyChanged
+    public class FileVersionsWindowState : IWaitableViewModel, ICancelableViewModel
     {
         private static Logger Logger = LogManager.GetCurrentClassLogger();
         private IFileVersionsApi _fileVersions;
@@ -112,12 +112,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
             }
         }
 
-        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-        private bool closeTrigger;
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool CloseTrigger { get; set; }
 
         public FileVersionsWindowState(
                 ILifetimeScope resolver,

@@ -23,7 +23,7 @@ using StorageItem = DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem;
 namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class FileWatchWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged {
+    public class FileWatchWindowState : ICancelableViewModel, IWaitableViewModel {
         private readonly IMonitorApi _monitorApi;
 
         public IView View { get; private set; }
@@ -69,13 +69,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
         public bool IsStopButtonEnabled => StorageItems?.Any(s => s.TrackChangesReferenceId != null ) ?? false ;
 
 
-        public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
-        public bool CancelTrigger { get => cancelTrigger; set { cancelTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); } }
-        private bool okTrigger, cancelTrigger;
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool OkTrigger { get; set; }
+        public bool CancelTrigger { get; set; }
 
         public List<EnumerationMember> WatchActions { get; set; }
         public EnumerationExtension NotificationTypes { get; set; }

@@ -15,18 +15,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
     public class ClipboardItem : System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
-        /// Raised by the setters below (nothing is woven); MainWindowState listens to it.
+        /// Declared here because MainWindowState subscribes to it; the woven setters raise it.
         /// </summary>
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
-        private void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
-
-        private ClipboardMode mode;
-        private bool isSystemClipboardHasData = false;
-        private ObservableCollection<StorageItem> items = new ObservableCollection<StorageItem>();
-        private ObservableCollection<SharedFileItem> sharedItems = new ObservableCollection<SharedFileItem>();
-
-        public ClipboardMode Mode { get => mode; set { mode = value; OnPropertyChanged(nameof(Mode)); } }
+        public ClipboardMode Mode { get; set; }
 
         /// <summary>
         /// True when the system clipboard has data or either list has an entry; a null list counts
@@ -34,10 +27,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// </summary>
         public virtual bool IsNotEmpty => IsSystemClipboardHasData == true || ((Items?.Count ?? 0) > 0 || (SharedItems?.Count ?? 0) > 0);
 
-        public bool IsSystemClipboardHasData { get => isSystemClipboardHasData; set { isSystemClipboardHasData = value; OnPropertyChanged(nameof(IsSystemClipboardHasData)); OnPropertyChanged(nameof(IsNotEmpty)); } }
+        public bool IsSystemClipboardHasData { get; set; } = false;
 
-        public ObservableCollection<StorageItem> Items { get => items; set { items = value; OnPropertyChanged(nameof(Items)); OnPropertyChanged(nameof(IsNotEmpty)); } }
+        public ObservableCollection<StorageItem> Items { get; set; } = new ObservableCollection<StorageItem>();
 
-        public ObservableCollection<SharedFileItem> SharedItems { get => sharedItems; set { sharedItems = value; OnPropertyChanged(nameof(SharedItems)); OnPropertyChanged(nameof(IsNotEmpty)); } }
+        public ObservableCollection<SharedFileItem> SharedItems { get; set; } = new ObservableCollection<SharedFileItem>();
     }
 }

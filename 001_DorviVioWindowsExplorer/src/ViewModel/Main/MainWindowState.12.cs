@@ -88,9 +88,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                 IsAnyInPendingCheckIn();
                 CheckShowPermissionNotification();
                 UpdatePolicyRelatedProperties(CurrentFolder.Root, CurrentFolder);
-                // Nothing is woven: the window's panels and file views follow ViewMode, the folder
-                // and the rights set above, so the bindings are told that all of them changed.
-                NotifyPropertyChangedServices.SignalPropertyChanged(this, string.Empty);
                 LogMessage.Enqueue(new Desktop.ApiClient.OpenApi.Message()
                 {
                     LogMessage = $"Selected path is {CurrentFolder.FullPath}",

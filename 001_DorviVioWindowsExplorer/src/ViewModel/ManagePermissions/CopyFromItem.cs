@@ -1,7 +1,7 @@
 namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 {
     using PostSharp.Patterns.Model;
-using PropertyChanged;
+    using PropertyChanged;
     using System;
 
     /// <summary>

@@ -13,7 +13,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
     using NLog;
     using PostSharp.Patterns.Diagnostics;
     using PostSharp.Patterns.Model;
-using PropertyChanged;
+    using PropertyChanged;
     using System;
     using System.Collections.ObjectModel;
     using System.ComponentModel;

@@ -19,11 +19,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
     public partial class FavouritesUCState :INotifyPropertyChanged
     {
-        /// <summary>
-        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
         #region Messaging
         private void Unloaded(object parameter)
         {

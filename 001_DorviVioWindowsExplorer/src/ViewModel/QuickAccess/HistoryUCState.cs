@@ -18,7 +18,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 
 [NotifyPropertyChanged]
 [AddINotifyPropertyChangedInterface]
-public class HistoryUCState : INotifyPropertyChanged
+public class HistoryUCState
 {
     #region Private Fields
 
@@ -43,14 +43,7 @@ public class HistoryUCState : INotifyPropertyChanged
 
     public FilesSortMode FilesSortMode { get; private set; }
 
-    /// <summary>
-    /// Nothing is woven: the history panel binds HistoryFiles, which SetFiles replaces, so its
-    /// setter tells the panel.
-    /// </summary>
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    private ObservableCollection<HistoryFileInfoEx> historyFiles;
-    public ObservableCollection<HistoryFileInfoEx> HistoryFiles { get => historyFiles; set { historyFiles = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(HistoryFiles))); } }
+    public ObservableCollection<HistoryFileInfoEx> HistoryFiles { get; set; }
 
     public IList<object> SelectedFiles { get; set; }
 

@@ -27,7 +27,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 [NotifyPropertyChanged]
 [AddINotifyPropertyChangedInterface]
 public partial class MonitorActivityWindowState 
- : IWaitableViewModel, ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
+ : IWaitableViewModel, ICancelableViewModel
 {
     private readonly StorageSoapHandler _storageSoapHandler;
     private readonly TrackChangesSoapHandler _trackChangesSoapHandler;
@@ -98,12 +98,7 @@ public partial class MonitorActivityWindowState
     
     public IView View { get; set; }
 
-    public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-    private bool closeTrigger;
-    /// <summary>
-    /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-    /// </summary>
-    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+    public bool CloseTrigger { get; set; }
     
     public MonitorActivityWindowState(
         TrackChangesSoapHandler trackChangesSoapHandler, 

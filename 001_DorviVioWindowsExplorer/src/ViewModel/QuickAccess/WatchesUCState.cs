@@ -22,7 +22,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
 	[NotifyPropertyChanged]
 	[AddINotifyPropertyChangedInterface]
-	public class WatchesUCState : INotifyPropertyChanged
+	public class WatchesUCState
 	{
 		[NotNavigable] static NLog.Logger Logger;
 		static WatchesUCState()
@@ -45,14 +45,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 
 		public FilesSortMode FilesSortMode { get; private set; }
 
-		/// <summary>
-		/// Nothing is woven: the watches panel binds WatchesItems, which SetFiles replaces, so its
-		/// setter tells the panel.
-		/// </summary>
-		public event PropertyChangedEventHandler PropertyChanged;
-
-		private ObservableCollection<WatchesItemEx> watchesItems;
-		public ObservableCollection<WatchesItemEx> WatchesItems { get => watchesItems; set { watchesItems = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(WatchesItems))); } }
+		public ObservableCollection<WatchesItemEx> WatchesItems { get; set; }
 		public IList<object> SelectedFiles { get; set; }
 
 		public object SelectedFile { get; set; }

@@ -25,7 +25,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
   [NotifyPropertyChanged]
   [AddINotifyPropertyChangedInterface]
   [Log(AttributeExclude = true)]
-  public class RecycleBinUCState : ISortableViewModel, INotifyPropertyChanged
+  public class RecycleBinUCState : ISortableViewModel
   {
     #region Private data members
 
@@ -97,12 +97,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     #region Public data members
 
     /// <summary>
-    /// Nothing is woven: the panel binds RbFilesLV and RbFilesIV, which follow RbFiles (replaced
-    /// by SetFiles) and FilesViewMode, so their setters tell the panel.
-    /// </summary>
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    /// <summary>
     /// Gets and sets value that indicates whether user control is being loading.
     /// </summary>
     public bool IsLoading
@@ -126,7 +120,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     public FilesViewMode FilesViewMode
     {
       get { return filesViewMode; }
-      private set { filesViewMode = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesLV))); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesIV))); }
+      private set { filesViewMode = value; }
     }
 
     /// <summary>
@@ -150,7 +144,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     public ObservableCollection<RecycleBinItem> RbFiles
     {
       get { return rbFiles; }
-      set { rbFiles = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesLV))); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesIV))); }
+      set { rbFiles = value; }
     }
 
     /// <summary>

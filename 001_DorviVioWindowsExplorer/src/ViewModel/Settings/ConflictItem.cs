@@ -10,15 +10,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
 	[PostSharp.Patterns.Model.NotifyPropertyChanged]
 	[AddINotifyPropertyChangedInterface]
-	public class ConflictItem : System.ComponentModel.INotifyPropertyChanged
+	public class ConflictItem
 	{
-		/// <summary>
-		/// Raised for the three conflict choices, which ConflictsUCState listens to (nothing is woven).
-		/// </summary>
-		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
-		void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
-
 		public static readonly string LOCALCOPY_REGEX_TMPL = "_{0}(\\d{2})?$";
 		public static readonly int LOCALCOPY_MAX = 5;
 
@@ -126,7 +119,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isTakeServerCopy; set
 			{
 				isTakeServerCopy = value;
-				OnPropertyChanged(nameof(IsTakeServerCopy));
 				if (isTakeServerCopy)
 				{
 					IsKeepLocalCopy = false;
@@ -140,7 +132,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isKeepLocalCopy; set
 			{
 				isKeepLocalCopy = value;
-				OnPropertyChanged(nameof(IsKeepLocalCopy));
 				if (isKeepLocalCopy)
 				{
 					IsTakeServerCopy = false;
@@ -154,7 +145,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isKeepBoth; set
 			{
 				isKeepBoth = value;
-				OnPropertyChanged(nameof(IsKeepBoth));
 				if (isKeepBoth)
 				{
 					IsTakeServerCopy = false;

@@ -21,11 +21,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     public partial class DebugUCState : INotifyPropertyChanged, INotifyChildPropertyChanged
     {
-        /// <summary>
-        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
         #region === Properties ===
 
         // Preview
@@ -184,10 +179,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 Logger.Error(ex);
                 UpdateChannels = null;
             }
-
-            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(UpdateChannels));
-            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(HasUpdateChannels));
-            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(UpdateChannelSelectedIndex));
         }
 
         private void Cancel(object parameter)

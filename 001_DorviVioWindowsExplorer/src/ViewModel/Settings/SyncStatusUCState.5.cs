@@ -18,11 +18,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
     public partial class SyncStatusUCState : INotifyPropertyChanged
     {
         /// <summary>
-        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
-        /// <summary>
         /// Builds the panel state from injected services. The sync timer is resolved by name from
         /// the scope rather than injected, so the scope must have an ITimer registered as
         /// "MainSyncTimer" or construction fails.

@@ -40,7 +40,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public partial class UserSettingsUCState : INotifyDataErrorInfo, INotifyPropertyChanged
+    public partial class UserSettingsUCState : INotifyDataErrorInfo
     {
         #region private members
         /// <summary>
@@ -173,15 +173,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             set
             {
                 isAutoConnect = value;
-                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger)));
             }
         }
-
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the activation window's
-        /// behavior binds, and by NotifyPropertyChangedServices.SignalPropertyChanged for the rest.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public bool IsUrlEditable
         {

@@ -13,22 +13,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
 /// </summary>
 [NotifyPropertyChanged]
 [AddINotifyPropertyChangedInterface]
-public class RejectShareWindowState : ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
+public class RejectShareWindowState : ICancelableViewModel
 {
    private static Logger Logger;
  
    public string Comments { get; set; }
    public string CommentsWatemark { get; set; }
  
-   public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
-   private bool okTrigger;
+   public bool OkTrigger { get; set; }
    public bool CancelTrigger { get; set; }
   
-   /// <summary>
-   /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-   /// </summary>
-   public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
    public ICommand RejectShareCommand { get; private set; }
    public IView View { get; private set; }
  

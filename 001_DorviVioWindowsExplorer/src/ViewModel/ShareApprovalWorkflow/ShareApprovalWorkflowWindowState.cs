@@ -18,7 +18,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 {
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public partial class ShareApprovalWorkflowWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged
+    public partial class ShareApprovalWorkflowWindowState : ICancelableViewModel, IWaitableViewModel
     {
         private static NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
         private WorkflowsSoapHandler _workflowSoapHandler;
@@ -167,19 +167,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         public bool OkTrigger
         {
             get => isWorking;
-            set { isWorking = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); }
+            set => isWorking = value;
         }
 
         public bool CancelTrigger
         {
             get => approversLoaded;
-            set { approversLoaded = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); }
+            set => approversLoaded = value;
         }
-
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
 
         public ObservableCollection<ShareRecipientItem> Owners

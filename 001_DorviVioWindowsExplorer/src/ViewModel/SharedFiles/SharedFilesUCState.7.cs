@@ -31,11 +31,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 public partial class SharedFilesUCState : INotifyPropertyChanged
 {     
     /// <summary>
-    /// Raised for IsLoading, which MainWindowState listens to (nothing is woven).
-    /// </summary>
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    /// <summary>
     /// Sets up the pane's defaults and commands, then subscribes to login feature changes; the view
     /// model must be able to take a feature callback as soon as it is built.
     /// </summary>

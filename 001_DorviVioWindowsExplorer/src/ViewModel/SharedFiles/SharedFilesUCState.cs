@@ -67,7 +67,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles {
         private ICommand thirteenthCommand;
         private MainWindowState mainWindowState;
 
-        public bool IsLoading { get => IsLoading4; set { IsLoading4 = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(IsLoading))); } }
+        public bool IsLoading { get => IsLoading4; set => IsLoading4 = value; }
         public bool IsNotLoading { get => !IsLoading; }
         public bool IsActive {
             get => activeFlag;

@@ -17,7 +17,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments;
 
 [NotifyPropertyChanged]
 [AddINotifyPropertyChangedInterface]
-public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged
+public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel
 {
     private SyncCommonService syncCommonService;
 
@@ -49,16 +49,9 @@ public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel,
 
     public bool IsNotSingleFileMode { get; set; }
 
-    public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
+    public bool OkTrigger { get; set; }
 
-    public bool CancelTrigger { get => cancelTrigger; set { cancelTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); } }
-
-    private bool okTrigger, cancelTrigger;
-
-    /// <summary>
-    /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
-    /// </summary>
-    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+    public bool CancelTrigger { get; set; }
 
     public IEnumerable<int> DocumentTagsId { get; set; }
 

@@ -26,7 +26,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TempFiles
     /// </summary>
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class TempFilesWindowState : IWaitableViewModel, ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
+    public class TempFilesWindowState : IWaitableViewModel, ICancelableViewModel
     {
         #region  Fields
 
@@ -79,12 +79,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.TempFiles
         }
 
         public IView View { get; private set; }
-        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-        private bool closeTrigger = false;
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool CloseTrigger { get; set; } = false;
         public bool IsLoadingFiles { get; set; } = false;
 
         #endregion

@@ -8,7 +8,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.UpdateNow {
     using DorviVio.Windows.Sync.Messages;
     using GalsaRio.Common.Wpf.Commands;
     using PostSharp.Patterns.Model;
-using PropertyChanged;
+    using PropertyChanged;
 
     /// <summary>
     /// The [NotifyPropertyChanged] aspect raises change notifications for properties such as
@@ -16,7 +16,7 @@ using PropertyChanged;
     /// </summary>
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class UpdateNowWindowState : ICancelableViewModel, ICloseableViewModel, System.ComponentModel.INotifyPropertyChanged {
+    public class UpdateNowWindowState : ICancelableViewModel, ICloseableViewModel {
         private readonly IMessenger _messenger;
 
         private bool _closeTrigger;
@@ -27,12 +27,8 @@ using PropertyChanged;
 
         public bool CloseTrigger {
             get => _closeTrigger;
-            set { _closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); }
+            set => _closeTrigger = value;
         }
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public IView View { get; private set; }
 
 

@@ -27,11 +27,5 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 		}
 
 		#endregion
-
-		/// <summary>
-		/// Raised by NotifyPropertyChangedServices.SignalPropertyChanged (Status, ProgressPercent,
-		/// Action...); nothing is woven, so plain property sets raise nothing.
-		/// </summary>
-		public event PropertyChangedEventHandler PropertyChanged;
 	}
 }

@@ -4,7 +4,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main {
 	using DorviVio.Windows.Common.Soap;
 	using DorviVio.Windows.FileActivity.Messages;
 	using PostSharp.Patterns.Model;
-using PropertyChanged;
+	using PropertyChanged;
 	using DorviVio.Windows.Common.Provision;
 	using System.Windows;
 

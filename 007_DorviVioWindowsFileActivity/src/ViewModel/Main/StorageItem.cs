@@ -4,7 +4,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     using System.Threading.Tasks;
 
     using PostSharp.Patterns.Model;
-using PropertyChanged;
+    using PropertyChanged;
 
     using System.Windows;
 

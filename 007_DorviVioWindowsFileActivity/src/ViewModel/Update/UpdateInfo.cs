@@ -69,11 +69,6 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Update
 
         #endregion
 
-        /// <summary>
-        /// Declared here since nothing is woven; plain property sets raise nothing.
-        /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged;
-
         private void FileActivityItem_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if ("Status".Equals(e.PropertyName))

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
@@ -14,12 +13,9 @@ namespace DorviVio.Windows.Player.Modules.MediaPlayer
 {
     [NotifyPropertyChanged]
     [AddINotifyPropertyChangedInterface]
-    public class MediaPlayerViewModel : INotifyPropertyChanged
+    public class MediaPlayerViewModel
     {
         private bool _isBuffering;
-        private Uri _source;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// This yields null if the resource is missing or isn't a string, and the title then starts
@@ -35,7 +31,7 @@ namespace DorviVio.Windows.Player.Modules.MediaPlayer
         /// </summary>
         public bool IsBuffering => _isBuffering && !IsLoading;
         public string WindowTitle { get; }
-        public Uri Source { get => _source; private set { _source = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Source))); } }
+        public Uri Source { get; private set; }
         public ICommand LoadedCommand { get; private set; }
         public ICommand UnloadedCommand { get; private set; }
         public ICommand BufferingStartedCommand { get; private set; }
