@@ -24,7 +24,7 @@ namespace GalsaRio.PostSharp.Aspects
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Class)]
     public sealed class ExceptionLoggingAttribute : MulticastAttribute { }
 
-    /// <summary>Would raise PropertyChanged of the class's properties; the class implements it itself.</summary>
+    /// <summary>Would raise PropertyChanged of the class's properties; the classes that carry it also carry [NotifyPropertyChanged], whose notification PropertyChanged.Fody weaves.</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class RaiseProperyChangedAttribute : Attribute { }
 
