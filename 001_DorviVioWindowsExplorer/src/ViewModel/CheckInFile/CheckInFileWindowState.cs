@@ -5,6 +5,7 @@ using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +20,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.CheckInFile
     /// getters such as IsNotLoadingFiles and FileNameForView.
     /// </summary>
     [NotifyPropertyChanged]
-    public class CheckInFileWindowState : IWaitableViewModel, ICloseableViewModel, INotifyDataErrorInfo, ICancelableViewModel, INotifyPropertyChanged
+    [AddINotifyPropertyChangedInterface]
+    public class CheckInFileWindowState : IWaitableViewModel, ICloseableViewModel, INotifyDataErrorInfo, ICancelableViewModel
     {
         private static NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
@@ -141,13 +143,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.CheckInFile
         public bool CloseTrigger
         {
             get { return _closeTrigger; }
-            set { _closeTrigger = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CloseTrigger))); }
+            set { _closeTrigger = value; }
         }
-
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public ICommand LoadedCommand
         {

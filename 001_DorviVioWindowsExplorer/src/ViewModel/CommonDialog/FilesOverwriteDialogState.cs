@@ -13,11 +13,13 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using GalsaRio.Common.Wpf.Commands;
 using GalsaRio.Common.Wpf.Utils;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
 {
     [NotifyPropertyChanged]
-    public class FilesOverwriteDialogState : ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
+    [AddINotifyPropertyChangedInterface]
+    public class FilesOverwriteDialogState : ICancelableViewModel
     {
         #region Private Member
 
@@ -43,12 +45,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         public static ImageSource ERROR_QUESTION => BitmapUtil.ImageSourceFromBitmap(System.Drawing.SystemIcons.Question.ToBitmap());
         #region Public Member       
 
-        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-        private bool closeTrigger;
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool CloseTrigger { get; set; }
         public IView View { get; private set; }
         public String Title { get; set; }
         public String Message { get; set; }
@@ -71,10 +68,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         /// Folders merge into the target while files are replaced, so the label switches once any
         /// folder clashes.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string StringOverwriteWerge => HasFolderForCopy ? sStringMerge : sStringOverwrite;
         public bool IsLoading { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool? IsAllSelected
         {
@@ -91,6 +90,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
         /// <summary>
         /// True when no row differs from its target; an empty list also gives true.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAllItemsSame => FilesOverwrite?.Any(f => !f.IsSame) == false;
 

@@ -8,6 +8,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -25,7 +26,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
     /// empty list shows a message and sets CloseTrigger.
     /// </summary>
     [NotifyPropertyChanged]
-    public class FileVersionsWindowState : IWaitableViewModel, ICancelableViewModel, INotifyPropertyChanged
+    [AddINotifyPropertyChangedInterface]
+    public class FileVersionsWindowState : IWaitableViewModel, ICancelableViewModel
     {
         private static Logger Logger = LogManager.GetCurrentClassLogger();
         private IFileVersionsApi _fileVersions;
@@ -110,12 +112,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
             }
         }
 
-        public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-        private bool closeTrigger;
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool CloseTrigger { get; set; }
 
         public FileVersionsWindowState(
                 ILifetimeScope resolver,

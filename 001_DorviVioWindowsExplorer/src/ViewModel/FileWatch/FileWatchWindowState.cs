@@ -17,23 +17,28 @@ using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using StorageItem = DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem;
 
 namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
     [NotifyPropertyChanged]
-    public class FileWatchWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged {
+    [AddINotifyPropertyChangedInterface]
+    public class FileWatchWindowState : ICancelableViewModel, IWaitableViewModel {
         private readonly IMonitorApi _monitorApi;
 
         public IView View { get; private set; }
 
         public List<StorageItem> StorageItems { get; set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public StorageItem StorageItem => StorageItems?.First();
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string WindowHeader => StorageItem?.Title + (StorageItems?.Count > 1 ? @" ..." : "" );
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public string WindowHeaderTooltip =>
             String.Join(@", ", StorageItems?.Select(s => s.Title));
@@ -59,17 +64,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
 
         public bool IsWatchButtonEnabled { get; private set; }
 
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsStopButtonEnabled => StorageItems?.Any(s => s.TrackChangesReferenceId != null ) ?? false ;
 
 
-        public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
-        public bool CancelTrigger { get => cancelTrigger; set { cancelTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); } }
-        private bool okTrigger, cancelTrigger;
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public bool OkTrigger { get; set; }
+        public bool CancelTrigger { get; set; }
 
         public List<EnumerationMember> WatchActions { get; set; }
         public EnumerationExtension NotificationTypes { get; set; }

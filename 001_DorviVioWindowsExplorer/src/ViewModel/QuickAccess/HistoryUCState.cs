@@ -11,12 +11,14 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 
 [NotifyPropertyChanged]
-public class HistoryUCState : INotifyPropertyChanged
+[AddINotifyPropertyChangedInterface]
+public class HistoryUCState
 {
     #region Private Fields
 
@@ -41,14 +43,7 @@ public class HistoryUCState : INotifyPropertyChanged
 
     public FilesSortMode FilesSortMode { get; private set; }
 
-    /// <summary>
-    /// Nothing is woven: the history panel binds HistoryFiles, which SetFiles replaces, so its
-    /// setter tells the panel.
-    /// </summary>
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    private ObservableCollection<HistoryFileInfoEx> historyFiles;
-    public ObservableCollection<HistoryFileInfoEx> HistoryFiles { get => historyFiles; set { historyFiles = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(HistoryFiles))); } }
+    public ObservableCollection<HistoryFileInfoEx> HistoryFiles { get; set; }
 
     public IList<object> SelectedFiles { get; set; }
 

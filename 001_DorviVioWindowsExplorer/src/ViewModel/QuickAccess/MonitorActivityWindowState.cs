@@ -16,6 +16,7 @@ using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Explorer.Interfaces;
 using GalsaRio.Common.Config;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using GalsaRio.PostSharp.Aspects;
@@ -24,8 +25,9 @@ using GalsaRio.Common;
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 
 [NotifyPropertyChanged]
+[AddINotifyPropertyChangedInterface]
 public partial class MonitorActivityWindowState 
- : IWaitableViewModel, ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
+ : IWaitableViewModel, ICancelableViewModel
 {
     private readonly StorageSoapHandler _storageSoapHandler;
     private readonly TrackChangesSoapHandler _trackChangesSoapHandler;
@@ -48,6 +50,7 @@ public partial class MonitorActivityWindowState
         set => fileName = value;
     }
 
+    [DoNotNotify]
     [IgnoreAutoChangeNotification]
     public string WindowTitle => $"{sStringMonitor} {sStringActivity}";
     /// <summary>
@@ -95,12 +98,7 @@ public partial class MonitorActivityWindowState
     
     public IView View { get; set; }
 
-    public bool CloseTrigger { get => closeTrigger; set { closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); } }
-    private bool closeTrigger;
-    /// <summary>
-    /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-    /// </summary>
-    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+    public bool CloseTrigger { get; set; }
     
     public MonitorActivityWindowState(
         TrackChangesSoapHandler trackChangesSoapHandler, 

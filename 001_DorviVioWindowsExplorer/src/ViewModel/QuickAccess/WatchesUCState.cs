@@ -7,6 +7,7 @@ using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;
@@ -20,7 +21,8 @@ using Application = System.Windows.Application;
 namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 {
 	[NotifyPropertyChanged]
-	public class WatchesUCState : INotifyPropertyChanged
+	[AddINotifyPropertyChangedInterface]
+	public class WatchesUCState
 	{
 		[NotNavigable] static NLog.Logger Logger;
 		static WatchesUCState()
@@ -43,14 +45,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 
 		public FilesSortMode FilesSortMode { get; private set; }
 
-		/// <summary>
-		/// Nothing is woven: the watches panel binds WatchesItems, which SetFiles replaces, so its
-		/// setter tells the panel.
-		/// </summary>
-		public event PropertyChangedEventHandler PropertyChanged;
-
-		private ObservableCollection<WatchesItemEx> watchesItems;
-		public ObservableCollection<WatchesItemEx> WatchesItems { get => watchesItems; set { watchesItems = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(WatchesItems))); } }
+		public ObservableCollection<WatchesItemEx> WatchesItems { get; set; }
 		public IList<object> SelectedFiles { get; set; }
 
 		public object SelectedFile { get; set; }

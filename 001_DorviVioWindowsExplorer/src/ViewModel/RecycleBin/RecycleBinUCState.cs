@@ -8,6 +8,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,8 +23,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
   /// This is state view model of one of recycle bin user control.
   /// </summary>
   [NotifyPropertyChanged]
+  [AddINotifyPropertyChangedInterface]
   [Log(AttributeExclude = true)]
-  public class RecycleBinUCState : ISortableViewModel, INotifyPropertyChanged
+  public class RecycleBinUCState : ISortableViewModel
   {
     #region Private data members
 
@@ -95,12 +97,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     #region Public data members
 
     /// <summary>
-    /// Nothing is woven: the panel binds RbFilesLV and RbFilesIV, which follow RbFiles (replaced
-    /// by SetFiles) and FilesViewMode, so their setters tell the panel.
-    /// </summary>
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    /// <summary>
     /// Gets and sets value that indicates whether user control is being loading.
     /// </summary>
     public bool IsLoading
@@ -124,7 +120,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     public FilesViewMode FilesViewMode
     {
       get { return filesViewMode; }
-      private set { filesViewMode = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesLV))); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesIV))); }
+      private set { filesViewMode = value; }
     }
 
     /// <summary>
@@ -148,7 +144,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     public ObservableCollection<RecycleBinItem> RbFiles
     {
       get { return rbFiles; }
-      set { rbFiles = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesLV))); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(RbFilesIV))); }
+      set { rbFiles = value; }
     }
 
     /// <summary>

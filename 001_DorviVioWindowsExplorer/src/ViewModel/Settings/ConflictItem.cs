@@ -4,19 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GalsaRio.Common.Utils;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
 	[PostSharp.Patterns.Model.NotifyPropertyChanged]
-	public class ConflictItem : System.ComponentModel.INotifyPropertyChanged
+	[AddINotifyPropertyChangedInterface]
+	public class ConflictItem
 	{
-		/// <summary>
-		/// Raised for the three conflict choices, which ConflictsUCState listens to (nothing is woven).
-		/// </summary>
-		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
-		void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
-
 		public static readonly string LOCALCOPY_REGEX_TMPL = "_{0}(\\d{2})?$";
 		public static readonly int LOCALCOPY_MAX = 5;
 
@@ -42,6 +37,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
 		#region Property
 
+		[DoNotNotify]
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public string StorageName
 		{
@@ -58,6 +54,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 
 		public DorviVio.Windows.FileActivity.ViewModel.Main.StorageItem StorageItem { get => storageItem; set => storageItem = value; }
 
+		[DoNotNotify]
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public DateTime LocalLMT
 		{
@@ -65,6 +62,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => ConflictFile.LocalLMT != DateTime.MinValue ? ConflictFile.LocalLMT.ToLocalTime() : DateTime.MinValue;
 		}
 
+		[DoNotNotify]
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public DateTime RemoteLMT
 		{
@@ -102,6 +100,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => (ConflictFile.ConflictType == LocalStore.ConflictType.RemoteRecoveryDeleted || !IsKeepLocalEnabled);
 		}
 
+		[DoNotNotify]
 		[PostSharp.Patterns.Model.IgnoreAutoChangeNotification]
 		public string LocalCopyName
 		{
@@ -120,7 +119,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isTakeServerCopy; set
 			{
 				isTakeServerCopy = value;
-				OnPropertyChanged(nameof(IsTakeServerCopy));
 				if (isTakeServerCopy)
 				{
 					IsKeepLocalCopy = false;
@@ -134,7 +132,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isKeepLocalCopy; set
 			{
 				isKeepLocalCopy = value;
-				OnPropertyChanged(nameof(IsKeepLocalCopy));
 				if (isKeepLocalCopy)
 				{
 					IsTakeServerCopy = false;
@@ -148,7 +145,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 			get => isKeepBoth; set
 			{
 				isKeepBoth = value;
-				OnPropertyChanged(nameof(IsKeepBoth));
 				if (isKeepBoth)
 				{
 					IsTakeServerCopy = false;

@@ -9,6 +9,7 @@ using DorviVio.Windows.Preview.Common;
 using DorviVio.Windows.Preview.Modules.PreviewDocument;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -20,11 +21,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     public partial class DebugUCState : INotifyPropertyChanged, INotifyChildPropertyChanged
     {
-        /// <summary>
-        /// Declared here since nothing is woven; NotifyPropertyChangedServices.SignalPropertyChanged raises it.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
         #region === Properties ===
 
         // Preview
@@ -75,6 +71,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Excluded from automatic change tracking because it reads live configuration; Initialize
         /// raises its change notification by hand.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         public bool IsAnyFieldsChanged
         {
@@ -182,10 +179,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 Logger.Error(ex);
                 UpdateChannels = null;
             }
-
-            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(UpdateChannels));
-            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(HasUpdateChannels));
-            NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(UpdateChannelSelectedIndex));
         }
 
         private void Cancel(object parameter)

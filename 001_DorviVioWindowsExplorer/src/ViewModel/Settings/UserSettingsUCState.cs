@@ -20,6 +20,7 @@ using GalsaRio.Common.Wpf.Interfaces;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using GalaSoft.MvvmLight.Messaging;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -38,7 +39,8 @@ using EasiCloudsApi = DorviVio.Desktop.ApiClient.OpenApi;
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
     [NotifyPropertyChanged]
-    public partial class UserSettingsUCState : INotifyDataErrorInfo, INotifyPropertyChanged
+    [AddINotifyPropertyChangedInterface]
+    public partial class UserSettingsUCState : INotifyDataErrorInfo
     {
         #region private members
         /// <summary>
@@ -171,15 +173,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             set
             {
                 isAutoConnect = value;
-                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger)));
             }
         }
-
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the activation window's
-        /// behavior binds, and by NotifyPropertyChangedServices.SignalPropertyChanged for the rest.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         public bool IsUrlEditable
         {
@@ -408,6 +403,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Left out of the automatic change notification, so replacing this property raises no
         /// PropertyChanged.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         protected DorviVio.Windows.LocalStore.DownloadsDbContext DownloadsDb => GetDownloadsDb();
 
@@ -420,6 +416,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// Left out of the automatic change notification, so a set raises no PropertyChanged and
         /// the real password is never sent to bindings.
         /// </summary>
+        [DoNotNotify]
         [IgnoreAutoChangeNotification]
         protected string Password { get => GetPassword2(); set => SetPassword(value); }
 

@@ -2,6 +2,7 @@ using System.Windows.Input;
 using DorviVio.Windows.Explorer.Interfaces;
 using NLog;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
  
 namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
@@ -11,22 +12,17 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
 /// the command updates the dialog without manual notification.
 /// </summary>
 [NotifyPropertyChanged]
-public class RejectShareWindowState : ICancelableViewModel, System.ComponentModel.INotifyPropertyChanged
+[AddINotifyPropertyChangedInterface]
+public class RejectShareWindowState : ICancelableViewModel
 {
    private static Logger Logger;
  
    public string Comments { get; set; }
    public string CommentsWatemark { get; set; }
  
-   public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
-   private bool okTrigger;
+   public bool OkTrigger { get; set; }
    public bool CancelTrigger { get; set; }
   
-   /// <summary>
-   /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-   /// </summary>
-   public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
    public ICommand RejectShareCommand { get; private set; }
    public IView View { get; private set; }
  

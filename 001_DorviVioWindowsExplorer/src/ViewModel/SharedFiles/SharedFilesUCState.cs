@@ -5,6 +5,7 @@ using DorviVio.Windows.FileActivity.ViewModel;
 using NLog;
 using PostSharp.Patterns.Diagnostics;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,6 +13,7 @@ using System.Windows.Input;
 
 namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles {
     [NotifyPropertyChanged, Log]
+    [AddINotifyPropertyChangedInterface]
     public partial class SharedFilesUCState {
         private const string EXPANDED_EVENT_NAME = "Expanded";
         private static Logger Logger = LogManager.GetCurrentClassLogger();
@@ -65,7 +67,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles {
         private ICommand thirteenthCommand;
         private MainWindowState mainWindowState;
 
-        public bool IsLoading { get => IsLoading4; set { IsLoading4 = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(IsLoading))); } }
+        public bool IsLoading { get => IsLoading4; set => IsLoading4 = value; }
         public bool IsNotLoading { get => !IsLoading; }
         public bool IsActive {
             get => activeFlag;

@@ -10,12 +10,14 @@ using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Services;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using Telerik.Windows.Controls;
 
 namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments;
 
 [NotifyPropertyChanged]
-public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel, System.ComponentModel.INotifyPropertyChanged
+[AddINotifyPropertyChangedInterface]
+public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel
 {
     private SyncCommonService syncCommonService;
 
@@ -47,16 +49,9 @@ public class TagDocumentsWindowState : ICancelableViewModel, IWaitableViewModel,
 
     public bool IsNotSingleFileMode { get; set; }
 
-    public bool OkTrigger { get => okTrigger; set { okTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(OkTrigger))); } }
+    public bool OkTrigger { get; set; }
 
-    public bool CancelTrigger { get => cancelTrigger; set { cancelTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CancelTrigger))); } }
-
-    private bool okTrigger, cancelTrigger;
-
-    /// <summary>
-    /// Declared here since nothing is woven; raised for the close triggers the window's behavior binds.
-    /// </summary>
-    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+    public bool CancelTrigger { get; set; }
 
     public IEnumerable<int> DocumentTagsId { get; set; }
 

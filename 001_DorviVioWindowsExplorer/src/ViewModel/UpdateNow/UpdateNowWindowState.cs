@@ -8,13 +8,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.UpdateNow {
     using DorviVio.Windows.Sync.Messages;
     using GalsaRio.Common.Wpf.Commands;
     using PostSharp.Patterns.Model;
+    using PropertyChanged;
 
     /// <summary>
     /// The [NotifyPropertyChanged] aspect raises change notifications for properties such as
     /// VersionString and ReleaseNotes, which derive from UpdateInfo.
     /// </summary>
     [NotifyPropertyChanged]
-    public class UpdateNowWindowState : ICancelableViewModel, ICloseableViewModel, System.ComponentModel.INotifyPropertyChanged {
+    [AddINotifyPropertyChangedInterface]
+    public class UpdateNowWindowState : ICancelableViewModel, ICloseableViewModel {
         private readonly IMessenger _messenger;
 
         private bool _closeTrigger;
@@ -25,12 +27,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.UpdateNow {
 
         public bool CloseTrigger {
             get => _closeTrigger;
-            set { _closeTrigger = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(CloseTrigger))); }
+            set => _closeTrigger = value;
         }
-        /// <summary>
-        /// Declared here since nothing is woven; raised for the close trigger the window's behavior binds.
-        /// </summary>
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public IView View { get; private set; }
 
 

@@ -1,5 +1,6 @@
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 using System;
 using System.ComponentModel;
 
@@ -10,6 +11,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Update
     /// reach the view without explicit code.
     /// </summary>
     [NotifyPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class UpdateInfo : INotifyPropertyChanged
     {
         #region 字段
@@ -66,11 +68,6 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Update
         }
 
         #endregion
-
-        /// <summary>
-        /// Declared here since nothing is woven; plain property sets raise nothing.
-        /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged;
 
         private void FileActivityItem_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
@@ -8,16 +7,15 @@ using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.Player.Modules.MediaPlayer.Services;
 using GalsaRio.Common.Wpf.Commands;
 using PostSharp.Patterns.Model;
+using PropertyChanged;
 
 namespace DorviVio.Windows.Player.Modules.MediaPlayer
 {
     [NotifyPropertyChanged]
-    public class MediaPlayerViewModel : INotifyPropertyChanged
+    [AddINotifyPropertyChangedInterface]
+    public class MediaPlayerViewModel
     {
         private bool _isBuffering;
-        private Uri _source;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// This yields null if the resource is missing or isn't a string, and the title then starts
@@ -33,7 +31,7 @@ namespace DorviVio.Windows.Player.Modules.MediaPlayer
         /// </summary>
         public bool IsBuffering => _isBuffering && !IsLoading;
         public string WindowTitle { get; }
-        public Uri Source { get => _source; private set { _source = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Source))); } }
+        public Uri Source { get; private set; }
         public ICommand LoadedCommand { get; private set; }
         public ICommand UnloadedCommand { get; private set; }
         public ICommand BufferingStartedCommand { get; private set; }
