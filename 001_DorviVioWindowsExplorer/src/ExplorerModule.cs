@@ -133,6 +133,7 @@ namespace DorviVio.Windows.Explorer
             builder.RegisterType<MonitorActivityWindowController>();
             builder.RegisterType<FilesOverwriteDialogController>();
             builder.RegisterType<CheckInFileWindowController>();
+            builder.RegisterType<FileVersionsWindowController>();
             builder.RegisterType<UploadNotificationDialogController>();
 
             #endregion

@@ -57,6 +57,18 @@ namespace DorviVio.Windows.FileActivity.Tests
 
         public ProgramHost()
         {
+            // Under Mono the SOAP clients read their settings through System.Web, whose first use
+            // puts the web configuration system in place of the program's, and that one does not
+            // read the program's config file (the start's autofac and modules sections): it is made
+            // to do so here, once, and the program's put back.
+            var configSystem = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            if (configSystem != null)
+            {
+                var own = configSystem.GetValue(null);
+                Type.GetType("System.Web.Services.Configuration.WebServicesSection, System.Web.Services, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")?.GetProperty("Current")?.GetValue(null);
+                configSystem.SetValue(null, own);
+            }
+
             Directory.CreateDirectory(Downloads);
             Directory.CreateDirectory(Uploads);
             CommonSettings.Reload();
@@ -100,6 +112,8 @@ namespace DorviVio.Windows.FileActivity.Tests
             CommonSettings.Instance.Url = server.BaseUrl;
             CommonSettings.Save();
             CommonSettings.Reload();
+            // The user settings read their URL from the CommonSettings they were loaded with.
+            Configuration.Reload();
             Configuration.Instance.UserSettings.Url = server.BaseUrl;
 
             server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")

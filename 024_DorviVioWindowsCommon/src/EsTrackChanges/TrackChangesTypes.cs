@@ -227,12 +227,12 @@ public class FoundUserInfo
 [GeneratedCode("System.Xml", "4.8.9032.0"), Serializable, XmlType(Namespace="http://tempuri.org/")]
 public enum TrackChangesItemAction
 {
-    New,
-    Modified,
-    Deleted,
-    Unlocked,
-    ShareChanged,
-    ManageChanged,
+    New = 1,
+    Modified = 2,
+    Deleted = 4,
+    Unlocked = 8,
+    ShareChanged = 16,
+    ManageChanged = 32,
 }
 
 [GeneratedCode("System.Xml", "4.8.9032.0"), Serializable, XmlType(Namespace="http://tempuri.org/")]

@@ -49,9 +49,8 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             var file = (parameter as IList<object>)?.FirstOrDefault() as StorageItem;
             IMainWindowState parent = null;
             _application.DispatchToView(v => parent = v.Window?.DataContext as IMainWindowState);
-            var scope = _iocScope.BeginLifetimeScope(b => b.RegisterType<FileVersionsWindowState>()
-                .WithParameter(new TypedParameter(typeof(StorageItem), file)).WithParameter(new TypedParameter(typeof(IMainWindowState), parent)));
-            var window = scope.Resolve<WindowController<FileVersionsWindow, FileVersionsWindowState>>();
+            var window = _iocScope.Resolve<FileVersionsWindowController>(new TypedParameter(typeof(StorageItem), file),
+                new TypedParameter(typeof(IMainWindowState), parent));
             var wnd = window.CreateWindow();
 
             _application.DispatchToView(v =>

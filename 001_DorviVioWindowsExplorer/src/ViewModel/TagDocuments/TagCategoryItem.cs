@@ -28,8 +28,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments
             IsMandatory = tagCategoryEx.IsMandatory;
             Title = tagCategoryEx.Name;
             // Inactive tags are dropped here, so indexes refer to the filtered list, not the
-            // source category's tags.
-            Tags = tagCategoryEx.Tags.Where(t => t.IsActive).Select(t => new TagItem(t)).ToList();
+            // source category's tags. The "<No Tag>" entry (Id -1) that LoadTagCategoriesTask puts
+            // first in an optional category is kept: choosing it clears the category's tag.
+            Tags = tagCategoryEx.Tags.Where(t => t.IsActive || t.Id == DocumentTagCategoryEx.NO_TAGS_ID).Select(t => new TagItem(t)).ToList();
             TagItem defaultTag = Tags.FirstOrDefault(t => t.IsDefault);
             // When no active tag is default, index 0 is used; if the category has no active tags,
             // 0 points past the empty list, so readers must check Tags.Count first.
