@@ -39,7 +39,8 @@ namespace DorviVio.Windows.LocalStore
 
         // Other names of the actions above, as the producers of the local upload queue spell them
         // (the watcher, the folder upload and rename tasks, backup); UploadQueueService maps only
-        // New, Delete and Rename to tasks.
+        // New, Delete and Rename to tasks, and the conflict choices DOWNLOAD_CONFLICT and
+        // UPLOAD_CONFLICT.
         BeforeUpload = New,
         Upload = New,
         Move_To = New,

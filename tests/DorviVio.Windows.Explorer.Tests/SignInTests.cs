@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using Autofac;
+using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Providers;
@@ -93,10 +94,13 @@ namespace DorviVio.Windows.Explorer.Tests
         public void A_refused_sign_in_stores_nothing()
         {
             _server.On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>-97</ResultCode><ErrorMessage>Invalid password</ErrorMessage></LoginResult></LoginResponse>");
+            // The program's text for that answer (024's LocaleStrings.xaml, which the stand-in
+            // resource dictionary does not load).
+            new LocaleStrings(new System.Windows.ResourceDictionary { ["LoginStatusInvalidPassword"] = "The user name or password is not correct." });
 
             Assert.False(_state.SignIn(null, CancellationToken.None, null));
 
-            Assert.False(string.IsNullOrEmpty(_state.DorviVioError));
+            Assert.Equal("The user name or password is not correct.", _state.DorviVioError);
             Assert.Equal("", CommonSettings.Instance.Url);
             CommonSettings.Reload();
             Configuration.Reload();

@@ -13,8 +13,7 @@ namespace DorviVio.Windows.Explorer.Controls
         {
             InitializeComponent();
 
-            DataContext = new ConflictsUCState(Window.GetWindow(this) as IView);
-
+            // The page's state (ConflictsUCState) is made and set by SettingsWindowController.
             dgItems.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ConflictItems"));
         }
     }

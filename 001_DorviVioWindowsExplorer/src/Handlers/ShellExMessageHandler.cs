@@ -73,6 +73,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         private FileSystemWatcherService _fileSystemWatcher;
         private CommonService _commonService;
         private StorageSoapHandler _storageSoapHandler;
+        private UploadQueueService _uploadQueueService;
 
         private Thread checkOutThread;
         private String checkOutThreadPath;
@@ -85,7 +86,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         private DownloadsDbContext DownloadsDb => _dbContextHelper.DownloadsDb();
        
 
-        public ShellExMessageHandler(String windowName, IMessenger messenger, IDbContextHelper dbContextHelper, IFileActivityHandler fileActivityHandler, FileSystemWatcherService fileSystemWatcher, CommonService commonService, StorageSoapHandler storageSoapHandler)
+        public ShellExMessageHandler(String windowName, IMessenger messenger, IDbContextHelper dbContextHelper, IFileActivityHandler fileActivityHandler, FileSystemWatcherService fileSystemWatcher, CommonService commonService, StorageSoapHandler storageSoapHandler, UploadQueueService uploadQueueService)
         {
             HwndSourceParameters parameters = new HwndSourceParameters(windowName);
             parameters.WindowStyle -= WS_VISIBLE;
@@ -99,6 +100,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             _fileSystemWatcher = fileSystemWatcher;
             _commonService = commonService;
             _storageSoapHandler = storageSoapHandler;
+            _uploadQueueService = uploadQueueService;
 
             Messenger.Default.Register<GetOverlayStatusMessage>(this, GetOverlayStatusMessageHandler);
         }
@@ -553,7 +555,10 @@ namespace DorviVio.Windows.Explorer.Handlers
                 }
                 if (candidateFile != null)
                 {
+                    // Removing the conflict row tells the conflict count (ConflictFileHandler);
+                    // the chosen copy is then downloaded or uploaded by the sync's queue.
                     downloadsDb.RemoveConflictFile(candidateFile.Name);
+                    _uploadQueueService.EnqueueUploadItems(new List<ESFiles> { candidateFile }, rootPath);
                 }
             }
             return 0;

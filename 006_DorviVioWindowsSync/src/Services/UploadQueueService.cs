@@ -209,8 +209,10 @@ namespace DorviVio.Windows.Sync.Services
         }
 
         /// <summary>
-        /// Throws NotImplementedException for any action other than New, Delete or Rename; backup
-        /// only changes the task for New, and delta only applies to non-backup file uploads.
+        /// Throws NotImplementedException for any action other than New, Delete or Rename, and for
+        /// files the conflict choices kept server copy (download) and kept local copy (the
+        /// conflict's upload); backup only changes the task for New, and delta only applies to
+        /// non-backup file uploads.
         /// </summary>
         private Type GetTaskTypeForAction(bool isFolder, QueueFileAction fileAction, bool useDelta, SyncType syncType)
         {
@@ -251,6 +253,14 @@ namespace DorviVio.Windows.Sync.Services
                 else if (fileAction == QueueFileAction.Rename)
                 {
                     return typeof(RenameFileSyncTask);
+                }
+                else if (fileAction == QueueFileAction.DOWNLOAD_CONFLICT)
+                {
+                    return typeof(DownloadStorageFileSyncTask);
+                }
+                else if (fileAction == QueueFileAction.UPLOAD_CONFLICT)
+                {
+                    return typeof(Tasks.Remote.ConflictFileSyncTask);
                 }
                 else
                     throw new NotImplementedException(fileAction.ToString());

@@ -87,17 +87,28 @@ namespace DorviVio.Windows.Explorer.Tasks.Settings
             var handled = false;
             if (shex.ErrorCode == -115)
             {
-                // The message box is shown with Invoke on the UI dispatcher because this runs
-                // inside the progress task. The call blocks until the user answers.
-                Application.Current.Dispatcher.Invoke(() =>
-                {
-                    handled = MessageBox.Show(wnd, LocaleStrings.Instance.StringWarningLoggedInFromAnotheDevice, MessageBoxEs.Title, MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.OK) == MessageBoxResult.OK;
-                });
+                handled = AskToSignInHere(wnd);
                 if (handled)
                 {
                     loginRes = SoapManager.Login(false, true);
                 }
             }
+            return handled;
+        }
+
+        /// <summary>
+        /// The message box is shown with Invoke on the UI dispatcher because this runs inside the
+        /// progress task. The call blocks until the user answers. A method of its own, so only
+        /// the -115 answer needs WPF's Dispatcher.Invoke compiled (Mono, where the tests run, has
+        /// none, and the other refusals then keep their own message).
+        /// </summary>
+        private static bool AskToSignInHere(ProgressWindow wnd)
+        {
+            var handled = false;
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                handled = MessageBox.Show(wnd, LocaleStrings.Instance.StringWarningLoggedInFromAnotheDevice, MessageBoxEs.Title, MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.OK) == MessageBoxResult.OK;
+            });
             return handled;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
@@ -10,6 +11,7 @@ using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.LocalStore.Helpers;
 using DorviVio.Windows.LocalStore.Messaging;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
+using DorviVio.Windows.Sync.Services;
 
 namespace DorviVio.Windows.Explorer.ViewModel.Settings
 {
@@ -29,6 +31,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         public ICommand UnloadedCommand { get; private set; }
 
         private IView view;
+
+        private UploadQueueService uploadQueueService;
 
         /// <summary>
         /// Derived from the items, so the aspect cannot see when it changes; every place that
@@ -147,14 +151,32 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             }
         }
 
+        /// <summary>
+        /// Each chosen item becomes the queue entry the shell extension's choice makes
+        /// (ShellExMessageHandler.ConflictResolve): its conflict row is removed, which tells the
+        /// conflict count, and the sync's queue downloads or uploads the chosen copy.
+        /// </summary>
         private void Resolve(Object parameter)
         {
             var items = ConflictItems.Where(c => c.IsKeepBoth || c.IsKeepLocalCopy || c.IsTakeServerCopy).ToList();
+            DownloadsDbContext dFiles = DbContextHelper.Instance.DownloadsDb;
+            foreach (var item in items)
+            {
+                var file = new Files(item.ConflictFile)
+                {
+                    Action = (int)(item.IsTakeServerCopy ? QueueProcessAction.DOWNLOAD : item.IsKeepLocalCopy ? QueueProcessAction.UPLOAD : QueueProcessAction.UPLOADAREXECUTED),
+                    FileAction = item.IsTakeServerCopy ? QueueFileAction.DOWNLOAD_CONFLICT : item.IsKeepLocalCopy ? QueueFileAction.UPLOAD_CONFLICT : QueueFileAction.AREAEXECUTED_CONFLICT,
+                    EventSource = (int)FileEventSourceType.USER_ACTION
+                };
+                dFiles.RemoveConflictFile(file.Name);
+                uploadQueueService.EnqueueUploadItems(new List<ESFiles> { file }, null);
+            }
         }
 
-        public ConflictsUCState(IView view)
+        public ConflictsUCState(IView view, UploadQueueService uploadQueueService)
         {
             this.view = view;
+            this.uploadQueueService = uploadQueueService;
 
             ConflictItems = new ObservableCollection<ConflictItem>();
             CancelCommand = new Telerik.Windows.Controls.DelegateCommand(Cancel);

@@ -129,7 +129,9 @@ public partial class UserSettingsUCState : INotifyDataErrorInfo
     {
         var settings = GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance.UserSettings;
         Url = settings.Url;
-        IsUrlEditable = settings.EditableWS;
+        // The server's policy (EditableWS, set by AutoProvisionTask) decides once a sign-in is
+        // stored; until then the address has to be typed.
+        IsUrlEditable = settings.EditableWS || !settings.IsConfigured;
         IsSSOEnabled = _soapManager.IsV12 && _adConnectionValidator.IsSsoAvailable;
         IsSSO = settings.IsUsingAD;
         IsOAuth = settings.IsOAuth;
