@@ -11,6 +11,10 @@ namespace System.Windows.Controls
     {
     }
 
+    public class DataGridCellEditEndingEventArgs : EventArgs
+    {
+    }
+
     public class DataGridRow
     {
     }

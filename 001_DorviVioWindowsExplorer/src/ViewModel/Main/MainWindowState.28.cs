@@ -353,6 +353,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
 			#endregion
 
+			// The search modes the rules below look up by Id are the two items built above.
+			SearchModes = searchModeItems;
 			// SearchAllDrives is the initial mode. Searching the current folder is still listed,
 			// but it is made unselectable on the next line.
 			SearchMode = SearchMode.SearchAllDrives;
