@@ -1,0 +1,162 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Autofac;
+using DorviVio.Windows.Common.Config;
+using DorviVio.Windows.Common.Soap;
+using DorviVio.Windows.Explorer.Interfaces;
+using DorviVio.Windows.Explorer.ViewModel.Activation;
+using DorviVio.Windows.Explorer.ViewModel.Settings;
+using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.Sync.Services;
+using GalsaRio.Common.Wpf.Interfaces;
+using Xunit;
+
+namespace DorviVio.Windows.Explorer.Tests
+{
+    /// <summary>
+    /// The settings page and the first sign-in's window, their view models made as their windows
+    /// make them (a scope holding the password boxes), against the SOAP answerer on this machine.
+    /// A save runs as Save runs it past its progress windows: SignIn with what the page holds, then
+    /// StoreSettings; the settings files are read back afterwards.
+    /// </summary>
+    [Collection("Program")]
+    public class SettingsPasswordAndProviderTests : IDisposable
+    {
+        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
+        private const string Token = "6f9619ff-8b86-d011-b42d-00cf4fc964ff";
+
+        private readonly LocalServer _server = new LocalServer();
+        private readonly TypedPasswords _typed = new TypedPasswords();
+        private readonly ILifetimeScope _scope;
+
+        public SettingsPasswordAndProviderTests(ProgramHost host)
+        {
+            System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
+            _scope = host.Container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterType<UserSettingsUCState>();
+                builder.RegisterType<ActivationWindowState>();
+                builder.RegisterType<SyncProvisionService>();
+                builder.RegisterInstance(_typed).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
+            });
+        }
+
+        public void Dispose()
+        {
+            _scope.Dispose();
+            _server.Dispose();
+            // The other tests reach their answerers directly.
+            CommonSettings.Instance.Proxy.Type = SoapProxyType.Auto;
+            CommonSettings.Save();
+            DorviVio.Windows.Common.SoapManager.Instance.SetUseProxy(SoapProxyType.Auto, null, false, null, null);
+        }
+
+        private T Make<T>() => _scope.Resolve<T>(new TypedParameter(typeof(IView), null),
+            new TypedParameter(typeof(System.Windows.Threading.Dispatcher), null),
+            new TypedParameter(typeof(DorviVio.Windows.Sync.Interfaces.IFileActivityHandler), null));
+
+        /// <summary>
+        /// Signed in as jdoe with the password "secret", through a custom proxy with the password
+        /// "ppass"; the settings page is opened on that.
+        /// </summary>
+        private UserSettingsUCState OpenSettings()
+        {
+            CommonSettings.Instance.Url = _server.BaseUrl;
+            var proxy = CommonSettings.Instance.Proxy;
+            proxy.Type = SoapProxyType.UseCustomProxy;
+            proxy.Url = "http://proxy.example:8080";
+            proxy.UseDefaultCredentials = false;
+            proxy.Username = "pu";
+            proxy.PasswordDecrypted = "ppass";
+            CommonSettings.Save();
+            var settings = Configuration.Instance.UserSettings;
+            settings.UserName = "jdoe";
+            settings.Password = "secret";
+            Configuration.Save();
+            // Read back as the start reads them.
+            CommonSettings.Reload();
+            Configuration.Reload();
+
+            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
+                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
+                   .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{Token}</Result></LoginResult></LoginResponse>");
+            return Make<UserSettingsUCState>();
+        }
+
+        private void Save(UserSettingsUCState state)
+        {
+            Assert.True(state.SignIn(null, CancellationToken.None, null), state.DorviVioError);
+            Assert.Null(state.StoreSettings(null, CancellationToken.None, null));
+            CommonSettings.Reload();
+            Configuration.Reload();
+        }
+
+        [Fact]
+        public void A_save_that_leaves_the_password_boxes_untouched_keeps_both_stored_passwords()
+        {
+            var state = OpenSettings();
+            Assert.False(string.IsNullOrEmpty(_typed.Password));
+            Assert.False(string.IsNullOrEmpty(_typed.ProxyPassword));
+
+            state.ProxyUrl = "http://proxy2.example:8080";
+            Save(state);
+
+            Assert.Contains(">secret<", _server.Requests.Single(r => r.Action == "Login").Text);
+            Assert.Equal("secret", Configuration.Instance.UserSettings.Password);
+            Assert.Equal("http://proxy2.example:8080", CommonSettings.Instance.Proxy.Url);
+            Assert.Equal("ppass", CommonSettings.Instance.Proxy.PasswordDecrypted);
+        }
+
+        [Fact]
+        public void A_save_with_a_typed_password_signs_in_with_it_and_stores_it()
+        {
+            var state = OpenSettings();
+
+            _typed.SetPassword("new-secret");
+            Save(state);
+
+            Assert.Contains(">new-secret<", _server.Requests.Single(r => r.Action == "Login").Text);
+            Assert.Equal("new-secret", Configuration.Instance.UserSettings.Password);
+            Assert.Equal("ppass", CommonSettings.Instance.Proxy.PasswordDecrypted);
+        }
+
+        [Fact]
+        public void The_first_sign_ins_provider_lookup_asks_the_typed_address()
+        {
+            // Not configured yet: the app's handlers have no server.
+            CommonSettings.Instance.Url = "";
+            CommonSettings.Instance.Proxy.Type = SoapProxyType.Auto;
+            CommonSettings.Save();
+            var state = Make<ActivationWindowState>();
+            // No provider is listed: a provider's logo is decoded into a WPF bitmap, which Mono
+            // can't freeze.
+            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.3.1.15</GetVersionResult></GetVersionResponse>")
+                   .On("share.asmx", "GetOAuthProviders", $"<GetOAuthProvidersResponse{Tempuri}><GetOAuthProvidersResult><ResultCode>0</ResultCode><Result /></GetOAuthProvidersResult></GetOAuthProvidersResponse>");
+
+            state.Url = _server.BaseUrl;
+            state.SetOAuthProvidersCommand.Execute(null);
+
+            var lookup = Assert.Single(_server.Requests, r => r.Action == "GetOAuthProviders");
+            Assert.Contains("<DeviceID>", lookup.Text);
+            Assert.Empty(state.Providers);
+            // The lookup leaves the stored (empty) address as it was.
+            Assert.Equal("", CommonSettings.Instance.Url);
+        }
+
+        /// <summary>
+        /// The settings control's password boxes, as typed.
+        /// </summary>
+        private class TypedPasswords : IPasswordSupplier, IProxyPasswordSupplier
+        {
+            public string Password = "";
+            public string ProxyPassword = "";
+            public event Action PasswordChanged;
+            public event Action ProxyPasswordChanged;
+            public string GetPassword() => Password;
+            public void SetPassword(string value) { Password = value ?? ""; PasswordChanged?.Invoke(); }
+            public string GetProxyPassword() => ProxyPassword;
+            public void SetProxyPassword(string value) { ProxyPassword = value ?? ""; ProxyPasswordChanged?.Invoke(); }
+        }
+    }
+}
