@@ -1,0 +1,50 @@
+using Autofac;
+using DorviVio.Windows.Common.Messages;
+using DorviVio.Windows.Explorer.Handlers;
+using DorviVio.Windows.Explorer.ViewModel.Notifications;
+using DorviVio.Windows.FileActivity.Tests;
+using GalaSoft.MvvmLight.Messaging;
+using Xunit;
+using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
+
+namespace DorviVio.Windows.Explorer.Tests
+{
+    /// <summary>
+    /// The notifications window's view model beside the program's single NotificationsHandler,
+    /// when the notices are cleared from the activity window (its clear command clears the
+    /// handler's).
+    /// </summary>
+    [Collection("Program")]
+    public class NotificationsClearedElsewhereTests
+    {
+        private readonly ProgramHost _host;
+
+        public NotificationsClearedElsewhereTests(ProgramHost host)
+        {
+            _host = host;
+        }
+
+        [Fact]
+        public void Notices_cleared_from_the_activity_window_leave_the_notifications_window()
+        {
+            var messenger = new Messenger();
+            using (var scope = _host.Container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterInstance<IMessenger>(messenger);
+                builder.RegisterType<NotificationsHandler>().AsSelf().SingleInstance();
+                builder.RegisterType<NotificationsWindowState>();
+            }))
+            {
+                var handler = scope.Resolve<NotificationsHandler>();
+                messenger.Send(new NotificationMessage(NotificationLevel.Error, "Upload failed"));
+                var state = scope.Resolve<NotificationsWindowState>();
+                messenger.Send(new NotificationMessage(NotificationLevel.Warning, "Disk almost full"));
+                Assert.Equal(2, state.Notifications.Count);
+
+                handler.ClearAll();
+
+                Assert.Empty(state.Notifications);
+            }
+        }
+    }
+}

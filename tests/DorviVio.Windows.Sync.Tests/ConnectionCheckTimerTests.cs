@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Autofac;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Common.Config;
+using DorviVio.Windows.Common.Soap;
+using DorviVio.Windows.FileActivity.Tasks;
+using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
+using DorviVio.Windows.Sync.Interfaces;
+using DorviVio.Windows.Sync.Tasks.Service;
+using DorviVio.Windows.Sync.Timers;
+using Xunit;
+
+namespace DorviVio.Windows.Sync.Tests
+{
+    /// <summary>
+    /// The connection check SyncModule puts on a timer (006's CheckConnectionStatusTask, which
+    /// signs in again through the SoapManager for either server generation): the timer fires, its
+    /// timer task queues the check, and the check runs as 001's activity queue runs it.
+    /// </summary>
+    [Collection("Sync")]
+    public class ConnectionCheckTimerTests : IDisposable
+    {
+        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
+
+        private readonly SyncHost _host;
+        private readonly LocalServer _server = new LocalServer();
+
+        public ConnectionCheckTimerTests(SyncHost host)
+        {
+            _host = host;
+            _host.Queue.Clear();
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void The_timers_connection_check_signs_in_again_after_a_failed_sign_in()
+        {
+            // Configured as the program host signs in, but the first sign-in meets a network error.
+            CommonSettings.Instance.Url = _server.BaseUrl;
+            CommonSettings.Save();
+            CommonSettings.Reload();
+            Configuration.Instance.UserSettings.Url = _server.BaseUrl;
+            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
+                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
+                   .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>-93</ResultCode><ErrorMessage>Network error</ErrorMessage></LoginResult></LoginResponse>")
+                   .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result></LoginResult></LoginResponse>");
+            var manager = _host.Container.Resolve<SoapManager>();
+            manager.ReInit(_server.BaseUrl, "jroe", "secret", false, false, new List<StorageInfo> { ProgramHost.Drive() }, "7.2");
+            try { manager.Login(); } catch (Exception) { }
+            Assert.False(manager.IsLoginSuccess);
+
+            // The timers as the start resolves them; the connection check's is fired at once.
+            var timers = _host.Container.Resolve<IEnumerable<ITimer>>().ToList();
+            timers.ForEach(t => t.Stop());
+            var timer = timers.Single(t => (t.TaskParameter as Type) == typeof(CheckConnectionStatusTask));
+            timer.Start();
+            var watch = Stopwatch.StartNew();
+            while (_host.Queue.Queued.Count == 0 && watch.Elapsed < TimeSpan.FromSeconds(10))
+                Thread.Sleep(50);
+            var item = Assert.Single(_host.Queue.Queued);
+            Assert.Equal(typeof(CheckConnectionStatusTask), item.TaskType);
+
+            // As 001's FileActivityHandler runs a queued item whose task takes the plain item.
+            var task = (FileActivityTask)_host.Container.Resolve(item.TaskType, new TypedParameter(typeof(FileActivityItem), item));
+            task.ProcessMain();
+
+            Assert.Equal(2, _server.Requests.Count(r => r.Action == "Login"));
+            Assert.True(manager.IsLoginSuccess);
+        }
+    }
+}
