@@ -47,6 +47,13 @@ public class CreateShareCommand : ICommand
     [Log]
     public async void Execute(object parameter)
     {
+        // The recipients and options are checked first (an expiry left unset fails); the window
+        // shows what fails, and nothing is sent.
+        if (parameter is CreateShareWindowState toShare && !toShare.Validate())
+        {
+            return;
+        }
+
         var progressWindow = new ProgressWindow();
         progressWindow.SetProgressMode(true);
         progressWindow.SetCancellable(false);

@@ -90,6 +90,15 @@ public class CreateFileRequestWindowState : CreateShareWindowState
         hasErrors = true;
     }
 
+    /// <summary>
+    /// A request follows its drive's request policy, which CheckLoadSharedFileInfo applies when the
+    /// window's files are set; the share policy the base window loads does not apply to it.
+    /// </summary>
+    protected override System.Threading.Tasks.Task InitializePolicy()
+    {
+        return System.Threading.Tasks.Task.CompletedTask;
+    }
+
     protected override Providers.ShareUserAutoCompleteProvider CreateAutoCompleteProvider()
     {
         var p = base.CreateAutoCompleteProvider();

@@ -49,12 +49,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
         protected virtual async Task InitializePolicy()
         {
+            // The drive is the one the shared files are on.
+            DriveId = Files?.FirstOrDefault()?.Root?.StorageInfo?.DriveId ?? DriveId;
+            DorviVio.Windows.Common.Config.DrivePolicySettings policy = null;
             var task1 = Task.Run(() =>
             {
                 // The share policy is the drive's (its default share duration) and the user's (its
                 // maximum duration; none gives five years, as for file requests).
                 var config = GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance;
-                var policy = config.Storages?.FirstOrDefault(s => s.DriveId == DriveId)?.PolicySettings;
+                policy = config.Storages?.FirstOrDefault(s => s.DriveId == DriveId)?.PolicySettings;
                 // Both limits are taken from the clock when the policy loads, e.g. MaxExpireDays =
                 // 30 loaded at 10:00 on the 1st gives a cap of 10:00 on the 31st.
                 defaultExpireAt = DateTime.Now + TimeSpan.FromDays(policy?.DefaultShareDuration ?? 0);
@@ -62,9 +65,25 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
             });
 
             await task1;
+
+            // The sharing the drive allows (a drive without a policy limits neither) and the OTP and
+            // expiry it asks for, as the file request window takes its drive's request policy.
+            IsInternalSharingEnabled = policy?.InternalSharing ?? true;
+            IsExternalSharingEnabled = policy?.ExternalSharing ?? true;
+            IsOtp = policy?.OTPRequired ?? false;
+            IsOtpNotRequired = !IsOtp;
+            IsExpiryNotRequired = !(policy?.ExpireRequired ?? false);
+
+            // A new share starts from them; an edited share keeps the options it has.
+            if (Mode == CreateShareWindowMode.Create)
+            {
+                ShareOptions.ExpireAt = defaultExpireAt;
+                ShareOptions.IsOtp = IsOtp;
+                ShareOptions.IsNoExpiry = IsExpiryNotRequired;
+            }
         }
 
-        protected virtual void Loaded(object parameter)
+        protected virtual async void Loaded(object parameter)
         {
             if (Mode == CreateShareWindowMode.Edit && Recipients.Count > 0)
                 SelectedRecipientIndex = 0;
@@ -73,6 +92,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
             // Starts in an error state, so the form counts as invalid until validation runs.
             hasErrors = true;
+
+            // The drive's policy, then the expiry limits it gives the options.
+            await InitializePolicy();
+            CheckShareOptions();
         }
 
         protected virtual void Unloaded(object parameter)

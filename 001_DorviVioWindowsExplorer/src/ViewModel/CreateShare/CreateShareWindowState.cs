@@ -49,7 +49,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
 
         private bool supportsExternalGroups;
 
-        private List<string> otpRegexpList;
+        private List<string> otpRegexpList = new List<string>();
 
         private bool isAutoCompleteActive;
 

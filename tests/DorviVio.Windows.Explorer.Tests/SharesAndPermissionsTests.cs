@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Autofac;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Common.Config;
+using DorviVio.Windows.Common.EsShare2;
+using DorviVio.Windows.Common.Interfaces;
+using DorviVio.Windows.Common.Interfaces.ApiClient;
+using DorviVio.Windows.Common.Provision;
+using DorviVio.Windows.Common.SoapResults;
+using DorviVio.Windows.Explorer.Commands.CreateShare;
+using DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
+using DorviVio.Windows.Explorer.ViewModel.CreateShare;
+using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.FileActivity.ViewModel.Main;
+using DorviVio.Windows.ThirdSight.Tests;
+using Xunit;
+
+namespace DorviVio.Windows.Explorer.Tests
+{
+    /// <summary>
+    /// The share, file request and permissions windows' jobs through their view models as the
+    /// windows make them, against the SOAP answerer on this machine (007's ProgramHost, signed in
+    /// to a v12 server); what a command runs behind its progress window (which can't open here) is
+    /// run as that window runs it.
+    /// </summary>
+    [Collection("Program")]
+    public class SharesAndPermissionsTests : IDisposable
+    {
+        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
+
+        private readonly ProgramHost _host;
+        private readonly LocalServer _server = new LocalServer();
+        private readonly TestView _view = new TestView();
+
+        public SharesAndPermissionsTests(ProgramHost host)
+        {
+            _host = host;
+            _host.SignIn(_server);
+            // The patterns of the app's LocaleStrings.xaml that a recipient is checked against.
+            var resources = System.Windows.Application.Current.Resources;
+            resources["StringEmailRegex"] = @"^[^@\s]+@[^@\s]+\.[^@\s]+$";
+            resources["StringMobileNoRegex"] = @"^\+?[0-9 ()\-]{6,20}$";
+        }
+
+        public void Dispose() => _server.Dispose();
+
+        private static string Answer(string action, string inner) =>
+            $"<{action}Response{Tempuri}><{action}Result><ResultCode>0</ResultCode>{inner}</{action}Result></{action}Response>";
+
+        /// <summary>
+        /// The policy of the drive "Docs" (the one the program host's files are on).
+        /// </summary>
+        private static DrivePolicySettings Policy => Configuration.Instance.Storages[0].PolicySettings;
+
+        // As CreateShareWindow.Initialize makes it, with the files EditShareCommand hands it.
+        private CreateShareWindowState NewShare(params StorageItem[] files)
+        {
+            var state = new CreateShareWindowState(_view, _host.Container.Resolve<IShareApi>(), _host.Container.Resolve<IDriveFilesApi>(),
+                _host.Container.Resolve<ILoginStatusProvider>(), _host.Container.Resolve<IApiVersionProvider>());
+            state.Files = new ObservableCollection<StorageItem>(files);
+            return state;
+        }
+
+        /// <summary>
+        /// The window's Loaded, then the wait for the policy it loads.
+        /// </summary>
+        private static void Open(CreateShareWindowState state)
+        {
+            state.LoadedCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => state.ShareOptions.MaxExpireAt != default(DateTime), 5000));
+        }
+
+        /// <summary>
+        /// What CreateShareCommand runs behind its progress window.
+        /// </summary>
+        private static SoapResult Share(CreateShareWindowState state) =>
+            (SoapResult)typeof(CreateShareCommand).GetMethod("CreateShare", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(state.CreateShareCommand, new object[] { null, CancellationToken.None, state });
+
+        [Fact]
+        public void A_share_made_in_the_window_follows_the_drive_policy()
+        {
+            var file = ProgramHost.File("report.docx");
+            Policy.InternalSharing = false;
+            Policy.ExternalSharing = true;
+            Policy.OTPRequired = true;
+            Policy.DefaultShareDuration = 7;
+            _server.On("share.asmx", "GetUsersToShare", Answer("GetUsersToShare", ""))
+                   .On("share.asmx", "ShareItems", Answer("ShareItems", ""));
+            var state = NewShare(file);
+            Open(state);
+
+            state.AutoCompleteQuery = "ann";
+            Assert.True(SpinWait.SpinUntil(() => _server.Requests.Any(r => r.Action == "GetUsersToShare"), 10000));
+            state.AddRecipientCommand.Execute(new UserItem { FullName = "Ann Lee", Email = "alee@example.org", Mobile = "+44 20 7946 0000", RecipientType = RecipientType.External });
+            Assert.True(state.Validate());
+            Share(state);
+
+            var search = _server.Requests.First(r => r.Action == "GetUsersToShare").Text;
+            Assert.Contains("<OnlyExternalUsers>true</OnlyExternalUsers>", search);
+            Assert.Contains("<OnlyInternalUsers>false</OnlyInternalUsers>", search);
+            var shared = _server.Requests.Single(r => r.Action == "ShareItems").Text;
+            Assert.Contains("alee@example.org", shared);
+            Assert.Contains("<OtpRequired>true</OtpRequired>", shared);
+            Assert.Contains("<ExpiryDate>" + DateTime.Now.AddDays(7).ToUniversalTime().ToString("yyyy-MM-dd"), shared);
+        }
+
+        [Fact]
+        public void A_share_whose_required_expiry_is_too_soon_is_not_sent()
+        {
+            var file = ProgramHost.File("report.docx");
+            Policy.InternalSharing = true;
+            Policy.ExpireRequired = true;
+            _server.On("share.asmx", "ShareItems", Answer("ShareItems", ""));
+            var state = NewShare(file);
+            Open(state);
+            state.AddRecipientCommand.Execute(new UserItem { FullName = "Ann Lee", Email = "alee@example.org", RecipientType = RecipientType.Internal });
+            var checkedProperties = new List<string>();
+            state.ShareOptions.ErrorsChanged += (s, e) => checkedProperties.Add(e.PropertyName);
+
+            state.CreateShareCommand.Execute(state);
+
+            Assert.Contains(nameof(ShareOptionsItem.ExpireAt), checkedProperties);
+            Assert.NotEmpty(state.ShareOptions.GetErrors(nameof(ShareOptionsItem.ExpireAt)).Cast<string>());
+            Assert.DoesNotContain(_server.Requests, r => r.Action == "ShareItems");
+        }
+
+        [Fact]
+        public void A_file_request_takes_the_OTP_formats_of_the_user_settings()
+        {
+            Configuration.Instance.UserSettings.OTPFormats = new List<DorviVio.Windows.Common.Provision.OtpFormat> { new DorviVio.Windows.Common.Provision.OtpFormat { RegEx = @"^\+44[0-9]{10}$" } };
+            try
+            {
+                // As CreateFileRequestWindow makes it, and as EditFileRequestCommand then resets its files.
+                var state = new CreateFileRequestWindowState(_view, null, _host.Container.Resolve<IFileRequestApi>(), _host.Container.Resolve<IDriveFilesApi>(),
+                    _host.Container.Resolve<ILoginStatusProvider>(), _host.Container.Resolve<IApiVersionProvider>());
+                state.Files = null;
+
+                // The list the window's recipients check their mobile numbers against.
+                Assert.Equal(new[] { @"^\+44[0-9]{10}$" }, state.OTPRegexps);
+            }
+            finally
+            {
+                Configuration.Instance.UserSettings.OTPFormats = null;
+            }
+        }
+    }
+}
