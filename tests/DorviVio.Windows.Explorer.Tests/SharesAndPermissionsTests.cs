@@ -16,6 +16,7 @@ using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Explorer.Commands.CreateShare;
 using DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
+using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.ThirdSight.Tests;
@@ -58,12 +59,13 @@ namespace DorviVio.Windows.Explorer.Tests
         /// </summary>
         private static DrivePolicySettings Policy => Configuration.Instance.Storages[0].PolicySettings;
 
-        // As CreateShareWindow.Initialize makes it, with the files EditShareCommand hands it.
-        private CreateShareWindowState NewShare(params StorageItem[] files)
+        // As CreateShareWindow.Initialize makes it, with the mode and files EditShareCommand hands it.
+        private CreateShareWindowState NewShare(StorageItem file, CreateShareWindowMode mode = CreateShareWindowMode.Create)
         {
             var state = new CreateShareWindowState(_view, _host.Container.Resolve<IShareApi>(), _host.Container.Resolve<IDriveFilesApi>(),
                 _host.Container.Resolve<ILoginStatusProvider>(), _host.Container.Resolve<IApiVersionProvider>());
-            state.Files = new ObservableCollection<StorageItem>(files);
+            state.Mode = mode;
+            state.Files = new ObservableCollection<StorageItem> { file };
             return state;
         }
 
@@ -97,12 +99,14 @@ namespace DorviVio.Windows.Explorer.Tests
             Open(state);
 
             state.AutoCompleteQuery = "ann";
-            Assert.True(SpinWait.SpinUntil(() => _server.Requests.Any(r => r.Action == "GetUsersToShare"), 10000));
+            // (Searches of other windows, whose typing ended, may reach this server too.)
+            Func<LocalServer.Request, bool> isSearch = r => r.Action == "GetUsersToShare" && r.Text.Contains("<FilterQuery>ann</FilterQuery>");
+            Assert.True(SpinWait.SpinUntil(() => _server.Requests.Any(isSearch), 10000));
             state.AddRecipientCommand.Execute(new UserItem { FullName = "Ann Lee", Email = "alee@example.org", Mobile = "+44 20 7946 0000", RecipientType = RecipientType.External });
             Assert.True(state.Validate());
             Share(state);
 
-            var search = _server.Requests.First(r => r.Action == "GetUsersToShare").Text;
+            var search = _server.Requests.First(isSearch).Text;
             Assert.Contains("<OnlyExternalUsers>true</OnlyExternalUsers>", search);
             Assert.Contains("<OnlyInternalUsers>false</OnlyInternalUsers>", search);
             var shared = _server.Requests.Single(r => r.Action == "ShareItems").Text;
@@ -129,6 +133,36 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Contains(nameof(ShareOptionsItem.ExpireAt), checkedProperties);
             Assert.NotEmpty(state.ShareOptions.GetErrors(nameof(ShareOptionsItem.ExpireAt)).Cast<string>());
             Assert.DoesNotContain(_server.Requests, r => r.Action == "ShareItems");
+        }
+
+        [Fact]
+        public void An_edited_share_opens_with_its_recipient_and_sends_the_one_added()
+        {
+            _server.On("share.asmx", "ShareItems", Answer("ShareItems", ""))
+                   .On("share.asmx", "UpdateSharedInfo", Answer("UpdateSharedInfo", "<Result>true</Result>"));
+            // The shared-out entry the shared files panel hands the Edit share command, as its
+            // loader fills it in.
+            var share = new SharedFileItem("report.docx", SharedFilesMode.SharedOut)
+            {
+                ShareId = "12",
+                ExpireAt = DateTime.Now.AddDays(3),
+                User = new UserItem { UserId = 31, FullName = "Bob Ray", Email = "bray@example.org", RecipientType = RecipientType.UserMode }
+            };
+            share.File.FileUrl = "https://files.example/docs/report.docx";
+            var state = NewShare(share.File, CreateShareWindowMode.Edit);
+            state.LoadShareInfo(share);
+            Open(state);
+
+            Assert.Equal("bray@example.org", state.Recipients.Single().User.Email);
+            Assert.Equal(12, state.OriginalRecipients.Single().Options.ShareId);
+            state.AddRecipientCommand.Execute(new UserItem { FullName = "Ann Lee", Email = "alee@example.org", RecipientType = RecipientType.External });
+            Assert.True(state.Validate());
+            Share(state);
+
+            var shared = _server.Requests.Single(r => r.Action == "ShareItems").Text;
+            Assert.Contains("alee@example.org", shared);
+            Assert.DoesNotContain("bray@example.org", shared);
+            Assert.Contains("<ShareId>12</ShareId>", _server.Requests.Single(r => r.Action == "UpdateSharedInfo").Text);
         }
 
         [Fact]

@@ -9,7 +9,13 @@ using DorviVio.Windows.Explorer.Windows;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
+using DorviVio.Windows.Common.Config;
+using DorviVio.Windows.Common.Soap;
+using GalsaRio.Common.Config;
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -49,8 +55,9 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
 
         /// <summary>
         /// Opens the share window, in this command's mode, for the storage items passed (a list,
-        /// one item, or the file of a shared item), owned by the app's window unless told not to;
-        /// the current folder is reloaded when it closes.
+        /// one item, or the file of a shared item; an edited shared item with its recipients), owned
+        /// by the app's window unless told not to, once a share approval workflow the files fall
+        /// under is confirmed; the current folder is reloaded when it closes.
         /// </summary>
         public override async Task ExecuteAsync(object parameter)
         {
@@ -65,16 +72,31 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
                 return;
             }
 
+            CreateShareWindow window = null;
             await Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                var window = _resolver.Resolve<CreateShareWindow>();
+                window = _resolver.Resolve<CreateShareWindow>();
                 var state = window.ShareViewModel;
                 if (state != null)
                 {
                     state.Mode = Mode;
                     state.Files = new ObservableCollection<StorageItem>(items);
+                    // An edited share opens with the recipients it has.
+                    if (Mode == CreateShareWindowMode.Edit && parameter is SharedFileItem share)
+                    {
+                        state.LoadShareInfo(share);
+                    }
                 }
+            });
 
+            // Files shared under an approval workflow: the user confirms the request it sends first.
+            if (window.ShareViewModel != null && !await ConfirmShareApprovalWorkflow(window.ShareViewModel, items))
+            {
+                return;
+            }
+
+            await Application.Current.Dispatcher.InvokeAsync(() =>
+            {
                 if (!IsDontSetOwner)
                 {
                     _application?.DispatchToView(v => window.Owner = v.Window);
@@ -84,6 +106,46 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
             });
 
             FilesWindow?.RefreshCurrentFolder();
+        }
+
+        /// <summary>
+        /// As the permissions window's command does for a managed folder: where the server has an
+        /// approval workflow for sharing the files, its approvers are shown, and the warning the user
+        /// accepts is kept on the window's state. False when the user declines or the server fails.
+        /// </summary>
+        private async Task<bool> ConfirmShareApprovalWorkflow(CreateShareWindowState state, List<StorageItem> items)
+        {
+            if (!(_parent?.IsSupportShareApproveWorkflow ?? false))
+            {
+                return true;
+            }
+
+            string[] filePaths = items.Select(i => i.FileUrl).ToArray();
+            string storageName = SettingsBase<Configuration>.Instance.GetStorageNameByUrl(filePaths[0]);
+            var workflowsSoapHandler = _resolver.Resolve<WorkflowsSoapHandler>();
+            GetDocumentsShareWorkflowResult workflowsResult = await Task.Run(() => workflowsSoapHandler.GetDocumentsShareWorkflow(storageName, filePaths, WorkflowType.Approval, null));
+
+            if (workflowsResult?.ErrorMessage != null)
+            {
+                state.View.ShowMessageBox(workflowsResult.ErrorMessage);
+                return false;
+            }
+
+            if (workflowsResult?.Result != null)
+            {
+                MergedWorkflowInfo workflow = workflowsResult.Result;
+                string approvers = " - " + string.Join(Environment.NewLine + " - ", workflow.Approvers.Select(a => a.Name));
+                string warningContent = string.Format(sWarningShareApprovalRequest, sStringShare, Environment.NewLine, approvers, Environment.NewLine, workflow.CompletionType.ToString().ToUpper(System.Globalization.CultureInfo.InvariantCulture));
+
+                if (state.View.ShowMessageBox(warningContent, sStringShare + " " + sStringApprovalWorkflow, MessageBoxButton.YesNo) == MessageBoxResult.No)
+                {
+                    return false;
+                }
+
+                state.WarningShareApprovalRequest = warningContent;
+            }
+
+            return true;
         }
     }
 }

@@ -168,6 +168,44 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
             var h = await _driveFilesApi.GetFileInfo(storageInfo.Name, DorviVio.Windows.Common.Soap.StorageSoapHandler.GetStoragePath(relPath, storageInfo));
         }
 
+        /// <summary>
+        /// Opens an edited share with the recipients it has: the shared-out entry the window was
+        /// opened for (or each entry of its group) becomes a recipient with that share's options, as
+        /// the file request window loads the recipients of its requests.
+        /// </summary>
+        public void LoadShareInfo(DorviVio.Windows.Explorer.ViewModel.SharedFiles.SharedFileItem share)
+        {
+            Recipients.Clear();
+            foreach (var item in share.GroupItems.Count > 0 ? share.GroupItems : new List<DorviVio.Windows.Explorer.ViewModel.SharedFiles.SharedFileItem> { share })
+            {
+                // Each user is copied into an item built with this window's OTP patterns.
+                UserItem user = new UserItem(OTPRegexps);
+                item.User.CopyTo(user);
+                var rec = new ShareRecipientItem
+                {
+                    User = user,
+                    Options = new ShareOptionsItem(this)
+                    {
+                        ShareId = int.Parse(item.ShareId),
+                        ExpireAt = item.ExpireAt,
+                        IsNoExpiry = item.IsNoExpiry,
+                        IsOtp = item.IsOtp,
+                        IsViewOnly = item.IsViewOnly,
+                        NotificationState = item.NotificationState,
+                        IsNotifications = item.IsNotifications,
+                        NumberOfDownload = item.NumberOfDownload,
+                        RemainingDownloads = item.RemainingDownloads
+                    }
+                };
+                Recipients.Add(rec);
+                // The shared options end up as those of the last recipient loaded.
+                ShareOptions = rec.Options;
+            }
+
+            // The recipients as loaded, which the share command compares the edited list with.
+            _originalRecipients = new List<ShareRecipientItem>(Recipients);
+        }
+
         protected virtual ShareUserAutoCompleteProvider CreateAutoCompleteProvider()
         {
             // Newer servers get the provider that also searches groups; external groups are
