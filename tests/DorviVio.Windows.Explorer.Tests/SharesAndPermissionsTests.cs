@@ -2,23 +2,33 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using Autofac;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
+using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Explorer.Commands.CreateShare;
+using DorviVio.Windows.Explorer.Commands.SharedFiles;
+using DorviVio.Windows.Explorer.Handlers;
+using DorviVio.Windows.Explorer.Tasks;
+using DorviVio.Windows.Explorer.Tasks.SharedFiles;
 using DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
+using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
+using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.ThirdSight.Tests;
 using Xunit;
 
@@ -163,6 +173,47 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Contains("alee@example.org", shared);
             Assert.DoesNotContain("bray@example.org", shared);
             Assert.Contains("<ShareId>12</ShareId>", _server.Requests.Single(r => r.Action == "UpdateSharedInfo").Text);
+        }
+
+        /// <summary>
+        /// The file requests panel's download command after its save dialog (which the test run
+        /// can't show): the item it queues for the selected entry.
+        /// </summary>
+        private class RequestedDownload : DownloadRequestedFilesCommand
+        {
+            public FileActivityItem Queued(SharedFileItem selected, string localPath) => CreateFileActivityItem(selected, localPath);
+        }
+
+        [Fact]
+        public void A_file_uploaded_to_a_request_is_downloaded_from_its_request()
+        {
+            var content = Encoding.UTF8.GetBytes("Invoice uploaded by a customer.");
+            _server.On("dorviviomobile.asmx", "LoginEx", $"<LoginExResponse{Tempuri}><LoginExResult>0;{Guid.NewGuid()}</LoginExResult></LoginExResponse>")
+                   .OnPage("DownloadStorageFile.ashx", LocalServer.Content(content));
+            // A file uploaded to the request 5, as the file requests panel's loader lists it.
+            var requested = (SharedFileItem)typeof(UploadRequestsLoaderTask).GetMethod("GetSharedFileItem", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(SharedFilesPath), typeof(ESFileInfo) }, null)
+                .Invoke(null, new object[] { new SharedFilesPath { ShareId = "5", Path = "Invoices", Owner = "jroe" },
+                    new ESFileInfo { FileName = "invoice.pdf", ServerPath = "Invoices/jroe@example.org/invoice.pdf", ServerSize = content.Length } });
+
+            var item = new RequestedDownload().Queued(requested, Path.Combine(_host.Downloads, "invoice.pdf"));
+            Assert.Equal(FileActivityAction.Download, item.Action);
+            // The task the activity queue picks for it, run as the queue runs it.
+            using (var scope = _host.Container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterType<OpenedFilesHandler>();
+                builder.RegisterType<FileActivityHandler>().As<IFileActivityHandler>();
+                builder.RegisterType<DownloadRequestedFileTask>();
+            }))
+            {
+                var queue = scope.Resolve<IFileActivityHandler>();
+                var task = (FileActivityTask)typeof(FileActivityHandler).GetMethod("GetTaskForItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(queue, new object[] { item });
+                Assert.IsType<DownloadRequestedFileTask>(task);
+                task.ProcessMain();
+            }
+
+            Assert.True(FileActivityStatus.Completed == item.Status, item.ErrorMessage);
+            Assert.Equal(content, File.ReadAllBytes(item.LocalPath));
+            Assert.Contains("path=" + Uri.EscapeDataString("Invoices/jroe@example.org/invoice.pdf"), _server.Requests.Single(r => r.Path.EndsWith("/DownloadStorageFile.ashx")).Query);
         }
 
         [Fact]

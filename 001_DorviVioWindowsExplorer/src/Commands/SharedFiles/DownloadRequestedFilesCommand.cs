@@ -10,8 +10,8 @@ using System.Windows.Input;
 namespace DorviVio.Windows.Explorer.Commands.SharedFiles
 {
     /// <summary>
-    /// Downloads selected shared items to a path picked in a save dialog, queuing the work on the
-    /// file activity handler.
+    /// Downloads the selected items of the file requests panel (requests or the files uploaded to
+    /// one) to a path picked in a save dialog, queuing the work on the file activity handler.
     /// </summary>
     public class DownloadRequestedFilesCommand : ICommand
     {
@@ -78,17 +78,28 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
                 var fileIds = string.Join(",", selectedItems);
                 file.ShareId = fileIds;
 
-                SharedFileActivityItem fileActivityItem = new SharedFileActivityItem(file);
-                fileActivityItem.LocalPath = dialog.FileName;
-
-                // Zip is always added before Download or Open, so folder handling runs
-                // before the final action.
-                fileActivityItem.AddAction(FileActivityAction.Zip);
-                var action = openFileAfterDownload ? FileActivityAction.Open : FileActivityAction.Download;
-                fileActivityItem.AddAction(action);
-
-                DorviVio.Windows.Explorer.App.Instance.FileActivityHandler.AddToQueue(fileActivityItem);
+                DorviVio.Windows.Explorer.App.Instance.FileActivityHandler.AddToQueue(CreateFileActivityItem(file, dialog.FileName));
             }
+        }
+
+        /// <summary>
+        /// The item queued for the selection: a file uploaded to a request is downloaded from its
+        /// request (DownloadRequestedFileTask); requests (folders) are zipped on the server first,
+        /// then their zip is downloaded as a shared item's.
+        /// </summary>
+        protected SharedFileActivityItem CreateFileActivityItem(SharedFileItem file, string localPath)
+        {
+            SharedFileActivityItem fileActivityItem = file.IsFolder ? new SharedFileActivityItem(file) : new RequestedFileActivityItem(file);
+            fileActivityItem.LocalPath = localPath;
+
+            if (file.IsFolder)
+            {
+                fileActivityItem.AddAction(FileActivityAction.Zip);
+            }
+            var action = openFileAfterDownload ? FileActivityAction.Open : FileActivityAction.Download;
+            fileActivityItem.AddAction(action);
+
+            return fileActivityItem;
         }
     }
 }

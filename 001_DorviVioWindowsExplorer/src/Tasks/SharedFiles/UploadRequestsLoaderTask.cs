@@ -79,6 +79,7 @@ public class UploadRequestsLoaderTask : SharedFilesLoaderTask
 
     /// <summary>
     /// Files have no owner of their own, so the request owner from the path is shown as the user.
+    /// The file's URL is its server path, under which its download is recorded.
     /// </summary>
     static SharedFileItem GetSharedFileItem(SharedFilesPath path, ESFileInfo f)
     {
@@ -87,6 +88,7 @@ public class UploadRequestsLoaderTask : SharedFilesLoaderTask
             {
                 File = new FileItem(f.FileName)
                 {
+                    FileUrl = f.ServerPath,
                     Size = f.ServerSize,
                     Modified = DateTimeUtil.DateTimeFromUnixTimestamp(f.ServerTime).ToLocalTime()
                 },

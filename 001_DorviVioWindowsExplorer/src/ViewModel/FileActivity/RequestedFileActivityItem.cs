@@ -11,5 +11,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
     /// </summary>
     public class RequestedFileActivityItem : SharedFileActivityItem
     {
+        public RequestedFileActivityItem()
+        {
+        }
+
+        /// <summary>The activity on a file uploaded to a file request.</summary>
+        public RequestedFileActivityItem(DorviVio.Windows.Explorer.ViewModel.SharedFiles.SharedFileItem requestedItem) : base(requestedItem)
+        {
+        }
     }
 }

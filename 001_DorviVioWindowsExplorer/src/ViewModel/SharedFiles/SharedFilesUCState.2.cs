@@ -109,6 +109,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles {
 
         public ICommand DownloadSharedFileCommand { get; private set; }
 
+        public ICommand DownloadRequestedFilesCommand { get; private set; }
+
         public ICommand OpenSharedFileCommand { get; private set; }
 
         public ICommand PreviewSharedFileCommand { get; private set; }

@@ -164,11 +164,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         /// </summary>
         private void DownloadSharedFilesExecute(SharedFileItem selectedItem)
         {
-            // Shared-out files are opened by their URL and size; files shared with the user go
-            // through the download command.
+            // Shared-out files are opened by their URL and size; requests and their files go
+            // through the requests' download command; files shared with the user go through the
+            // download command.
             if (Mode == SharedFilesMode.SharedOut)
             {
                 parentViewModel?.OpenFileByUrl(selectedItem.File.FileUrl, selectedItem.File.Size);
+            }
+            else if (Mode == SharedFilesMode.UploadRequests)
+            {
+                DownloadRequestedFilesCommand.Execute(selectedItem);
             }
             else
             {

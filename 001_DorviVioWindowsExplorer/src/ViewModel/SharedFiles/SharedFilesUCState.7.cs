@@ -97,6 +97,9 @@ public partial class SharedFilesUCState : INotifyPropertyChanged
         PreviewSharedFileCommand = resolver.Resolve<DownloadSharedFilesCommand>(
             new TypedParameter(typeof(IWaitableViewModel), viewModel),
             new TypedParameter(typeof(FileActivityAction), FileActivityAction.Preview));
+
+        // The file requests panel downloads through its own command.
+        DownloadRequestedFilesCommand = new DownloadRequestedFilesCommand();
         
         // These are taken from the parent with ?., so they stay null when there is no parent, and
         // the pane then shares the parent's instances rather than its own.
