@@ -11,18 +11,21 @@ using Autofac;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
 using ESFileInfo = DorviVio.Windows.Common.Data.ESFileInfo;
+using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Explorer.Commands.CreateShare;
+using DorviVio.Windows.Explorer.Commands.ManagePermissions;
 using DorviVio.Windows.Explorer.Commands.SharedFiles;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Tasks;
 using DorviVio.Windows.Explorer.Tasks.SharedFiles;
 using DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
+using DorviVio.Windows.Explorer.ViewModel.ManagePermissions;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
@@ -214,6 +217,40 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.True(FileActivityStatus.Completed == item.Status, item.ErrorMessage);
             Assert.Equal(content, File.ReadAllBytes(item.LocalPath));
             Assert.Contains("path=" + Uri.EscapeDataString("Invoices/jroe@example.org/invoice.pdf"), _server.Requests.Single(r => r.Path.EndsWith("/DownloadStorageFile.ashx")).Query);
+        }
+
+        [Fact]
+        public void The_permissions_window_lists_the_folder_permissions_and_applies_an_added_recipient()
+        {
+            const string url = "https://files.example/docs/Plans";
+            _server.On("share.asmx", "GetDistinctSharedStorages", Answer("GetDistinctSharedStorages", ""))
+                   .On("share.asmx", "GetSharedStorages", Answer("GetSharedStorages", "<Result>" +
+                       $"<SharedStorage><SharedStorageId>40</SharedStorageId><RecipientName>Bob Ray</RecipientName><RecipientEmail>bray@example.org</RecipientEmail><RecipientId>31</RecipientId><StorageUrl>{url}</StorageUrl><StorageName>Plans</StorageName>" +
+                       "<Permissions><StoragePermissionType>Read</StoragePermissionType></Permissions><ShareInitiator>false</ShareInitiator><NoExpiry>true</NoExpiry></SharedStorage></Result>"))
+                   .On("share.asmx", "ShareStorage", Answer("ShareStorage", ""))
+                   .On("share.asmx", "UpdateSharedStorages", Answer("UpdateSharedStorages", ""));
+            var folder = new FolderItem("Plans") { Parent = ProgramHost.File("anchor.txt").Root, IsFolder = true, FileUrl = url };
+            // As ManagePermissionsWindow resolves it (the state does not read the sync service),
+            // then the window's Loaded.
+            var state = new ManagePermissionsWindowState(_view, folder, null);
+            state.LoadedCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => state.PermissionsList.Count == 1, 5000));
+
+            Assert.Equal(StorageAccess.Reader, state.PermissionsList.Single().Permission);
+            Assert.Contains(StorageAccess.Contributor, state.SelectPermissionsList);
+            // The name and e-mail boxes, then New.
+            state.Recipient.FullName = "Ann Lee";
+            state.Recipient.Email = "alee@example.org";
+            state.Recipient.RecipientType = RecipientType.External;
+            state.AddPermissionCommand.Execute(state.Recipient);
+            Assert.True(state.IsCreateExternalRecipientGroupEnabled);
+            typeof(ApplyPermissionsCommand).GetMethod("ApplyPermissions", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(state.ApplyPermissionsCommand, new object[] { null, CancellationToken.None, state });
+
+            var added = _server.Requests.Single(r => r.Action == "ShareStorage").Text;
+            Assert.Contains("alee@example.org", added);
+            Assert.DoesNotContain("bray@example.org", added);
+            Assert.Contains("<SharedStorageId>40</SharedStorageId>", _server.Requests.Single(r => r.Action == "UpdateSharedStorages").Text);
         }
 
         [Fact]

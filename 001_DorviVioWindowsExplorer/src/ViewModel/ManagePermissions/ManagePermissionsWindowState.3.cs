@@ -72,6 +72,23 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             PermissionsList = new ObservableCollection<PermissionItem>();
             PermissionsList.CollectionChanged += PermissionsList_CollectionChanged;
 
+            // The user typed in (name, e-mail, mobile) before New adds it.
+            Recipient = new UserItem(null) { RecipientType = RecipientType.User };
+
+            // The access levels the server knows (Viewer from the version that sends it, as
+            // GetPermissionsList maps them), and the download and web edit rights it grants apart,
+            // which new rows get (as SharedStoragesExtensions reads them back).
+            IsViewerSupported = SoapManager.Instance.IsVersion_8_1_0_1500();
+#pragma warning disable CS0612
+            IsDownloadPermissionSupported = SoapManager.Instance.IsVersion_10_1_0_3498();
+#pragma warning restore CS0612
+            IsWebEditSupported = SoapManager.Instance.LoginStatusProvider.LoginFeatures.IsSupportWebEdit;
+            SelectPermissionsList = new ObservableCollection<StorageAccess> { StorageAccess.Owner, StorageAccess.Author, StorageAccess.Contributor, StorageAccess.Reader };
+            if (IsViewerSupported)
+            {
+                SelectPermissionsList.Add(StorageAccess.Viewer);
+            }
+
             CopyPermissionsFromList = LoadCopyFromSources();
         }
 
@@ -120,9 +137,16 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             QueryRecipients(_autoCompleteQuery);
         }
 
-        protected virtual void Loaded(object parameter)
+        protected virtual async void Loaded(object parameter)
         {
             hasErrors = true;
+
+            // The folder's own permissions, read as the view permissions window reads them; the
+            // folder's share is then edited.
+            if (!string.IsNullOrEmpty(Folder?.FileUrl))
+            {
+                await CopyPermissionsFrom(new CopyFromItem { Url = Folder.FileUrl });
+            }
         }
 
         protected virtual ShareUserAutoCompleteProvider CreateAutoCompleteProvider()

@@ -40,9 +40,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
                     // Allow the sharer in per folder share
                     if (!ssItem.ShareInitiator || overrideEx)
                     {
-                        // Only recipients missing from the current list are collected, and the
-                        // list is then replaced with these alone, so rows that were already
-                        // present are dropped.
+                        // Only recipients missing from the current list are collected and then
+                        // added to it; rows already present stay as they are.
                         var sr = PermissionsList.FirstOrDefault(p => p.UserId == ssItem.RecipientId);
                         if (sr == null)
                         {
@@ -74,7 +73,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
 
                 }
 
-                PermissionsList = new ObservableCollection<PermissionItem>(list);
+                // Added to the list the window shows (and whose changes it follows).
+                list.ForEach(PermissionsList.Add);
 
                 // Initiator entries are removed before settings are read, so expiry, quota and
                 // limits come from the first recipient's share and never from the sharer's own
