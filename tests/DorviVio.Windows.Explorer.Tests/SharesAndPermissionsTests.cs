@@ -18,6 +18,7 @@ using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Explorer.Commands.CreateShare;
+using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Commands.ManagePermissions;
 using DorviVio.Windows.Explorer.Commands.SharedFiles;
 using DorviVio.Windows.Explorer.Handlers;
@@ -234,8 +235,9 @@ namespace DorviVio.Windows.Explorer.Tests
             // then the window's Loaded.
             var state = new ManagePermissionsWindowState(_view, folder, null);
             state.LoadedCommand.Execute(null);
-            Assert.True(SpinWait.SpinUntil(() => state.PermissionsList.Count == 1, 5000));
+            Assert.True(SpinWait.SpinUntil(() => !state.IsLoading, 5000));
 
+            Assert.Equal("bray@example.org", state.PermissionsList.Single().Email);
             Assert.Equal(StorageAccess.Reader, state.PermissionsList.Single().Permission);
             Assert.Contains(StorageAccess.Contributor, state.SelectPermissionsList);
             // The name and e-mail boxes, then New.
@@ -251,6 +253,26 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Contains("alee@example.org", added);
             Assert.DoesNotContain("bray@example.org", added);
             Assert.Contains("<SharedStorageId>40</SharedStorageId>", _server.Requests.Single(r => r.Action == "UpdateSharedStorages").Text);
+        }
+
+        [Fact]
+        public void Leaving_a_shared_folder_names_its_shared_storage_to_a_v12_server()
+        {
+            _server.On("share.asmx", "RemoveMyAccess", Answer("RemoveMyAccess", "<Result>true</Result>"));
+            // A folder of a drive shared with the user: the server's shared storage 42.
+            var drive = ProgramHost.Drive();
+            drive.Id = drive.StorageSpaceId = 42;
+            drive.DriveId = Guid.NewGuid();
+            drive.IsShared = true;
+            var root = new RootItem(drive);
+            var folder = new FolderItem("Reports") { Parent = root, IsFolder = true };
+            // As the main window's scope makes it; what it runs behind its progress window.
+            var command = new RemoveMyAccessCommand(null, null, null, _host.Container.Resolve<IManageApi>());
+            var result = (SoapResult)typeof(RemoveMyAccessCommand).GetMethod("RemoveMyAccessCall", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(command, new object[] { null, CancellationToken.None, folder });
+
+            Assert.True(result.IsSuccess, result.ErrorMessage);
+            Assert.Contains("<SharedStorageId>42</SharedStorageId>", _server.Requests.Single(r => r.Action == "RemoveMyAccess").Text);
         }
 
         [Fact]

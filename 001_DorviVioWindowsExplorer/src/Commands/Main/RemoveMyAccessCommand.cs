@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using Autofac;
+using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Common.Utils;
@@ -95,7 +96,10 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             YesNoSoapResult apiRes = null;
             try
             {
-                apiRes = _manageApi.RemoveMyAccess((folder as FolderItem).Root.StorageInfo.DriveId.ToString()).Result;
+                // A v13 server takes the drive's id; an older one the shared storage's (its Id).
+                var storageInfo = (folder as FolderItem).Root.StorageInfo;
+                var id = SoapManager.Instance.IsV13 ? storageInfo.DriveId.ToString() : storageInfo.Id.ToString();
+                apiRes = _manageApi.RemoveMyAccess(id).Result;
             }
             catch (Exception e)
             {
