@@ -49,12 +49,15 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
         protected virtual async Task InitializePolicy()
         {
+            // The drive is the one the shared files are on.
+            DriveId = Files?.FirstOrDefault()?.Root?.StorageInfo?.DriveId ?? DriveId;
+            DorviVio.Windows.Common.Config.DrivePolicySettings policy = null;
             var task1 = Task.Run(() =>
             {
                 // The share policy is the drive's (its default share duration) and the user's (its
                 // maximum duration; none gives five years, as for file requests).
                 var config = GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance;
-                var policy = config.Storages?.FirstOrDefault(s => s.DriveId == DriveId)?.PolicySettings;
+                policy = config.Storages?.FirstOrDefault(s => s.DriveId == DriveId)?.PolicySettings;
                 // Both limits are taken from the clock when the policy loads, e.g. MaxExpireDays =
                 // 30 loaded at 10:00 on the 1st gives a cap of 10:00 on the 31st.
                 defaultExpireAt = DateTime.Now + TimeSpan.FromDays(policy?.DefaultShareDuration ?? 0);
@@ -62,9 +65,25 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
             });
 
             await task1;
+
+            // The sharing the drive allows (a drive without a policy limits neither) and the OTP and
+            // expiry it asks for, as the file request window takes its drive's request policy.
+            IsInternalSharingEnabled = policy?.InternalSharing ?? true;
+            IsExternalSharingEnabled = policy?.ExternalSharing ?? true;
+            IsOtp = policy?.OTPRequired ?? false;
+            IsOtpNotRequired = !IsOtp;
+            IsExpiryNotRequired = !(policy?.ExpireRequired ?? false);
+
+            // A new share starts from them; an edited share keeps the options it has.
+            if (Mode == CreateShareWindowMode.Create)
+            {
+                ShareOptions.ExpireAt = defaultExpireAt;
+                ShareOptions.IsOtp = IsOtp;
+                ShareOptions.IsNoExpiry = IsExpiryNotRequired;
+            }
         }
 
-        protected virtual void Loaded(object parameter)
+        protected virtual async void Loaded(object parameter)
         {
             if (Mode == CreateShareWindowMode.Edit && Recipients.Count > 0)
                 SelectedRecipientIndex = 0;
@@ -73,6 +92,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
             // Starts in an error state, so the form counts as invalid until validation runs.
             hasErrors = true;
+
+            // The drive's policy, then the expiry limits it gives the options.
+            await InitializePolicy();
+            CheckShareOptions();
         }
 
         protected virtual void Unloaded(object parameter)
@@ -143,6 +166,44 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
                 return;
 
             var h = await _driveFilesApi.GetFileInfo(storageInfo.Name, DorviVio.Windows.Common.Soap.StorageSoapHandler.GetStoragePath(relPath, storageInfo));
+        }
+
+        /// <summary>
+        /// Opens an edited share with the recipients it has: the shared-out entry the window was
+        /// opened for (or each entry of its group) becomes a recipient with that share's options, as
+        /// the file request window loads the recipients of its requests.
+        /// </summary>
+        public void LoadShareInfo(DorviVio.Windows.Explorer.ViewModel.SharedFiles.SharedFileItem share)
+        {
+            Recipients.Clear();
+            foreach (var item in share.GroupItems.Count > 0 ? share.GroupItems : new List<DorviVio.Windows.Explorer.ViewModel.SharedFiles.SharedFileItem> { share })
+            {
+                // Each user is copied into an item built with this window's OTP patterns.
+                UserItem user = new UserItem(OTPRegexps);
+                item.User.CopyTo(user);
+                var rec = new ShareRecipientItem
+                {
+                    User = user,
+                    Options = new ShareOptionsItem(this)
+                    {
+                        ShareId = int.Parse(item.ShareId),
+                        ExpireAt = item.ExpireAt,
+                        IsNoExpiry = item.IsNoExpiry,
+                        IsOtp = item.IsOtp,
+                        IsViewOnly = item.IsViewOnly,
+                        NotificationState = item.NotificationState,
+                        IsNotifications = item.IsNotifications,
+                        NumberOfDownload = item.NumberOfDownload,
+                        RemainingDownloads = item.RemainingDownloads
+                    }
+                };
+                Recipients.Add(rec);
+                // The shared options end up as those of the last recipient loaded.
+                ShareOptions = rec.Options;
+            }
+
+            // The recipients as loaded, which the share command compares the edited list with.
+            _originalRecipients = new List<ShareRecipientItem>(Recipients);
         }
 
         protected virtual ShareUserAutoCompleteProvider CreateAutoCompleteProvider()
