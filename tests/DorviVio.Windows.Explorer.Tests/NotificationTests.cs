@@ -47,5 +47,32 @@ namespace DorviVio.Windows.Explorer.Tests
                 Assert.Empty(handler.Notifications);
             }
         }
+
+        /// <summary>
+        /// Notices cleared from the activity window (its clear command clears the handler's) leave
+        /// the notifications window too.
+        /// </summary>
+        [Fact]
+        public void Notices_cleared_from_the_activity_window_leave_the_notifications_window()
+        {
+            var messenger = new Messenger();
+            using (var scope = _host.Container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterInstance<IMessenger>(messenger);
+                builder.RegisterType<NotificationsHandler>().AsSelf().SingleInstance();
+                builder.RegisterType<NotificationsWindowState>();
+            }))
+            {
+                var handler = scope.Resolve<NotificationsHandler>();
+                messenger.Send(new NotificationMessage(NotificationLevel.Error, "Upload failed"));
+                var state = scope.Resolve<NotificationsWindowState>();
+                messenger.Send(new NotificationMessage(NotificationLevel.Warning, "Disk almost full"));
+                Assert.Equal(2, state.Notifications.Count);
+
+                handler.ClearAll();
+
+                Assert.Empty(state.Notifications);
+            }
+        }
     }
 }
