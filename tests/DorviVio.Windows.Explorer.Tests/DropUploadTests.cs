@@ -1,11 +1,19 @@
-using System.Collections.ObjectModel;
+using System;
 using System.IO;
-using System.Runtime.Serialization;
+using System.Linq;
+using System.Threading;
 using System.Windows;
+using Autofac;
+using DorviVio.Windows.Explorer.Handlers;
+using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Main;
+using DorviVio.Windows.Explorer.WindowControllers;
 using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
+using DorviVio.Windows.Sync;
 using DorviVio.Windows.ThirdSight.Tests;
+using GalaSoft.MvvmLight.Messaging;
 using GongSolutions.Wpf.DragDrop;
 using Xunit;
 
@@ -14,11 +22,10 @@ namespace DorviVio.Windows.Explorer.Tests
     /// <summary>
     /// Files dragged from Explorer onto a folder of the main window: the drag-and-drop stand-in
     /// hands WPF's data object and the folder under the pointer to MainWindowState's IDropTarget,
-    /// as done here without WPF. The window state's constructor builds WPF parts Mono lacks, so the
-    /// state is one whose constructor has not run, given its view and folder tree. The upload that
-    /// follows a Yes (UploadFileHelper.CreateUploadFilesTask) can't run under Mono: its
-    /// Dispatcher.Invoke(Action) is missing from Mono's WindowsBase, so the method fails to compile;
-    /// the question asked before it names the folder the files would go to.
+    /// as done here without WPF. The window's view model is the one the main window's controller
+    /// resolves at the start (the program host's container with ExplorerModule and 006's
+    /// SyncModule; a view in place of the window), and the upload is queued on the app's activity
+    /// queue (FileActivityHandler).
     /// </summary>
     [Collection("Program")]
     public class DropUploadTests
@@ -30,28 +37,66 @@ namespace DorviVio.Windows.Explorer.Tests
             _host = host;
         }
 
+        /// <summary>
+        /// The controller's own scope and view-model resolve, with the given view in place of the
+        /// window.
+        /// </summary>
+        private class Controller : MainWindowController
+        {
+            public Controller(ILifetimeScope resolver, string urlToOpen) : base(resolver, urlToOpen)
+            {
+            }
+
+            public MainWindowState ViewModelIn(ILifetimeScope scope, IView view) => ResolveViewModel(scope.BeginLifetimeScope(builder =>
+            {
+                CreateIocContainer(builder);
+                builder.RegisterInstance(view);
+                builder.RegisterInstance<IMessenger>(new Messenger());
+            }));
+        }
+
         [Fact]
-        public void Files_dropped_on_a_folder_in_the_tree_are_offered_for_upload_into_that_folder()
+        public void Files_dropped_on_a_folder_in_the_tree_are_queued_for_upload_into_that_folder()
         {
             var plan = Path.Combine(_host.Uploads, "plan.docx");
             File.WriteAllText(plan, "plan");
-            var drive = new RootItem(ProgramHost.Drive());
-            var reports = new FolderItem("Reports") { Parent = drive, FileUrl = "https://files.example/docs/Reports", IsFolder = true };
-            drive.Folders.Add(reports);
-            var view = new TestView { Answer = MessageBoxResult.No };
-            var window = (MainWindowState)FormatterServices.GetUninitializedObject(typeof(MainWindowState));
-            typeof(MainWindowState).GetProperty(nameof(MainWindowState.View)).SetValue(window, view);
-            window.FoldersTree = new ObservableCollection<RootItem> { drive };
-
-            // What the stand-in fills for a drop of a file from Explorer on "Reports" in the tree.
-            var dropInfo = new DropInfo(new DataObject(DataFormats.FileDrop, new[] { plan }), null)
+            using (var scope = _host.Container.BeginLifetimeScope(builder =>
             {
-                TargetCollection = drive.Folders,
-                TargetItem = reports,
-            };
-            ((IDropTarget)window).Drop(dropInfo);
+                builder.RegisterInstance(new Messenger()).As<IMessenger>();
+                builder.RegisterModule<SyncModule>();
+                builder.RegisterModule<ExplorerModule>();
+                builder.Register(c => System.Windows.Threading.Dispatcher.CurrentDispatcher);
+                builder.RegisterType<Controller>();
+            }))
+            {
+                // As the start (App.OnStartup) takes the queue and makes the main window.
+                var queue = scope.Resolve<FileActivityHandler>();
+                typeof(App).GetProperty(nameof(App.FileActivityHandler)).SetValue(StartContainerTests.NewApp(), queue);
+                var view = new TestView { Answer = MessageBoxResult.Yes };
+                var window = scope.Resolve<Controller>(new TypedParameter(typeof(string), null)).ViewModelIn(scope, view);
+                // The window lists the drive; "Reports" is a folder in its tree.
+                var drive = new RootItem(ProgramHost.Drive());
+                var reports = new FolderItem("Reports") { Parent = drive, FileUrl = "https://files.example/docs/Reports", IsFolder = true };
+                drive.Folders.Add(reports);
+                window.FoldersTree.Add(drive);
+                window.CurrentFolder = drive;
 
-            Assert.Equal(new[] { "You are going upload file(s) to Reports. Proceed ?" }, view.Messages);
+                // What the stand-in fills for a drop of a file from Explorer on "Reports" in the tree.
+                var dropInfo = new DropInfo(new DataObject(DataFormats.FileDrop, new[] { plan }), null)
+                {
+                    TargetCollection = drive.Folders,
+                    TargetItem = reports,
+                };
+                ((IDropTarget)window).Drop(dropInfo);
+
+                Assert.Equal(new[] { "You are going upload file(s) to Reports. Proceed ?" }, view.Messages);
+                Assert.True(SpinWait.SpinUntil(() => queue.QueueItems.Any(), TimeSpan.FromSeconds(10)));
+                var upload = queue.QueueItems.Single();
+                Assert.Equal(FileActivityAction.Upload, upload.Action);
+                Assert.Equal(plan, upload.LocalPath);
+                Assert.Same(reports, upload.StorageItem.Parent);
+                Assert.Equal("https://files.example/docs/Reports/plan.docx", upload.StorageItem.FileUrl);
+            }
         }
     }
 }

@@ -53,7 +53,8 @@ namespace DorviVio.Windows.Explorer.Handlers
             var uSet = SettingsBase<Configuration>.Instance.UserSettings;
             if (uSet.IsUploadFileNotificationConfigured && uSet.IsShowUploadFileNotificationPopup)
             {
-                _dispatcher.Invoke(() => 
+                // Send priority, as Invoke(Action) runs it; this overload Mono's WindowsBase has too.
+                _dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new Action(() => 
                 {
                     var processor = _resolver.Resolve<UploadNotificationDialogController>(
                         new NamedParameter("message", uSet.UploadFileNotification.Message),
@@ -74,7 +75,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                     {
                         dlgResult = null;
                     }
-                });
+                }));
             }
 
             if (dlgResult == true)
@@ -95,7 +96,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                 dlgResult = true;
                 if(SyncCommonService.Instance.IsDocumentTagsSupport && !string.IsNullOrEmpty(defTagsString))
                 {
-                    _dispatcher.Invoke(() => 
+                    _dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new Action(() => 
                     {
                         // Yes keeps the default tags, No opens the tag dialog to choose others,
                         // and Cancel aborts.
@@ -115,7 +116,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                         {
                             dlgResult = null;
                         }
-                    });
+                    }));
                 }
 
                 if(dlgResult == true)
