@@ -130,23 +130,26 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
                 }
             }
             NotificationTypes = new EnumerationExtension( typeof(TrackChangesNotificationType), notificationTypes );
-            WatchActions = new List<EnumerationMember>();
+            // Filled and ticked before it is handed to WatchActions, so the grid that binds it
+            // reads the whole list when told of it.
+            List<EnumerationMember> watchActions = new List<EnumerationMember>();
             List<EnumerationMember> trackTypeList = new List<EnumerationMember>();
             // StorageItem is the first element of StorageItems, so this throws when the list is
             // null or empty.
             if (StorageItem.IsFolder)
             {
-                prepareEnum(WatchesItemEx.sTrackChangesActionDescrFolder, WatchActions );
+                prepareEnum(WatchesItemEx.sTrackChangesActionDescrFolder, watchActions );
                 prepareEnum(WatchesItemEx.sTrackChangesTypeDescrFolder, trackTypeList );
             }
             else
             {
-                prepareEnum( WatchesItemEx.sTrackChangesActionDescrFile, WatchActions );
+                prepareEnum( WatchesItemEx.sTrackChangesActionDescrFile, watchActions );
                 prepareEnum( WatchesItemEx.sTrackChangesTypeDescrFile, trackTypeList );
             }
             // The instance is used only for its effect of setting IsChecked on the members of
-            // WatchActions.
-            new EnumerationExtension(WatchActions).CheckedByFlag(trackCh2Actions);
+            // the list.
+            new EnumerationExtension(watchActions).CheckedByFlag(trackCh2Actions);
+            WatchActions = watchActions;
             TrackTypes = new EnumerationExtension( trackTypeList, trackTypes );
         }
 
