@@ -230,15 +230,15 @@ namespace GongSolutions.Wpf.DragDrop
         private static void OnIsDropTargetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var element = (UIElement)d;
-            element.DragEnter -= Target_DragOver;
-            element.DragOver -= Target_DragOver;
-            element.Drop -= Target_Drop;
+            element.DragEnter -= Target_Drag;
+            element.DragOver -= Target_Drag;
+            element.Drop -= Target_Drag;
             if ((bool)e.NewValue)
             {
                 element.AllowDrop = true;
-                element.DragEnter += Target_DragOver;
-                element.DragOver += Target_DragOver;
-                element.Drop += Target_Drop;
+                element.DragEnter += Target_Drag;
+                element.DragOver += Target_Drag;
+                element.Drop += Target_Drag;
             }
         }
 
@@ -247,7 +247,7 @@ namespace GongSolutions.Wpf.DragDrop
             return GetDropHandler(element) ?? (element as FrameworkElement)?.DataContext as IDropTarget;
         }
 
-        private static void Target_DragOver(object sender, DragEventArgs e)
+        private static void Target_Drag(object sender, DragEventArgs e)
         {
             var element = (UIElement)sender;
             IDropTarget handler = HandlerOf(element);
@@ -256,25 +256,15 @@ namespace GongSolutions.Wpf.DragDrop
                 return;
             }
 
+            // The handler's DragOver gives the effect and target name the pointer shows; a drop then
+            // goes to its Drop with them.
             DropInfo dropInfo = CreateDropInfo(element, e);
             handler.DragOver(dropInfo);
-            e.Effects = dropInfo.Effects;
-            e.Handled = true;
-        }
-
-        private static void Target_Drop(object sender, DragEventArgs e)
-        {
-            var element = (UIElement)sender;
-            IDropTarget handler = HandlerOf(element);
-            if (handler == null)
+            if (e.RoutedEvent == UIElement.DropEvent)
             {
-                return;
+                handler.Drop(dropInfo);
             }
 
-            // The handler's DragOver gives the drop the effect and target name the pointer shows.
-            DropInfo dropInfo = CreateDropInfo(element, e);
-            handler.DragOver(dropInfo);
-            handler.Drop(dropInfo);
             e.Effects = dropInfo.Effects;
             e.Handled = true;
         }

@@ -32,8 +32,8 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             host.SignIn(_server);
             System.Windows.Application.Current.Resources["StringFileVersionsWindowTitle"] = "Versions of {0}";
-            // The versions window's state as ShowVersionsCommand's scope makes it: the selected file
-            // and the main window state (none here); the types ExplorerModule adds for it.
+            // The versions window's state as FileVersionsWindowController resolves it: the selected
+            // file and the main window state (none here); the types ExplorerModule adds for it.
             _scope = host.Container.BeginLifetimeScope(builder =>
             {
                 builder.RegisterType<OpenedFilesHandler>();

@@ -556,7 +556,8 @@ namespace DorviVio.Windows.Explorer.Handlers
                 if (candidateFile != null)
                 {
                     // Removing the conflict row tells the conflict count (ConflictFileHandler);
-                    // the chosen copy is then downloaded or uploaded by the sync's queue.
+                    // the sync's queue then downloads the server copy or uploads the local one
+                    // (it has no task for keep both, whose entry it logs and drops).
                     downloadsDb.RemoveConflictFile(candidateFile.Name);
                     _uploadQueueService.EnqueueUploadItems(new List<ESFiles> { candidateFile }, rootPath);
                 }

@@ -209,10 +209,9 @@ namespace DorviVio.Windows.Sync.Services
         }
 
         /// <summary>
-        /// Throws NotImplementedException for any action other than New, Delete or Rename, and for
-        /// files the conflict choices kept server copy (download) and kept local copy (the
-        /// conflict's upload); backup only changes the task for New, and delta only applies to
-        /// non-backup file uploads.
+        /// Throws NotImplementedException for any action other than New, Delete or Rename (and, for
+        /// a file, the conflict choices' download of the server copy and upload of the local copy);
+        /// backup only changes the task for New, and delta only applies to non-backup file uploads.
         /// </summary>
         private Type GetTaskTypeForAction(bool isFolder, QueueFileAction fileAction, bool useDelta, SyncType syncType)
         {

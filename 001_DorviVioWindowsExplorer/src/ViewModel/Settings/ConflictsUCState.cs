@@ -157,7 +157,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
         /// <summary>
         /// Each chosen item becomes the queue entry the shell extension's choice makes
         /// (ShellExMessageHandler.ConflictResolve): its conflict row is removed, which tells the
-        /// conflict count, and the sync's queue downloads or uploads the chosen copy.
+        /// conflict count, and the sync's queue downloads the server copy or uploads the local one
+        /// (it has no task for keep both, whose entry it logs and drops).
         /// </summary>
         private void Resolve(Object parameter)
         {

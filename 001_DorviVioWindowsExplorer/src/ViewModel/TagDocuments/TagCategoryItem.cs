@@ -34,8 +34,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.TagDocuments
             // first in an optional category is kept: choosing it clears the category's tag.
             Tags = tagCategoryEx.Tags.Where(t => t.IsActive || t.Id == DocumentTagCategoryEx.NO_TAGS_ID).Select(t => new TagItem(t)).ToList();
             TagItem defaultTag = Tags.FirstOrDefault(t => t.IsDefault);
-            // When no active tag is default, index 0 is used; if the category has no active tags,
-            // 0 points past the empty list, so readers must check Tags.Count first.
+            // When no kept tag is default, index 0 is used; if the category keeps no tag, 0 points
+            // past the empty list, so readers must check Tags.Count first.
             SelectedTagIndex = defaultTag != null ? Tags.IndexOf(defaultTag) : 0;
         }
     }
