@@ -37,24 +37,6 @@ namespace DorviVio.Windows.Explorer.Tests
             _host = host;
         }
 
-        /// <summary>
-        /// The controller's own scope and view-model resolve, with the given view in place of the
-        /// window.
-        /// </summary>
-        private class Controller : MainWindowController
-        {
-            public Controller(ILifetimeScope resolver, string urlToOpen) : base(resolver, urlToOpen)
-            {
-            }
-
-            public MainWindowState ViewModelIn(ILifetimeScope scope, IView view) => ResolveViewModel(scope.BeginLifetimeScope(builder =>
-            {
-                CreateIocContainer(builder);
-                builder.RegisterInstance(view);
-                builder.RegisterInstance<IMessenger>(new Messenger());
-            }));
-        }
-
         [Fact]
         public void Files_dropped_on_a_folder_in_the_tree_are_queued_for_upload_into_that_folder()
         {
@@ -66,14 +48,14 @@ namespace DorviVio.Windows.Explorer.Tests
                 builder.RegisterModule<SyncModule>();
                 builder.RegisterModule<ExplorerModule>();
                 builder.Register(c => System.Windows.Threading.Dispatcher.CurrentDispatcher);
-                builder.RegisterType<Controller>();
+                builder.RegisterType<StartLinkTests.Controller>();
             }))
             {
                 // As the start (App.OnStartup) takes the queue and makes the main window.
                 var queue = scope.Resolve<FileActivityHandler>();
                 typeof(App).GetProperty(nameof(App.FileActivityHandler)).SetValue(StartContainerTests.NewApp(), queue);
                 var view = new TestView { Answer = MessageBoxResult.Yes };
-                var window = scope.Resolve<Controller>(new TypedParameter(typeof(string), null)).ViewModelIn(scope, view);
+                var window = scope.Resolve<StartLinkTests.Controller>(new TypedParameter(typeof(string), null)).ViewModelIn(scope, view);
                 // The window lists the drive; "Reports" is a folder in its tree.
                 var drive = new RootItem(ProgramHost.Drive());
                 var reports = new FolderItem("Reports") { Parent = drive, FileUrl = "https://files.example/docs/Reports", IsFolder = true };

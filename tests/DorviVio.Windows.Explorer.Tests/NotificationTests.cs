@@ -24,16 +24,18 @@ namespace DorviVio.Windows.Explorer.Tests
             _host = host;
         }
 
+        private ILifetimeScope Scope(IMessenger messenger) => _host.Container.BeginLifetimeScope(builder =>
+        {
+            builder.RegisterInstance(messenger);
+            builder.RegisterType<NotificationsHandler>().AsSelf().SingleInstance();
+            builder.RegisterType<NotificationsWindowState>();
+        });
+
         [Fact]
         public void A_notice_sent_before_the_window_is_made_is_listed_and_clear_all_empties_the_handler()
         {
             var messenger = new Messenger();
-            using (var scope = _host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterInstance<IMessenger>(messenger);
-                builder.RegisterType<NotificationsHandler>().AsSelf().SingleInstance();
-                builder.RegisterType<NotificationsWindowState>();
-            }))
+            using (var scope = Scope(messenger))
             {
                 var handler = scope.Resolve<NotificationsHandler>();
                 messenger.Send(new NotificationMessage(NotificationLevel.Error, "Upload failed"));
@@ -56,12 +58,7 @@ namespace DorviVio.Windows.Explorer.Tests
         public void Notices_cleared_from_the_activity_window_leave_the_notifications_window()
         {
             var messenger = new Messenger();
-            using (var scope = _host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterInstance<IMessenger>(messenger);
-                builder.RegisterType<NotificationsHandler>().AsSelf().SingleInstance();
-                builder.RegisterType<NotificationsWindowState>();
-            }))
+            using (var scope = Scope(messenger))
             {
                 var handler = scope.Resolve<NotificationsHandler>();
                 messenger.Send(new NotificationMessage(NotificationLevel.Error, "Upload failed"));

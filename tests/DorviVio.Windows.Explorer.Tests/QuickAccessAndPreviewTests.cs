@@ -142,7 +142,10 @@ namespace DorviVio.Windows.Explorer.Tests
             var drive = ProgramHost.Drive();
             drive.IsRecycleBinSupported = true;
             var root = new RootItem(drive);
+            var withoutBin = new RootItem(ProgramHost.Drive());
 
+            await Open(withoutBin);
+            Assert.Equal(new[] { "Old" }, withoutBin.Folders.Select(f => f.Title).ToArray());
             await Open(root);
             var bin = Assert.IsType<RecycleBinRootItem>(root.Folders[0]);
             Assert.Equal(new[] { "Old" }, root.Folders.Skip(1).Select(f => f.Title).ToArray());
@@ -152,19 +155,6 @@ namespace DorviVio.Windows.Explorer.Tests
 
             Assert.True(_window.IsRecycleBinMode);
             Assert.Equal(new[] { "draft.docx" }, _window.RecycleBinState.RbFiles.Select(f => f.Title).ToArray());
-        }
-
-        [Fact]
-        public async Task A_drive_without_a_recycle_bin_offers_none()
-        {
-            _server.On("storage.asmx", "GetFiles", $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result>" +
-                "<ESFileInfo><fileUrl>https://files.example/docs/Old</fileUrl><fileName>Old</fileName><isDirectory>true</isDirectory></ESFileInfo>" +
-                "</Result></GetFilesResult></GetFilesResponse>");
-            var root = new RootItem(ProgramHost.Drive());
-
-            await Open(root);
-
-            Assert.Equal(new[] { "Old" }, root.Folders.Select(f => f.Title).ToArray());
         }
 
         [Fact]

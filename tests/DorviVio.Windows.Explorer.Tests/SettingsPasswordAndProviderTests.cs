@@ -27,7 +27,7 @@ namespace DorviVio.Windows.Explorer.Tests
         private const string Token = "6f9619ff-8b86-d011-b42d-00cf4fc964ff";
 
         private readonly LocalServer _server = new LocalServer();
-        private readonly TypedPasswords _typed = new TypedPasswords();
+        private readonly SignInTests.TypedPasswords _typed = new SignInTests.TypedPasswords();
         private readonly ILifetimeScope _scope;
 
         public SettingsPasswordAndProviderTests(ProgramHost host)
@@ -142,21 +142,6 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Empty(state.Providers);
             // The lookup leaves the stored (empty) address as it was.
             Assert.Equal("", CommonSettings.Instance.Url);
-        }
-
-        /// <summary>
-        /// The settings control's password boxes, as typed.
-        /// </summary>
-        private class TypedPasswords : IPasswordSupplier, IProxyPasswordSupplier
-        {
-            public string Password = "";
-            public string ProxyPassword = "";
-            public event Action PasswordChanged;
-            public event Action ProxyPasswordChanged;
-            public string GetPassword() => Password;
-            public void SetPassword(string value) { Password = value ?? ""; PasswordChanged?.Invoke(); }
-            public string GetProxyPassword() => ProxyPassword;
-            public void SetProxyPassword(string value) { ProxyPassword = value ?? ""; ProxyPasswordChanged?.Invoke(); }
         }
     }
 }

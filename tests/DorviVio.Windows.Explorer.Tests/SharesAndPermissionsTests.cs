@@ -24,7 +24,6 @@ using DorviVio.Windows.Explorer.Commands.SharedFiles;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Tasks;
 using DorviVio.Windows.Explorer.Tasks.SharedFiles;
-using DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.Explorer.ViewModel.ManagePermissions;
 using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
@@ -273,26 +272,6 @@ namespace DorviVio.Windows.Explorer.Tests
 
             Assert.True(result.IsSuccess, result.ErrorMessage);
             Assert.Contains("<SharedStorageId>42</SharedStorageId>", _server.Requests.Single(r => r.Action == "RemoveMyAccess").Text);
-        }
-
-        [Fact]
-        public void A_file_request_takes_the_OTP_formats_of_the_user_settings()
-        {
-            Configuration.Instance.UserSettings.OTPFormats = new List<DorviVio.Windows.Common.Provision.OtpFormat> { new DorviVio.Windows.Common.Provision.OtpFormat { RegEx = @"^\+44[0-9]{10}$" } };
-            try
-            {
-                // As CreateFileRequestWindow makes it, and as EditFileRequestCommand then resets its files.
-                var state = new CreateFileRequestWindowState(_view, null, _host.Container.Resolve<IFileRequestApi>(), _host.Container.Resolve<IDriveFilesApi>(),
-                    _host.Container.Resolve<ILoginStatusProvider>(), _host.Container.Resolve<IApiVersionProvider>());
-                state.Files = null;
-
-                // The list the window's recipients check their mobile numbers against.
-                Assert.Equal(new[] { @"^\+44[0-9]{10}$" }, state.OTPRegexps);
-            }
-            finally
-            {
-                Configuration.Instance.UserSettings.OTPFormats = null;
-            }
         }
     }
 }

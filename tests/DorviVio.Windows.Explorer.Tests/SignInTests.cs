@@ -37,6 +37,8 @@ namespace DorviVio.Windows.Explorer.Tests
             var settings = Configuration.Instance.UserSettings;
             settings.UserName = null;
             settings.Password = null;
+            // The present settings' default: once signed in, the address follows the server's policy.
+            settings.EditableWS = false;
             Configuration.Instance.Storages.Clear();
             Configuration.Save();
             System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
@@ -52,9 +54,7 @@ namespace DorviVio.Windows.Explorer.Tests
                 builder.RegisterType<SyncProvisionService>();
                 builder.RegisterInstance(_typed).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
             });
-            _state = _scope.Resolve<ActivationWindowState>(new TypedParameter(typeof(IView), null),
-                new TypedParameter(typeof(System.Windows.Threading.Dispatcher), null),
-                new TypedParameter(typeof(DorviVio.Windows.Sync.Interfaces.IFileActivityHandler), null));
+            _state = SignInWindow();
             _state.Url = _server.BaseUrl;
             _state.Username = "jdoe";
             _typed.Password = "typed-secret";
@@ -66,12 +66,17 @@ namespace DorviVio.Windows.Explorer.Tests
             _server.Dispose();
         }
 
+        private ActivationWindowState SignInWindow() => _scope.Resolve<ActivationWindowState>(new TypedParameter(typeof(IView), null),
+            new TypedParameter(typeof(System.Windows.Threading.Dispatcher), null),
+            new TypedParameter(typeof(DorviVio.Windows.Sync.Interfaces.IFileActivityHandler), null));
+
         [Fact]
         public void An_accepted_sign_in_stores_the_typed_url_user_and_password_where_the_start_reads_them()
         {
             _server.On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result></LoginResult></LoginResponse>");
             // The credentials provider the program's container made while nothing was configured.
             var credentials = new CredentialsProvider(Configuration.Instance, Messenger.Default);
+            Assert.True(_state.IsUrlEditable);
 
             Assert.True(_state.SignIn(null, CancellationToken.None, null));
             _state.StoreSettings(null, CancellationToken.None, null);
@@ -88,6 +93,7 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Equal(_server.BaseUrl, settings.Url);
             Assert.Equal("jdoe", settings.UserName);
             Assert.Equal("typed-secret", settings.Password);
+            Assert.False(SignInWindow().IsUrlEditable);
         }
 
         [Fact]
@@ -111,7 +117,7 @@ namespace DorviVio.Windows.Explorer.Tests
         /// <summary>
         /// The settings control's password boxes, as typed.
         /// </summary>
-        private class TypedPasswords : IPasswordSupplier, IProxyPasswordSupplier
+        internal class TypedPasswords : IPasswordSupplier, IProxyPasswordSupplier
         {
             public string Password = "";
             public string ProxyPassword = "";

@@ -33,16 +33,16 @@ namespace DorviVio.Windows.Explorer.Tests
         /// <summary>
         /// The controller's own scope and view-model resolve, with a view in place of the window.
         /// </summary>
-        private class Controller : MainWindowController
+        internal class Controller : MainWindowController
         {
             public Controller(ILifetimeScope resolver, string urlToOpen) : base(resolver, urlToOpen)
             {
             }
 
-            public MainWindowState ViewModelIn(ILifetimeScope scope) => ResolveViewModel(scope.BeginLifetimeScope(builder =>
+            public MainWindowState ViewModelIn(ILifetimeScope scope, IView view) => ResolveViewModel(scope.BeginLifetimeScope(builder =>
             {
                 CreateIocContainer(builder);
-                builder.RegisterInstance<IView>(new TestView());
+                builder.RegisterInstance(view);
                 // The window's own messenger keeps it from answering the other tests' messages.
                 builder.RegisterInstance<IMessenger>(new Messenger());
             }));
@@ -62,7 +62,7 @@ namespace DorviVio.Windows.Explorer.Tests
             {
                 var controller = scope.Resolve<Controller>(new TypedParameter(typeof(string), Link));
 
-                var state = controller.ViewModelIn(scope);
+                var state = controller.ViewModelIn(scope, new TestView());
 
                 // Read when the window has loaded (StarEsLink).
                 Assert.Equal(Link, typeof(MainWindowState).GetField("urlToOpen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(state));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Windows;
@@ -31,6 +32,7 @@ using DorviVio.Windows.Sync.Tests;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.FileActivity;
 using DorviVio.Windows.ThirdSight.Tests;
+using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 using Xunit;
 
 namespace DorviVio.Windows.Explorer.Tests
@@ -143,7 +145,8 @@ namespace DorviVio.Windows.Explorer.Tests
 
         /// <summary>
         /// The watch window's state for a watched file, as FileWatchWindow resolves it, with the
-        /// watch actions' table of the app's resources (every action shown for files).
+        /// watch actions' table of the app's resources (every action shown for files); the grid
+        /// that binds WatchActions reads the whole list when told of it.
         /// </summary>
         private FileWatchWindowState ReopenWatch(ILifetimeScope scope, StorageItem file)
         {
@@ -172,7 +175,14 @@ namespace DorviVio.Windows.Explorer.Tests
 
             var state = scope.Resolve<FileWatchWindowState>(new TypedParameter(typeof(IList<object>), new List<object> { file }),
                 new TypedParameter(typeof(IView), new TestView()));
-            Assert.True(SpinWait.SpinUntil(() => state.WatchActions != null && state.TrackTypes != null, TimeSpan.FromSeconds(10)));
+            EnumerationMember[] shown = null;
+            ((INotifyPropertyChanged)state).PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(FileWatchWindowState.WatchActions))
+                    shown = state.WatchActions.ToArray();
+            };
+            Assert.True(SpinWait.SpinUntil(() => shown != null && state.TrackTypes != null, TimeSpan.FromSeconds(10)));
+            Assert.Equal(state.WatchActions, shown);
             return state;
         }
 
@@ -194,6 +204,7 @@ namespace DorviVio.Windows.Explorer.Tests
 
                 Assert.Equal(new object[] { TrackChangesItemAction.Modified, TrackChangesItemAction.ShareChanged },
                     state.WatchActions.Where(a => a.IsChecked).Select(a => a.Value));
+                Assert.True(SpinWait.SpinUntil(() => state.IsWatchButtonEnabled, TimeSpan.FromSeconds(10)));
                 Assert.Contains("<TrackChangesItemId>42</TrackChangesItemId>", _server.Requests.Single(r => r.Action == "GetTrackChangesItem").Text);
             }
         }

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using Autofac;
-using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Messages;
-using DorviVio.Windows.Explorer.ViewModel.Activation;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
@@ -23,25 +20,24 @@ using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.FileActivity;
 using DorviVio.Windows.ThirdSight.Tests;
 using GalaSoft.MvvmLight.Messaging;
-using GalsaRio.Common.Wpf.Interfaces;
 using Xunit;
 using Remote = DorviVio.Windows.Sync.Tasks.Remote;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
     /// <summary>
-    /// The first sign-in's address, and the conflict choices of the settings page carried out by
-    /// the sync's queue; against the SOAP answerer on this machine (007's ProgramHost).
+    /// The conflict choices of the settings page carried out by the sync's queue; against the SOAP
+    /// answerer on this machine (007's ProgramHost).
     /// </summary>
     [Collection("Program")]
-    public class FirstSignInConflictTests : IDisposable
+    public class ConflictChoiceTests : IDisposable
     {
         private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
 
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
 
-        public FirstSignInConflictTests(ProgramHost host)
+        public ConflictChoiceTests(ProgramHost host)
         {
             _host = host;
         }
@@ -49,79 +45,6 @@ namespace DorviVio.Windows.Explorer.Tests
         public void Dispose()
         {
             _server.Dispose();
-        }
-
-        /// <summary>
-        /// The settings control's password boxes, as typed.
-        /// </summary>
-        private class TypedPasswords : IPasswordSupplier, IProxyPasswordSupplier
-        {
-            public string Password = "";
-            public event Action PasswordChanged;
-            public event Action ProxyPasswordChanged;
-            public string GetPassword() => Password;
-            public void SetPassword(string value) { Password = value ?? ""; PasswordChanged?.Invoke(); }
-            public string GetProxyPassword() => "";
-            public void SetProxyPassword(string value) => ProxyPasswordChanged?.Invoke();
-        }
-
-        /// <summary>
-        /// The activation window's view model as ActivationWindow makes it, on the profile as it
-        /// stands.
-        /// </summary>
-        private ActivationWindowState SignInWindow(ILifetimeScope scope) =>
-            scope.Resolve<ActivationWindowState>(new TypedParameter(typeof(IView), null),
-                new TypedParameter(typeof(System.Windows.Threading.Dispatcher), null),
-                new TypedParameter(typeof(IFileActivityHandler), null));
-
-        [Fact]
-        public void On_a_fresh_profile_the_address_can_be_typed_and_is_signed_in_to()
-        {
-            // A fresh profile: no server, no user, the present settings' default policy.
-            CommonSettings.Instance.Url = "";
-            Configuration.Instance.UserSettings.UserName = null;
-            Configuration.Instance.UserSettings.EditableWS = false;
-            System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
-            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
-                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
-                   .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result></LoginResult></LoginResponse>");
-            var typed = new TypedPasswords();
-
-            using (var scope = _host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterType<ActivationWindowState>();
-                builder.RegisterType<SyncProvisionService>();
-                builder.RegisterInstance(typed).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
-            }))
-            {
-                var state = SignInWindow(scope);
-
-                Assert.True(state.IsUrlEditable);
-                state.Url = _server.BaseUrl;
-                state.Username = "jdoe";
-                typed.Password = "typed-secret";
-                Assert.True(state.SignIn(null, CancellationToken.None, null));
-                Assert.Contains("typed-secret", _server.Requests.Single(r => r.Action == "Login").Text);
-            }
-        }
-
-        [Fact]
-        public void After_the_first_sign_in_the_address_follows_the_servers_policy()
-        {
-            _host.SignIn(_server);
-            Configuration.Instance.UserSettings.UserName = "jroe";
-            Configuration.Instance.UserSettings.EditableWS = false;
-            System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
-
-            using (var scope = _host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterType<ActivationWindowState>();
-                builder.RegisterType<SyncProvisionService>();
-                builder.RegisterInstance(new TypedPasswords()).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
-            }))
-            {
-                Assert.False(SignInWindow(scope).IsUrlEditable);
-            }
         }
 
         /// <summary>
