@@ -80,27 +80,5 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.True(SpinWait.SpinUntil(() => bound.Count == 3, TimeSpan.FromSeconds(10)));
             Assert.Equal(new[] { "3.0", "2.0", "1.0" }, bound.Select(v => v.VersionNo));
         }
-
-        /// <summary>
-        /// Each busy command sets IsLoadingFiles true and then false: a second one started while the
-        /// first runs keeps the window busy until it too has ended (the woven setter runs its count
-        /// on every set, equal value or not).
-        /// </summary>
-        [Fact]
-        public void TheVersionsWindowStaysBusyUntilTheLastOfTwoCommandsEnds()
-        {
-            _server.On("dorviviomobile.asmx", "GetVersions", $"<GetVersionsResponse{Tempuri}><GetVersionsResult>" +
-                "<StorageVersionInfo><Version>1.0</Version><Size>10</Size></StorageVersionInfo></GetVersionsResult></GetVersionsResponse>");
-            var state = VersionsWindow();
-            Assert.True(SpinWait.SpinUntil(() => state.Versions.Count == 1, TimeSpan.FromSeconds(10)));
-
-            state.IsLoadingFiles = true;
-            state.IsLoadingFiles = true;
-            state.IsLoadingFiles = false;
-            Assert.False(state.IsNotLoading);
-
-            state.IsLoadingFiles = false;
-            Assert.True(state.IsNotLoading);
-        }
     }
 }

@@ -93,7 +93,7 @@ namespace DorviVio.Windows.Explorer.Tests
         }
 
         [Fact]
-        public void A_save_that_leaves_the_password_boxes_untouched_keeps_both_stored_passwords()
+        public void A_save_keeps_the_stored_passwords_the_boxes_leave_untouched_and_stores_a_typed_one()
         {
             var state = OpenSettings();
             Assert.False(string.IsNullOrEmpty(_typed.Password));
@@ -106,17 +106,11 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Equal("secret", Configuration.Instance.UserSettings.Password);
             Assert.Equal("http://proxy2.example:8080", CommonSettings.Instance.Proxy.Url);
             Assert.Equal("ppass", CommonSettings.Instance.Proxy.PasswordDecrypted);
-        }
-
-        [Fact]
-        public void A_save_with_a_typed_password_signs_in_with_it_and_stores_it()
-        {
-            var state = OpenSettings();
 
             _typed.SetPassword("new-secret");
             Save(state);
 
-            Assert.Contains(">new-secret<", _server.Requests.Single(r => r.Action == "Login").Text);
+            Assert.Contains(">new-secret<", _server.Requests.Last(r => r.Action == "Login").Text);
             Assert.Equal("new-secret", Configuration.Instance.UserSettings.Password);
             Assert.Equal("ppass", CommonSettings.Instance.Proxy.PasswordDecrypted);
         }
