@@ -73,10 +73,7 @@ namespace DorviVio.Windows.Explorer.Tests
     /// <summary>
     /// The tray's sync items: Stop sync (PauseSyncCommand) and Resume (ResumeSyncCommand) on the
     /// activity queue, and Start sync (SyncNowCommand with no items), against a SOAP answerer on
-    /// this machine. (Its name keeps it after StartContainerTests in the run, which takes the
-    /// classes in reverse name order: under Mono the first SOAP call puts System.Web's
-    /// configuration system in place, and the App.config sections that the start container reads
-    /// can no longer be read after it.)
+    /// this machine.
     /// </summary>
     [Collection("Program")]
     public class PauseResumeStartSyncTests : IDisposable
