@@ -71,6 +71,11 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             var file = ProgramHost.File("minutes.docx");
             var local = LocalFile("minutes.docx", "Minutes of the meeting.");
+            // The document, unchanged, is still checked out by this user (not locked against him).
+            _server.On("storage.asmx", "GetFileInfo", Answer("GetFileInfo",
+                       "<ResultCode>0</ResultCode><Result><fileUrl>https://files.example/docs/minutes.docx</fileUrl><fileName>minutes.docx</fileName><CheckedOutBy>jroe</CheckedOutBy><Locked>false</Locked></Result>"))
+                   .On("storage.asmx", "UndoCheckOutFile", Answer("UndoCheckOutFile",
+                       "<ResultCode>0</ResultCode><Result>true</Result><FileInfo><fileUrl>https://files.example/docs/minutes.docx</fileUrl><fileName>minutes.docx</fileName><Locked>false</Locked></FileInfo>"));
             // As OpenStorageFileTask leaves them after it checked the file out.
             var parameters = new OpenFileParameters { IsFileTypeForCheckOut = true, WasCheckedOut = true, AssociatedAppName = "Microsoft Word" };
             var handler = ActivityQueue.Run(_scope);
@@ -80,8 +85,12 @@ namespace DorviVio.Windows.Explorer.Tests
             CloseFileParameters closeParameters = null;
             handler.TaskStarted += task =>
             {
-                closeTask = task;
-                closeParameters = task.Item.Parameters as CloseFileParameters;
+                // The first start is the close's; the undo check-out it leaves starts after it.
+                if (closeTask == null)
+                {
+                    closeTask = task;
+                    closeParameters = task.Item.Parameters as CloseFileParameters;
+                }
             };
             // As OpenedFilesHandler makes the Word task (no window hooks off Windows); Run records
             // the opened file before it waits for the document's window.
@@ -99,11 +108,13 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Equal(local, closeTask.Item.LocalPath);
             Assert.True(closeParameters.WasCheckedOut);
             Assert.Equal("Microsoft Word", closeParameters.AssociatedAppName);
-            // Under Mono the close task itself can't run (its Process calls Dispatcher.Invoke(Action),
-            // which Mono's WindowsBase lacks) and ends failed; the save with check-in it leaves for
-            // a modified document is run in the next test. Either way the job's end releases the
-            // opened-file record.
+            // The close of the unchanged document releases its check-out. (For a modified one it
+            // asks its questions through Dispatcher.Invoke, which under Mono never returns; the
+            // save with check-in it leaves then is run in the next test.) The job's end releases
+            // the opened-file record.
             Assert.True(finished.Wait(TimeSpan.FromSeconds(20)));
+            Assert.True(closeTask.Item.IsCompleted, closeTask.Item.ErrorMessage);
+            Assert.Contains("https://files.example/docs/minutes.docx", _server.Requests.Single(r => r.Action == "UndoCheckOutFile").Text);
             Assert.False(_host.Db.ExistsOpenedFile(file.FileUrl));
         }
 

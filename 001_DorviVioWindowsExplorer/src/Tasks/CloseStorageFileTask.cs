@@ -118,7 +118,8 @@ namespace DorviVio.Windows.Explorer.Tasks
 
             if (fsParams.IsModified && isFileExist)
             {
-                _dispatcher.Invoke(() =>
+                // Send priority, as Invoke(Action) runs it; this overload Mono's WindowsBase has too.
+                _dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
                 {
                     DownloadsDbContext dFiles = DownloadsDb;
 
@@ -220,7 +221,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                             }
                         }
                     }
-                });
+                }));
             }
             
             if (!isCancel)
