@@ -31,7 +31,7 @@ namespace DorviVio.Windows.Common.Tests
         /// <summary>
         /// Stands in for 001's CredentialsProvider and ApplicationInfoProvider.
         /// </summary>
-        private class ProgramProviders : ICredentialsStore, IApplicationInfoProvider, IApplicationSettings
+        public class ProgramProviders : ICredentialsStore, IApplicationInfoProvider, IApplicationSettings
         {
             public string Url => "http://127.0.0.1:9/v13/esws/";
             public NetworkCredential Credentials => new NetworkCredential("jroe", "secret");

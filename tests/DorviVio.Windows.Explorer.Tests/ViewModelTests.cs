@@ -44,7 +44,7 @@ namespace DorviVio.Windows.Explorer.Tests
         }
 
         [Fact]
-        public void A_file_request_expires_after_the_default_duration_capped_by_the_maximum()
+        public void A_file_request_expires_after_the_default_duration_capped_by_the_maximum_if_one_is_set()
         {
             var settings = Configuration.Instance.UserSettings;
             settings.DefaultURDuration = 30;
@@ -54,16 +54,10 @@ namespace DorviVio.Windows.Explorer.Tests
 
             Assert.Equal(DateTime.Now.AddDays(14).Date, options.ExpireAt.Date);
             Assert.Equal(DateTime.Now.AddDays(14).Date, options.MaxExpireAt.Date);
-        }
 
-        [Fact]
-        public void Without_a_maximum_a_file_request_takes_the_default_duration_and_may_run_five_years()
-        {
-            var settings = Configuration.Instance.UserSettings;
-            settings.DefaultURDuration = 30;
+            // Without a maximum: the default duration, and up to five years.
             settings.MaxDuration = 0;
-
-            var options = NewFileRequest().ShareOptions;
+            options = NewFileRequest().ShareOptions;
 
             Assert.Equal(DateTime.Now.AddDays(30).Date, options.ExpireAt.Date);
             Assert.Equal(DateTime.Now.AddYears(5).Date, options.MaxExpireAt.Date);

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Windows;
 using Autofac;
-using DorviVio.Desktop.ApiClient.Interface;
-using DorviVio.Desktop.Core.Interface;
-using DorviVio.Desktop.Core.Model;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Interfaces;
@@ -21,7 +17,6 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using GalaSoft.MvvmLight.Messaging;
-using GalsaRio.Common.Helpers.DeviceId;
 using Xunit;
 using LocalStoreHelper = DorviVio.Windows.LocalStore.Helpers.DbContextHelper;
 
@@ -40,20 +35,13 @@ namespace DorviVio.Windows.FileActivity.Tests
         private const string Token = "6f9619ff-8b86-d011-b42d-00cf4fc964ff";
         private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
 
-        public static readonly string Dir = Path.Combine(Path.GetTempPath(), "dwfa-tests-" + Guid.NewGuid().ToString("N"));
+        public static readonly string Dir = TestSettings.Dir;
 
         public IContainer Container { get; }
         public DownloadsDbContext Db => LocalStoreHelper.Instance.DownloadsDb;
         public string Downloads { get; } = Path.Combine(Dir, "downloads");
         public string Uploads { get; } = Path.Combine(Dir, "uploads");
         public string Root { get; } = Path.Combine(Dir, "root") + Path.DirectorySeparatorChar;
-
-        static ProgramHost()
-        {
-            Directory.CreateDirectory(Dir);
-            GalsaRio.Common.Constants.ConfigPath = Dir + Path.DirectorySeparatorChar;
-            new DeviceIdHelper();
-        }
 
         public ProgramHost()
         {
@@ -156,29 +144,11 @@ namespace DorviVio.Windows.FileActivity.Tests
         }
 
         /// <summary>
-        /// Stands in for 001's CredentialsProvider, ApplicationInfoProvider, the application
-        /// (IApplication: no view is shown in these runs) and Handlers.DbContextHelper.
+        /// Stands in for 001's CredentialsProvider and ApplicationInfoProvider (as 024's tests do),
+        /// the application (IApplication: no view is shown in these runs) and Handlers.DbContextHelper.
         /// </summary>
-        private class ProgramProviders : ICredentialsStore, IApplicationInfoProvider, IApplicationSettings, IApplication, IDbContextHelper
+        private class ProgramProviders : AppContainer.ProgramProviders, IApplication, IDbContextHelper
         {
-            public string Url => "http://127.0.0.1:9/esws/";
-            public NetworkCredential Credentials => new NetworkCredential("jroe", "secret");
-            public bool IsSso => false;
-            public TlsProtocolMode TlsProtocolMode => TlsProtocolMode.Auto;
-            public string AppName => "Desktop";
-            public string AppVersion => "1.0";
-            public string ConfigPath => Dir;
-            public string LogPath => null;
-            public string ProfilePath => null;
-            public bool IsHide => false;
-            public string InstanceName => null;
-            public string UrlToOpen => null;
-            public int FilesCountLimit => 20000;
-            public ulong MinFreeSpace => 1073741824;
-            public int LastXSecondsDeviation => 0;
-            public string ExecutableFullPath => Path.Combine(Dir, "Explorer.exe");
-            public string InstanceTitle => "Desktop";
-
             public object FindResource(object resourceKey) => Application.Current.Resources[resourceKey];
             public void DispatchToView(Action<IView> action) => throw new InvalidOperationException("No view in this run.");
             public void DispatchToView(bool isCreateWindow, Action<IView> action) => throw new InvalidOperationException("No view in this run.");
