@@ -205,8 +205,8 @@ public class CreateFileRequestWindowState : CreateShareWindowState
         ShareOptions.ExpireAt = defaultExpireAt;
         ShareOptions.IsOtp = !IsOtpNotRequired;
         ShareOptions.IsNoExpiry = IsExpiryNotRequired;
-        // A forced-on policy maps to e-mail only and a forced-off policy to none. Any other policy
-        // state defaults to e-mail plus SMS.
+        // A forced-on policy maps to notifications only and a forced-off policy to none. Any other
+        // policy state defaults to custom notifications.
         ShareOptions.NotificationState = Notifications == PolicyNotificationState.ForceEnableNotification
                 ? NotificationState.NotificationsOnly
                 : Notifications == PolicyNotificationState.ForceDisableNotification

@@ -22,11 +22,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
     {
         CreateShareWindowMode mode = CreateShareWindowMode.Create;
 
-        // EsShareConfiguration, ContactsManager, EsShareApiClient, ContactsApi, AppViewModel and
-        // AddCustomizedRecipientsDialog stood here too, on view models and clients that exist nowhere
-        // (ConfigurationViewModel, ContactsManagerViewModel, EsShareApiClient, IContactsApi,
-        // MainAppViewModel, AddCustomizedRecipientsDialog); nothing reads them.
-
 
 
         public RelayCommand AddFileCommand { get; set; }

@@ -119,8 +119,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare {
                     // propagates.
                     IsLoading = true;
                     try {
-                        // The server type is External for both (its enum has no group kind), while the prompt wording
-                        // above uses IsGroup, so the two checks can disagree for a given item.
+                        // The server type is External for both (its enum has no group kind).
                         var type = user.IsExternalGroup ? ShareRecipientType.External : ShareRecipientType.External;
                         var result = ShareSoapHandler.Instance.DeleteExternalRecipient(user.UserId, type);
                         if(!result.IsSuccess) {

@@ -84,7 +84,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                         (action == FileActivityAction.CreateFolder
                         || action == FileActivityAction.Upload || action == FileActivityAction.Copy || action == FileActivityAction.Move ||
                         action == FileActivityAction.Download || action == FileActivityAction.Zip ||
-                        action == FileActivityAction.Delete || action == FileActivityAction.Preview || action == FileActivityAction.Preview || action == FileActivityAction.AddFavouriteItems)
+                        action == FileActivityAction.Delete || action == FileActivityAction.Preview || action == FileActivityAction.AddFavouriteItems)
                         )
                     {
                         #region Item progress

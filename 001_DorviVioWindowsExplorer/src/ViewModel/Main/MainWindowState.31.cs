@@ -36,11 +36,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 {
     public partial class MainWindowState : IWaitableFilesViewModel, IWaitableViewModel, IDropTarget, IIsOnlineProvider, IMainWindowState, ISortableViewModel, INotifyPropertyChanged
     {
-        // Download_Sent stood here too: a handler of download start/progress/end messages (FileActivityMessage,
-        // DownloadStarted, DownloadEnded) that exist nowhere and that nothing registers; it repeats the
-        // built queue handlers FileActivityHandler_TaskAdded/_TaskStarted/_TaskRemoved (MainWindowState.14.cs)
-        // and FileActivityHandler_TaskFinished (MainWindowState.15.cs).
-
         public async Task<bool> NavigateToFilePath(RootItem rootItem, string filePath)
         {
             // Path lookup is supported only for Storage and SharedStorage roots. Any other

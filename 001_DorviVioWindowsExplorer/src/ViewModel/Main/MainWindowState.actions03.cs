@@ -58,11 +58,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 			}
 		}
 
-		// OpenPath, OpenUrl and NavigateToFilePath(string, RootItem) stood here too, written on a path
-		// service and wait-state API that exist nowhere; they repeat the built copies, which callers use:
-		// OpenBreadcrumbFromCommandLineAsync (MainWindowState.29.cs), StarEsLink (MainWindowState.30.cs)
-		// and NavigateToFilePath(RootItem, string) (MainWindowState.31.cs).
-
 		private void RefreshSharedStorages(int? sharedDriveId = null, Guid? sharedDriveGuid = null)
 		{
 			bool isProcessed = false;

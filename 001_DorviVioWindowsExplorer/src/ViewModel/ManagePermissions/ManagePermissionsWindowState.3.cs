@@ -258,22 +258,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
             CopyPermissionsFrom(copyFromItem);
         }
         
-        // A CopyPermissionsFrom(CopyFromItem) stood here too, with the signature of the built one
-        // (ManagePermissionsWindowState.7.cs), written on facades that exist nowhere (StorageItemFacade,
-        // IManageApi.GetStorageByPath, EUserToShareExtended, EStorageExtended).
-
         private bool IsUserNotShared(UserToShareExtended e)
         {
             // Returns true when no row with a permission other than None matches by full name
             // ignoring case or by user id; a null row name compares as empty.
             return PermissionsList.FirstOrDefault(p => ((p.UserFullname ?? "").Equals(e.Fullname, StringComparison.InvariantCultureIgnoreCase) || p.UserId == e.UserId) && p.Permission != StorageAccess.NoAccess) == null;
         }
-
-        // ShowUsersForGroup(object) and ResendEmail(PermissionItem) stood here too, written on SOAP
-        // facades that exist nowhere (ExternalGroupsFacade, UManExternalRecipientsHandler,
-        // ShareUsersFacade, ExternalRecipientsFacade, NotificationHandler, ManageUserHandler); the
-        // window's commands use OnGetMembersCommand and ResendPermissionEmailCommandaa
-        // (ManagePermissionsWindowState.7.cs).
 
         public void EditRecipient(PermissionItem pItem)
         {

@@ -80,10 +80,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
             path.IsLoaded = true;
         }
 
-        // LoadFilesAsync stood here too: the same load written on a paged search client
-        // (ApiClient.LoadAll.FolderSearch*Call) that exists nowhere; LoadFiles uses the built
-        // Loader-based copy, LoadFilesAsync2 (SharedFilesUCState.4.cs).
-
         #endregion
 
         #region Protected methods
