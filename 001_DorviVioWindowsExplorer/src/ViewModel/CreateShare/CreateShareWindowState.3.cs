@@ -58,7 +58,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
                 // maximum duration; none gives five years, as for file requests).
                 var config = GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance;
                 policy = config.Storages?.FirstOrDefault(s => s.DriveId == DriveId)?.PolicySettings;
-                // Both limits are taken from the clock when the policy loads, e.g. MaxExpireDays =
+                // Both limits are taken from the clock when the policy loads, e.g. MaxDuration =
                 // 30 loaded at 10:00 on the 1st gives a cap of 10:00 on the 31st.
                 defaultExpireAt = DateTime.Now + TimeSpan.FromDays(policy?.DefaultShareDuration ?? 0);
                 maxExpireAt = config.UserSettings.MaxDuration <= 0 ? DateTime.Now.AddYears(5) : DateTime.Now.Add(TimeSpan.FromDays(config.UserSettings.MaxDuration));

@@ -62,7 +62,7 @@ public partial class CreateShareWindowState : INotifyDataErrorInfo, IWaitableVie
         var result = await wnd.StartProgressTask<string>(null, Application.Current.Dispatcher, recipient.Options?.ShareId, null, ResendEmailTask, null);
 
         {
-            // A null or empty result means success, so nothing is queued.
+            // A null or empty result means success, so nothing is shown.
             switch(result)
             {
                 case string message when !string.IsNullOrEmpty(message):

@@ -82,7 +82,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Notifications
         {
             Notifications.Clear();
             _notificationsHandler.ClearAll();
-            // After clearing, the count is zero and Information is sent as the level, since no
+            // After clearing, the count is zero and Info is sent as the level, since no
             // notice remains to take a maximum from.
             _messenger.Send(new NotificationsStatusMessage(Notifications.Count, NotificationLevel.Info));        }
 
@@ -124,7 +124,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Notifications
 
                 // Max runs only after an insert, so the list is never empty here and Max cannot
                 // throw; the status carries the most severe level among all current notices, e.g.
-                // levels Information and Error give Error.
+                // levels Info and Error give Error.
                 _messenger.Send(new NotificationsStatusMessage(Notifications.Count, Notifications.Max(n => n.Level)));
             }
         }

@@ -52,8 +52,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                 settings.MediaPlayerExtensions = this.MediaPlayerExtensions;
                 settings.UpdateChannelId = this.UpdateChannelId;
 
-                // This has to be read before the overwrite on the next line. The backup timer is
-                // reset only when the flag actually toggles.
+                // This has to be read before the overwrite on the next line. The backup list is
+                // rebuilt only when the flag actually toggles.
                 bool isChanged = settings.IsUserBackupEnabled != (IsUserBackupEnabled);
                 settings.IsUserBackupEnabled = IsUserBackupEnabled;
                 Messenger.Default.Send(new DebugSettingsChangedMessage(settings));
