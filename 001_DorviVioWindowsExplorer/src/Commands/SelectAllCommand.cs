@@ -12,7 +12,7 @@ using DorviVio.Windows.Explorer.ViewModel.TempFiles;
 namespace DorviVio.Windows.Explorer.Commands
 {
     /// <summary>
-    /// Selects or clears every row of the visible grid or list. In ToggleSelectAll mode the
+    /// Selects or clears every row of the visible grid or list. In Default mode the
     /// direction comes from the view model's "all selected" flag. Otherwise it always selects all.
     /// </summary>
     public class SelectAllCommand : ICommand

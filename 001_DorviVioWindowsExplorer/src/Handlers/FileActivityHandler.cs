@@ -354,8 +354,8 @@ namespace DorviVio.Windows.Explorer.Handlers
             }
 
             // An existing entry blocks a new one only while it is active for the same URL, local
-            // path and action name. Active means Scheduled or InProgress, a Waiting Download or
-            // EditFile, or a Paused Upload. Comparisons ignore case, and a null URL or path is
+            // path and action name. Active means InQueue or Processing, a Waiting Download or
+            // Open, or a Paused Upload. Comparisons ignore case, and a null URL or path is
             // compared as an empty string.
             var existItem = QueueItems.FirstOrDefault(qi =>
                         url.Equals(qi.StorageItem?.FileUrl, StringComparison.InvariantCultureIgnoreCase)
@@ -363,7 +363,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                         && qi.ActionName == item.ActionName
                         && (qi.Status is (FileActivityStatus.InQueue or FileActivityStatus.Processing) || (qi.Action is (FileActivityAction.Download or FileActivityAction.Open) && qi.Status == FileActivityStatus.Waiting) || (qi.Action == FileActivityAction.Upload && qi.Status == FileActivityStatus.Paused))
                     );
-            // An incomplete Upload or CloseFile for the same file is replaced instead of rejected.
+            // An incomplete Upload or Close for the same file is replaced instead of rejected.
             // A running task is cancelled and removes its own entry when it finishes. A task that
             // is not running is cancelled and removed immediately.
             if (existItem != null
@@ -386,7 +386,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                         _queue.Remove(existItem);
                     }
 
-                    // CloseFile flags are OR-merged into the new item, so a modification, save-as
+                    // Close flags are OR-merged into the new item, so a modification, save-as
                     // or checkout recorded by the replaced close is not lost.
                     if (existItem.Action == FileActivityAction.Close)
                     {
@@ -425,7 +425,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         {
             // This batch overload skips null items, items without StorageItem, and items that
             // duplicate an active queue entry. The duplicate check matches by Action rather than
-            // ActionName, and EditFileDelta also counts as Waiting-active. Items within the same
+            // ActionName, and OpenWithDelta also counts as Waiting-active. Items within the same
             // batch are not checked against each other.
             items.Where(_item => _item?.StorageItem != null && !QueueItems.Any(qi =>
                     (((_item.StorageItem.FileUrl == null && qi.StorageItem.FileUrl == _item.StorageItem.FileUrl) || (_item.StorageItem.FileUrl != null && _item.StorageItem.FileUrl.Equals(qi.StorageItem.FileUrl, StringComparison.InvariantCultureIgnoreCase))) && qi.Action == _item.Action && _item.LocalPath.Equals(qi.LocalPath, StringComparison.InvariantCultureIgnoreCase)
@@ -519,7 +519,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                 }
             });
 
-            // Every added item gets a status subscriber. An item that arrives already Scheduled
+            // Every added item gets a status subscriber. An item that arrives already InQueue
             // has its status change raised immediately, because no PropertyChanged would fire for
             // it otherwise.
             foreach (FAITM item in items)
@@ -744,7 +744,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                 if (!canStartOffline)
                 {
-                    // An item that cannot start now is put back to Scheduled so a later scan of
+                    // An item that cannot start now is put back to InQueue so a later scan of
                     // IsQueue items can pick it up again. The status is assigned only when it
                     // differs, which avoids raising a redundant Status change.
                     if (item.Status != FileActivityStatus.InQueue)
@@ -986,7 +986,7 @@ namespace DorviVio.Windows.Explorer.Handlers
                         }
                         else if (item.Action == FileActivityAction.Open || item.Action == FileActivityAction.OpenWithDelta)
                         {
-                            // Opening a file for edit cancels any running OfficeSaveAs for the
+                            // Opening a file for edit cancels any running Save for the
                             // same file URL.
                             var editTask = TaskItems.FirstOrDefault(t => t.Item.Action == FileActivityAction.Save && t.Item.StorageItem?.FileUrl != null && t.Item.StorageItem?.FileUrl == item.StorageItem.FileUrl);
                             editTask?.Cancel();

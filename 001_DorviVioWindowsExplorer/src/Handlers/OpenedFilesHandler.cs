@@ -97,7 +97,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             // Extension without its dot, e.g. "report.docx" gives "docx"; the icon table is
             // matched on that form.
             var extension = Path.GetExtension(localPath)?.Replace(".", "");
-            // Unknown or missing extensions fall back to the System editor.
+            // Unknown or missing extensions fall back to the Default editor.
             var editor = sFileTypeIcons.FirstOrDefault(type => type.Extensions != null && type.Extensions.Contains(extension))?.Editor ?? FileTypeEditor.Default;
             // A web-edit request overrides the editor chosen from the extension.
             if (((parameters as OpenFileParameters)?.IsWebEdit ?? false))
@@ -106,7 +106,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             }
             var task = CreateFileOpenTask(editor, storageItem, localPath, parameters);
             // When the matched application is not installed, the first task is cancelled and the
-            // file is opened with the System editor instead.
+            // file is opened with the Default editor instead.
             if (!task.CheckApplicationInstalled())
             {
                 task.Cancel();

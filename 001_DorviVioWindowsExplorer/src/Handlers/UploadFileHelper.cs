@@ -142,7 +142,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         }
 
         /// <summary>
-        /// Recursive. A file gives one UploadFile item. A directory gives items for everything
+        /// Recursive. A file gives one Upload item. A directory gives items for everything
         /// under it, or a single CreateFolder item if it holds no files at any depth. Paths that
         /// are neither a file nor a directory are skipped.
         /// </summary>

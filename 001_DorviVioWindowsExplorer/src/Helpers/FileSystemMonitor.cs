@@ -5,19 +5,16 @@ using System.IO;
 namespace DorviVio.Windows.Explorer.Helpers
 {
     /// <summary>
-    /// Watches the folder open in a main window for local file changes and reports them, filtered,
-    /// through FileChangesFiltered; RemoveWatcher stops watching (e.g. when the folder leaves sync).
+    /// The local folder watch of a main window, as its state uses it: it subscribes to
+    /// FileChangesFiltered and calls RemoveWatcher when the folder leaves sync. No caller starts a
+    /// watch, so nothing is reported and there is nothing to remove.
     /// </summary>
     public class FileSystemMonitor
     {
-        private FileSystemWatcher _watcher;
-
         public event Action<List<RenamedEventArgs>> FileChangesFiltered;
 
         public void RemoveWatcher()
         {
-            _watcher?.Dispose();
-            _watcher = null;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             var task = _resolver.Resolve<DownloadStorageFileDeltaSyncTask>(new TypedParameter(typeof(FileActivitySyncItem), item));
             task.ProcessDownload();
 
-            // Only a completed delta with progress at 100 marks this activity Done; any other
+            // Only a completed delta with progress at 100 marks this activity Completed; any other
             // outcome leaves its status as it was.
             if (item.Status == FileActivityStatus.Completed && item.ProgressPercent == 100)
             {

@@ -67,7 +67,7 @@ namespace DorviVio.Windows.Explorer.Tasks
 
         /// <summary>
         /// The file is handed to the opener only after the base has finished and the status is
-        /// Complete, so cancelled or faulted downloads never open.
+        /// Completed, so cancelled or faulted downloads never open.
         /// </summary>
         protected override void InvokeFinished()
         {
@@ -123,7 +123,7 @@ namespace DorviVio.Windows.Explorer.Tasks
 
             var rootItem = Item.StorageItem.Root;
 
-            // Storage settings are looked up only for Local and User roots; any other root gives
+            // Storage settings are looked up only for Storage and SharedStorage roots; any other root gives
             // null, which is allowed only when opening a local file.
             var storageSettings = ((rootItem != null) && ((rootItem.Type == RootItemType.Storage) || (rootItem.Type == RootItemType.SharedStorage)))
                 ? GalsaRio.Common.Config.SettingsBase<DorviVio.Windows.Common.Config.Configuration>.Instance.Storages.Find(s => s.Name == ((StorageItem)rootItem).Title)
@@ -415,7 +415,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                     }
                     else 
                     {
-                        // Success requires Complete; a cancelled or still-canceling item leaves
+                        // Success requires Completed; a cancelled or still-canceling item leaves
                         // success false, which triggers the undo below.
                         success = Item.Status == FileActivityStatus.Completed;
 
@@ -549,7 +549,7 @@ namespace DorviVio.Windows.Explorer.Tasks
         {
             base.DownloadFile(fileInfo);
 
-            // A cancel that arrives after the download reached 100% still counts as Complete.
+            // A cancel that arrives after the download reached 100% still counts as Completed.
             if (Item.Status == FileActivityStatus.Cancelled && Item.ProgressPercent == 100)
             {
                 Item.Status = FileActivityStatus.Completed;

@@ -78,7 +78,7 @@ namespace DorviVio.Windows.Explorer.Tasks
         protected override void ProcessException(System.Exception ex)
         {
             base.ProcessException(ex);
-            // Forces Fail after base handling, so InvokeFinished never sees this item as
+            // Forces Failed after base handling, so InvokeFinished never sees this item as
             // completed.
             Item.Status = FileActivityStatus.Failed;
         }

@@ -1,17 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.Explorer.Windows;
-using DorviVio.Windows.FileActivity.ViewModel.Main;
 
 namespace DorviVio.Windows.Explorer.Commands.CreateShare
 {
     /// <summary>
-    /// Shows the files a share is made of (the share window's files, or the storage items passed)
-    /// in the share files window, owned by the view.
+    /// Shows the files a share is made of (the share window's files) in the share files window,
+    /// owned by the view.
     /// </summary>
     public class ShowShareFilesCommand : ICommand
     {
@@ -31,8 +29,7 @@ namespace DorviVio.Windows.Explorer.Commands.CreateShare
 
         public void Execute(object parameter)
         {
-            var files = (parameter as CreateShareWindowState)?.Files?.ToList()
-                ?? (parameter as IEnumerable<object>)?.OfType<StorageItem>().ToList();
+            var files = (parameter as CreateShareWindowState)?.Files?.ToList();
             if (files == null || files.Count == 0)
             {
                 return;

@@ -46,7 +46,7 @@ namespace DorviVio.Windows.Explorer.Commands.FileActivity
                     if (task == null)
                     {
                         faItem.FailedAttempts = 0;
-                        // The schedule is pushed to DateTime.MaxValue and the status back to Idle,
+                        // The schedule is pushed to DateTime.MaxValue and the status back to InQueue,
                         // clearing every trace of the earlier failures.
                         faItem.NextAttempTime = DateTime.MaxValue;
                         faItem.FailureKind = FileActivityFailureKind.Generic;

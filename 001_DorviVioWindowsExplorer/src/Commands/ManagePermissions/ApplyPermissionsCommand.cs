@@ -148,7 +148,7 @@ public class ApplyPermissionsCommand : ICommand
                 if (recipients.Count > 0)
                 {
                     var root = state.Folder.Root;
-                    // A storage id is passed only for company-share roots. Other roots send null.
+                    // A storage id is passed only for shared-storage roots. Other roots send null.
                     int? storageId = root.Type == RootItemType.SharedStorage ? root.StorageInfo.Id : null;
                     var title = state.Folder.Title;
                     var path = state.Folder.FileUrl;
