@@ -32,11 +32,6 @@ namespace GalsaRio.PostSharp.Aspects
 
         protected virtual void ShowExceptionMessageBox(Exception ex, Window window)
         {
-            string msg = GetExceptionMessage(ex);
-            if (window != null)
-                MessageBox.Show(window, msg);
-            else
-                MessageBox.Show(msg);
         }
     }
 }

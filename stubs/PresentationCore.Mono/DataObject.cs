@@ -16,10 +16,6 @@ namespace System.Windows
     {
         private readonly Dictionary<string, object> data = new Dictionary<string, object>();
 
-        public DataObject()
-        {
-        }
-
         public DataObject(string format, object data)
         {
             this.data[format] = data;
@@ -38,11 +34,8 @@ namespace System.Windows
     [Flags]
     public enum DragDropEffects
     {
-        Scroll = int.MinValue,
-        All = -2147483645,
         None = 0,
         Copy = 1,
-        Move = 2,
-        Link = 4
+        Move = 2
     }
 }

@@ -7,7 +7,6 @@ namespace System.Windows.Shell
         None,
         Indeterminate,
         Normal,
-        Error,
-        Paused
+        Error
     }
 }
