@@ -1,4 +1,5 @@
-// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Navigation): RadBreadcrumb as a plain ItemsControl with the properties the code sets and watches.
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Navigation): RadBreadcrumb as a plain ItemsControl with the properties the code sets and watches, and the CurrentItemChanged event the main window's address bar hooks.
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -8,7 +9,11 @@ namespace Telerik.Windows.Controls
     {
         public static readonly DependencyProperty CurrentItemProperty =
             DependencyProperty.Register(nameof(CurrentItem), typeof(object), typeof(RadBreadcrumb),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                    (d, e) => ((RadBreadcrumb)d).CurrentItemChanged?.Invoke(d, EventArgs.Empty)));
+
+        /// <summary>Raised after CurrentItem changed.</summary>
+        public event EventHandler CurrentItemChanged;
 
         public static readonly DependencyProperty IsTextModeProperty =
             DependencyProperty.Register(nameof(IsTextMode), typeof(bool), typeof(RadBreadcrumb), new PropertyMetadata(false));

@@ -165,7 +165,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
         public TaskbarItem TaskbarItem { get; set; }
 
-        public MainWindowDebugState Debug { get; }
+        public MainWindowDebugState Debug => GetDebugState();
 
         [DoNotNotify]
         [IgnoreAutoChangeNotification] public string WindowTitle { get; }
