@@ -33,7 +33,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         {
             if (!(obj is RoutedEventArgs eventArgs)) return;
 
-            if (!(eventArgs.Source is DataGrid dataGrid)) return;
+            // A row's expander raises the event; the grid it sits in is the one whose rows are toggled.
+            if (!(GalsaRio.Common.Wpf.Utils.VisualTreeUtil.FindParent<DataGrid>(eventArgs.Source as DependencyObject) is DataGrid dataGrid)) return;
 
             var eventName = eventArgs.RoutedEvent.Name;
 
