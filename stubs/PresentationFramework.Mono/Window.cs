@@ -3,7 +3,7 @@
 // opens (never opened here).
 namespace System.Windows
 {
-    public class Window
+    public class Window : FrameworkElement
     {
         public Window Owner { get; set; }
     }

@@ -46,11 +46,17 @@ namespace DorviVio.Windows.Explorer.Tests
                 var window = (MainWindowState)FormatterServices.GetUninitializedObject(typeof(MainWindowState));
                 window.FilesList = new ObservableCollection<StorageItem> { file, ProgramHost.File("notes.txt") };
 
+                var commit = typeof(MainWindowState).GetMethod("CommitGridTitleEdit", BindingFlags.Instance | BindingFlags.NonPublic);
+                // An emptied name (nothing left once trailing dots and spaces go) keeps the cell
+                // open and queues nothing.
+                file.Title = " . ";
+                Assert.False((bool)commit.Invoke(window, new object[] { file, "draft.txt" }));
+                Assert.Empty(queue.QueueItems);
+
                 // The cell's binding has written the typed title to the item (trailing dots and
                 // spaces are dropped from the name sent).
                 file.Title = "final.txt. ";
-                var committed = (bool)typeof(MainWindowState).GetMethod("CommitGridTitleEdit", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(window, new object[] { file, "draft.txt" });
+                var committed = (bool)commit.Invoke(window, new object[] { file, "draft.txt" });
 
                 Assert.True(committed);
                 var rename = Assert.IsType<RenameFileActivityItem>(queue.QueueItems.Single());

@@ -21,6 +21,7 @@ using DorviVio.Windows.Explorer.ViewModel.FileWatch;
 using DorviVio.Windows.Explorer.ViewModel.TagDocuments;
 using DorviVio.Windows.Explorer.WindowControllers;
 using DorviVio.Windows.FileActivity.Interfaces;
+using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
@@ -32,6 +33,7 @@ using DorviVio.Windows.Sync.Tests;
 using DorviVio.Windows.Sync.Timers;
 using DorviVio.Windows.Sync.ViewModel.FileActivity;
 using DorviVio.Windows.ThirdSight.Tests;
+using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 using Xunit;
 
@@ -258,6 +260,8 @@ namespace DorviVio.Windows.Explorer.Tests
                 "<Result><DocumentTagCategory><Id>3</Id><Name>Status</Name><IsMandatory>false</IsMandatory><Tags>" +
                 "<DocumentTag><Id>11</Id><Name>Draft</Name><IsActive>true</IsActive><IsDefault>true</IsDefault><CategoryId>3</CategoryId></DocumentTag>" +
                 "<DocumentTag><Id>12</Id><Name>Final</Name><IsActive>true</IsActive><IsDefault>false</IsDefault><CategoryId>3</CategoryId></DocumentTag>" +
+                "</Tags></DocumentTagCategory><DocumentTagCategory><Id>4</Id><Name>Area</Name><IsMandatory>true</IsMandatory><Tags>" +
+                "<DocumentTag><Id>21</Id><Name>Legal</Name><IsActive>true</IsActive><IsDefault>true</IsDefault><CategoryId>4</CategoryId></DocumentTag>" +
                 "</Tags></DocumentTagCategory></Result>"))
                    .On("storage.asmx", "TagDocuments", Answer("TagDocuments", ""));
             // The table of the app's Generic.xaml that the queued item looks its description up in.
@@ -269,6 +273,7 @@ namespace DorviVio.Windows.Explorer.Tests
             {
                 builder.RegisterType<SyncCommonService>().SingleInstance();
                 builder.RegisterTypes(typeof(LoadTagCategoriesTask), typeof(TagDocumentsWindowState), typeof(ApplyAllCommand));
+                builder.RegisterInstance(new Messenger()).As<IMessenger>();
                 builder.RegisterInstance(queue).As<IFileActivityHandler>();
                 builder.RegisterInstance(signedIn).As<ILoginStatusProvider>().As<IApiVersionProvider>();
                 builder.RegisterInstance(new TestView()).As<IView>();
@@ -281,10 +286,13 @@ namespace DorviVio.Windows.Explorer.Tests
                 var item = queue.QueueItems.OfType<FileActivitySyncItem>().Single(i => i.TaskType == typeof(LoadTagCategoriesTask));
                 ((FileActivityTask)scope.Resolve(item.TaskType, new TypedParameter(typeof(FileActivityItem), item))).ProcessMain();
 
-                // As TagDocumentsWindow resolves its state for the file; the user picks "<No Tag>".
-                var state = scope.Resolve<TagDocumentsWindowState>(new TypedParameter(typeof(IList<object>), new List<object> { ProgramHost.File("plan.docx") }),
+                // As TagDocumentsWindow resolves its state for the file; the user picks "<No Tag>"
+                // for Status and keeps Legal. The main window runs the file's update message.
+                var file = ProgramHost.File("plan.docx");
+                scope.Resolve<IMessenger>().Register<UpdateStorageItemMessage>(this, m => m.Action(m.StorageItem));
+                var state = scope.Resolve<TagDocumentsWindowState>(new TypedParameter(typeof(IList<object>), new List<object> { file }),
                     new TypedParameter(typeof(IEnumerable<string>), null));
-                var category = state.DocumentTagCategories.Single();
+                var category = state.DocumentTagCategories.First();
                 Assert.Equal("Draft", category.Tags[category.SelectedTagIndex].Title);
                 category.SelectedTagIndex = category.Tags.FindIndex(t => t.Title == "<No Tag>");
 
@@ -292,8 +300,9 @@ namespace DorviVio.Windows.Explorer.Tests
 
                 var request = _server.Requests.Single(r => r.Action == "TagDocuments").Text;
                 Assert.Contains("<ClearCategories><int>3</int></ClearCategories>", request);
-                Assert.DoesNotContain("<TagIDs>", request);
+                Assert.Contains("<TagIDs><int>21</int></TagIDs>", request);
                 Assert.True(state.OkTrigger);
+                Assert.Equal("Legal", file.Tags);
             }
         }
     }

@@ -3,6 +3,7 @@ using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.SoapResults;
+using DorviVio.Windows.Explorer.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.FileActivity.Messages;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
@@ -37,6 +38,9 @@ public class WebEditStorageFileTask : OpenStorageFileTask
         // Downloads go under the temp folder instead of the sync root.
         this.rootPath = Path.GetTempPath();
         this._messenger = messenger;
+        // The open that follows the download is a web edit: OpenedFilesHandler picks the web
+        // editor by it, and the open checks nothing out for it.
+        item.Parameters = new OpenFileParameters { IsWebEdit = true };
     }
 
     protected override void DoDownload(FileDownloadInfo fileInfo, ESFiles esFile)

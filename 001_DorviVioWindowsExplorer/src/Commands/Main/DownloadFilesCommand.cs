@@ -50,11 +50,11 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             var selectedItems = parameter as IList<object>;
             if (selectedItems == null || selectedItems.Count == 0) return;
 
-            // A preview asks for no destination: the preview tasks pick their own local path (an
-            // empty one is what they fill in).
-            if (viewFileAfterDownload)
+            // A preview or a web edit asks for no destination: their tasks pick their own local
+            // path under the temp folder (an empty one is what they fill in).
+            if (viewFileAfterDownload || webEditAfterDownload)
             {
-                await Task.Run(() => _fileActivityHandler?.AddToQueue(selectedItems.Select(s => CreateFileActivityitem(s, string.Empty, FileActivityAction.Preview)).Where(item => item != null).ToList()));
+                await Task.Run(() => _fileActivityHandler?.AddToQueue(selectedItems.Select(s => CreateFileActivityitem(s, string.Empty, _postAction)).Where(item => item != null).ToList()));
                 return;
             }
 
@@ -78,8 +78,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             await Task.Run(async () =>
             {
                 List<FileActivityItem> downloads = new List<FileActivityItem>();
-                // A web edit post action still queues a plain download here; download-and-open is
-                // passed on, and a preview never comes here.
+                // Download-and-open is passed on; a preview or a web edit never comes here.
                 var action = openFileAfterDownload ? FileActivityAction.Open : FileActivityAction.Download;
 
                 if (selectedItems.Count == 1)

@@ -70,9 +70,10 @@ namespace DorviVio.Windows.Explorer.Commands.TagDocuments
             {
                 foreach (var storageItem in documentTagsWindow.FileItems)
                 {
-                    // Tags becomes the chosen titles joined by commas in CategoryId order, for
-                    // example categories 2 "Draft" and 1 "Legal" give "Legal,Draft".
-                    _messenger.Send(new UpdateStorageItemMessage((StorageItem)storageItem, item => { storageItem.Tags = string.Join(",", documentTags?.OrderBy(t => t.CategoryId).Select(t => t.Title) ?? new[] { "" }); }));
+                    // Tags becomes the titles of the tags sent joined by commas in CategoryId order,
+                    // for example categories 2 "Draft" and 1 "Legal" give "Legal,Draft"; a cleared
+                    // category ("<No Tag>") adds nothing.
+                    _messenger.Send(new UpdateStorageItemMessage((StorageItem)storageItem, item => { storageItem.Tags = string.Join(",", documentTags?.Where(t => t.Id > 0).OrderBy(t => t.CategoryId).Select(t => t.Title) ?? new[] { "" }); }));
                 }
                 // The trigger is set only on success, so a failed call leaves the window open.
                 documentTagsWindow.OkTrigger = true;

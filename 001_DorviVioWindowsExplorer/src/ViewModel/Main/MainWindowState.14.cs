@@ -124,12 +124,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main {
         /// <summary>
         /// The grid's commit of an edited title, which the cell has already written to the item;
         /// preTitle is the edit box's Tag, the title before the edit (null for a new folder).
-        /// False when the name is taken, so the cell stays open.
+        /// False when the name is empty or taken, so the cell stays open.
         /// </summary>
         private bool CommitGridTitleEdit(StorageItem storageItem, object preTitle) {
             // Trailing dots and spaces are dropped before the duplicate check. For
             // example, "Report. " becomes "Report".
             var newFileName = storageItem.Title.TrimEnd('.', ' ');
+            // As in the icons view, an empty name is not committed: the cell stays open.
+            if (string.IsNullOrEmpty(newFileName)) return false;
 
             // The duplicate check ignores case and skips the item being edited, so
             // renaming only the case of its own title is allowed.
