@@ -14,13 +14,15 @@ namespace GalsaRio.Common
         public const string EXT_DELTA = ".esdelta";
 
         /// <summary>
-        /// Shared-path link: the link id is the second-last group.
+        /// Shared-path link as Copy path makes it (as://server/id, the program's link scheme): the
+        /// link id is the second-last group.
         /// </summary>
-        public const string CMD_LINE_URL_REGEX_ESLINK = @"^(https?://\S+?)/SharedPath/([0-9A-Fa-f]{8}-?[0-9A-Fa-f]{4}-?[0-9A-Fa-f]{4}-?[0-9A-Fa-f]{4}-?[0-9A-Fa-f]{12})(/\S*)?$";
+        public const string CMD_LINE_URL_REGEX_ESLINK = @"^(as://\S+?)/([0-9A-Fa-f]{8}-?[0-9A-Fa-f]{4}-?[0-9A-Fa-f]{4}-?[0-9A-Fa-f]{4}-?[0-9A-Fa-f]{12})(/\S*)?$";
         /// <summary>
-        /// Web link: the command segment is the third-last group and the id the last.
+        /// Web link in the program's link scheme (as://server/...): the command segment is the
+        /// third-last group and the id the last.
         /// </summary>
-        public const string CMD_LINE_URL_REGEX_WEB = @"^(https?://\S+?)/(Storage(\?SharedStorageId=|/ShowSharedFiles/|/ShowSenderFiles/))(\S+)$";
+        public const string CMD_LINE_URL_REGEX_WEB = @"^(as://\S+?)/(Storage(\?SharedStorageId=|/ShowSharedFiles/|/ShowSenderFiles/)|UploadRequest\?RequestId=)(\S+)$";
 
         public static string AppName = "MELNOLIX Share";
         /// <summary>

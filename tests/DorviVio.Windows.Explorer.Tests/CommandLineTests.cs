@@ -11,7 +11,7 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class CommandLineTests
     {
-        private const string Link = "https://host/SharedPath/0f8fad5b-d9cb-469f-a165-70867728950e";
+        private const string Link = "as://host/0f8fad5b-d9cb-469f-a165-70867728950e";
 
         [Fact]
         public void Start_switches_set_the_instance_link_and_flags()

@@ -21,7 +21,7 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class StartLinkTests
     {
-        private const string Link = "https://host/SharedPath/0f8fad5b-d9cb-469f-a165-70867728950e";
+        private const string Link = "as://host/0f8fad5b-d9cb-469f-a165-70867728950e";
 
         private readonly ProgramHost _host;
 

@@ -37,8 +37,8 @@ namespace GalsaRio.Common.Tests
             };
             var helper = new CommandLineParametersHelper(descriptors);
 
-            helper.Parse(new[] { "-link", "https://host/SharedPath/0f8fad5b-d9cb-469f-a165-70867728950e",
-                                 "-web", "https://host/app/Storage/ShowSenderFiles/id1,id2", "-dir", dir });
+            helper.Parse(new[] { "-link", "as://host/0f8fad5b-d9cb-469f-a165-70867728950e",
+                                 "-web", "as://host/Storage/ShowSenderFiles/id1,id2", "-dir", dir });
 
             Assert.Null(helper.Errors);
             Assert.True(Directory.Exists(dir));

@@ -67,6 +67,20 @@ public partial class DorviVioWS : SoapHttpClientProtocol
         return ((GetAccountStatusResult)(results[0]));
     }
 
+    [SoapDocumentMethod("http://tempuri.org/GetDefaultSettings", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=SoapBindingUse.Literal, ParameterStyle=SoapParameterStyle.Wrapped)]
+    public string GetDefaultSettings(string Token)
+    {
+        object[] results = this.Invoke("GetDefaultSettings", new object[] {Token});
+        return ((string)(results[0]));
+    }
+
+    [SoapDocumentMethod("http://tempuri.org/GetDefaultSettings2", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=SoapBindingUse.Literal, ParameterStyle=SoapParameterStyle.Wrapped)]
+    public string GetDefaultSettings2(string Token)
+    {
+        object[] results = this.Invoke("GetDefaultSettings2", new object[] {Token});
+        return ((string)(results[0]));
+    }
+
     [SoapDocumentMethod("http://tempuri.org/DeleteSharedLink", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=SoapBindingUse.Literal, ParameterStyle=SoapParameterStyle.Wrapped)]
     public string DeleteSharedLink(string ShareIDs, string Token)
     {

@@ -368,12 +368,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                                     // numeric id or by a Guid.
                                     if (linkInfo != null && (linkInfo.DriveId > 0 || linkInfo.DriveGuid != null))
                                     {
-                                        // A root matches on numeric drive id, or on its drive Guid.
-                                        // Every root must have
-                                        // StorageInfo here, because it is dereferenced without a
-                                        // null check.
-                                        driveItem = this.FoldersTree.FirstOrDefault(i => i.StorageInfo.Id == linkInfo.DriveId 
-                                                                                    || (linkInfo.DriveGuid != null && i.StorageInfo.DriveId == linkInfo.DriveGuid.Value));
+                                        // A root matches on numeric drive id, or on its drive Guid;
+                                        // roots without StorageInfo (Quick Access) match neither.
+                                        driveItem = this.FoldersTree.FirstOrDefault(i => i.StorageInfo?.Id == linkInfo.DriveId 
+                                                                                    || (linkInfo.DriveGuid != null && i.StorageInfo?.DriveId == linkInfo.DriveGuid.Value));
                                         //if user don`t see share root
                                         if (driveItem == null && linkInfo.IsShared)
                                         {
@@ -383,7 +381,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                                             // After the refresh, only a Shared root with the same
                                             // numeric drive id is accepted. A Guid-only link
                                             // cannot match at this point.
-                                            driveItem = this.FoldersTree.FirstOrDefault(i => i.StorageInfo.Id == linkInfo.DriveId && i.Type == RootItemType.Shared);
+                                            driveItem = this.FoldersTree.FirstOrDefault(i => i.StorageInfo?.Id == linkInfo.DriveId && i.Type == RootItemType.Shared);
                                         }
 
                                         if (driveItem == null)

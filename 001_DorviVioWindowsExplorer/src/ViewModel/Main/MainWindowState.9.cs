@@ -170,13 +170,17 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         /// <summary>
         /// Closes the open preview and web-edit windows (WebEditDocumentWindow is a
         /// PreviewDocumentWindow), so nothing stays open for editing once preview is not supported.
+        /// Initialize runs it off the UI thread, so the windows are reached on the dispatcher.
         /// </summary>
         private void ClosePreviewIfOpened()
         {
-            foreach (var window in Application.Current?.Windows.OfType<DorviVio.Windows.Preview.Modules.PreviewDocument.PreviewDocumentWindow>().ToList() ?? new List<DorviVio.Windows.Preview.Modules.PreviewDocument.PreviewDocumentWindow>())
+            Application.Current?.Dispatcher?.InvokeAsync( () =>
             {
-                window.Close();
-            }
+                foreach (var window in Application.Current?.Windows.OfType<DorviVio.Windows.Preview.Modules.PreviewDocument.PreviewDocumentWindow>().ToList() ?? new List<DorviVio.Windows.Preview.Modules.PreviewDocument.PreviewDocumentWindow>())
+                {
+                    window.Close();
+                }
+            } );
         }
 
         /// <summary>
