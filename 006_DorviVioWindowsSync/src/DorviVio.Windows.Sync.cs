@@ -716,14 +716,15 @@ namespace DorviVio.Windows.Sync.Messages
   }
 
   /// <summary>
-  /// Message about process error
+  /// Message about process error: 004's ProcessExceptionMessage, which the tray's handler takes,
+  /// under the name the sync's tasks send
   /// </summary>
-  public class ProcessErrorMessage 
+  public class ProcessErrorMessage : GalsaRio.Common.Messages.ProcessExceptionMessage
   {
     /// <summary>
     /// Exception
     /// </summary>
-    public Exception Error { get; set; }
+    public Exception Error { get => Exception; set => Exception = value; }
   }
 
   /// <summary>

@@ -1,9 +1,10 @@
 // Stand-in for System.Windows.Application of WPF's PresentationFramework (test runs under Mono
 // only): the application-wide resources that view models look their icons and texts up in. The
-// last one made is Current, as the one WPF application of a process is.
+// last one made is Current, as the one WPF application of a process is. Like WPF's, it is a
+// DispatcherObject: its Dispatcher is that of the thread that made it.
 namespace System.Windows
 {
-    public class Application
+    public class Application : System.Windows.Threading.DispatcherObject
     {
         public Application()
         {

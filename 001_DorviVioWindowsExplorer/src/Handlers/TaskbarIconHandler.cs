@@ -107,7 +107,15 @@ namespace DorviVio.Windows.Explorer.Handlers
             messenger.Register<AppInitializingStateChanged>(this, AppInitializingStateChangedHandler);
             messenger.Register<PolicySettingsUpdatedMessage>(this, PolicySettingsUpdatedMessageHandler);
             messenger.Register<ConflictFilesChangedMessage>(this, ConflictFilesChangedMessageHandler);
-            messenger.Register<ProcessExceptionMessage>(this, ProcessExceptionMessageHandler);
+            // With the messages derived from it: 006's ProcessErrorMessage, which the sync's tasks send.
+            messenger.Register<ProcessExceptionMessage>(this, true, ProcessExceptionMessageHandler);
+            // A PC off the domain while AD is in use (the connection check's first notice): the
+            // settings error that check sends on its later runs.
+            messenger.Register<ADConnectionErrorMessage>(this, m =>
+            {
+                if (!m.IsPcJoined)
+                    ProcessExceptionMessageHandler(new ProcessExceptionMessage { Source = this, Exception = new LoginErrorShowSettingsException(DorviVio.Windows.Common.LocaleStrings.Instance.PCNotJoinedToDomain) });
+            });
             messenger.Register<UpdateAvailableMessage>(this, UpdateAvailableMessageHandler);
             messenger.Register<ShareLoginResultMessage>(this, ShareLoginResultMessageHandler);
             messenger.Register<NotificationActionMessage>(this, NotificationActionMessageHandler);

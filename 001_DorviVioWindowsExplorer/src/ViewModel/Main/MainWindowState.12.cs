@@ -134,6 +134,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             }
 
             CurrentFolder = folderItem;
+            // A synced folder's files on disk keep their rows' size and dates up to date
+            // (FileSystemMonitor_FileChangesFiltered); any other folder ends the watch.
+            fileSystemMonitor?.Watch(folderItem.IsSynced ? Path.Combine(RootPath, folderItem.RelativePath) : null);
             SetViewMode(folderItem);
             var cancelSource = new System.Threading.CancellationTokenSource();
             cancelTokenSources.Add(cancelSource);

@@ -80,10 +80,11 @@ public partial class MainWindowState : IWaitableFilesViewModel, IDropTarget, IIs
                     {
                         var relativePath = path.Substring(rootPath.Length);
                         StorageItem? storageItem = null;
-                        // The match needs a backslash right after the folder path and no backslash
-                        // after that. For example, with current folder "\Docs", "\Docs\a.txt"
-                        // matches while "\Docs\Sub\a.txt" and "\Docs2\a.txt" do not.
-                        if (relativePath.StartsWith(currentPathRelative + "\\") && relativePath.IndexOf("\\", currentPathRelative.Length + 1) == -1)
+                        // The match needs a separator (the watcher's, a backslash on Windows) right
+                        // after the folder path and none after that. For example, with current
+                        // folder "\Docs", "\Docs\a.txt" matches while "\Docs\Sub\a.txt" and
+                        // "\Docs2\a.txt" do not.
+                        if (relativePath.StartsWith(currentPathRelative + Path.DirectorySeparatorChar) && relativePath.IndexOf(Path.DirectorySeparatorChar, currentPathRelative.Length + 1) == -1)
                         {
                             var fileName = relativePath.Substring(currentPathRelative.Length + 1);
                             // SingleOrDefault throws if two listed items share a title; the outer
@@ -102,9 +103,10 @@ public partial class MainWindowState : IWaitableFilesViewModel, IDropTarget, IIs
                                 // loop variable that is reassigned on the next pass.
                                 var _storageItem = storageItem;
                                 // Item properties are bound to the UI, so they are set on the
-                                // dispatcher thread. A failure there is only logged, because the
-                                // outer catch has already returned.
-                                System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
+                                // dispatcher thread (at Normal priority, as InvokeAsync would; this
+                                // overload Mono's WindowsBase has too). A failure there is only
+                                // logged, because the outer catch has already returned.
+                                System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                                 {
                                     try
                                     {
@@ -116,7 +118,7 @@ public partial class MainWindowState : IWaitableFilesViewModel, IDropTarget, IIs
                                     {
                                         Logger.Warn(ex);
                                     }
-                                });
+                                }));
                             }
                         }
                     }
