@@ -1,6 +1,6 @@
 // Stand-in for System.Windows.Media.Imaging.BitmapImage and its bases BitmapSource and
 // ImageSource of WPF's PresentationCore (test runs under Mono only): the types a preview image
-// keeps its decoded thumbnail in and a view model its icons; nothing is decoded.
+// keeps its decoded thumbnail in, a view model and the tray's handler their icons; nothing is decoded.
 namespace System.Windows.Media
 {
     public abstract class ImageSource
