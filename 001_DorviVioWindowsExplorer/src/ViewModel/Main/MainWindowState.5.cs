@@ -115,11 +115,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         public RecycleBinUCState RecycleBinState { get; set; }
 
         /// <summary>
-        /// The clipboard keeps one instance for the life of the window, so it raises no change
-        /// notification of its own.
+        /// The clipboard is the program's one, which ClipboardHandler keeps for the life of the
+        /// program, so it raises no change notification of its own.
         /// </summary>
         [DoNotNotify]
-        [IgnoreAutoChangeNotification] public ClipboardItem Clipboard { get; } = new();
+        [IgnoreAutoChangeNotification] public ClipboardItem Clipboard => GetClipboardItem();
 
         public ObservableCollection<FileActivityItem> TasksQueue { get; set; } = new();
 
