@@ -94,7 +94,7 @@ namespace DorviVio.Windows.Sync.Services
 
         public async void RunLoadTagCategoriesTask()
         {
-            // Polls every 200 ms until login has completed, so tag loading never starts before
+            // Polls every 200 ms until login has succeeded, so tag loading never starts before
             // login. Because the method is async void, Process does not wait for this loop, and an
             // exception here is not seen by the caller.
             while (!_loginStatusProvider.LoginStatus.Equals(ShareLoginStatus.Success))
