@@ -16,7 +16,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
 {
     /// <summary>
     /// Lets the user pick a destination, confirms overwrites, then queues the selected items with
-    /// the file activity handler.
+    /// the file activity handler; a preview or a web edit is queued with no destination asked.
     /// </summary>
     public class DownloadFilesCommand : WaitableViewModelCommand
     {

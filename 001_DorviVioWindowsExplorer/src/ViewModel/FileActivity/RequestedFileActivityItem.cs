@@ -6,7 +6,7 @@ using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
 namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
 {
     /// <summary>
-    /// Adds no members of its own. It exists as a separate type so requested items can be told
+    /// Adds no properties of its own. It exists as a separate type so requested items can be told
     /// apart from other shared items.
     /// </summary>
     public class RequestedFileActivityItem : SharedFileActivityItem
