@@ -18,10 +18,6 @@ namespace Aviad.WPF.Controls
             nameof(ItemsSource), typeof(IEnumerable), typeof(AutoCompleteTextBox),
             new PropertyMetadata(null, (d, e) => ((AutoCompleteTextBox)d).list.ItemsSource = (IEnumerable)e.NewValue));
 
-        public static readonly DependencyProperty DisplayMemberPathProperty = DependencyProperty.Register(
-            nameof(DisplayMemberPath), typeof(string), typeof(AutoCompleteTextBox),
-            new PropertyMetadata(null, (d, e) => ((AutoCompleteTextBox)d).list.DisplayMemberPath = (string)e.NewValue));
-
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
             nameof(SelectedItem), typeof(object), typeof(AutoCompleteTextBox),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
@@ -56,10 +52,11 @@ namespace Aviad.WPF.Controls
             set => SetValue(ItemsSourceProperty, value);
         }
 
+        /// <summary>The property of an item that the list and the box show (one name, as the share window sets it).</summary>
         public string DisplayMemberPath
         {
-            get => (string)GetValue(DisplayMemberPathProperty);
-            set => SetValue(DisplayMemberPathProperty, value);
+            get => list.DisplayMemberPath;
+            set => list.DisplayMemberPath = value;
         }
 
         public object SelectedItem
@@ -156,19 +153,10 @@ namespace Aviad.WPF.Controls
             }
         }
 
-        /// <summary>The item's value at DisplayMemberPath (dotted properties), or the item itself, as text.</summary>
+        /// <summary>The item's DisplayMemberPath property as text.</summary>
         private string TextOf(object item)
         {
-            object value = item;
-            if (!string.IsNullOrEmpty(DisplayMemberPath))
-            {
-                foreach (string name in DisplayMemberPath.Split('.'))
-                {
-                    value = value?.GetType().GetProperty(name)?.GetValue(value);
-                }
-            }
-
-            return value?.ToString() ?? "";
+            return item.GetType().GetProperty(DisplayMemberPath)?.GetValue(item)?.ToString() ?? "";
         }
     }
 }

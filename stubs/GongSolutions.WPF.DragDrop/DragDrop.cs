@@ -2,8 +2,8 @@
 // IDropTarget over a DropInfo class, the DragInfo of the drag, the drop-target adorner types, and
 // the DragDrop attached properties. IsDropTarget hooks the element's WPF drag events, fills DropInfo
 // (the data, the collection and item under the pointer, the cell of a grid row) and calls the drop
-// handler (DropHandler, else the element's DataContext); IsDragSource starts a WPF drag of the
-// selected items. The adorner kind and label the handler picks are kept, not drawn.
+// handler DropHandler names; IsDragSource starts a WPF drag of the selected items. The adorner
+// kind and label the handler picks are kept, not drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -105,11 +105,7 @@ namespace GongSolutions.Wpf.DragDrop
         /// <summary>The drag this process started, while it is under way (WPF's DoDragDrop returns when it ends).</summary>
         private static DragInfo currentDrag;
 
-        public static bool GetIsDragSource(UIElement target) => (bool)target.GetValue(IsDragSourceProperty);
-
         public static void SetIsDragSource(UIElement target, bool value) => target.SetValue(IsDragSourceProperty, value);
-
-        public static bool GetIsDropTarget(UIElement target) => (bool)target.GetValue(IsDropTargetProperty);
 
         public static void SetIsDropTarget(UIElement target, bool value) => target.SetValue(IsDropTargetProperty, value);
 
@@ -119,18 +115,13 @@ namespace GongSolutions.Wpf.DragDrop
 
         #region Drag source
 
+        /// <summary>The XAML sets it to True, once per element.</summary>
         private static void OnIsDragSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var element = (UIElement)d;
-            element.PreviewMouseLeftButtonDown -= Source_PreviewMouseLeftButtonDown;
-            element.PreviewMouseMove -= Source_PreviewMouseMove;
-            element.PreviewMouseLeftButtonUp -= Source_PreviewMouseLeftButtonUp;
-            if ((bool)e.NewValue)
-            {
-                element.PreviewMouseLeftButtonDown += Source_PreviewMouseLeftButtonDown;
-                element.PreviewMouseMove += Source_PreviewMouseMove;
-                element.PreviewMouseLeftButtonUp += Source_PreviewMouseLeftButtonUp;
-            }
+            element.PreviewMouseLeftButtonDown += Source_PreviewMouseLeftButtonDown;
+            element.PreviewMouseMove += Source_PreviewMouseMove;
+            element.PreviewMouseLeftButtonUp += Source_PreviewMouseLeftButtonUp;
         }
 
         private static void Source_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -227,30 +218,20 @@ namespace GongSolutions.Wpf.DragDrop
 
         #region Drop target
 
+        /// <summary>The XAML sets it to True, once per element.</summary>
         private static void OnIsDropTargetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var element = (UIElement)d;
-            element.DragEnter -= Target_Drag;
-            element.DragOver -= Target_Drag;
-            element.Drop -= Target_Drag;
-            if ((bool)e.NewValue)
-            {
-                element.AllowDrop = true;
-                element.DragEnter += Target_Drag;
-                element.DragOver += Target_Drag;
-                element.Drop += Target_Drag;
-            }
-        }
-
-        private static IDropTarget HandlerOf(UIElement element)
-        {
-            return GetDropHandler(element) ?? (element as FrameworkElement)?.DataContext as IDropTarget;
+            element.AllowDrop = true;
+            element.DragEnter += Target_Drag;
+            element.DragOver += Target_Drag;
+            element.Drop += Target_Drag;
         }
 
         private static void Target_Drag(object sender, DragEventArgs e)
         {
             var element = (UIElement)sender;
-            IDropTarget handler = HandlerOf(element);
+            IDropTarget handler = GetDropHandler(element);
             if (handler == null)
             {
                 return;
@@ -297,7 +278,6 @@ namespace GongSolutions.Wpf.DragDrop
                 dropInfo.InsertCellIndex = cell.Column?.DisplayIndex ?? 0;
             }
 
-            dropInfo.Effects = DragDropEffects.None;
             return dropInfo;
         }
 

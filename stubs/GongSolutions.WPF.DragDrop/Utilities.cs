@@ -3,7 +3,6 @@
 // tree that DragDrop uses to find what is under the pointer.
 using System.Windows;
 using System.Windows.Media;
-using System.Windows.Media.Media3D;
 
 namespace GongSolutions.Wpf.DragDrop.Utilities
 {
@@ -12,7 +11,7 @@ namespace GongSolutions.Wpf.DragDrop.Utilities
         /// <summary>The parent in the visual tree, or in the logical tree for text elements such as a Run.</summary>
         internal static DependencyObject GetParentObject(this DependencyObject element)
         {
-            if (element is Visual || element is Visual3D)
+            if (element is Visual)
             {
                 return VisualTreeHelper.GetParent(element);
             }

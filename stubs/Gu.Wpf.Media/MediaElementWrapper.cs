@@ -31,23 +31,10 @@ namespace Gu.Wpf.Media
             new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                 (d, e) => ((MediaElementWrapper)d).mediaElement.IsMuted = (bool)e.NewValue));
 
-        public static readonly DependencyProperty StretchProperty = DependencyProperty.Register(
-            nameof(Stretch), typeof(Stretch), typeof(MediaElementWrapper),
-            new PropertyMetadata(Stretch.None, (d, e) => ((MediaElementWrapper)d).mediaElement.Stretch = (Stretch)e.NewValue));
-
         private static readonly DependencyPropertyKey LengthPropertyKey = DependencyProperty.RegisterReadOnly(
             nameof(Length), typeof(TimeSpan?), typeof(MediaElementWrapper), new PropertyMetadata(null));
 
         public static readonly DependencyProperty LengthProperty = LengthPropertyKey.DependencyProperty;
-
-        public static readonly RoutedEvent MediaOpenedEvent = EventManager.RegisterRoutedEvent(
-            nameof(MediaOpened), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MediaElementWrapper));
-
-        public static readonly RoutedEvent BufferingStartedEvent = EventManager.RegisterRoutedEvent(
-            nameof(BufferingStarted), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MediaElementWrapper));
-
-        public static readonly RoutedEvent BufferingEndedEvent = EventManager.RegisterRoutedEvent(
-            nameof(BufferingEnded), RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MediaElementWrapper));
 
         private readonly MediaElement mediaElement = new MediaElement
         {
@@ -67,29 +54,17 @@ namespace Gu.Wpf.Media
             AddVisualChild(mediaElement);
             mediaElement.MediaOpened += MediaElement_MediaOpened;
             mediaElement.MediaEnded += MediaElement_MediaEnded;
-            mediaElement.BufferingStarted += (s, e) => RaiseEvent(new RoutedEventArgs(BufferingStartedEvent, this));
-            mediaElement.BufferingEnded += (s, e) => RaiseEvent(new RoutedEventArgs(BufferingEndedEvent, this));
+            mediaElement.BufferingStarted += (s, e) => BufferingStarted?.Invoke(this, new RoutedEventArgs());
+            mediaElement.BufferingEnded += (s, e) => BufferingEnded?.Invoke(this, new RoutedEventArgs());
             Unloaded += (s, e) => StopClock();
             Loaded += (s, e) => UpdateClock();
         }
 
-        public event RoutedEventHandler MediaOpened
-        {
-            add => AddHandler(MediaOpenedEvent, value);
-            remove => RemoveHandler(MediaOpenedEvent, value);
-        }
+        public event RoutedEventHandler MediaOpened;
 
-        public event RoutedEventHandler BufferingStarted
-        {
-            add => AddHandler(BufferingStartedEvent, value);
-            remove => RemoveHandler(BufferingStartedEvent, value);
-        }
+        public event RoutedEventHandler BufferingStarted;
 
-        public event RoutedEventHandler BufferingEnded
-        {
-            add => AddHandler(BufferingEndedEvent, value);
-            remove => RemoveHandler(BufferingEndedEvent, value);
-        }
+        public event RoutedEventHandler BufferingEnded;
 
         public Uri Source
         {
@@ -119,8 +94,8 @@ namespace Gu.Wpf.Media
 
         public Stretch Stretch
         {
-            get => (Stretch)GetValue(StretchProperty);
-            set => SetValue(StretchProperty, value);
+            get => mediaElement.Stretch;
+            set => mediaElement.Stretch = value;
         }
 
         public bool? HasVideo => isOpened ? mediaElement.HasVideo : (bool?)null;
@@ -203,7 +178,7 @@ namespace Gu.Wpf.Media
             SetValue(LengthPropertyKey, mediaElement.NaturalDuration.HasTimeSpan ? mediaElement.NaturalDuration.TimeSpan : (TimeSpan?)null);
             SetPositionFromPlayback(mediaElement.Position);
             UpdateClock();
-            RaiseEvent(new RoutedEventArgs(MediaOpenedEvent, this));
+            MediaOpened?.Invoke(this, new RoutedEventArgs());
         }
 
         /// <summary>At the end the media goes back to its start and waits for Play.</summary>

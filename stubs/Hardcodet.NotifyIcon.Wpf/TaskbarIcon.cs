@@ -30,16 +30,10 @@ namespace Hardcodet.Wpf.TaskbarNotification
         /// <summary>The longest tooltip a WinForms NotifyIcon takes.</summary>
         private const int MaxToolTipLength = 63;
 
-        public static readonly DependencyProperty IconSourceProperty = DependencyProperty.Register(
-            nameof(IconSource), typeof(ImageSource), typeof(TaskbarIcon),
-            new PropertyMetadata(null, (d, e) => ((TaskbarIcon)d).SetIcon((ImageSource)e.NewValue)));
-
-        public static readonly DependencyProperty ToolTipTextProperty = DependencyProperty.Register(
-            nameof(ToolTipText), typeof(string), typeof(TaskbarIcon),
-            new PropertyMetadata(null, (d, e) => ((TaskbarIcon)d).SetToolTip((string)e.NewValue)));
-
         private readonly Forms.NotifyIcon notifyIcon = new Forms.NotifyIcon();
         private IntPtr iconHandle;
+        private ImageSource iconSource;
+        private string toolTipText;
 
         static TaskbarIcon()
         {
@@ -63,14 +57,26 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
         public ImageSource IconSource
         {
-            get => (ImageSource)GetValue(IconSourceProperty);
-            set => SetValue(IconSourceProperty, value);
+            get => iconSource;
+            set
+            {
+                // The icon is drawn anew only when another image is set (each sync status sets one).
+                if (value != iconSource)
+                {
+                    iconSource = value;
+                    SetIcon(value);
+                }
+            }
         }
 
         public string ToolTipText
         {
-            get => (string)GetValue(ToolTipTextProperty);
-            set => SetValue(ToolTipTextProperty, value);
+            get => toolTipText;
+            set
+            {
+                toolTipText = value;
+                SetToolTip(value);
+            }
         }
 
         public ICommand DoubleClickCommand { get; set; }

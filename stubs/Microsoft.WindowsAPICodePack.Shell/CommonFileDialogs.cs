@@ -20,24 +20,17 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
     public class CommonFileDialogFilter
     {
         private readonly string displayName;
-        private readonly string[] patterns;
+        private readonly string pattern;
 
-        /// <summary>The extensions are given as ".csv", "csv" or "*.csv", several split by ',' or ';'.</summary>
+        /// <summary>The one extension is given as ".csv", as the export passes it.</summary>
         public CommonFileDialogFilter(string displayName, string extensionList)
         {
             this.displayName = displayName;
-            patterns = (extensionList ?? "")
-                .Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(e => "*." + e.Trim().TrimStart('*').TrimStart('.'))
-                .ToArray();
+            pattern = "*" + extensionList;
         }
 
-        /// <summary>The filter in the form of a WinForms dialog: "name (*.a;*.b)|*.a;*.b".</summary>
-        internal string ToFormsFilter()
-        {
-            string list = string.Join(";", patterns);
-            return $"{displayName} ({list})|{list}";
-        }
+        /// <summary>The filter in the form of a WinForms dialog: "name (*.csv)|*.csv".</summary>
+        internal string ToFormsFilter() => $"{displayName} ({pattern})|{pattern}";
     }
 
     public class CommonFileDialogFilterCollection : Collection<CommonFileDialogFilter>
@@ -110,7 +103,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
             }
 
             fileNames.AddRange(chosen);
-            return fileNames.Count > 0 ? CommonFileDialogResult.Ok : CommonFileDialogResult.Cancel;
+            return CommonFileDialogResult.Ok;
         }
 
         /// <summary>Shows the framework's dialog; the names chosen, or null when it was cancelled.</summary>

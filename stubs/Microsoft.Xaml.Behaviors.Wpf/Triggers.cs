@@ -81,8 +81,6 @@ namespace Microsoft.Xaml.Behaviors
 
         protected override void OnAttached()
         {
-            if (string.IsNullOrEmpty(EventName))
-                return;
             _event = AssociatedObject.GetType().GetEvent(EventName);
             if (_event == null)
                 throw new ArgumentException($"{AssociatedObject.GetType().Name} has no event {EventName}.");

@@ -1,4 +1,4 @@
-// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.GridView): RadGridView as a plain WPF DataGrid, its columns and the filtering events the code handles.
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.GridView): RadGridView as a plain WPF DataGrid, its columns and the filtering events the code handles, and RadTreeListView, whose namespace the code imports.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -30,14 +30,14 @@ namespace Telerik.Windows.Controls.GridView
 {
     public class GridViewFilteringEventArgs : RoutedEventArgs
     {
-        public IEnumerable<IFilterDescriptor> Added { get; set; } = new List<IFilterDescriptor>();
+        public IEnumerable<IFilterDescriptor> Added { get; } = new List<IFilterDescriptor>();
 
-        public IEnumerable<IFilterDescriptor> Removed { get; set; } = new List<IFilterDescriptor>();
+        public IEnumerable<IFilterDescriptor> Removed { get; } = new List<IFilterDescriptor>();
     }
 
     public class FilterOperatorsLoadingEventArgs : RoutedEventArgs
     {
-        public GridViewColumn Column { get; set; }
+        public GridViewColumn Column { get; }
 
         public Collection<FilterOperator> AvailableOperators { get; } = new Collection<FilterOperator>();
 

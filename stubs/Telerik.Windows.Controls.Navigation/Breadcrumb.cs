@@ -21,9 +21,6 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty IsHistoryOpenProperty =
             DependencyProperty.Register(nameof(IsHistoryOpen), typeof(bool), typeof(RadBreadcrumb), new PropertyMetadata(false));
 
-        public static readonly DependencyProperty IsTextModeEnabledProperty =
-            DependencyProperty.Register(nameof(IsTextModeEnabled), typeof(bool), typeof(RadBreadcrumb), new PropertyMetadata(true));
-
         public object CurrentItem
         {
             get => GetValue(CurrentItemProperty);
@@ -42,11 +39,7 @@ namespace Telerik.Windows.Controls
             set => SetValue(IsHistoryOpenProperty, value);
         }
 
-        public bool IsTextModeEnabled
-        {
-            get => (bool)GetValue(IsTextModeEnabledProperty);
-            set => SetValue(IsTextModeEnabledProperty, value);
-        }
+        public bool IsTextModeEnabled { get; set; } = true;
 
         /// <summary>The path text of the current item (read by the code when text mode opens).</summary>
         public string Path { get; set; }
