@@ -1,10 +1,6 @@
 using System;
-using System.Net;
 using Autofac;
-using DorviVio.Desktop.ApiClient.Interface;
-using DorviVio.Desktop.Core.Interface;
-using DorviVio.Desktop.Core.Model;
-using DorviVio.Windows.Common.Interfaces;
+using Xunit;
 
 namespace DorviVio.Windows.Common.Tests
 {
@@ -19,7 +15,7 @@ namespace DorviVio.Windows.Common.Tests
         public AppContainer()
         {
             TestSettings.Reset();
-            Container = ProgramContainer.Build(new ProgramProviders());
+            Container = ProgramContainer.Build(new ProgramContainer.ProgramProviders());
         }
 
         public void Dispose()
@@ -27,29 +23,14 @@ namespace DorviVio.Windows.Common.Tests
             Container.Dispose();
             System.IO.Directory.Delete(TestSettings.Dir, true);
         }
+    }
 
-        /// <summary>
-        /// Stands in for 001's CredentialsProvider and ApplicationInfoProvider.
-        /// </summary>
-        public class ProgramProviders : ICredentialsStore, IApplicationInfoProvider, IApplicationSettings
-        {
-            public string Url => "http://127.0.0.1:9/v13/esws/";
-            public NetworkCredential Credentials => new NetworkCredential("jroe", "secret");
-            public bool IsSso => false;
-            public TlsProtocolMode TlsProtocolMode => TlsProtocolMode.Auto;
-            public string AppName => "Desktop";
-            public string AppVersion => "1.0";
-            public string ConfigPath => TestSettings.Dir;
-            public string LogPath => null;
-            public string ProfilePath => null;
-            public bool IsHide => false;
-            public string InstanceName => null;
-            public string UrlToOpen => null;
-            public int FilesCountLimit => 20000;
-            public ulong MinFreeSpace => 1073741824;
-            public int LastXSecondsDeviation => 0;
-            public string ExecutableFullPath => typeof(AppContainer).Assembly.Location;
-            public string InstanceTitle => "Desktop";
-        }
+    /// <summary>
+    /// The settings classes and the SOAP handlers keep process-wide instances, so the tests that
+    /// use them run one after another, around one program container.
+    /// </summary>
+    [CollectionDefinition("Shared state")]
+    public class SharedStateCollection : ICollectionFixture<AppContainer>
+    {
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using DorviVio.Windows.Common.Config;
 using GalsaRio.Common.Helpers.DeviceId;
-using Xunit;
 
 namespace DorviVio.Windows.Common.Tests
 {
@@ -32,14 +31,5 @@ namespace DorviVio.Windows.Common.Tests
             SyncStateSettings.Reload();
             Configuration.Reload();
         }
-    }
-
-    /// <summary>
-    /// The settings classes and the SOAP handlers keep process-wide instances, so the tests that
-    /// use them run one after another, around one program container.
-    /// </summary>
-    [CollectionDefinition("Shared state")]
-    public class SharedStateCollection : ICollectionFixture<AppContainer>
-    {
     }
 }

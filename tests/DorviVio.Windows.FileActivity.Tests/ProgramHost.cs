@@ -5,7 +5,6 @@ using System.Windows;
 using Autofac;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
@@ -97,6 +96,18 @@ namespace DorviVio.Windows.FileActivity.Tests
         /// </summary>
         public virtual void SignIn(LocalServer server)
         {
+            server.On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{Token}</Result></LoginResult></LoginResponse>")
+                  .On("storage.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{StorageToken}</Result></LoginResult></LoginResponse>");
+            Assert.True(PointAt(server).Login());
+        }
+
+        /// <summary>
+        /// Points the settings at the server (which answers the service's version and the device's
+        /// status) and hands the SoapManager its address, the user and the drive "Docs" (v12): all
+        /// but the sign-in, whose answers the caller queues.
+        /// </summary>
+        public SoapManager PointAt(LocalServer server)
+        {
             CommonSettings.Instance.Url = server.BaseUrl;
             CommonSettings.Save();
             CommonSettings.Reload();
@@ -105,13 +116,11 @@ namespace DorviVio.Windows.FileActivity.Tests
             Configuration.Instance.UserSettings.Url = server.BaseUrl;
 
             server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
-                  .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
-                  .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{Token}</Result></LoginResult></LoginResponse>")
-                  .On("storage.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{StorageToken}</Result></LoginResult></LoginResponse>");
+                  .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>");
 
             var manager = Container.Resolve<SoapManager>();
             manager.ReInit(server.BaseUrl, "jroe", "secret", false, false, new List<StorageInfo> { Drive() }, "7.2");
-            Assert.True(manager.Login());
+            return manager;
         }
 
         /// <summary>
@@ -147,7 +156,7 @@ namespace DorviVio.Windows.FileActivity.Tests
         /// Stands in for 001's CredentialsProvider and ApplicationInfoProvider (as 024's tests do),
         /// the application (IApplication: no view is shown in these runs) and Handlers.DbContextHelper.
         /// </summary>
-        private class ProgramProviders : AppContainer.ProgramProviders, IApplication, IDbContextHelper
+        private class ProgramProviders : ProgramContainer.ProgramProviders, IApplication, IDbContextHelper
         {
             public object FindResource(object resourceKey) => Application.Current.Resources[resourceKey];
             public void DispatchToView(Action<IView> action) => throw new InvalidOperationException("No view in this run.");

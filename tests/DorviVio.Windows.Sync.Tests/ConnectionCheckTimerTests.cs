@@ -4,15 +4,11 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Autofac;
-using DorviVio.Windows.Common;
-using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Tasks.Service;
-using DorviVio.Windows.Sync.Timers;
 using Xunit;
 
 namespace DorviVio.Windows.Sync.Tests
@@ -45,16 +41,9 @@ namespace DorviVio.Windows.Sync.Tests
         public void The_timers_connection_check_signs_in_again_after_a_failed_sign_in()
         {
             // Configured as the program host signs in, but the first sign-in meets a network error.
-            CommonSettings.Instance.Url = _server.BaseUrl;
-            CommonSettings.Save();
-            CommonSettings.Reload();
-            Configuration.Instance.UserSettings.Url = _server.BaseUrl;
-            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
-                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
-                   .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>-93</ResultCode><ErrorMessage>Network error</ErrorMessage></LoginResult></LoginResponse>")
+            _server.On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>-93</ResultCode><ErrorMessage>Network error</ErrorMessage></LoginResult></LoginResponse>")
                    .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result></LoginResult></LoginResponse>");
-            var manager = _host.Container.Resolve<SoapManager>();
-            manager.ReInit(_server.BaseUrl, "jroe", "secret", false, false, new List<StorageInfo> { ProgramHost.Drive() }, "7.2");
+            var manager = _host.PointAt(_server);
             try { manager.Login(); } catch (Exception) { }
             Assert.False(manager.IsLoginSuccess);
 
