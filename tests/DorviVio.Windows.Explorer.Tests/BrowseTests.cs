@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
@@ -36,15 +37,8 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             host.SignIn(_server);
             StartedApp();
-            // As ExplorerModule registers the helper and what it needs beyond the parts' modules.
-            _scope = host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterType<LoadContentHelper>();
-                builder.RegisterType<FilesCacheService>().SingleInstance();
-                builder.RegisterType<SharedFilesLoaderFactory>().SingleInstance();
-            });
-            _window = (MainWindowState)FormatterServices.GetUninitializedObject(typeof(MainWindowState));
-            typeof(MainWindowState).GetProperty(nameof(MainWindowState.IsOnline)).SetValue(_window, true);
+            _scope = LoadScope(host);
+            _window = OnlineWindow();
         }
 
         public void Dispose()
@@ -62,6 +56,44 @@ namespace DorviVio.Windows.Explorer.Tests
             typeof(ApplicationInitHandler).GetProperty(nameof(ApplicationInitHandler.IsInitialized)).SetValue(start, true);
             typeof(App).GetField("initHandler", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(app, start);
         }
+
+        // As ExplorerModule registers the helper and what it needs beyond the parts' modules, with
+        // what a test adds.
+        internal static ILifetimeScope LoadScope(ProgramHost host, Action<ContainerBuilder> register = null) =>
+            host.Container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterType<LoadContentHelper>();
+                builder.RegisterType<FilesCacheService>().SingleInstance();
+                builder.RegisterType<SharedFilesLoaderFactory>().SingleInstance();
+                register?.Invoke(builder);
+            });
+
+        // A window state whose constructor has not run, online as after sign-in.
+        internal static MainWindowState OnlineWindow()
+        {
+            var window = (MainWindowState)FormatterServices.GetUninitializedObject(typeof(MainWindowState));
+            typeof(MainWindowState).GetProperty(nameof(MainWindowState.IsOnline)).SetValue(window, true);
+            return window;
+        }
+
+        // That window state with what its folder opening (NavigateToFolder) reads: its cancel
+        // sources, its LoadContentHelper made from the scope as MainWindowState makes it, its history.
+        internal static MainWindowState NavigableWindow(ILifetimeScope scope)
+        {
+            var window = OnlineWindow();
+            SetField(window, "cancelTokenSources", new List<CancellationTokenSource>());
+            SetField(window, "_loadContentHelper", scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), window)));
+            window.HistoryItems = new ObservableCollection<HistoryItem>();
+            return window;
+        }
+
+        internal static void SetField(MainWindowState window, string name, object value) =>
+            typeof(MainWindowState).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, value);
+
+        // The folder opened as a click in the tree opens it (SelectedFolderChangedExecute).
+        internal static Task<FolderItem> Open(MainWindowState window, StorageItem folder) =>
+            (Task<FolderItem>)typeof(MainWindowState).GetMethod("NavigateToFolder", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(window, new object[] { folder, false, false, false, null });
 
         [Fact]
         public async Task An_opened_folders_content_goes_to_the_folder_and_to_the_windows_file_list()

@@ -2,13 +2,10 @@ using System;
 using System.Linq;
 using System.Threading;
 using Autofac;
-using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.ViewModel.FileActivity;
-using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.Sync;
 using DorviVio.Windows.ThirdSight.Tests;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
@@ -34,19 +31,11 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void Two_copied_files_pasted_into_a_folder_queue_their_copy_into_it()
         {
-            using (var scope = _host.Container.BeginLifetimeScope(builder =>
+            using (var scope = StartLinkTests.MainWindowScope(_host, builder => builder.RegisterInstance(new Messenger()).As<IMessenger>()))
             {
-                builder.RegisterInstance(new Messenger()).As<IMessenger>();
-                builder.RegisterModule<SyncModule>();
-                builder.RegisterModule<ExplorerModule>();
-                builder.Register(c => System.Windows.Threading.Dispatcher.CurrentDispatcher);
-                builder.RegisterType<StartLinkTests.Controller>();
-            }))
-            {
-                var queue = scope.Resolve<FileActivityHandler>();
-                typeof(App).GetProperty(nameof(App.FileActivityHandler)).SetValue(StartContainerTests.NewApp(), queue);
+                var queue = StartContainerTests.AppQueue(scope);
                 var view = new TestView();
-                var window = scope.Resolve<StartLinkTests.Controller>(new TypedParameter(typeof(string), null)).ViewModelIn(scope, view);
+                var window = StartLinkTests.MainWindow(scope, null, view);
                 var drive = new RootItem(ProgramHost.Drive());
                 var drafts = new FolderItem("Drafts") { Parent = drive, FileUrl = "https://files.example/docs/Drafts", IsFolder = true };
                 var reports = new FolderItem("Reports") { Parent = drive, FileUrl = "https://files.example/docs/Reports", IsFolder = true };

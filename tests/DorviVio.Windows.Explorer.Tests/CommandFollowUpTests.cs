@@ -20,6 +20,7 @@ using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -31,8 +32,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class CommandFollowUpTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
@@ -68,15 +67,16 @@ namespace DorviVio.Windows.Explorer.Tests
         }
 
         /// <summary>
-        /// The share approval workflow window's state for the file, as the window makes it.
+        /// The share approval workflow window's state for the file, as the window resolves it, with
+        /// the approvers the server lists (their XML); they load in the background.
         /// </summary>
-        private ShareApprovalWorkflowWindowState WorkflowWindow(StorageItem file)
+        internal static ShareApprovalWorkflowWindowState WorkflowWindow(ILifetimeScope scope, LocalServer server, StorageItem file, string approvers = "")
         {
             var resources = System.Windows.Application.Current.Resources;
             resources["StringShareApprovalWorkflowHeaderTooltip"] = "{0} {1}";
             resources["StringShareApprovalWorkflowFooterTooltip"] = "{0}";
-            _server.On("Workflows.asmx", "GetApproverList", $"<GetApproverListResponse{Tempuri}><GetApproverListResult><ResultCode>0</ResultCode></GetApproverListResult></GetApproverListResponse>");
-            return _scope.Resolve<ShareApprovalWorkflowWindowState>(new TypedParameter(typeof(IView), null),
+            server.On("Workflows.asmx", "GetApproverList", Ok("GetApproverList", approvers));
+            return scope.Resolve<ShareApprovalWorkflowWindowState>(new TypedParameter(typeof(IView), null),
                 new TypedParameter(typeof(IList<object>), new List<object> { file }), new TypedParameter(typeof(WorkflowType), WorkflowType.Approval));
         }
 
@@ -121,10 +121,10 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void StopInTheWorkflowWindowEndsTheWatchOfItsItemsAndClosesIt()
         {
-            _server.On("TrackChanges.asmx", "UpdateTrackChangesItems", $"<UpdateTrackChangesItemsResponse{Tempuri}><UpdateTrackChangesItemsResult><ResultCode>0</ResultCode><Result>true</Result></UpdateTrackChangesItemsResult></UpdateTrackChangesItemsResponse>");
+            _server.On("TrackChanges.asmx", "UpdateTrackChangesItems", Ok("UpdateTrackChangesItems", "<Result>true</Result>"));
             var file = ProgramHost.File("policy.docx");
             file.TrackChangesReferenceId = 7;
-            var state = WorkflowWindow(file);
+            var state = WorkflowWindow(_scope, _server, file);
 
             ((StopWatchCommand)state.StopWatchCommand).ExecuteAsync(state).Wait();
 
@@ -139,7 +139,7 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void CancelInTheWorkflowDialogTellsTheWindowToClose()
         {
-            var state = WorkflowWindow(ProgramHost.File("policy.docx"));
+            var state = WorkflowWindow(_scope, _server, ProgramHost.File("policy.docx"));
             var announced = new List<string>();
             state.PropertyChanged += (s, e) => announced.Add(e.PropertyName);
 

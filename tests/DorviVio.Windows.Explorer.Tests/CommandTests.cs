@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using Autofac;
 using DorviVio.Windows.Explorer.Commands.FileVersions;
@@ -18,6 +16,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 // The settings, the SOAP handlers and the local store are process-wide, and the start container's
 // tests and the program host's tests both set them up: the tests of this assembly run one by one.
@@ -34,8 +33,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class CommandTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
@@ -48,7 +45,7 @@ namespace DorviVio.Windows.Explorer.Tests
             // 001's tasks, as ExplorerModule registers the types of its Tasks namespace.
             _scope = _host.Container.BeginLifetimeScope(builder => builder.RegisterTypes(
                 typeof(CreateFolderTask), typeof(RenameFileTask), typeof(DeleteFilesTask),
-                typeof(CheckOutTask), typeof(CheckInTask), typeof(SaveStorageFileTask)));
+                typeof(CheckOutTask), typeof(CheckInTask)));
         }
 
         public void Dispose()
@@ -60,9 +57,6 @@ namespace DorviVio.Windows.Explorer.Tests
 
         private T TaskFor<T>(FileActivityItem item) where T : FileActivityTask =>
             _scope.Resolve<T>(new TypedParameter(item is RenameFileActivityItem ? typeof(RenameFileActivityItem) : typeof(FileActivityItem), item));
-
-        private static string Answer(string action, string inner) =>
-            $"<{action}Response{Tempuri}><{action}Result>{inner}</{action}Result></{action}Response>";
 
         private static FolderItem NewFolder(string name)
         {
@@ -190,31 +184,6 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.True(FileActivityStatus.Completed == item.Status, item.ErrorMessage);
             Assert.Contains("Figures for May", _server.Requests.Single(r => r.Action == "CheckInFile").Text);
             Assert.False(Record("budget.xlsx").CheckedOutLock);
-        }
-
-        [Fact]
-        public void SaveOfAFileOpenedCheckedOutUploadsItAndQueuesItsCheckIn()
-        {
-            var content = Encoding.UTF8.GetBytes("Edited in the opened program.");
-            var local = Path.Combine(_host.Uploads, "notes.txt");
-            File.WriteAllBytes(local, content);
-            _server.On("storage.asmx", "GetFileInfo", Answer("GetFileInfo", "<ResultCode>-6</ResultCode><ErrorMessage>Not found</ErrorMessage>"))
-                   .On("storage.asmx", "GetFileInfo", Answer("GetFileInfo", $"<ResultCode>0</ResultCode><Result><fileUrl>https://files.example/docs/notes.txt</fileUrl><fileName>notes.txt</fileName><fileSize>{content.Length}</fileSize></Result>"))
-                   .OnPage("UploadStorageFile.ashx", LocalServer.Status(200));
-            var checkIn = new CheckInParameters { Notes = "Saved from the editor", RetainCheckOut = false };
-            var item = new FileActivityItem(ProgramHost.File("notes.txt"))
-            {
-                LocalPath = local,
-                Action = FileActivityAction.Save,
-                Parameters = new SaveFileParameters { CheckInParameters = checkIn }
-            };
-
-            TaskFor<SaveStorageFileTask>(item).ProcessMain();
-
-            Assert.Equal(content, _server.Requests.Single(r => r.Path.EndsWith("/UploadStorageFile.ashx")).Body);
-            Assert.True(item.MoveToNextAction());
-            Assert.Equal(FileActivityAction.CheckIn, item.Action);
-            Assert.Same(checkIn, item.Parameters);
         }
 
         [Fact]

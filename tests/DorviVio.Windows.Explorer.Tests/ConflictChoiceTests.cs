@@ -10,7 +10,6 @@ using DorviVio.Windows.Explorer.Messages;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
-using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Services;

@@ -4,14 +4,9 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using Autofac;
-using DorviVio.Windows.Explorer.Handlers;
-using DorviVio.Windows.Explorer.Interfaces;
-using DorviVio.Windows.Explorer.ViewModel.Main;
-using DorviVio.Windows.Explorer.WindowControllers;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.Sync;
 using DorviVio.Windows.ThirdSight.Tests;
 using GalaSoft.MvvmLight.Messaging;
 using GongSolutions.Wpf.DragDrop;
@@ -42,20 +37,12 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             var plan = Path.Combine(_host.Uploads, "plan.docx");
             File.WriteAllText(plan, "plan");
-            using (var scope = _host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterInstance(new Messenger()).As<IMessenger>();
-                builder.RegisterModule<SyncModule>();
-                builder.RegisterModule<ExplorerModule>();
-                builder.Register(c => System.Windows.Threading.Dispatcher.CurrentDispatcher);
-                builder.RegisterType<StartLinkTests.Controller>();
-            }))
+            using (var scope = StartLinkTests.MainWindowScope(_host, builder => builder.RegisterInstance(new Messenger()).As<IMessenger>()))
             {
                 // As the start (App.OnStartup) takes the queue and makes the main window.
-                var queue = scope.Resolve<FileActivityHandler>();
-                typeof(App).GetProperty(nameof(App.FileActivityHandler)).SetValue(StartContainerTests.NewApp(), queue);
+                var queue = StartContainerTests.AppQueue(scope);
                 var view = new TestView { Answer = MessageBoxResult.Yes };
-                var window = scope.Resolve<StartLinkTests.Controller>(new TypedParameter(typeof(string), null)).ViewModelIn(scope, view);
+                var window = StartLinkTests.MainWindow(scope, null, view);
                 // The window lists the drive; "Reports" is a folder in its tree.
                 var drive = new RootItem(ProgramHost.Drive());
                 var reports = new FolderItem("Reports") { Parent = drive, FileUrl = "https://files.example/docs/Reports", IsFolder = true };

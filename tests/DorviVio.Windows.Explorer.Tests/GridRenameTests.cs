@@ -39,9 +39,7 @@ namespace DorviVio.Windows.Explorer.Tests
                 builder.RegisterType<FileActivityHandler>();
             }))
             {
-                var queue = scope.Resolve<FileActivityHandler>();
-                var app = StartContainerTests.NewApp();
-                typeof(App).GetProperty(nameof(App.FileActivityHandler)).SetValue(app, queue);
+                var queue = StartContainerTests.AppQueue(scope);
                 var file = ProgramHost.File("draft.txt");
                 var window = (MainWindowState)FormatterServices.GetUninitializedObject(typeof(MainWindowState));
                 window.FilesList = new ObservableCollection<StorageItem> { file, ProgramHost.File("notes.txt") };

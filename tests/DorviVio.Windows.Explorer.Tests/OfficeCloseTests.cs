@@ -17,6 +17,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Interfaces;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -28,8 +29,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class OfficeCloseTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
@@ -54,9 +53,6 @@ namespace DorviVio.Windows.Explorer.Tests
             ActivityQueue.End(_scope);
             _server.Dispose();
         }
-
-        private static string Answer(string action, string inner) =>
-            $"<{action}Response{Tempuri}><{action}Result>{inner}</{action}Result></{action}Response>";
 
         private string LocalFile(string name, string content)
         {
@@ -130,11 +126,12 @@ namespace DorviVio.Windows.Explorer.Tests
                    .On("storage.asmx", "CheckInFile", Answer("CheckInFile",
                        "<ResultCode>0</ResultCode><Result>true</Result><FileInfo><fileUrl>https://files.example/docs/agenda.docx</fileUrl><fileName>agenda.docx</fileName><Locked>false</Locked></FileInfo>"));
             // The job CloseStorageFileTask leaves for a modified document it had checked out.
+            var checkIn = new CheckInParameters { Notes = "Checked in from Microsoft Word", RetainCheckOut = false };
             var item = new FileActivityItem(ProgramHost.File("agenda.docx"))
             {
                 LocalPath = local,
                 Action = FileActivityAction.Save,
-                Parameters = new SaveFileParameters { CheckInParameters = new CheckInParameters { Notes = "Checked in from Microsoft Word", RetainCheckOut = false } }
+                Parameters = new SaveFileParameters { CheckInParameters = checkIn }
             };
             var handler = ActivityQueue.Run(_scope);
             var finished = new ManualResetEventSlim();
@@ -145,6 +142,9 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.True(finished.Wait(TimeSpan.FromSeconds(20)), item.Status.ToString());
             Assert.True(item.IsCompleted, item.ErrorMessage);
             Assert.Equal(content, _server.Requests.Single(r => r.Path.EndsWith("/UploadStorageFile.ashx")).Body);
+            // The save left the check-in, with its parameters, as the item's next action.
+            Assert.Equal(FileActivityAction.CheckIn, item.Action);
+            Assert.Same(checkIn, item.Parameters);
             Assert.Contains("Checked in from Microsoft Word", _server.Requests.Single(r => r.Action == "CheckInFile").Text);
         }
 

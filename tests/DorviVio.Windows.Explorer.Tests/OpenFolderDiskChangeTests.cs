@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Threading;
 using Autofac;
 using DorviVio.Windows.Common.Services;
-using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Helpers;
-using DorviVio.Windows.Explorer.Tasks.SharedFiles;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
@@ -40,18 +35,9 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             _host = host;
             host.SignIn(_server);
-            _scope = host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterType<LoadContentHelper>();
-                builder.RegisterType<FilesCacheService>().SingleInstance();
-                builder.RegisterType<SharedFilesLoaderFactory>().SingleInstance();
-            });
-            _window = (MainWindowState)FormatterServices.GetUninitializedObject(typeof(MainWindowState));
-            typeof(MainWindowState).GetProperty(nameof(MainWindowState.IsOnline)).SetValue(_window, true);
-            SetField("cancelTokenSources", new List<CancellationTokenSource>());
-            SetField("_loadContentHelper", _scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), _window)));
-            SetField("_commonService", host.Container.Resolve<CommonService>());
-            _window.HistoryItems = new ObservableCollection<HistoryItem>();
+            _scope = BrowseTests.LoadScope(host);
+            _window = BrowseTests.NavigableWindow(_scope);
+            BrowseTests.SetField(_window, "_commonService", host.Container.Resolve<CommonService>());
             _window.fileSystemMonitor = new FileSystemMonitor();
             _window.fileSystemMonitor.FileChangesFiltered += (Action<List<RenamedEventArgs>>)typeof(MainWindowState)
                 .GetMethod("FileSystemMonitor_FileChangesFiltered", BindingFlags.Instance | BindingFlags.NonPublic)
@@ -64,9 +50,6 @@ namespace DorviVio.Windows.Explorer.Tests
             _scope.Dispose();
             _server.Dispose();
         }
-
-        private void SetField(string name, object value) =>
-            typeof(MainWindowState).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_window, value);
 
         [Fact]
         public void A_synced_file_changed_on_disk_shows_its_new_size_in_the_open_folder()
@@ -85,8 +68,7 @@ namespace DorviVio.Windows.Explorer.Tests
             File.WriteAllText(Path.Combine(local, "minutes.txt"), "draft");
 
             // As a click in the tree opens it (SelectedFolderChangedExecute).
-            ((Task<FolderItem>)typeof(MainWindowState).GetMethod("NavigateToFolder", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(_window, new object[] { drive, false, false, false, null })).GetAwaiter().GetResult();
+            BrowseTests.Open(_window, drive).GetAwaiter().GetResult();
             var row = Assert.Single(_window.FilesList);
             Assert.True(SpinWait.SpinUntil(() => row.IsSynced, TimeSpan.FromSeconds(10)));
 

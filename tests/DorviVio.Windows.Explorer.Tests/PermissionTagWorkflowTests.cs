@@ -1,18 +1,16 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Autofac;
-using DorviVio.Windows.Common.EsWorkflows;
 using DorviVio.Windows.Explorer.Commands.FileWatch;
 using DorviVio.Windows.Explorer.Commands.Workflows;
-using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.ManagePermissions;
 using DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.ThirdSight.Tests;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -23,8 +21,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class PermissionTagWorkflowTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
@@ -43,13 +39,10 @@ namespace DorviVio.Windows.Explorer.Tests
             _server.Dispose();
         }
 
-        private static string Answer(string action, string inner) =>
-            $"<{action}Response{Tempuri}><{action}Result><ResultCode>0</ResultCode>{inner}</{action}Result></{action}Response>";
-
         [Fact]
         public void PermissionsCanBeCopiedFromTheOtherSharedFoldersListed()
         {
-            _server.On("share.asmx", "GetDistinctSharedStorages", Answer("GetDistinctSharedStorages",
+            _server.On("share.asmx", "GetDistinctSharedStorages", Ok("GetDistinctSharedStorages",
                 "<Result><DistinctSharedStorage><StorageUrl>https://files.example/docs/Plans</StorageUrl><StorageName>Plans</StorageName></DistinctSharedStorage>" +
                 "<DistinctSharedStorage><StorageUrl>https://files.example/docs/Board</StorageUrl><StorageName>Board</StorageName></DistinctSharedStorage></Result>"));
             var folder = new FolderItem("Plans") { Parent = ProgramHost.File("anchor.txt").Root, IsFolder = true, FileUrl = "https://files.example/docs/Plans" };
@@ -63,16 +56,10 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void ANewWorkflowIsCreatedWithTheApproverCheckedInTheWindow()
         {
-            var resources = System.Windows.Application.Current.Resources;
-            resources["StringShareApprovalWorkflowHeaderTooltip"] = "{0} {1}";
-            resources["StringShareApprovalWorkflowFooterTooltip"] = "{0}";
-            _server.On("Workflows.asmx", "GetApproverList", Answer("GetApproverList",
-                "<Result><WorkflowApproverInfo><Id>7</Id><IsGroup>false</IsGroup><Name>Ann Lee</Name></WorkflowApproverInfo></Result>"));
-            _server.On("Workflows.asmx", "CreateWorkflow", Answer("CreateWorkflow", ""));
+            _server.On("Workflows.asmx", "CreateWorkflow", Ok("CreateWorkflow", ""));
 
-            // As ShareApprovalWorkflowWindow resolves it; its approvers load in the background.
-            var state = _scope.Resolve<ShareApprovalWorkflowWindowState>(new TypedParameter(typeof(IView), null),
-                new TypedParameter(typeof(IList<object>), new List<object> { ProgramHost.File("policy.docx") }), new TypedParameter(typeof(WorkflowType), WorkflowType.Approval));
+            var state = CommandFollowUpTests.WorkflowWindow(_scope, _server, ProgramHost.File("policy.docx"),
+                "<Result><WorkflowApproverInfo><Id>7</Id><IsGroup>false</IsGroup><Name>Ann Lee</Name></WorkflowApproverInfo></Result>");
             Assert.True(SpinWait.SpinUntil(() => state.Owners != null, 5000));
             state.Owners.Single(o => o.User.FullName == "Ann Lee").User.IsChecked = true;
 

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using Autofac;
@@ -14,7 +11,6 @@ using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Tasks;
-using DorviVio.Windows.Explorer.Tasks.SharedFiles;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
@@ -50,11 +46,8 @@ namespace DorviVio.Windows.Explorer.Tests
             BrowseTests.StartedApp();
             // As ExplorerModule registers what the window and the activity queue use beyond the
             // parts' modules.
-            _scope = host.Container.BeginLifetimeScope(builder =>
+            _scope = BrowseTests.LoadScope(host, builder =>
             {
-                builder.RegisterType<LoadContentHelper>();
-                builder.RegisterType<FilesCacheService>().SingleInstance();
-                builder.RegisterType<SharedFilesLoaderFactory>().SingleInstance();
                 builder.RegisterType<FavouritesUCState>();
                 builder.RegisterType<CheckedOutFilesUCState>();
                 builder.RegisterType<RecycleBinUCState>();
@@ -64,12 +57,7 @@ namespace DorviVio.Windows.Explorer.Tests
                 builder.RegisterType<PreviewHelper>().SingleInstance();
                 builder.RegisterInstance(Dispatcher.CurrentDispatcher);
             });
-
-            _window = (MainWindowState)FormatterServices.GetUninitializedObject(typeof(MainWindowState));
-            typeof(MainWindowState).GetProperty(nameof(MainWindowState.IsOnline)).SetValue(_window, true);
-            SetField("cancelTokenSources", new List<CancellationTokenSource>());
-            SetField("_loadContentHelper", _scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), _window)));
-            _window.HistoryItems = new ObservableCollection<HistoryItem>();
+            _window = BrowseTests.NavigableWindow(_scope);
             var parent = new TypedParameter(typeof(IMainWindowState), _window);
             _window.FavouritesState = _scope.Resolve<FavouritesUCState>(parent);
             _window.CheckedOutState = _scope.Resolve<CheckedOutFilesUCState>(parent);
@@ -81,16 +69,6 @@ namespace DorviVio.Windows.Explorer.Tests
             _scope.Dispose();
             _server.Dispose();
         }
-
-        private void SetField(string name, object value) =>
-            typeof(MainWindowState).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_window, value);
-
-        /// <summary>
-        /// The folder opened as a click in the tree opens it (SelectedFolderChangedExecute).
-        /// </summary>
-        private Task<FolderItem> Open(StorageItem folder) =>
-            (Task<FolderItem>)typeof(MainWindowState).GetMethod("NavigateToFolder", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(_window, new object[] { folder, false, false, false, null });
 
         /// <summary>
         /// A folder of the tree's Quick Access root, as MainWindowState makes it.
@@ -106,7 +84,7 @@ namespace DorviVio.Windows.Explorer.Tests
                 "<FavoriteItem><FavoriteId>4</FavoriteId><Name>Reports</Name><URL>https://files.example/docs/Reports</URL><IsFolder>true</IsFolder></FavoriteItem>" +
                 "</Items></GetFavoritesAllResult></GetFavoritesAllResponse>");
 
-            await Open(QuickAccessFolder("Favourites", FolderItemType.Favourites));
+            await BrowseTests.Open(_window, QuickAccessFolder("Favourites", FolderItemType.Favourites));
 
             Assert.True(_window.IsFavouritesMode);
             var favourites = _window.FavouritesState.FavouritesFilesLV;
@@ -122,7 +100,7 @@ namespace DorviVio.Windows.Explorer.Tests
                 "<CheckedOutUserFileInfo><Name>budget.xlsx</Name><Url>https://files.example/docs/budget.xlsx</Url><Size>20</Size></CheckedOutUserFileInfo>" +
                 "</Result></GetCheckedOutFilesResult></GetCheckedOutFilesResponse>");
 
-            await Open(QuickAccessFolder("Checked out", FolderItemType.CheckedOut));
+            await BrowseTests.Open(_window, QuickAccessFolder("Checked out", FolderItemType.CheckedOut));
 
             Assert.True(_window.IsCheckedOutMode);
             var file = Assert.Single(_window.CheckedOutState.CheckedOutFilesLV);
@@ -144,14 +122,14 @@ namespace DorviVio.Windows.Explorer.Tests
             var root = new RootItem(drive);
             var withoutBin = new RootItem(ProgramHost.Drive());
 
-            await Open(withoutBin);
+            await BrowseTests.Open(_window, withoutBin);
             Assert.Equal(new[] { "Old" }, withoutBin.Folders.Select(f => f.Title).ToArray());
-            await Open(root);
+            await BrowseTests.Open(_window, root);
             var bin = Assert.IsType<RecycleBinRootItem>(root.Folders[0]);
             Assert.Equal(new[] { "Old" }, root.Folders.Skip(1).Select(f => f.Title).ToArray());
             Assert.DoesNotContain(_window.FilesList, f => f is RecycleBinRootItem);
 
-            await Open(bin);
+            await BrowseTests.Open(_window, bin);
 
             Assert.True(_window.IsRecycleBinMode);
             Assert.Equal(new[] { "draft.docx" }, _window.RecycleBinState.RbFiles.Select(f => f.Title).ToArray());

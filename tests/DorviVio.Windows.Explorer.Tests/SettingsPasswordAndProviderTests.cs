@@ -4,13 +4,11 @@ using System.Threading;
 using Autofac;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Common.Soap;
-using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Activation;
 using DorviVio.Windows.Explorer.ViewModel.Settings;
 using DorviVio.Windows.FileActivity.Tests;
-using DorviVio.Windows.Sync.Services;
-using GalsaRio.Common.Wpf.Interfaces;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -23,7 +21,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class SettingsPasswordAndProviderTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
         private const string Token = "6f9619ff-8b86-d011-b42d-00cf4fc964ff";
 
         private readonly LocalServer _server = new LocalServer();
@@ -33,13 +30,7 @@ namespace DorviVio.Windows.Explorer.Tests
         public SettingsPasswordAndProviderTests(ProgramHost host)
         {
             System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
-            _scope = host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterType<UserSettingsUCState>();
-                builder.RegisterType<ActivationWindowState>();
-                builder.RegisterType<SyncProvisionService>();
-                builder.RegisterInstance(_typed).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
-            });
+            _scope = SignInTests.SettingsScope(host, _typed, builder => builder.RegisterType<UserSettingsUCState>());
         }
 
         public void Dispose()
@@ -51,10 +42,6 @@ namespace DorviVio.Windows.Explorer.Tests
             CommonSettings.Save();
             DorviVio.Windows.Common.SoapManager.Instance.SetUseProxy(SoapProxyType.Auto, null, false, null, null);
         }
-
-        private T Make<T>() => _scope.Resolve<T>(new TypedParameter(typeof(IView), null),
-            new TypedParameter(typeof(System.Windows.Threading.Dispatcher), null),
-            new TypedParameter(typeof(DorviVio.Windows.Sync.Interfaces.IFileActivityHandler), null));
 
         /// <summary>
         /// Signed in as jdoe with the password "secret", through a custom proxy with the password
@@ -78,10 +65,8 @@ namespace DorviVio.Windows.Explorer.Tests
             CommonSettings.Reload();
             Configuration.Reload();
 
-            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
-                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
-                   .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{Token}</Result></LoginResult></LoginResponse>");
-            return Make<UserSettingsUCState>();
+            SignInChecks(_server).On("share.asmx", "Login", Ok("Login", $"<Result>{Token}</Result>"));
+            return SignInTests.Make<UserSettingsUCState>(_scope);
         }
 
         private void Save(UserSettingsUCState state)
@@ -122,11 +107,11 @@ namespace DorviVio.Windows.Explorer.Tests
             CommonSettings.Instance.Url = "";
             CommonSettings.Instance.Proxy.Type = SoapProxyType.Auto;
             CommonSettings.Save();
-            var state = Make<ActivationWindowState>();
+            var state = SignInTests.Make<ActivationWindowState>(_scope);
             // No provider is listed: a provider's logo is decoded into a WPF bitmap, which Mono
             // can't freeze.
-            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.3.1.15</GetVersionResult></GetVersionResponse>")
-                   .On("share.asmx", "GetOAuthProviders", $"<GetOAuthProvidersResponse{Tempuri}><GetOAuthProvidersResult><ResultCode>0</ResultCode><Result /></GetOAuthProvidersResult></GetOAuthProvidersResponse>");
+            _server.On("dorviviows.asmx", "GetVersion", Answer("GetVersion", "7.3.1.15"))
+                   .On("share.asmx", "GetOAuthProviders", Ok("GetOAuthProviders", "<Result />"));
 
             state.Url = _server.BaseUrl;
             state.SetOAuthProvidersCommand.Execute(null);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,7 +14,6 @@ using StorageAccess = DorviVio.Windows.Common.Provision.StorageAccess;
 using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
-using DorviVio.Windows.Common.Provision;
 using DorviVio.Windows.Common.SoapResults;
 using DorviVio.Windows.Explorer.Commands.CreateShare;
 using DorviVio.Windows.Explorer.Commands.Main;
@@ -34,6 +32,7 @@ using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.ThirdSight.Tests;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -63,9 +62,6 @@ namespace DorviVio.Windows.Explorer.Tests
         }
 
         public void Dispose() => _server.Dispose();
-
-        private static string Answer(string action, string inner) =>
-            $"<{action}Response{Tempuri}><{action}Result><ResultCode>0</ResultCode>{inner}</{action}Result></{action}Response>";
 
         /// <summary>
         /// The policy of the drive "Docs" (the one the program host's files are on).
@@ -106,8 +102,8 @@ namespace DorviVio.Windows.Explorer.Tests
             Policy.ExternalSharing = true;
             Policy.OTPRequired = true;
             Policy.DefaultShareDuration = 7;
-            _server.On("share.asmx", "GetUsersToShare", Answer("GetUsersToShare", ""))
-                   .On("share.asmx", "ShareItems", Answer("ShareItems", ""));
+            _server.On("share.asmx", "GetUsersToShare", Ok("GetUsersToShare", ""))
+                   .On("share.asmx", "ShareItems", Ok("ShareItems", ""));
             var state = NewShare(file);
             Open(state);
 
@@ -134,7 +130,7 @@ namespace DorviVio.Windows.Explorer.Tests
             var file = ProgramHost.File("report.docx");
             Policy.InternalSharing = true;
             Policy.ExpireRequired = true;
-            _server.On("share.asmx", "ShareItems", Answer("ShareItems", ""));
+            _server.On("share.asmx", "ShareItems", Ok("ShareItems", ""));
             var state = NewShare(file);
             Open(state);
             state.AddRecipientCommand.Execute(new UserItem { FullName = "Ann Lee", Email = "alee@example.org", RecipientType = RecipientType.Internal });
@@ -151,8 +147,8 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void An_edited_share_opens_with_its_recipient_and_sends_the_one_added()
         {
-            _server.On("share.asmx", "ShareItems", Answer("ShareItems", ""))
-                   .On("share.asmx", "UpdateSharedInfo", Answer("UpdateSharedInfo", "<Result>true</Result>"));
+            _server.On("share.asmx", "ShareItems", Ok("ShareItems", ""))
+                   .On("share.asmx", "UpdateSharedInfo", Ok("UpdateSharedInfo", "<Result>true</Result>"));
             // The shared-out entry the shared files panel hands the Edit share command, as its
             // loader fills it in.
             var share = new SharedFileItem("report.docx", SharedFilesMode.SharedOut)
@@ -223,12 +219,12 @@ namespace DorviVio.Windows.Explorer.Tests
         public void The_permissions_window_lists_the_folder_permissions_and_applies_an_added_recipient()
         {
             const string url = "https://files.example/docs/Plans";
-            _server.On("share.asmx", "GetDistinctSharedStorages", Answer("GetDistinctSharedStorages", ""))
-                   .On("share.asmx", "GetSharedStorages", Answer("GetSharedStorages", "<Result>" +
+            _server.On("share.asmx", "GetDistinctSharedStorages", Ok("GetDistinctSharedStorages", ""))
+                   .On("share.asmx", "GetSharedStorages", Ok("GetSharedStorages", "<Result>" +
                        $"<SharedStorage><SharedStorageId>40</SharedStorageId><RecipientName>Bob Ray</RecipientName><RecipientEmail>bray@example.org</RecipientEmail><RecipientId>31</RecipientId><StorageUrl>{url}</StorageUrl><StorageName>Plans</StorageName>" +
                        "<Permissions><StoragePermissionType>Read</StoragePermissionType></Permissions><ShareInitiator>false</ShareInitiator><NoExpiry>true</NoExpiry></SharedStorage></Result>"))
-                   .On("share.asmx", "ShareStorage", Answer("ShareStorage", ""))
-                   .On("share.asmx", "UpdateSharedStorages", Answer("UpdateSharedStorages", ""));
+                   .On("share.asmx", "ShareStorage", Ok("ShareStorage", ""))
+                   .On("share.asmx", "UpdateSharedStorages", Ok("UpdateSharedStorages", ""));
             var folder = new FolderItem("Plans") { Parent = ProgramHost.File("anchor.txt").Root, IsFolder = true, FileUrl = url };
             // As ManagePermissionsWindow resolves it (the state does not read the sync service),
             // then the window's Loaded.
@@ -257,7 +253,7 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void Leaving_a_shared_folder_names_its_shared_storage_to_a_v12_server()
         {
-            _server.On("share.asmx", "RemoveMyAccess", Answer("RemoveMyAccess", "<Result>true</Result>"));
+            _server.On("share.asmx", "RemoveMyAccess", Ok("RemoveMyAccess", "<Result>true</Result>"));
             // A folder of a drive shared with the user: the server's shared storage 42.
             var drive = ProgramHost.Drive();
             drive.Id = drive.StorageSpaceId = 42;

@@ -4,17 +4,16 @@ using System.Security;
 using System.Threading;
 using Autofac;
 using DorviVio.Windows.Common.Config;
-using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.ViewModel.Activation;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
-using DorviVio.Windows.Sync;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Tests;
 using DorviVio.Windows.ThirdSight.Tests;
 using GalsaRio.Common.Wpf.Interfaces;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -26,8 +25,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class SignInPolicyTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
 
@@ -41,15 +38,7 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void A_sign_in_provisions_the_policys_drives_in_the_tree_and_follows_its_editable_address()
         {
-            // Not configured yet (the start opens the activation window).
-            CommonSettings.Instance.Url = "";
-            var settings = Configuration.Instance.UserSettings;
-            settings.UserName = null;
-            settings.Password = null;
-            settings.EditableWS = false;
-            Configuration.Instance.Storages.Clear();
-            Configuration.Save();
-            System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
+            SignInTests.NotConfigured();
             // The table of the app's Generic.xaml that the refresh's timer items read (no entries).
             System.Windows.Application.Current.Resources["FileActivitySyncActionDescriptions"] = new DorviVio.Windows.Sync.ViewModel.FileActivity.FileActivityTimerActionDescription[0];
             // The policy as Provision.Policy.Load reads it: two drives, each with its drive policy
@@ -60,20 +49,14 @@ namespace DorviVio.Windows.Explorer.Tests
                 "<Storage><Id>11</Id><Type>SP</Type><Name>Finance</Name><Path>https://files.example/finance/</Path><DrivePolicy><OTPFormats /></DrivePolicy></Storage>" +
                 "<Storage><Id>12</Id><Type>SP</Type><Name>Legal</Name><Path>https://files.example/legal/</Path><DrivePolicy><OTPFormats /></DrivePolicy></Storage>" +
                 "</Storages></Policy>";
-            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
-                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
-                   .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result></LoginResult></LoginResponse>")
-                   .On("dorviviows.asmx", "GetDefaultSettings2", $"<GetDefaultSettings2Response{Tempuri}><GetDefaultSettings2Result>{SecurityElement.Escape(policy)}</GetDefaultSettings2Result></GetDefaultSettings2Response>")
-                   .On("dorviviows.asmx", "GetAccountStatus", $"<GetAccountStatusResponse{Tempuri}><GetAccountStatusResult><ResultCode>0</ResultCode></GetAccountStatusResult></GetAccountStatusResponse>");
+            SignInChecks(_server).On("share.asmx", "Login", Ok("Login", "<Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result>"))
+                   .On("dorviviows.asmx", "GetDefaultSettings2", Answer("GetDefaultSettings2", SecurityElement.Escape(policy)))
+                   .On("dorviviows.asmx", "GetAccountStatus", Ok("GetAccountStatus", ""));
 
             var typed = new SignInTests.TypedPasswords();
-            using (var scope = _host.Container.BeginLifetimeScope(builder =>
+            using (var scope = StartLinkTests.MainWindowScope(_host, builder =>
             {
-                builder.RegisterModule<SyncModule>();
-                builder.RegisterModule<ExplorerModule>();
-                builder.Register(c => System.Windows.Threading.Dispatcher.CurrentDispatcher);
                 builder.RegisterType<ActivationWindowState>();
-                builder.RegisterType<StartLinkTests.Controller>();
                 builder.RegisterInstance(new SyncQueue()).As<IFileActivityHandler>();
                 builder.RegisterInstance(typed).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
             }))
@@ -90,8 +73,8 @@ namespace DorviVio.Windows.Explorer.Tests
                 Assert.True(Configuration.Instance.UserSettings.EditableWS);
                 // As the start (App.OnStartup) takes the activity queue before the main window loads;
                 // then the main window the start opens next, as its controller resolves it, once loaded.
-                typeof(App).GetProperty(nameof(App.FileActivityHandler)).SetValue(StartContainerTests.NewApp(), scope.Resolve<FileActivityHandler>());
-                var window = scope.Resolve<StartLinkTests.Controller>(new TypedParameter(typeof(string), null)).ViewModelIn(scope, new TestView());
+                StartContainerTests.AppQueue(scope);
+                var window = StartLinkTests.MainWindow(scope, null, new TestView());
                 window.LoadedCommand.Execute(null);
                 Assert.Equal(new[] { "Finance", "Legal" }, window.FoldersTree.Where(r => r.Type == RootItemType.Storage).Select(r => r.Title).OrderBy(t => t));
             }

@@ -12,6 +12,7 @@ using DorviVio.Windows.Sync.Services;
 using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Wpf.Interfaces;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -23,8 +24,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class SignInTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
         private readonly TypedPasswords _typed = new TypedPasswords();
@@ -32,29 +31,10 @@ namespace DorviVio.Windows.Explorer.Tests
 
         public SignInTests(ProgramHost host)
         {
-            // Not configured yet: no server, no user, no drives (the start opens the activation window).
-            CommonSettings.Instance.Url = "";
-            var settings = Configuration.Instance.UserSettings;
-            settings.UserName = null;
-            settings.Password = null;
-            // The present settings' default: once signed in, the address follows the server's policy.
-            settings.EditableWS = false;
-            Configuration.Instance.Storages.Clear();
-            Configuration.Save();
-            System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
-
-            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
-                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>");
-
-            // As ActivationWindow makes its view model: from a scope holding the window's settings
-            // control (the password boxes); no activity queue runs in this host.
-            _scope = host.Container.BeginLifetimeScope(builder =>
-            {
-                builder.RegisterType<ActivationWindowState>();
-                builder.RegisterType<SyncProvisionService>();
-                builder.RegisterInstance(_typed).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
-            });
-            _state = SignInWindow();
+            NotConfigured();
+            SignInChecks(_server);
+            _scope = SettingsScope(host, _typed);
+            _state = Make<ActivationWindowState>(_scope);
             _state.Url = _server.BaseUrl;
             _state.Username = "jdoe";
             _typed.Password = "typed-secret";
@@ -66,14 +46,46 @@ namespace DorviVio.Windows.Explorer.Tests
             _server.Dispose();
         }
 
-        private ActivationWindowState SignInWindow() => _scope.Resolve<ActivationWindowState>(new TypedParameter(typeof(IView), null),
+        /// <summary>
+        /// Not configured yet: no server, no user, no drives (the start opens the activation window).
+        /// </summary>
+        internal static void NotConfigured()
+        {
+            CommonSettings.Instance.Url = "";
+            var settings = Configuration.Instance.UserSettings;
+            settings.UserName = null;
+            settings.Password = null;
+            // The present settings' default: once signed in, the address follows the server's policy.
+            settings.EditableWS = false;
+            Configuration.Instance.Storages.Clear();
+            Configuration.Save();
+            System.Windows.Application.Current.Resources["ArrayProxyTypes"] = new[] { "none", "browser", "custom" };
+        }
+
+        /// <summary>
+        /// As ActivationWindow (and the settings page) make their view model: from a scope holding
+        /// the window's settings control (the password boxes), with what a test adds.
+        /// </summary>
+        internal static ILifetimeScope SettingsScope(ProgramHost host, TypedPasswords typed, Action<ContainerBuilder> register = null) =>
+            host.Container.BeginLifetimeScope(builder =>
+            {
+                builder.RegisterType<ActivationWindowState>();
+                builder.RegisterType<SyncProvisionService>();
+                builder.RegisterInstance(typed).As<IPasswordSupplier>().As<IProxyPasswordSupplier>();
+                register?.Invoke(builder);
+            });
+
+        /// <summary>
+        /// The view model from that scope; no activity queue runs in this host.
+        /// </summary>
+        internal static T Make<T>(ILifetimeScope scope) => scope.Resolve<T>(new TypedParameter(typeof(IView), null),
             new TypedParameter(typeof(System.Windows.Threading.Dispatcher), null),
             new TypedParameter(typeof(DorviVio.Windows.Sync.Interfaces.IFileActivityHandler), null));
 
         [Fact]
         public void An_accepted_sign_in_stores_the_typed_url_user_and_password_where_the_start_reads_them()
         {
-            _server.On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result></LoginResult></LoginResponse>");
+            _server.On("share.asmx", "Login", Ok("Login", "<Result>6f9619ff-8b86-d011-b42d-00cf4fc964ff</Result>"));
             // The credentials provider the program's container made while nothing was configured.
             var credentials = new CredentialsProvider(Configuration.Instance, Messenger.Default);
             Assert.True(_state.IsUrlEditable);
@@ -93,13 +105,13 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Equal(_server.BaseUrl, settings.Url);
             Assert.Equal("jdoe", settings.UserName);
             Assert.Equal("typed-secret", settings.Password);
-            Assert.False(SignInWindow().IsUrlEditable);
+            Assert.False(Make<ActivationWindowState>(_scope).IsUrlEditable);
         }
 
         [Fact]
         public void A_refused_sign_in_stores_nothing()
         {
-            _server.On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>-97</ResultCode><ErrorMessage>Invalid password</ErrorMessage></LoginResult></LoginResponse>");
+            _server.On("share.asmx", "Login", Answer("Login", "<ResultCode>-97</ResultCode><ErrorMessage>Invalid password</ErrorMessage>"));
             // The program's text for that answer (024's LocaleStrings.xaml, which the stand-in
             // resource dictionary does not load).
             new LocaleStrings(new System.Windows.ResourceDictionary { ["LoginStatusInvalidPassword"] = "The user name or password is not correct." });

@@ -41,6 +41,15 @@ namespace DorviVio.Windows.Explorer.Tests
             return app;
         }
 
+        // The app's activity queue from the scope, as the start (App.OnStartup) takes it before the
+        // main window loads.
+        internal static FileActivityHandler AppQueue(ILifetimeScope scope)
+        {
+            var queue = scope.Resolve<FileActivityHandler>();
+            typeof(App).GetProperty(nameof(App.FileActivityHandler)).SetValue(NewApp(), queue);
+            return queue;
+        }
+
         private class StartHandler : ApplicationInitHandler
         {
             public StartHandler() : base(null)

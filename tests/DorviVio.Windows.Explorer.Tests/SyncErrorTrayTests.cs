@@ -15,6 +15,7 @@ using DorviVio.Windows.Sync.Timers;
 using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Messages;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 using NotificationMessage = DorviVio.Windows.Common.Messages.NotificationMessage;
 
 namespace DorviVio.Windows.Explorer.Tests
@@ -29,17 +30,13 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class SyncErrorTrayTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
 
         public SyncErrorTrayTests(ProgramHost host)
         {
             // Signed out: the sign-in met a network error.
-            _server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.0.0</GetVersionResult></GetVersionResponse>")
-                   .On("dorviviows.asmx", "GetDeviceStatus", $"<GetDeviceStatusResponse{Tempuri}><GetDeviceStatusResult>1;A</GetDeviceStatusResult></GetDeviceStatusResponse>")
-                   .On("share.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>-93</ResultCode><ErrorMessage>Network error</ErrorMessage></LoginResult></LoginResponse>");
+            SignInChecks(_server).On("share.asmx", "Login", Answer("Login", "<ResultCode>-93</ResultCode><ErrorMessage>Network error</ErrorMessage>"));
             var manager = host.Container.Resolve<SoapManager>();
             manager.ReInit(_server.BaseUrl, "jroe", "secret", false, false, new List<StorageInfo> { ProgramHost.Drive() }, "7.2");
             try { manager.Login(); } catch (Exception) { }

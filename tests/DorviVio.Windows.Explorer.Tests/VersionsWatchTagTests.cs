@@ -36,6 +36,7 @@ using DorviVio.Windows.ThirdSight.Tests;
 using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Wpf.Utils.EnumerationExtension;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -47,8 +48,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class VersionsWatchTagTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
 
@@ -62,9 +61,6 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             _server.Dispose();
         }
-
-        private static string Answer(string action, string inner) =>
-            $"<{action}Response{Tempuri}><{action}Result><ResultCode>0</ResultCode>{inner}</{action}Result></{action}Response>";
 
         /// <summary>
         /// The app with no main window open: DispatchToView runs the action with no view, and what
@@ -121,7 +117,7 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void The_shells_versions_message_opens_the_versions_of_its_file()
         {
-            _server.On("dorviviomobile.asmx", "GetVersions", Answer("GetVersions",
+            _server.On("dorviviomobile.asmx", "GetVersions", Ok("GetVersions",
                 "<StorageVersionInfo><Version>1.0</Version><Size>10</Size></StorageVersionInfo><StorageVersionInfo><Version>2.0</Version><Size>12</Size></StorageVersionInfo>"));
             Application.Current.Resources["StringFileVersionsWindowTitle"] = "Versions of {0}";
             const string url = "https://files.example/docs/offer.docx";
@@ -188,7 +184,7 @@ namespace DorviVio.Windows.Explorer.Tests
             return state;
         }
 
-        private static string WatchOf(params string[] actions) => Answer("GetTrackChangesItem",
+        private static string WatchOf(params string[] actions) => Ok("GetTrackChangesItem",
             "<Result><fileUrl>https://files.example/docs/plan.docx</fileUrl><fileName>plan.docx</fileName><TrackChangesItemId>42</TrackChangesItemId><Actions>" +
             string.Concat(actions.Select(a => $"<TrackChangesItemAction>{a}</TrackChangesItemAction>")) +
             "</Actions><NotificationType>Daily</NotificationType><TrackType>EverythingIsImportant</TrackType></Result>");
@@ -215,7 +211,7 @@ namespace DorviVio.Windows.Explorer.Tests
         public void Ticking_new_on_a_reopened_watch_sends_the_update()
         {
             _server.On("TrackChanges.asmx", "GetTrackChangesItem", WatchOf("Modified"))
-                   .On("TrackChanges.asmx", "UpdateTrackChangesItems", Answer("UpdateTrackChangesItems", "<Result>true</Result>"));
+                   .On("TrackChanges.asmx", "UpdateTrackChangesItems", Ok("UpdateTrackChangesItems", "<Result>true</Result>"));
             var file = ProgramHost.File("plan.docx");
             file.TrackChangesReferenceId = 42;
 
@@ -256,14 +252,14 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void Choosing_no_tag_clears_the_category_on_the_server()
         {
-            _server.On("share.asmx", "GetDocumentTags", Answer("GetDocumentTags",
+            _server.On("share.asmx", "GetDocumentTags", Ok("GetDocumentTags",
                 "<Result><DocumentTagCategory><Id>3</Id><Name>Status</Name><IsMandatory>false</IsMandatory><Tags>" +
                 "<DocumentTag><Id>11</Id><Name>Draft</Name><IsActive>true</IsActive><IsDefault>true</IsDefault><CategoryId>3</CategoryId></DocumentTag>" +
                 "<DocumentTag><Id>12</Id><Name>Final</Name><IsActive>true</IsActive><IsDefault>false</IsDefault><CategoryId>3</CategoryId></DocumentTag>" +
                 "</Tags></DocumentTagCategory><DocumentTagCategory><Id>4</Id><Name>Area</Name><IsMandatory>true</IsMandatory><Tags>" +
                 "<DocumentTag><Id>21</Id><Name>Legal</Name><IsActive>true</IsActive><IsDefault>true</IsDefault><CategoryId>4</CategoryId></DocumentTag>" +
                 "</Tags></DocumentTagCategory></Result>"))
-                   .On("storage.asmx", "TagDocuments", Answer("TagDocuments", ""));
+                   .On("storage.asmx", "TagDocuments", Ok("TagDocuments", ""));
             // The table of the app's Generic.xaml that the queued item looks its description up in.
             Application.Current.Resources["FileActivitySyncActionDescriptions"] = new FileActivityTimerActionDescription[0];
             var queue = new SyncQueue();
