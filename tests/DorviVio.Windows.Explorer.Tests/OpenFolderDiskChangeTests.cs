@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Threading;
@@ -72,6 +73,9 @@ namespace DorviVio.Windows.Explorer.Tests
             var row = Assert.Single(_window.FilesList);
             Assert.True(SpinWait.SpinUntil(() => row.IsSynced, TimeSpan.FromSeconds(10)));
 
+            // The grid's size column binds HrSize, which is to be told of the change.
+            var told = new List<string>();
+            ((System.ComponentModel.INotifyPropertyChanged)row).PropertyChanged += (s, e) => told.Add(e.PropertyName);
             File.WriteAllText(Path.Combine(local, "minutes.txt"), "final minutes");
 
             Assert.True(SpinWait.SpinUntil(() =>
@@ -81,6 +85,7 @@ namespace DorviVio.Windows.Explorer.Tests
                 Dispatcher.PushFrame(frame);
                 return row.Size == "final minutes".Length;
             }, TimeSpan.FromSeconds(10)), "size " + row.Size);
+            Assert.Contains(nameof(StorageItem.HrSize), told.Skip(told.IndexOf(nameof(StorageItem.Size))));
         }
     }
 }

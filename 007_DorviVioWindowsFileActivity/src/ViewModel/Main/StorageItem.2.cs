@@ -122,14 +122,15 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
 
         public long ServerSize { get; set; } = 0;
 
+        [AlsoNotifyFor(nameof(HrSize))]
         public long Size
         {
             get
             {
                 return _size;
             }
-            // Setting Size also reformats HrSize. HrSize raises no change notice of its own here;
-            // UpdateOverlayIcon signals it explicitly.
+            // Setting Size also reformats HrSize, and tells of HrSize too (its getter reads the
+            // field, which the weaving does not follow); UpdateOverlayIcon signals it as well.
             set
             {
                 _size = value;
