@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -73,9 +74,10 @@ namespace DorviVio.Windows.Explorer.Tests
             var row = Assert.Single(_window.FilesList);
             Assert.True(SpinWait.SpinUntil(() => row.IsSynced, TimeSpan.FromSeconds(10)));
 
-            // The grid's size column binds HrSize, which is to be told of the change.
-            var told = new List<string>();
-            ((System.ComponentModel.INotifyPropertyChanged)row).PropertyChanged += (s, e) => told.Add(e.PropertyName);
+            // The window sets the row's Modified, Created and Size; the grid's size column binds
+            // HrSize, which is to be told of the change.
+            var told = new ConcurrentQueue<string>();
+            ((System.ComponentModel.INotifyPropertyChanged)row).PropertyChanged += (s, e) => told.Enqueue(e.PropertyName);
             File.WriteAllText(Path.Combine(local, "minutes.txt"), "final minutes");
 
             Assert.True(SpinWait.SpinUntil(() =>
@@ -83,9 +85,8 @@ namespace DorviVio.Windows.Explorer.Tests
                 var frame = new DispatcherFrame();
                 Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
                 Dispatcher.PushFrame(frame);
-                return row.Size == "final minutes".Length;
-            }, TimeSpan.FromSeconds(10)), "size " + row.Size);
-            Assert.Contains(nameof(StorageItem.HrSize), told.Skip(told.IndexOf(nameof(StorageItem.Size))));
+                return row.Size == "final minutes".Length && told.SkipWhile(name => name != nameof(StorageItem.Modified)).Contains(nameof(StorageItem.HrSize));
+            }, TimeSpan.FromSeconds(10)), $"size {row.Size}, told {string.Join(", ", told)}");
         }
     }
 }
