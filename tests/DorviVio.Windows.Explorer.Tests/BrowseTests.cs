@@ -14,6 +14,7 @@ using DorviVio.Windows.Explorer.ViewModel.SharedFiles;
 using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -27,8 +28,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class BrowseTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
         private readonly MainWindowState _window;
@@ -98,11 +97,11 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public async Task An_opened_folders_content_goes_to_the_folder_and_to_the_windows_file_list()
         {
-            _server.On("storage.asmx", "GetFiles", $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result>" +
+            _server.On("storage.asmx", "GetFiles", Ok("GetFiles", "<Result>" +
                 "<ESFileInfo><fileUrl>https://files.example/docs/plan.docx</fileUrl><fileName>plan.docx</fileName><fileSize>10</fileSize></ESFileInfo>" +
                 "<ESFileInfo><fileUrl>https://files.example/docs/Old</fileUrl><fileName>Old</fileName><isDirectory>true</isDirectory></ESFileInfo>" +
                 "<ESFileInfo><fileUrl>https://files.example/docs/budget.xlsx</fileUrl><fileName>budget.xlsx</fileName><fileSize>20</fileSize></ESFileInfo>" +
-                "</Result></GetFilesResult></GetFilesResponse>");
+                "</Result>"));
             var drive = new RootItem(ProgramHost.Drive());
             var helper = _scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), _window));
 
@@ -120,10 +119,10 @@ namespace DorviVio.Windows.Explorer.Tests
         public async Task Opening_the_Shared_root_shows_its_sections_files_in_the_shared_panel()
         {
             // The server's shared-out list: one file shared with a user.
-            _server.On("share.asmx", "GetSharedList", $"<GetSharedListResponse{Tempuri}><GetSharedListResult><ResultCode>0</ResultCode><Result>" +
+            _server.On("share.asmx", "GetSharedList", Ok("GetSharedList", "<Result>" +
                 "<FileProperty><share_id>7</share_id><file_name>plan.docx</file_name><link>https://files.example/docs/plan.docx</link><isFolder>false</isFolder><isExternal>false</isExternal>" +
                 "<owner>jroe</owner><recipientId>12</recipientId></FileProperty>" +
-                "</Result></GetSharedListResult></GetSharedListResponse>");
+                "</Result>"));
             // The window's shared root with its shared-out section (as MainWindowState makes them),
             // and the shared panel still showing the previous view.
             var root = new SharedRootItem("Shared") { ShowSharedOut = true };

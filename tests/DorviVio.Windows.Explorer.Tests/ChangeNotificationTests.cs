@@ -12,6 +12,7 @@ using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.Sync.Interfaces;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -23,8 +24,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class ChangeNotificationTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
 
@@ -61,11 +60,10 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void TheVersionsGridShowsTheVersionsLoadedAfterTheWindowOpens()
         {
-            _server.On("dorviviomobile.asmx", "GetVersions", $"<GetVersionsResponse{Tempuri}><GetVersionsResult>" +
+            _server.On("dorviviomobile.asmx", "GetVersions", Answer("GetVersions",
                 "<StorageVersionInfo><Version>1.0</Version><Size>10</Size></StorageVersionInfo>" +
                 "<StorageVersionInfo><Version>3.0</Version><Size>14</Size></StorageVersionInfo>" +
-                "<StorageVersionInfo><Version>2.0</Version><Size>12</Size></StorageVersionInfo>" +
-                "</GetVersionsResult></GetVersionsResponse>");
+                "<StorageVersionInfo><Version>2.0</Version><Size>12</Size></StorageVersionInfo>"));
 
             var state = VersionsWindow();
             // What a binding does: it listens, reads the list, and reads it again on each notice.

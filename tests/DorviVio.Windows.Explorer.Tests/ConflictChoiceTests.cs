@@ -20,6 +20,7 @@ using DorviVio.Windows.Sync.ViewModel.FileActivity;
 using DorviVio.Windows.ThirdSight.Tests;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 using Remote = DorviVio.Windows.Sync.Tasks.Remote;
 
 namespace DorviVio.Windows.Explorer.Tests
@@ -31,8 +32,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class ConflictChoiceTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
 
@@ -71,8 +70,8 @@ namespace DorviVio.Windows.Explorer.Tests
             var content = Encoding.UTF8.GetBytes("Local figures.");
             Conflict("budget.txt", "Local figures.");
             Conflict("minutes.txt", "Local minutes.");
-            _server.On("storage.asmx", "GetFileInfo", $"<GetFileInfoResponse{Tempuri}><GetFileInfoResult><ResultCode>0</ResultCode><Result><fileUrl>https://files.example/docs/budget.txt</fileUrl><fileName>budget.txt</fileName><fileSize>{content.Length}</fileSize></Result></GetFileInfoResult></GetFileInfoResponse>")
-                   .On("dorviviomobile.asmx", "GetFileHash", $"<GetFileHashResponse{Tempuri}><GetFileHashResult><ResultCode>0</ResultCode><Result><EntireHash>0123456789abcdef</EntireHash></Result></GetFileHashResult></GetFileHashResponse>")
+            _server.On("storage.asmx", "GetFileInfo", Ok("GetFileInfo", $"<Result><fileUrl>https://files.example/docs/budget.txt</fileUrl><fileName>budget.txt</fileName><fileSize>{content.Length}</fileSize></Result>"))
+                   .On("dorviviomobile.asmx", "GetFileHash", Ok("GetFileHash", "<Result><EntireHash>0123456789abcdef</EntireHash></Result>"))
                    .OnPage("UploadStorageFile.ashx", LocalServer.Status(200));
             // The table of the app's Generic.xaml that the queued items look their description up in.
             System.Windows.Application.Current.Resources["FileActivitySyncActionDescriptions"] = new FileActivityTimerActionDescription[0];

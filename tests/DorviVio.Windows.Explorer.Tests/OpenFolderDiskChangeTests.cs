@@ -14,6 +14,7 @@ using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using DorviVio.Windows.LocalStore;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -26,8 +27,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class OpenFolderDiskChangeTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
@@ -58,9 +57,9 @@ namespace DorviVio.Windows.Explorer.Tests
         {
             // The started app, on this thread: the window sets its rows on its dispatcher, run here.
             BrowseTests.StartedApp();
-            _server.On("storage.asmx", "GetFiles", $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result>" +
+            _server.On("storage.asmx", "GetFiles", Ok("GetFiles", "<Result>" +
                 "<ESFileInfo><fileUrl>https://files.example/docs/minutes.txt</fileUrl><fileName>minutes.txt</fileName><fileSize>5</fileSize></ESFileInfo>" +
-                "</Result></GetFilesResult></GetFilesResponse>");
+                "</Result>"));
             // The drive, synced, as the tree holds it, with its file's sync record and local folder.
             var drive = new RootItem(ProgramHost.Drive()) { IsSynced = true };
             if (_host.Db.FindOneSyncOptionsByUrl("https://files.example/docs/minutes.txt") == null)

@@ -20,6 +20,7 @@ using DorviVio.Windows.Sync.ViewModel.FileActivity;
 using GalaSoft.MvvmLight.Messaging;
 using GalsaRio.Common.Messages;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -78,8 +79,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class PauseResumeStartSyncTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
@@ -112,7 +111,7 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void A_paused_sync_holds_a_queued_sync_item_back_and_resume_lets_it_run()
         {
-            _server.On("storage.asmx", "GetFiles", $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result></Result></GetFilesResult></GetFilesResponse>");
+            _server.On("storage.asmx", "GetFiles", Ok("GetFiles", "<Result></Result>"));
             var handler = ActivityQueue.Run(_scope);
 
             _scope.Resolve<PauseSyncCommand>().Execute(null);

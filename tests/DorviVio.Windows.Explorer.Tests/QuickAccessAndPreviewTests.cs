@@ -19,6 +19,7 @@ using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.Main;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -32,8 +33,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class QuickAccessAndPreviewTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
         private readonly ILifetimeScope _scope;
@@ -79,10 +78,10 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public async Task The_favourites_folder_lists_the_servers_favourites()
         {
-            _server.On("share.asmx", "GetFavoritesAll", $"<GetFavoritesAllResponse{Tempuri}><GetFavoritesAllResult><ResultCode>0</ResultCode><Items>" +
+            _server.On("share.asmx", "GetFavoritesAll", Ok("GetFavoritesAll", "<Items>" +
                 "<FavoriteItem><FavoriteId>3</FavoriteId><Name>plan.docx</Name><URL>https://files.example/docs/plan.docx</URL></FavoriteItem>" +
                 "<FavoriteItem><FavoriteId>4</FavoriteId><Name>Reports</Name><URL>https://files.example/docs/Reports</URL><IsFolder>true</IsFolder></FavoriteItem>" +
-                "</Items></GetFavoritesAllResult></GetFavoritesAllResponse>");
+                "</Items>"));
 
             await BrowseTests.Open(_window, QuickAccessFolder("Favourites", FolderItemType.Favourites));
 
@@ -96,9 +95,9 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public async Task The_checked_out_folder_lists_the_servers_checked_out_files()
         {
-            _server.On("share.asmx", "GetCheckedOutFiles", $"<GetCheckedOutFilesResponse{Tempuri}><GetCheckedOutFilesResult><ResultCode>0</ResultCode><Result>" +
+            _server.On("share.asmx", "GetCheckedOutFiles", Ok("GetCheckedOutFiles", "<Result>" +
                 "<CheckedOutUserFileInfo><Name>budget.xlsx</Name><Url>https://files.example/docs/budget.xlsx</Url><Size>20</Size></CheckedOutUserFileInfo>" +
-                "</Result></GetCheckedOutFilesResult></GetCheckedOutFilesResponse>");
+                "</Result>"));
 
             await BrowseTests.Open(_window, QuickAccessFolder("Checked out", FolderItemType.CheckedOut));
 
@@ -111,12 +110,12 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public async Task A_drive_with_a_recycle_bin_offers_it_and_the_bin_lists_the_deleted_files()
         {
-            _server.On("storage.asmx", "GetFiles", $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result>" +
+            _server.On("storage.asmx", "GetFiles", Ok("GetFiles", "<Result>" +
                 "<ESFileInfo><fileUrl>https://files.example/docs/Old</fileUrl><fileName>Old</fileName><isDirectory>true</isDirectory></ESFileInfo>" +
-                "</Result></GetFilesResult></GetFilesResponse>");
-            _server.On("storage.asmx", "GetRecycleBinItems", $"<GetRecycleBinItemsResponse{Tempuri}><GetRecycleBinItemsResult><ResultCode>0</ResultCode><Result>" +
+                "</Result>"));
+            _server.On("storage.asmx", "GetRecycleBinItems", Ok("GetRecycleBinItems", "<Result>" +
                 "<RBFileInfo><fileUrl>https://files.example/docs/draft.docx</fileUrl><fileName>draft.docx</fileName><fileSize>5</fileSize></RBFileInfo>" +
-                "</Result></GetRecycleBinItemsResult></GetRecycleBinItemsResponse>");
+                "</Result>"));
             var drive = ProgramHost.Drive();
             drive.IsRecycleBinSupported = true;
             var root = new RootItem(drive);

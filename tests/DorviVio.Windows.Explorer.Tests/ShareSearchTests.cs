@@ -8,6 +8,7 @@ using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Explorer.ViewModel.CreateShare;
 using DorviVio.Windows.FileActivity.Tests;
 using Xunit;
+using static DorviVio.Windows.Explorer.Tests.SoapAnswer;
 
 namespace DorviVio.Windows.Explorer.Tests
 {
@@ -18,8 +19,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class ShareSearchTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
 
@@ -34,9 +33,8 @@ namespace DorviVio.Windows.Explorer.Tests
         [Fact]
         public void Typing_a_name_searches_the_server_and_fills_the_results()
         {
-            _server.On("share.asmx", "GetUsersToShare", $"<GetUsersToShareResponse{Tempuri}><GetUsersToShareResult><ResultCode>0</ResultCode>" +
-                "<Result><UserToShare><UserId>7</UserId><Username>alee</Username><Fullname>Ann Lee</Fullname><Email>alee@example.org</Email><IsExternal>false</IsExternal></UserToShare></Result>" +
-                "</GetUsersToShareResult></GetUsersToShareResponse>");
+            _server.On("share.asmx", "GetUsersToShare", Ok("GetUsersToShare",
+                "<Result><UserToShare><UserId>7</UserId><Username>alee</Username><Fullname>Ann Lee</Fullname><Email>alee@example.org</Email><IsExternal>false</IsExternal></UserToShare></Result>"));
             // As CreateShareWindow.Initialize makes it.
             var state = new CreateShareWindowState(null, _host.Container.Resolve<IShareApi>(), _host.Container.Resolve<IDriveFilesApi>(),
                 _host.Container.Resolve<ILoginStatusProvider>(), _host.Container.Resolve<IApiVersionProvider>());

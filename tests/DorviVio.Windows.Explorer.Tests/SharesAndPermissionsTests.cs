@@ -45,8 +45,6 @@ namespace DorviVio.Windows.Explorer.Tests
     [Collection("Program")]
     public class SharesAndPermissionsTests : IDisposable
     {
-        private const string Tempuri = " xmlns=\"http://tempuri.org/\"";
-
         private readonly ProgramHost _host;
         private readonly LocalServer _server = new LocalServer();
         private readonly TestView _view = new TestView();
@@ -187,7 +185,7 @@ namespace DorviVio.Windows.Explorer.Tests
         public void A_file_uploaded_to_a_request_is_downloaded_from_its_request()
         {
             var content = Encoding.UTF8.GetBytes("Invoice uploaded by a customer.");
-            _server.On("dorviviomobile.asmx", "LoginEx", $"<LoginExResponse{Tempuri}><LoginExResult>0;{Guid.NewGuid()}</LoginExResult></LoginExResponse>")
+            _server.On("dorviviomobile.asmx", "LoginEx", Answer("LoginEx", $"0;{Guid.NewGuid()}"))
                    .OnPage("DownloadStorageFile.ashx", LocalServer.Content(content));
             // A file uploaded to the request 5, as the file requests panel's loader lists it.
             var requested = (SharedFileItem)typeof(UploadRequestsLoaderTask).GetMethod("GetSharedFileItem", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(SharedFilesPath), typeof(ESFileInfo) }, null)
