@@ -49,7 +49,7 @@ namespace DorviVio.Windows.Explorer.Behaviors
         {
             // Right-button clicks only; clicks on an inner border with a parent or on a path shape
             // are ignored.
-            if ((e.OriginalSource as System.Windows.Controls.Border)?.Parent != null || e.OriginalSource is System.Windows.Shapes.Path || e.RightButton == MouseButtonState.Released)
+            if ((e.OriginalSource as System.Windows.Controls.Border)?.Parent != null || e.OriginalSource is System.Windows.Shapes.Path || e.ChangedButton != MouseButton.Right)
                 return;
 
             var grid = (sender as DataGrid);
@@ -138,6 +138,7 @@ namespace DorviVio.Windows.Explorer.Behaviors
             {
                 e.Handled = true;
                 var grid = sender as DataGrid;
+                SetCurrentPosition(grid);
                 var currentItem = grid?.ItemContainerGenerator.ContainerFromIndex(ViewModel.CurrentPosition) as DataGridRow;
                 if (currentItem != null)
                 {
