@@ -4,7 +4,6 @@ using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
 using GalsaRio.Common.Wpf.Behaviors;
 using System.ComponentModel;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -222,11 +221,15 @@ namespace DorviVio.Windows.Explorer.Behaviors
 
                 if (CollectionViewSource.GetDefaultView(dg.ItemsSource) is ListCollectionView collectionView)
                 {
-                    // CustomSort cannot be set while the view is editing or adding an item. This
-                    // loop blocks the calling thread in one-second steps until that ends.
-                    while (collectionView.IsEditingItem || collectionView.IsAddingNew)
+                    // CustomSort cannot be set while the view is editing or adding an item. The
+                    // pending row edit is committed first, and cancelled if it cannot be committed.
+                    if (collectionView.IsEditingItem || collectionView.IsAddingNew)
                     {
-                        Task.Delay(1000).Wait();
+                        dg.CommitEdit(DataGridEditingUnit.Row, true);
+                    }
+                    if (collectionView.IsEditingItem || collectionView.IsAddingNew)
+                    {
+                        dg.CancelEdit(DataGridEditingUnit.Row);
                     }
                     collectionView.CustomSort = comparer;
                 }
