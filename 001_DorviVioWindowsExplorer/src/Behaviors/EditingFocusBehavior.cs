@@ -147,12 +147,34 @@ namespace DorviVio.Windows.Explorer.Behaviors
                 var dpd = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
                 if (dpd != null)
                 {
-                    // The hook is added on every non-null change, so setting the fields several
-                    // times adds the handler several times; each one re-applies the same groups.
+                    // The hook is removed before it is added, so setting the fields several
+                    // times keeps a single handler.
+                    dpd.RemoveValueChanged(dataGrid, DataGrid_ItemsSourceChanged);
                     dpd.AddValueChanged(dataGrid, DataGrid_ItemsSourceChanged);
                 }
+                dataGrid.Loaded -= DataGrid_Loaded;
+                dataGrid.Loaded += DataGrid_Loaded;
+                dataGrid.Unloaded -= DataGrid_Unloaded;
+                dataGrid.Unloaded += DataGrid_Unloaded;
                 SetGroupingFields(dataGrid, groupFields);
             }
+        }
+
+        private static void DataGrid_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is DataGrid grid && GetGroupingFields(grid) is string[] fields)
+            {
+                var dpd = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
+                dpd?.RemoveValueChanged(grid, DataGrid_ItemsSourceChanged);
+                dpd?.AddValueChanged(grid, DataGrid_ItemsSourceChanged);
+                SetGroupingFields(grid, fields);
+            }
+        }
+
+        private static void DataGrid_Unloaded(object sender, RoutedEventArgs e)
+        {
+            var dpd = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
+            dpd?.RemoveValueChanged(sender, DataGrid_ItemsSourceChanged);
         }
 
         private static void SetGroupingFields(DataGrid dataGrid, string[] groupFields)
@@ -293,9 +315,9 @@ namespace DorviVio.Windows.Explorer.Behaviors
             var source = PresentationSource.FromVisual(AssociatedObject);
             if (source != null)
             {
-                // M11 of TransformFromDevice is the horizontal device-to-logical factor used as
+                // M11 of TransformToDevice is the horizontal logical-to-device factor used as
                 // the multiplier.
-                double dpiWidthFactor = source.CompositionTarget.TransformFromDevice.M11;
+                double dpiWidthFactor = source.CompositionTarget.TransformToDevice.M11;
 
                 // Star, Auto and other non-absolute widths, and factors of 1 or less, are left
                 // unchanged.
