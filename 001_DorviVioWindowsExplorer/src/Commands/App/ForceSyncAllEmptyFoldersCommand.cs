@@ -69,7 +69,7 @@ namespace DorviVio.Windows.Explorer.Commands.App
                                 // A folder URL shorter than the storage URL is the root without
                                 // its separator, so the storage URL is used to keep one settings
                                 // key per root.
-                                var folderUrl = dFolder.FileURL.Length < storage.Url.Length ? storage.Url : dFolder.FileURL;
+                                var folderUrl = storage != null && dFolder.FileURL.Length < storage.Url.Length ? storage.Url : dFolder.FileURL;
                                 var folder = downloadFiles.FindOneFolderSettingsByUrl(folderUrl);
                                 if (folder != null)
                                 {
