@@ -186,10 +186,10 @@ namespace DorviVio.Windows.Explorer.Commands.CreateFileRequest
                         var originalRecipients = state.OriginalRecipients;
                         int[] deletedOptionsList = null;
                         {
-                            // A recipient's request id is sent for deletion only when the list has
-                            // shrunk. A swap that keeps the count the same deletes nothing. Except
+                            // A recipient's request id is sent for deletion whenever that recipient
+                            // is no longer in the list. Except
                             // relies on the recipient items' equality.
-                            if (state.OriginalRecipients.Count > state.Recipients.Count)
+                            if (state.OriginalRecipients.Except(state.Recipients).Any())
                                 deletedOptionsList =
                                   state.OriginalRecipients.Except(state.Recipients).Select(s => s.Options).Cast<FileRequestOptionsItem>().Select(x => x.RequestId)
                                   .ToArray();
