@@ -52,9 +52,8 @@ namespace DorviVio.Windows.Explorer.Commands.Main
                 return;
             }
 
-            // The full parameter list is queued, not the filtered list, so backup items in a mixed
-            // selection are queued too.
-            await CreateDeleteFilesTask((IList<object>)parameter);
+            // Only items outside a user backup root are queued, matching the count above.
+            await CreateDeleteFilesTask(((IList<object>)parameter).Where(i => !((i as StorageItem)?.Root?.StorageInfo?.IsUserBackup ?? false)).ToList());
         }
 
         private async Task CreateDeleteFilesTask(IList<object> items)
