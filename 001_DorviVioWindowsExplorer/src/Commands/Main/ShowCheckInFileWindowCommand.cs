@@ -44,13 +44,17 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             IList<object> _checkInItems = null;
             // The parameter is either one flat list, or a pair of lists: check-outs, then
             // check-ins.
-            IList<object> items = parameter as IList<object>;
+            IList<object> items = parameter as IList<object> ?? (parameter as IEnumerable<object>)?.ToList();
+            if (items == null)
+            {
+                return;
+            }
 
             // A list shorter than two counts as a single flat list, and its element type decides
             // which list it is. Example: one CheckedOutItemEx list gives check-ins.
             if (items.Count < 2)
             {
-                if(items is IList<CheckedOutItemEx>)
+                if(parameter is IList<CheckedOutItemEx>)
                 {
                     _checkInItems = items;
                 }
@@ -79,6 +83,10 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             }
             else
             {
+                if (_checkInItems == null || _checkInItems.Count == 0)
+                {
+                    return;
+                }
                 // Each check-in entry must be a CheckedOutItemEx or the cast throws.
                 items = _checkInItems.Cast<CheckedOutItemEx>()?.ToList<object>();
             }
