@@ -56,6 +56,7 @@ namespace DorviVio.Windows.Explorer.Commands.Main
             if (_fileActivityHandler.IsAnySyncTaskRunning)
             {
                 System.Windows.MessageBox.Show("Sync is already running. Please wait until the current sync is finished before clicking Sync Now again.", MessageBoxEs.Title, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
+                return;
             }
 
             // The parameter is either a list of selected items or a single FolderItem. Either way
