@@ -219,12 +219,14 @@ public class ApplyPermissionsCommand : ICommand
 
             }
             // Deletes run after the create or update step, on every server version, and their
-            // result replaces any earlier one. The ids are SharedStorageId only, so rows known
+            // result replaces any earlier successful one. The ids are SharedStorageId only, so rows known
             // only by a shared-drive id send 0.
             if (deletePermissions.Count() > 0)
             {
                 var ids = deletePermissions.ToList().ConvertAll(p => p.SharedStorageId).ToArray();
-                result = api.DeleteSharedStorages(state.Folder.Root.StorageInfo.DriveId.ToString(), state.Folder.FileUrl, ids).Result;
+                var deleteResult = api.DeleteSharedStorages(state.Folder.Root.StorageInfo.DriveId.ToString(), state.Folder.FileUrl, ids).Result;
+                if (result == null || result.IsSuccess)
+                    result = deleteResult;
             }
 
             // Result stays null when no set had any rows. In that case nothing is sent, and null
