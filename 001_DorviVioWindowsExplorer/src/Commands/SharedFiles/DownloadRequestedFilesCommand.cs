@@ -61,7 +61,7 @@ namespace DorviVio.Windows.Explorer.Commands.SharedFiles
             dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             dialog.ShowPlacesList = true;
             dialog.EnsurePathExists = true;
-            dialog.EnsureFileExists = true;
+            dialog.EnsureFileExists = false;
 
             dialog.DefaultFileName = file?.File?.Title;
             // Folders download as archives, so ".zip" is appended unless already present, e.g.
