@@ -54,9 +54,14 @@ namespace DorviVio.Windows.Explorer.Commands.Workflows
         public void Execute(object parameter)
         {
             // The parameter is either a list of storage items or a WorkflowItemEx; only the first
-            // list element decides the workflow type. An empty list throws here.
+            // list element decides the workflow type. An empty list does nothing.
             IList<object> storageItems = parameter as IList<object>;
             WorkflowItemEx workflowItemEx = parameter as WorkflowItemEx;
+
+            if (storageItems != null && storageItems.Count == 0)
+            {
+                return;
+            }
 
             StorageItem storageItem = storageItems?[0] as StorageItem;
 
