@@ -317,9 +317,9 @@ namespace DorviVio.Windows.Explorer.Handlers
             var oldValue = IsInitialized;
             IsInitialized = message.IsInitialized;
 
-            // The queue thread is started only on the transition to initialized. A second
-            // false-then-true transition would call Start again on the same Thread.
-            if (oldValue != IsInitialized && IsInitialized)
+            // The queue thread is started only on the first transition to initialized. A later
+            // false-then-true transition leaves the already started thread running.
+            if (oldValue != IsInitialized && IsInitialized && (_queueThread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
             {
                 _queueThread.Start();
             }
@@ -428,7 +428,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             // ActionName, and OpenWithDelta also counts as Waiting-active. Items within the same
             // batch are not checked against each other.
             items.Where(_item => _item?.StorageItem != null && !QueueItems.Any(qi =>
-                    (((_item.StorageItem.FileUrl == null && qi.StorageItem.FileUrl == _item.StorageItem.FileUrl) || (_item.StorageItem.FileUrl != null && _item.StorageItem.FileUrl.Equals(qi.StorageItem.FileUrl, StringComparison.InvariantCultureIgnoreCase))) && qi.Action == _item.Action && _item.LocalPath.Equals(qi.LocalPath, StringComparison.InvariantCultureIgnoreCase)
+                    (((_item.StorageItem.FileUrl == null && qi.StorageItem?.FileUrl == _item.StorageItem.FileUrl) || (_item.StorageItem.FileUrl != null && _item.StorageItem.FileUrl.Equals(qi.StorageItem?.FileUrl, StringComparison.InvariantCultureIgnoreCase))) && qi.Action == _item.Action && string.Equals(_item.LocalPath, qi.LocalPath, StringComparison.InvariantCultureIgnoreCase)
                         && (qi.Status is (FileActivityStatus.InQueue or FileActivityStatus.Processing) || (qi.Action is (FileActivityAction.Download or FileActivityAction.Open or FileActivityAction.OpenWithDelta) && qi.Status == FileActivityStatus.Waiting) || (qi.Action == FileActivityAction.Upload && qi.Status == FileActivityStatus.Paused))
                     )))
                 .ToList()
