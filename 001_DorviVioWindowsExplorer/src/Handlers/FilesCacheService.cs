@@ -23,6 +23,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         /// Static, so each new instance replaces the database used by every instance.
         /// </summary>
         private static IDatabase petaPocoDB = null;
+        private static readonly object dbLock = new object();
         private DownloadsDbContext dFiles = null;
         private IMessenger _messenger;
 
@@ -52,7 +53,11 @@ namespace DorviVio.Windows.Explorer.Handlers
             List<StorageItem> result = null;
             // A null result means no cached listing exists, which differs from an empty list for a
             // cached empty folder.
-            FilesHeadCache cacheHead = LoadFilesHeadCacheFromDB(folderItem.FileUrl);
+            FilesHeadCache cacheHead;
+            lock (dbLock)
+            {
+                cacheHead = LoadFilesHeadCacheFromDB(folderItem.FileUrl);
+            }
             if (cacheHead != null)
             {
                 result = new List<StorageItem>();
@@ -130,6 +135,7 @@ namespace DorviVio.Windows.Explorer.Handlers
             // returns before the cache is written.
             Task.Run(() =>
             {
+                lock (dbLock)
                 using (ITransaction trans = petaPocoDB.GetTransaction())
                 {
                     FilesHeadCache cacheHead = null;
@@ -181,6 +187,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
             Task.Run(() =>
             {
+                lock (dbLock)
                 using (ITransaction trans = petaPocoDB.GetTransaction())
                 {
                     // The item's row under its parent listing is removed first, then any listing
@@ -241,6 +248,7 @@ namespace DorviVio.Windows.Explorer.Handlers
 
             Task.Run(() =>
             {
+                lock (dbLock)
                 using (ITransaction trans = petaPocoDB.GetTransaction())
                 {
                     if (item.IsFolder)
