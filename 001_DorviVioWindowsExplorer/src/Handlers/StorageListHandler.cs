@@ -128,6 +128,10 @@ namespace DorviVio.Windows.Explorer.Handlers
                     newStorageList.Sort((s1, s2) => s1.Order4UI.CompareTo(s2.Order4UI));
                     newStorageList.ForEach(s => SetMoveAvailability(s, newStorageList));
                     SetGroupExpander(newStorageList);
+                    foreach (var storage in newStorageList.Where(s => (s.StorageInfo?.IsUserBackup ?? false) && s.StorageInfo.UserStorageProperties.OrderValue == null))
+                    {
+                        storage.IsVisible = config.IsEnableUserBackupDrive;
+                    }
 
                     // From here on, when categories are configured, storagesList holds the group
                     // headers as well as the drives, so the loops below also visit the three
