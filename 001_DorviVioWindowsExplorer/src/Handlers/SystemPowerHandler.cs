@@ -19,6 +19,7 @@ namespace DorviVio.Windows.Explorer.Handlers
         private Application _application;
         private NetworkStatusService _networkStatusService;
         private IFileActivityHandler _fileActivityHandler;
+        private bool _isPausedForSuspend;
 
         #endregion Fields
 
@@ -71,9 +72,13 @@ namespace DorviVio.Windows.Explorer.Handlers
                 try
                 {
                     this.LogI("System going to suspend. Set flags. Event time: " + DateTime.Now.ToString());
-                    // Pause is followed by Resume in the finally block, so the suspend branch only
-                    // pauses briefly while the state is logged.
-                    _fileActivityHandler.Pause();
+                    // Sync stays paused through suspend; the resume branch resumes it. A second
+                    // suspend event before that pauses no further.
+                    if (!_isPausedForSuspend)
+                    {
+                        _isPausedForSuspend = true;
+                        _fileActivityHandler.Pause();
+                    }
                     this.LogI("System going to suspend. IsAnyTaskRunning: " +
                               _fileActivityHandler.IsAnyTaskRunning + ". Event time: " +
                               DateTime.Now.ToString());
@@ -81,7 +86,6 @@ namespace DorviVio.Windows.Explorer.Handlers
                 finally
                 {
                     this.LogI("System going to suspend. Ready for suspending. Event time: " + DateTime.Now.ToString());
-                    _fileActivityHandler.Resume();
                 }
             }
             else if (mode == PowerModes.Resume ||
@@ -111,9 +115,8 @@ namespace DorviVio.Windows.Explorer.Handlers
                           DateTime.Now.ToString());
                 this.LogI("System goes to resume. Waiting suspending codes to finish. Event time: " + DateTime.Now.ToString());
                 this.LogI("System goes to resume. Resume all sync in 1 minute. Event time: " + DateTime.Now.ToString());
-                // Blocks the calling thread for 50 seconds (the log says 1 minute); with no await
-                // before it the whole method runs synchronously on the event thread.
-                System.Threading.Thread.Sleep(50000);
+                // Waits 50 seconds (the log says 1 minute) without blocking the calling thread.
+                await Task.Delay(50000);
 
                 //After resume.
                 this.LogI("System goes to resume. Attempt to resume all sync. Event time: " + DateTime.Now.ToString());
@@ -126,12 +129,19 @@ namespace DorviVio.Windows.Explorer.Handlers
             finally
             {
                 _fileActivityHandler.Resume();
+                // The pause taken at suspend ends here too.
+                if (_isPausedForSuspend)
+                {
+                    _isPausedForSuspend = false;
+                    _fileActivityHandler.Resume();
+                }
                 // Cleared only after Resume so the resuming flag covers the moment sync restarts.
                 _networkStatusService.IsResuming = false;
             }
 
-            // Holds the event thread a further 20 seconds after sync has resumed.
-            System.Threading.Thread.Sleep(20000);
+            // Waits a further 20 seconds after sync has resumed, without blocking the calling
+            // thread.
+            await Task.Delay(20000);
         }
 
         #endregion Methods
