@@ -82,6 +82,8 @@ namespace DorviVio.Windows.Explorer.Handlers
                 {
                     //Check Errors
                     var error = FindErrors(file, openedTasksCopy);
+                    if (error != OpenedFileError.NotLocked)
+                        fileChecksCount.Remove(file.FileUrl);
 
                     // This is logged at Error level for every file on every tick, including
                     // NoError.
@@ -97,10 +99,13 @@ namespace DorviVio.Windows.Explorer.Handlers
                         case OpenedFileError.NoActivity:
                             WatchDogFileHandler.ReopenFile(file);
                             break;
+                        case OpenedFileError.NoWindow:
+                            WatchDogFileHandler.CloseActivity(file, openedTasksCopy);
+                            break;
                         case OpenedFileError.NotLocked:
                             // The first NotLocked result only records a count, which leaves one
                             // tick for a lock that is briefly released. The entry is cleared once
-                            // the file is closed.
+                            // the file is closed, or on a tick with any other result.
                             if (fileChecksCount.ContainsKey(file.FileUrl) && fileChecksCount[file.FileUrl] > 0)
                             {
                                 fileChecksCount.Remove(file.FileUrl);
