@@ -63,6 +63,8 @@ namespace DorviVio.Windows.Explorer.Tasks
                     // The update lambda writes FavoriteId onto the item, and the FavoriteItem
                     // below reads item.FavoriteId.Value, so this send must come first.
                     _messenger.Send(new UpdateStorageItemMessage(item, _item => _item.FavoriteId = fileInfo?.FavoriteId, item.Title));
+                    if (fileInfo == null)
+                        continue;
 
                     var si = item.Root?.StorageInfo;
                     var favouriteItem = new FavoriteItem
