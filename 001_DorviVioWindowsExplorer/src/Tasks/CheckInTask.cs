@@ -115,7 +115,7 @@ namespace DorviVio.Windows.Explorer.Tasks
         private bool handleApiError(SoapHandlerException shex)
         {
             return shex.ErrorCode == -831 || 
-                shex.ErrorCode == 830;
+                shex.ErrorCode == -830;
         }
     }
 
