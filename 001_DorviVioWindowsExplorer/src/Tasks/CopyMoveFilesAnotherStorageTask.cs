@@ -117,9 +117,11 @@ namespace DorviVio.Windows.Explorer.Tasks
                 {
                     if (cancellationTokenSource.IsCancellationRequested == true)
                         break;
-                    // A separator found after the origin folder's length means the file sits in a
-                    // different or deeper folder; only the first file's folder is checked against.
-                    if (files2[i].IndexOf(pathSep, folderOrigin.Length) != -1)
+                    // A file that does not start with the origin folder, or has a separator after
+                    // it, sits in a different or deeper folder; only the first file's folder is
+                    // checked against.
+                    if (!files2[i].StartsWith(folderOrigin, System.StringComparison.Ordinal) ||
+                        files2[i].IndexOf(pathSep, folderOrigin.Length) != -1)
                     {
                         allInOrigin = false;
                         break;
