@@ -69,7 +69,7 @@ public class CreateDocumentTask : FileActivityTask
                     downladsDb.AddSyncOptions(new LocalStore.SyncOptions()
                     {
                         FileUrl = newFileUrl,
-                        IsFolder = true,
+                        IsFolder = false,
                         IsSynced = false,
                     });
                 }
