@@ -84,6 +84,22 @@ namespace DorviVio.Windows.Explorer.Tests
         }
 
         [Fact]
+        public void NewFolderInASubfolderTakesAUrlOfItsOwn()
+        {
+            _server.On("storage.asmx", "CreateFolder", Answer("CreateFolder", "<ResultCode>0</ResultCode>"));
+            var parent = NewFolder("Plans");
+            parent.FileUrl = "https://files.example/docs/Plans";
+            var folder = new FolderItem("2024") { Parent = parent, IsFolder = true };
+            var item = new FileActivityItem(folder) { Action = FileActivityAction.CreateFolder };
+
+            TaskFor<CreateFolderTask>(item).ProcessMain();
+
+            Assert.Equal(FileActivityStatus.Completed, item.Status);
+            // Later actions on the new folder (a delete, a share) go to this URL.
+            Assert.Equal("https://files.example/docs/Plans/2024", folder.FileUrl);
+        }
+
+        [Fact]
         public void NewFolderWithANameTheFolderHasFailsWithTheServersMessage()
         {
             _server.On("storage.asmx", "CreateFolder", Answer("CreateFolder", "<ResultCode>-5</ResultCode><ErrorMessage>A folder with this name already exists.</ErrorMessage>"));

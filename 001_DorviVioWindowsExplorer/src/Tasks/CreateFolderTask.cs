@@ -70,10 +70,11 @@ namespace DorviVio.Windows.Explorer.Tasks
                     Item.Action = FileActivityAction.AddToSync;
                 }
 
-                // An item without a URL gets the parent path, not a path of its own.
+                // An item without a URL gets a storage path of its own.
                 if (string.IsNullOrEmpty(Item.StorageItem.FileUrl))
                 {
-                    Item.StorageItem.FileUrl = parentPath;
+                    Item.StorageItem.GetStorageItemPath(out relPath, out storagePath, out si);
+                    Item.StorageItem.FileUrl = StorageSoapHandler.GetStoragePath(relPath, si);
                 }
             }
         }
