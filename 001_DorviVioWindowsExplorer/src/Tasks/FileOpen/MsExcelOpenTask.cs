@@ -71,9 +71,10 @@ namespace DorviVio.Windows.Explorer.Tasks.FileOpen
 
         private void SaveAsHelper_AfterSaveAsEvent(string fullName)
         {
-            if (!string.IsNullOrEmpty(fullName) && !fullName.Equals(LocalPath, StringComparison.CurrentCultureIgnoreCase))
+            if (!string.IsNullOrEmpty(fullName) && !fullName.Equals(LocalPath, StringComparison.CurrentCultureIgnoreCase)
+                && fullName.StartsWith(RootPath.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, StringComparison.CurrentCultureIgnoreCase))
             {
-                // Assumes the saved path begins with RootPath. For example, with root C:\Sync and
+                // Only paths under RootPath are reported. For example, with root C:\Sync and
                 // C:\Sync\x.xlsx the relative path is \x.xlsx.
                 var relativePath = fullName.Substring(RootPath.Length);
                 var storageSetting = SettingsBase<Configuration>.Instance.GetSiteByRelativePath(relativePath);
