@@ -93,11 +93,11 @@ namespace DorviVio.Windows.Explorer.Tasks.FileOpen
         {
             // Saves to the same path (compared case-insensitively) or saves with an empty name are
             // ignored.
-            if (!string.IsNullOrEmpty(fullName) && !fullName.Equals(LocalPath, StringComparison.CurrentCultureIgnoreCase))
+            if (!string.IsNullOrEmpty(fullName) && !fullName.Equals(LocalPath, StringComparison.CurrentCultureIgnoreCase)
+                && fullName.StartsWith(RootPath, StringComparison.CurrentCultureIgnoreCase))
             {
-                // Assumes the new path is under RootPath. For example, with root C:\Sync and
-                // C:\Sync\a\b.pptx the relative path is \a\b.pptx. A path outside the root gives a
-                // wrong slice, or throws if it is shorter than the root.
+                // Only a new path under RootPath is reported. For example, with root C:\Sync and
+                // C:\Sync\a\b.pptx the relative path is \a\b.pptx.
                 var relativePath = fullName.Substring(RootPath.Length);
                 var storageSetting = SettingsBase<Configuration>.Instance.GetSiteByRelativePath(relativePath);
                 ProcessDocumentRename(System.IO.Path.GetFileName(fullName), fullName, relativePath, storageSetting);
