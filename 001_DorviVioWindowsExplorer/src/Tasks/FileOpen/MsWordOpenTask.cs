@@ -143,8 +143,9 @@ namespace DorviVio.Windows.Explorer.Tasks.FileOpen
             // paths are.
             if (!string.IsNullOrEmpty(fullName) && !fullName.Equals(LocalPath, StringComparison.CurrentCultureIgnoreCase))
             {
-                // Assumes the new path starts with RootPath; for a path outside it the result is
-                // meaningless or Substring throws.
+                // Only paths under RootPath are tracked; a Save As to a folder outside it is ignored.
+                if (!fullName.StartsWith(RootPath, StringComparison.OrdinalIgnoreCase))
+                    return;
                 var relativePath = fullName.Substring(RootPath.Length);
                 var site = Configuration.Instance.GetSiteByRelativePath(relativePath);
                 ProcessDocumentRename(Path.GetFileName(fullName), fullName, relativePath, site);
