@@ -95,6 +95,7 @@ namespace DorviVio.Windows.Explorer.Tasks
                 fileOperation = _driveFilesApi.Rename(oldParentPath, oldPath, newPath).Result;
 
                 success = fileOperation.IsSuccess;
+                if (!success) return;
 
                 // A non-empty operation id means the server finishes the rename in the background,
                 // so it is followed before local work.
