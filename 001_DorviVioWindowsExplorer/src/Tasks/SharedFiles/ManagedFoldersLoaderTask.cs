@@ -159,7 +159,10 @@ namespace DorviVio.Windows.Explorer.Tasks.SharedFiles
                     file.File.Parent = folder;
                     folder.SharedFiles.Add(file);
                 });
-                res.SharedFolders.OrderBy(u => u.Recipient.FullName);
+                var sortedFolders = res.SharedFolders.OrderBy(u => u.Recipient.FullName).ToList();
+                res.SharedFolders.Clear();
+                foreach (var sortedFolder in sortedFolders)
+                    res.SharedFolders.Add(sortedFolder);
             }
             return res;
         }
