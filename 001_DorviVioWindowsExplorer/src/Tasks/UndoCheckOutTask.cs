@@ -114,7 +114,7 @@ namespace DorviVio.Windows.Explorer.Tasks
             // Only these two server error codes are ignored; every other SOAP error is rethrown
             // and fails the task.
             return shex.ErrorCode == -831 ||
-                shex.ErrorCode == 830;
+                shex.ErrorCode == -830;
         }
     }
 }
