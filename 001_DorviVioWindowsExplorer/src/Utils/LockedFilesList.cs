@@ -1,4 +1,5 @@
 using GalsaRio.Common.Locked;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 
@@ -7,13 +8,13 @@ namespace DorviVio.Windows.Explorer.Utils
     public class LockedFilesList : LockedList<string>
     {
         /// <summary>
-        /// Snapshot taken under the lock; the returned wrapper is read-only but still views the
-        /// live list.
+        /// Snapshot taken under the lock; the returned wrapper is read-only and views a copy of
+        /// the list.
         /// </summary>
         public ReadOnlyCollection<string> GetFiles()
         {
             lock (_lock)
-                return new ReadOnlyCollection<string>(_list);
+                return new ReadOnlyCollection<string>(new List<string>(_list));
         }
 
         public string? GetFileByFilename(string fileName)
