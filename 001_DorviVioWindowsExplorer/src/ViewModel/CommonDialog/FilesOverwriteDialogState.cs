@@ -155,7 +155,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
                             // IsLoadFromBackend makes sure folder.Folders reflects the disk now, not an
                             // earlier cached listing, before the clashes are matched.
                             await _loadContentHelper.LoadFolderContent(folder, null, default, IsLoadFromBackend: true, IsCurrent: false);
-                            if (folder.Folders.Count > 0)
+                            if (folder.Folders.Count > 0 && itemOverwrite.ToItem is FolderItem)
                             {
                                 // The destination folder is loaded only when the source has
                                 // subfolders; a subfolder clashes only when the destination has
@@ -173,8 +173,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.CommonDialog
                             }
                             else
                             {
-                                // With no subfolders there is nothing to expand, so the expander
-                                // is hidden and the row shows the no-conflict text instead.
+                                // With no subfolders, or no destination folder, there is nothing to
+                                // expand, so the expander is hidden and the row shows the
+                                // no-conflict text instead.
                                 expanderSender.Visibility = Visibility.Collapsed;
                                 itemOverwrite.StringNoConflict = sStringNoConflict;
                             }
