@@ -356,9 +356,8 @@ public class CreateFileRequestWindowState : CreateShareWindowState
         base.SelectedUsersChangedExecute(oSelectedItem);
         if (oSelectedItem is ShareRecipientItem item)
         {
-            // The flag is copied from the option as it stands, so it holds the option's OTP value
-            // rather than its negation.
-            IsOtpNotRequired = item.Options.IsOtp;
+            // The flag holds the negation of the option's OTP value.
+            IsOtpNotRequired = !item.Options.IsOtp;
         }
     }
 
