@@ -323,12 +323,19 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
     }
 
     /// <summary>
-    /// async void, so an exception from the group lookup is not returned to the command that called
-    /// this.
+    /// async void, so an exception from the group lookup could not reach the command that called
+    /// this; it is logged here instead.
     /// </summary>
     protected virtual async void ShowUsersForGroup(object oSelectedItem)
     {
-      await ShowUser4Group(oSelectedItem, Recipients, this, OTPRegexps, ShareOptions);
+      try
+      {
+        await ShowUser4Group(oSelectedItem, Recipients, this, OTPRegexps, ShareOptions);
+      }
+      catch (Exception ex)
+      {
+        Logger.Error(ex, "Failed to show users for group.");
+      }
     }
 
     /// <summary>

@@ -24,7 +24,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
             if (obj is RoutedEventArgs rea && rea.Source is DataGrid dg)
             {
  
-                await CreateShareWindowState.ShowUser4Group(dg.SelectedItem, Owners, this);
+                try
+                {
+                    await CreateShareWindowState.ShowUser4Group(dg.SelectedItem, Owners, this);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex, "Failed to show users for group.");
+                }
                 // Re-evaluates the Apply button after the member picker closes, since the
                 // recipient checks may have changed.
                 ApplyButtonEnabledCommandExecute(null); 
