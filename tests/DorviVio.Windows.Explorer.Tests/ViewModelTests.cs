@@ -3,6 +3,7 @@ using System.Linq;
 using Autofac;
 using DorviVio.Windows.Common;
 using DorviVio.Windows.Common.Config;
+using DorviVio.Windows.Common.EsShare2;
 using DorviVio.Windows.Common.Interfaces;
 using DorviVio.Windows.Common.Interfaces.ApiClient;
 using DorviVio.Windows.Explorer.ViewModel.CreateFileRequest;
@@ -109,6 +110,22 @@ namespace DorviVio.Windows.Explorer.Tests
             var state = NewShare();
 
             state.AddRecipientCommand.Execute(new UserItem { Email = "jroe@example.org" });
+
+            Assert.Empty(state.Recipients);
+            Assert.Single(_view.Messages);
+        }
+
+        [Fact]
+        public void A_recipient_imported_from_a_row_with_only_a_name_is_refused_and_the_user_is_told()
+        {
+            // The pattern of the app's LocaleStrings.xaml that an e-mail is checked against.
+            System.Windows.Application.Current.Resources["StringEmailRegex"] = @"^[^@\s]+@[^@\s]+\.[^@\s]+$";
+            var state = NewShare();
+            // As ImportRecipientsCommand adds a row of the chosen CSV file.
+            var row = UserItem.FromCsvString("Jane Roe");
+            row.RecipientType = RecipientType.ShareRecipient;
+
+            state.AddRecipientCommand.Execute(row);
 
             Assert.Empty(state.Recipients);
             Assert.Single(_view.Messages);

@@ -127,7 +127,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
         public bool CheckEmail()
         {
-            var result = Regex.Match(Email, sStringEmailRegex, RegexOptions.IgnoreCase).Success;
+            var result = Email != null && Regex.Match(Email, sStringEmailRegex, RegexOptions.IgnoreCase).Success;
             return result;
         }
 
@@ -252,7 +252,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
                     var validationResult = validator.Validate(Mobile, Thread.CurrentThread.CurrentCulture);
                     if(validationResult.IsValid)
-                       break;
+                    {
+                        result.Clear();
+                        break;
+                    }
                     if(validationResult?.ErrorContent != null)
                         result.Add(validationResult.ErrorContent.ToString());
 
