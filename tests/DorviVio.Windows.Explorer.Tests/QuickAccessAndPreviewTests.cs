@@ -11,6 +11,7 @@ using DorviVio.Windows.Explorer.Commands.Main;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Interfaces;
 using DorviVio.Windows.Explorer.Tasks;
+using DorviVio.Windows.Explorer.ViewModel.FileActivity;
 using DorviVio.Windows.Explorer.ViewModel.Main;
 using DorviVio.Windows.Explorer.ViewModel.QuickAccess;
 using DorviVio.Windows.Explorer.ViewModel.RecycleBin;
@@ -50,7 +51,7 @@ namespace DorviVio.Windows.Explorer.Tests
                 builder.RegisterType<FavouritesUCState>();
                 builder.RegisterType<CheckedOutFilesUCState>();
                 builder.RegisterType<RecycleBinUCState>();
-                builder.RegisterTypes(typeof(RemoveRecycleBinItemsCommand), typeof(RestoreRecycleBinItemsCommand), typeof(DownloadFilesCommand), typeof(PreviewStorageFileTask));
+                builder.RegisterTypes(typeof(RemoveRecycleBinItemsCommand), typeof(RestoreRecycleBinItemsCommand), typeof(DownloadFilesCommand), typeof(PreviewStorageFileTask), typeof(RestoreRecycleBinItemsTask));
                 builder.RegisterType<OpenedFilesHandler>().AsSelf().SingleInstance();
                 builder.RegisterType<FileActivityHandler>().AsSelf().As<Sync.Interfaces.IFileActivityHandler>().SingleInstance();
                 builder.RegisterType<PreviewHelper>().SingleInstance();
@@ -132,6 +133,35 @@ namespace DorviVio.Windows.Explorer.Tests
 
             Assert.True(_window.IsRecycleBinMode);
             Assert.Equal(new[] { "draft.docx" }, _window.RecycleBinState.RbFiles.Select(f => f.Title).ToArray());
+        }
+
+        [Fact]
+        public async Task A_file_restored_from_the_recycle_bin_is_restored_on_the_server_and_its_job_completes()
+        {
+            _server.On("storage.asmx", "GetFiles", Ok("GetFiles", "<Result></Result>"));
+            _server.On("storage.asmx", "GetRecycleBinItems", Ok("GetRecycleBinItems", "<Result>" +
+                "<RBFileInfo><fileUrl>https://files.example/docs/draft.docx</fileUrl><fileName>draft.docx</fileName><fileSize>5</fileSize></RBFileInfo>" +
+                "</Result>"));
+            _server.On("storage.asmx", "RestoreRecycleBinItems", Ok("RestoreRecycleBinItems", "<Result>true</Result>"));
+            var drive = ProgramHost.Drive();
+            drive.IsRecycleBinSupported = true;
+            var root = new RootItem(drive);
+            await BrowseTests.Open(_window, root);
+            await BrowseTests.Open(_window, root.Folders[0]);
+            var draft = _window.RecycleBinState.RbFiles.Single();
+            var queue = _scope.Resolve<FileActivityHandler>();
+            // What the bin's Restore (RestoreRecycleBinItemsCommand, whose idle wait Mono's
+            // WindowsBase lacks) queues for the selected file.
+            draft.GetStorageItemPath(out _, out string storageName);
+            var item = new RestoreRecycleBinItemsFileActivityItem { RecycleBinItems = new[] { draft }, StorageName = storageName, Action = FileActivityAction.Custom };
+
+            // The task the activity queue starts for it.
+            var task = (FileActivityTask)typeof(FileActivityHandler).GetMethod("GetTaskForItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(queue, new object[] { item });
+            task.ProcessMain();
+
+            Assert.True(FileActivityStatus.Completed == item.Status, item.ErrorMessage);
+            Assert.Equal(new[] { draft.FileUrl }, item.SuccessItems);
+            Assert.Contains("https://files.example/docs/draft.docx", _server.Requests.Single(r => r.Action == "RestoreRecycleBinItems").Text);
         }
 
         [Fact]

@@ -22,6 +22,6 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileActivity
         /// <summary>
         /// This has no setter, so the list itself cannot be replaced; only its contents can change.
         /// </summary>
-        public IList<string> SuccessItems { get; }
+        public IList<string> SuccessItems { get; } = new List<string>();
     }
 }
