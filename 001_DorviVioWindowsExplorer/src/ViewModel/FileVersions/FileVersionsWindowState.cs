@@ -242,8 +242,23 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileVersions
 
             // Newest version first. The ordering is deferred and runs when LoadVersions enumerates
             // it.
-            svi = svi.OrderByDescending(v => v.Version);
+            svi = svi.OrderByDescending(v => ParseVersionKey(v.Version)).ThenByDescending(v => v.Version);
             return svi;
+        }
+
+        /// <summary>
+        /// The version number as a System.Version, so "10" sorts above "9"; a bare number gets a
+        /// minor part, and text that is no version gives null.
+        /// </summary>
+        private static System.Version ParseVersionKey(string version)
+        {
+            System.Version parsed;
+            if (System.Version.TryParse(version, out parsed) || System.Version.TryParse(version + ".0", out parsed))
+            {
+                return parsed;
+            }
+
+            return null;
         }
 
         private void AddVersion(StorageVersionInfoExtended vi)
