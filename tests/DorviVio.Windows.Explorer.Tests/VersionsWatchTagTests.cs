@@ -208,6 +208,25 @@ namespace DorviVio.Windows.Explorer.Tests
         }
 
         [Fact]
+        public void A_watch_whose_settings_the_server_refuses_tells_the_user()
+        {
+            _server.On("TrackChanges.asmx", "GetTrackChangesItem", Answer("GetTrackChangesItem", "<ResultCode>-6</ResultCode><ErrorMessage>Watch not found</ErrorMessage>"));
+            var file = ProgramHost.File("plan.docx");
+            file.TrackChangesReferenceId = 42;
+            var view = new TestView();
+
+            using (var scope = _host.Container.BeginLifetimeScope(builder => builder.RegisterTypes(typeof(FileWatchWindowState), typeof(FileWatchCommand), typeof(StopWatchCommand))))
+            {
+                // As FileWatchWindow resolves it.
+                scope.Resolve<FileWatchWindowState>(new TypedParameter(typeof(IList<object>), new List<object> { file }),
+                    new TypedParameter(typeof(IView), view));
+
+                Assert.True(SpinWait.SpinUntil(() => view.Messages.Count > 0, TimeSpan.FromSeconds(10)));
+                Assert.Contains("Watch not found", view.Messages.Single());
+            }
+        }
+
+        [Fact]
         public void Ticking_new_on_a_reopened_watch_sends_the_update()
         {
             _server.On("TrackChanges.asmx", "GetTrackChangesItem", WatchOf("Modified"))

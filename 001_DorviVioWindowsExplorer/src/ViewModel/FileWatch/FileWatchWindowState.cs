@@ -185,8 +185,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.FileWatch {
             // existing actions count as ticked.
             Task.Run(async () => {
                 
-                await this.Initialize();
-                WatchButtonEnabledCommandExecute(null);
+                try {
+                    await this.Initialize();
+                    WatchButtonEnabledCommandExecute(null);
+                }
+                catch (Exception ex) {
+                    LogManager.GetCurrentClassLogger().Error(ex);
+                    View.ShowMessageBox(ex.Message);
+                }
             } );
         }
 
