@@ -98,7 +98,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
                         // Multiple files Copy, Move
                         var items = new List<StorageItem>();
-                        if (action == FileActivityAction.Move && task.Item is CopyMoveFileActivityItem)
+                        if ((action == FileActivityAction.Copy || action == FileActivityAction.Move) && task.Item is CopyMoveFileActivityItem)
                         {
                             var copyMoveItem = task.Item as CopyMoveFileActivityItem;
                             if (copyMoveItem.Files != null)
@@ -353,9 +353,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             {
                 foreach (var folderName in folders.ToList().Take(folders.Length - 1))
                 {
-                    // If a segment is not found, currentFolder becomes null, and the next step
-                    // would then throw.
+                    // If a segment is not found, currentFolder becomes null, and the walk stops.
                     currentFolder = currentFolder.Folders.SingleOrDefault(f => f.Title.Equals(folderName, StringComparison.InvariantCultureIgnoreCase));
+                    if (currentFolder == null)
+                        break;
                 }
             }
 
