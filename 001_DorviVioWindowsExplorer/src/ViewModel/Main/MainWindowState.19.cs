@@ -52,8 +52,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             // Storage infos are built only when the presence of a My Files root differs from
             // whether any storage allows internal or external sharing; otherwise null is passed
             // and no new list is supplied. If that mismatch occurs while storages is null,
-            // ConvertAll is called on null.
-            var storageInfos = diff != diff1 ? storages.ConvertAll(s => s.ToStorageInfo()) : null;
+            // null is passed as well.
+            var storageInfos = diff != diff1 ? storages?.ConvertAll(s => s.ToStorageInfo()) : null;
             IsTagSupported = settings.DocumentTagsConfigured;
             _syncCommonService.RunLoadTagCategoriesTask();
 
