@@ -65,6 +65,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 
                     var isDriveListPopulated = true;
                     RootItem rootItem = null;
+                    var lookupCount = 0;
 
                     // Runs at most twice: if the drive is missing, shared storages are refreshed
                     // once, then the lookup repeats and stops whether or not it succeeds.
@@ -95,7 +96,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                             await Task.Delay(1000);
                         }
 
-                    } while (rootItem == null && isDriveListPopulated);
+                    } while (rootItem == null && ++lookupCount < 2);
 
                     bool navigationResult = false;
                     string error = null;
