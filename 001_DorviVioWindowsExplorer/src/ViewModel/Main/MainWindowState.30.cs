@@ -204,7 +204,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                             else if (cmdType.Equals("Storage/ShowSenderFiles/", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 // shown sender files
-                                string[] shareIds = strId.Split(',');
+                                string[] shareIds = strId.ToLower().Split(',');
                                 isSuccess = false;
                                 //load file info
                                 const bool needToFilterOutShareToSender = false;
