@@ -52,10 +52,12 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                     group = FoldersTree.SingleOrDefault(f => f.IsYourGroup);
                 }
 
-                // A drive that moves into a collapsed group is hidden from view. This line needs a
-                // matching group to exist, and a request that changes nothing leaves group null
-                // here.
-                drive.IsVisible = group.IsGroupExpanded;
+                // A drive that moves into a collapsed group is hidden from view. A request that
+                // changes nothing leaves group null here, and then visibility is kept as it is.
+                if (group != null)
+                {
+                    drive.IsVisible = group.IsGroupExpanded;
+                }
 
                 // The whole tree is re-sorted by display order, so the moved drive lands in its
                 // new group before move availability and group expanders are worked out.
@@ -143,7 +145,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
                         settings = config.Storages.FirstOrDefault(s => s.StorageSpaceId.Equals(workItem.StorageInfo.StorageSpaceId));
                         // The neighbour's settings are updated only when the moved drive's
                         // settings were found.
-                        settings.UserStorageProperties.OrderValue = workItem.Order;
+                        if (settings != null)
+                        {
+                            settings.UserStorageProperties.OrderValue = workItem.Order;
+                        }
                     }
 
                     return true;
