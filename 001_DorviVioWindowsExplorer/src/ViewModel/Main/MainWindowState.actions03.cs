@@ -123,8 +123,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
 				parentSearchFolderItem = FoldersTree.FirstOrDefault(f => f.Title.Equals(selectedFile.Root.Title));
 				// The tree root takes the folder list of the item's own root before the walk, so
 				// the path segments resolve against those folders.
-				parentSearchFolderItem.Folders = ((FolderItem)selectedFile.Root).Folders;
-				for (int i = 1; i < paths.Length; i++)
+				if (parentSearchFolderItem != null)
+				{
+					parentSearchFolderItem.Folders = ((FolderItem)selectedFile.Root).Folders;
+				}
+				for (int i = 1; i < paths.Length && parentSearchFolderItem != null; i++)
 				{
 					parentSearchFolderItem = parentSearchFolderItem.Folders.FirstOrDefault(f => f.Title.Equals(paths[i]));
 				}
