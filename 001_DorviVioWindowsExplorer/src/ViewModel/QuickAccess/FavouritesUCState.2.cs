@@ -91,7 +91,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
                 // selected.
                 fav.IsSelected = false;
                 if (thumbnailExtensions.Contains(Path.GetExtension(fav.Title).ToLower()))
-                    fav.PreviewImage.ShowThumbnail();
+                    fav.PreviewImage?.ShowThumbnail();
             }
 
 
