@@ -159,7 +159,7 @@ public class HistoryUCState
 
     private void ChangeFilesSortMode(object modeValue)
     {
-        if (modeValue is SharedFilesSortModeType)
+        if (modeValue is FilesSortModeType)
         {
             // A new FilesSortMode instance is assigned rather than mutated so the property change
             // is raised and bound views re-sort.

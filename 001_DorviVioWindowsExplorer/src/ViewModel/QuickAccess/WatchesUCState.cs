@@ -215,9 +215,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.QuickAccess
 
 		private void ChangeFilesSortMode(object modeValue)
 		{
-			// The check is for SharedFilesSortModeType but the cast is to FilesSortModeType, so
-			// the value must convert between the two at runtime.
-			if (modeValue is SharedFilesSortModeType)
+			if (modeValue is FilesSortModeType)
 			{
 				FilesSortMode = new FilesSortMode
 				{
