@@ -308,8 +308,8 @@ public partial class MonitorActivityWindowState
         }
         else
         {
-            // Results are appended without clearing, so rows from earlier loads remain in the
-            // list.
+            // Each load replaces the rows from earlier loads.
+            MonitorActivities.Clear();
             trackChangesActivityInfos.ForEach(a =>
             {
                 MonitorActivities.Add(a);
