@@ -326,9 +326,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
           file.IsSelected = false;
           // The lowercased extension is matched against the lowercased list, so the comparison
           // ignores case.
-          if (thumbSupportedExtensions.Contains(System.IO.Path.GetExtension(file.Title).ToLower()))
+          if (thumbSupportedExtensions.Contains(System.IO.Path.GetExtension(file.Title)?.ToLower()))
           {
-            file.PreviewImage.ShowThumbnail();
+            file.PreviewImage?.ShowThumbnail();
           }
         }
         // A new sort mode instance with the same type and direction is assigned rather than
@@ -338,6 +338,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
       }
       catch (Exception ex)
       {
+        Logger.Error(ex, "Failed to set recycle bin files.");
       }
     }
 
@@ -382,10 +383,13 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
         // selected gives false, and 3 selected gives null. An empty list with nothing selected
         // gives false, not true.
         IsAllFilesAndFoldersSelected = selectedItems.Count > 0 && selectedItems.Count == RbFiles.Count ? true : selectedItems.Count == 0 ? false : (bool?)null;
-        _parentViewModel.StatusInfo.SelectedCount = selectedItems.Count;
-        // The status bar total is the sum of Size over the selected items, for example 3 items of
-        // 10, 20 and 30 give 60.
-        _parentViewModel.StatusInfo.SelectedSize = items.Sum(rbi => rbi.Size);
+        if (_parentViewModel != null)
+        {
+          _parentViewModel.StatusInfo.SelectedCount = selectedItems.Count;
+          // The status bar total is the sum of Size over the selected items, for example 3 items of
+          // 10, 20 and 30 give 60.
+          _parentViewModel.StatusInfo.SelectedSize = items.Sum(rbi => rbi.Size);
+        }
       }
       finally
       {
@@ -425,7 +429,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.RecycleBin
     /// <param name="modeValue">The new sort mode that instructs how the recycle bin objects to display.</param>
     private void ChangeFilesSortMode(object modeValue)
     {
-      if (modeValue is SharedFilesSortModeType)
+      if (modeValue is RecycleBinSortModeType)
       {
         // Changing the sort type keeps the current direction. A new instance is assigned so the
         // property change is raised.
