@@ -242,8 +242,8 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
             // The old root goes into the list too, so the reverse pass removes it last, after all
             // its contents.
             entriesTolDeleted.Insert(0, oldPath);
-            // Ordinal sort puts every folder before the entries inside it, so the first pass can
-            // find a linked folder and then drop everything under it that follows.
+            // The sort puts every folder before the entries inside it, so the first pass meets a
+            // linked folder before anything under it and can drop all of those entries.
             entriesTolDeleted.Sort((string f1, string f2) => f1.CompareTo(f2));
 
             for (int i = 0; i < entriesTolDeleted.Count; i++)
@@ -262,9 +262,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Settings
                     var dir = entriesTolDeleted[i] + "\\";
                     Logger.Info("Mapped folder found - " + dir);
                     entriesTolDeleted.RemoveAt(i);
-                    while ((entriesTolDeleted.Count > i) && (entriesTolDeleted[i].StartsWith(dir)))
+                    for (int j = entriesTolDeleted.Count - 1; j >= i; j--)
                     {
-                        entriesTolDeleted.RemoveAt(i);
+                        if (entriesTolDeleted[j].StartsWith(dir))
+                            entriesTolDeleted.RemoveAt(j);
                     }
                     // Removing at i shifts the next entry into slot i, so i steps back to look at
                     // that slot again.
