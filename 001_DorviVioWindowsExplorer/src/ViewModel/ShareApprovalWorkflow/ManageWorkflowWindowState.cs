@@ -311,7 +311,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
 
         private void ChangeFilesSortMode(object modeValue)
         {
-            if (modeValue is SharedFilesSortModeType)
+            if (modeValue is FilesSortModeType)
             {
                 FilesSortMode = new FilesSortMode
                 {

@@ -233,7 +233,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
         {
             // Changing the sort type keeps the current direction. Changing the direction keeps the
             // current type. Any other value is ignored.
-            if (modeValue is SharedFilesSortModeType)
+            if (modeValue is FilesSortModeType)
             {
                 this.FilesSortMode = new FilesSortMode()
                 {
