@@ -185,6 +185,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.ShareApprovalWorkflow
                 // bindings pick up the whole reloaded list.
                 ShareRequestItems = new ObservableCollection<ShareApprovalItemEx>(oShareApprovalItemEx);
             }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, "Failed to load share approval items.");
+            }
             finally
             {
                 IsLoading = false;
