@@ -52,8 +52,11 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
                 if (!currentParentItemUrl.Equals(nextItem.File?.FileUrl))
                     break;
 
-                ((DataGridRow)dataGrid.ItemContainerGenerator.ContainerFromIndex(dataGrid.SelectedIndex + i))
-                    .Visibility = eventName.Equals(EXPANDED_EVENT_NAME)
+                var row = (DataGridRow)dataGrid.ItemContainerGenerator.ContainerFromIndex(dataGrid.SelectedIndex + i);
+                if (row == null)
+                    continue;
+
+                row.Visibility = eventName.Equals(EXPANDED_EVENT_NAME)
                     ? Visibility.Visible
                     : Visibility.Collapsed;
             }
@@ -124,7 +127,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
                         }
                     }
 
-                    // If no root matches, root stays null and the dereference below throws.
+                    // If no root matches, nothing is opened.
+                    if (root == null) return;
+
                     var url = selectedItem.Link;
                     if (selectedItem.Link.StartsWith(root.StorageInfo.DriveId.ToString(),
                             StringComparison.InvariantCultureIgnoreCase))
