@@ -134,8 +134,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.TempFiles
             }
             // Stays null when no files are passed, and the caller treats null as no error.
             Common.SoapResults.SoapResult result = null;
-            // Runs after all local queue removals. Each iteration replaces result, so the returned
-            // value reflects only the last file's outcome.
+            Common.SoapResults.SoapResult firstFailure = null;
+            // Runs after all local queue removals. Each iteration replaces result, and the first
+            // failed outcome is kept so the returned value reports it if any file failed.
             foreach (Common.EsStorage.PartialUploadFileInfo file in draftUploads)
             {
                 try
@@ -162,8 +163,9 @@ namespace DorviVio.Windows.Explorer.ViewModel.TempFiles
                         ErrorDetails = ex.StackTrace
                     };
                 }
+                if (firstFailure == null && result != null && !result.IsSuccess) firstFailure = result;
             }
-            return result;
+            return firstFailure ?? result;
         }
         /// <summary>
         /// Always allows cancel.
