@@ -102,6 +102,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.ViewDriveInfo
 					CalculatedAt = info.CalculatedAt?.ToLocalTime() ?? DateTime.Now;
 				}
 			}
+			catch (Exception ex)
+			{
+				Logger.Error(ex, "Failed to load drive info");
+			}
 			finally
 			{
 				IsLoading = false;
