@@ -59,6 +59,10 @@ public class ViewPermissionsWindowState : ICancelableViewModel
                 await CopyPermissionsFrom(new CopyFromItem { Url = Folder.FileUrl });
 
         }
+        catch (Exception ex)
+        {
+            Logger.Error(ex, "Failed to load permissions");
+        }
         finally
         {
             IsLoading = false;
@@ -164,7 +168,7 @@ public class ViewPermissionsWindowState : ICancelableViewModel
             }
             // Matches the current user by full name, so an unknown user or anonymous link renamed
             // above can also match here; stays null when no entry matches.
-            MyPermissionString = PermissionsList.FirstOrDefault(p => p.UserFullname.Equals(myUserFullname))?.Permission.ToString();
+            MyPermissionString = PermissionsList.FirstOrDefault(p => (p.UserFullname ?? "").Equals(myUserFullname))?.Permission.ToString();
             DownloadString = root?.DownloadString;
             WebEditString = root?.WebEditString;
             
