@@ -36,10 +36,13 @@ namespace DorviVio.Windows.Explorer.WindowControllers
 
         public override MessageBoxResult ShowDialog()
         {
-            // An already loaded window is brought to the front before the modal call.
+            // An already loaded window is brought to the front; a visible one is not shown again,
+            // since ShowDialog throws on it.
             if (Window.IsLoaded)
             {
                 Window.BringToUser();
+                if (Window.Visibility == Visibility.Visible)
+                    return MessageBoxResult.None;
             }
 
             // The DataContext is read before the modal call, so the result comes from the same
