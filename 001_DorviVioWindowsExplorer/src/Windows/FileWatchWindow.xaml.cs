@@ -34,7 +34,7 @@ public partial class FileWatchWindow : DorviVioWindow
 
     public FileWatchWindow(
         IList<object> fileItems,
-        ILifetimeScope resolver)
+        ILifetimeScope resolver) : base(resolver)
     {
         InitializeComponent();
 
