@@ -125,12 +125,18 @@ namespace DorviVio.Windows.Explorer.Windows
             ViewModelColumnsUtils.LoadDataContextColumnsSorting(DataContext, UiSettings.Instance.MainUiSettings.Files.Sorting);
 
             // Fires on any change of IsTextMode or IsHistoryOpen. These handlers are added on
-            // every Loaded and never removed, so repeated load and unload cycles stack up
-            // handlers.
+            // every Loaded and removed on Unloaded.
+            RemoveBrCrumbsValueChanged();
             dpdIsTextMode = DependencyPropertyDescriptor.FromProperty(RadBreadcrumb.IsTextModeProperty, typeof(RadBreadcrumb));
             dpdIsHistoryOpen = DependencyPropertyDescriptor.FromProperty(RadBreadcrumb.IsHistoryOpenProperty, typeof(RadBreadcrumb));
             dpdIsTextMode.AddValueChanged(brCrumbs, BrCrumbsText_IsVisibleChanged);
             dpdIsHistoryOpen.AddValueChanged(brCrumbs, BrCrumbsText_IsVisibleChanged);
+        }
+
+        private void RemoveBrCrumbsValueChanged()
+        {
+            dpdIsTextMode?.RemoveValueChanged(brCrumbs, BrCrumbsText_IsVisibleChanged);
+            dpdIsHistoryOpen?.RemoveValueChanged(brCrumbs, BrCrumbsText_IsVisibleChanged);
         }
 
         private void DgFiles_Unloaded(object sender, RoutedEventArgs e)
@@ -140,6 +146,8 @@ namespace DorviVio.Windows.Explorer.Windows
             UiSettings.Instance.MainUiSettings.Files.Columns = DataGridColumnsUtil.SaveDataGridColumnsSettings(dgFiles);
             UiSettings.Instance.MainUiSettings.Files.Sorting = ViewModelColumnsUtils.SaveDataContextColumnsSorting(DataContext as ISortableViewModel);
             UiSettings.Save();
+
+            RemoveBrCrumbsValueChanged();
         }
 
         private DependencyPropertyDescriptor dpdIsTextMode, dpdIsHistoryOpen;
@@ -226,11 +234,11 @@ namespace DorviVio.Windows.Explorer.Windows
                 var item = dgFiles.CurrentItem as StorageItem;
                 var cell = e.Source as FrameworkElement;
                 var txt = cell?.FindChildByType<TextBox>();
-                if (txt != null && item != null && !string.IsNullOrEmpty(item.Extension))
+                if (txt != null && item != null && !string.IsNullOrEmpty(item.Extension) && txt.Text.Length >= item.Extension.Length)
                 {
                     // Places the caret just before the extension when renaming, e.g. "report.pdf"
-                    // with extension ".pdf" puts the caret at 10 - 4 = 6. This assumes the text
-                    // ends with the extension; a shorter text would give a negative index.
+                    // with extension ".pdf" puts the caret at 10 - 4 = 6. Text shorter than the
+                    // extension is left to the TextBox's own End handling.
                     txt.CaretIndex = txt.Text.Length - item.Extension.Length;
                     e.Handled = true;
                 }
