@@ -60,9 +60,14 @@ namespace GalsaRio.Common.Locked
                 {
                     if (!_list.Contains(value)) { return false; }
                 }
-                else if (!_list.Exists(v => _checkValue(value, v))) { return false; }
-                // The existence check uses the comparer, but removal uses Equals, so a comparer
-                // match that is not Equals-equal returns false and removes nothing.
+                else
+                {
+                    int index = _list.FindIndex(v => _checkValue(value, v));
+                    if (index < 0) { return false; }
+                    _list.RemoveAt(index);
+                    return true;
+                }
+                // Without a comparer, removal uses Equals.
                 return _list.Remove(value);
             }
         }
