@@ -66,10 +66,10 @@ namespace GalsaRio.Common.Markup
             {
                 // Without MemberType, Member must look like "Namespace.Type.Member"; with no dot,
                 // LastIndexOf returns -1 and Substring throws. Type.GetType only resolves
-                // assembly-qualified names or types in the calling or core assembly, and it
-                // returns null otherwise.
+                // assembly-qualified names or types in the calling or core assembly; otherwise
+                // the loaded assemblies are searched for the type.
                 string memberNameTemp = this.Member.Substring(0, this.Member.LastIndexOf('.'));
-                targetType = Type.GetType(memberNameTemp);
+                targetType = Type.GetType(memberNameTemp) ?? FindLoadedType(memberNameTemp);
                 propertyPath = this.Member.Substring(memberNameTemp.Length + 1);
             }
 
@@ -95,6 +95,19 @@ namespace GalsaRio.Common.Markup
                 return string.Format(Format, constantValue);
             }
             return constantValue;
+        }
+
+        private static Type FindLoadedType(string typeName)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type type = assembly.GetType(typeName);
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+            return null;
         }
     }
 }
