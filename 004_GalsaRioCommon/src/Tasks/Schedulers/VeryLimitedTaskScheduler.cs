@@ -80,7 +80,7 @@ namespace GalsaRio.Common.Tasks.Schedulers
         /// <param name="taskWasPreviouslyQueued"> 
         /// Whether the task was previously queued to the scheduler.
         /// </param> 
-        protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) => !taskWasPreviouslyQueued && TryExecuteTask(task);
+        protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) => (pool == null || !taskWasPreviouslyQueued) && TryExecuteTask(task);
 
         /// <summary>Cleans up the scheduler by indicating that no more tasks will be queued.</summary>
         public void Dispose()
