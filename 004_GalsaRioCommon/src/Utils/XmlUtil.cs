@@ -86,7 +86,7 @@ namespace GalsaRio.Common.Utils
             var serializer = new XmlSerializer(objToXml.GetType());
             XmlWriterSettings settings = new XmlWriterSettings
             { 
-                Encoding = Encoding.UTF8, 
+                Encoding = new UTF8Encoding(false), 
                 OmitXmlDeclaration = true 
             };
             // The writer is not flushed or disposed here, so buffered output may not reach the
