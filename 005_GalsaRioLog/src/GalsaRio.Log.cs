@@ -253,15 +253,15 @@ namespace GalsaRio.Log
         } // SetCurrentThreadName
 
         /// <summary>
-        /// Reads the name of the single FileTarget in the configuration. SingleOrDefault throws
-        /// when more than one FileTarget exists. The name is empty when there is none.
+        /// Reads the name of the first FileTarget in the configuration. Further FileTargets are
+        /// ignored. The name is empty when there is none.
         /// </summary>
         public static string LogFileName
         {
             get
             {
                 FileTarget fileTarget = (FileTarget)NLog.LogManager.Configuration.AllTargets.
-                                                                                   SingleOrDefault(t => t is FileTarget);
+                                                                                   FirstOrDefault(t => t is FileTarget);
                 // This uses fLog directly, so the Log property must have run at least once before
                 // this getter is read.
                 fLog.Trace("fileTarget - {0}, fileName", fileTarget, fileTarget != null ? fileTarget.FileName : "<NULL>");
