@@ -48,8 +48,8 @@ namespace DorviVio.Windows.Sync.Services
         private List<System.IO.FileSystemWatcher> file_watcher_list = new List<System.IO.FileSystemWatcher>();
         private List<System.IO.FileSystemWatcher> folder_watcher_list = new List<System.IO.FileSystemWatcher>();
         /// <summary>
-        /// Access to this queue goes through oLockNFQ everywhere except in ReInit, in the logging
-        /// loop of the filter thread, and in the Clear call when no database is found.
+        /// Access to this queue goes through oLockNFQ everywhere except in ReInit and in the Clear
+        /// call when no database is found.
         /// </summary>
         public List<SystemWatcherItem> NotFilteredQueue = new List<SystemWatcherItem>();
         private object oLockNFQ = new object();
@@ -414,6 +414,7 @@ namespace DorviVio.Windows.Sync.Services
                 {
                     if (isAllLoggingFSW)
                     {
+                        lock (oLockNFQ)
                         NotFilteredQueue.ForEach(nfq =>
                         {
                             this.LogI("-------------------NotFilteredQueue: Action - {0}, {1}", nfq.Action.ToString(), nfq.Path);
@@ -685,11 +686,13 @@ namespace DorviVio.Windows.Sync.Services
                                         var firstSCE = relatedSCEs[0];
                                         foreach (var file in inPrgList_backup)
                                         {
-                                            // This rewrites the name of every queued item using
-                                            // the matched prefix length, whether or not that item
-                                            // lies under the renamed folder.
-                                            file.Name = firstSCE.Name + file.Name.Substring(firstSCE.OldName.Length);
-                                            if (file.Action == (int)FilesInProgressAction.RenamedMoved)
+                                            // This rewrites the name of each queued item that lies
+                                            // under the renamed folder, using the matched prefix
+                                            // length.
+                                            if (file.Name == firstSCE.OldName || file.Name.StartsWith(firstSCE.OldName + "\\"))
+                                                file.Name = firstSCE.Name + file.Name.Substring(firstSCE.OldName.Length);
+                                            if (file.Action == (int)FilesInProgressAction.RenamedMoved && file.OldName != null
+                                                && (file.OldName == firstSCE.OldName || file.OldName.StartsWith(firstSCE.OldName + "\\")))
                                             {
                                                 file.OldName = firstSCE.Name + file.OldName.Substring(firstSCE.OldName.Length);
                                             }
