@@ -151,8 +151,9 @@ namespace DorviVio.Windows.Sync.Services
                                     // The folder and database records are renamed only when the
                                     // name or the URL differs. Registration with the handlers is
                                     // refreshed either way.
-                                    if (!dbSite.Name.Equals(chSite.NewSiteName) || !dbSite.Url.Equals(chSite.Url))    //If it is completely another place with same name we don't need rename
-                                        RenameSite(dbSite.Name, chSite.NewSiteName, dbSite.Url, chSite.Url);
+                                    string newLocalName = chSite.NewSiteName != dbSite.RemoteName ? FindStorageName(chSite.NewSiteName, chSite.IsShared, "", spSites) : chSite.NewSiteName;
+                                    if (!dbSite.Name.Equals(newLocalName) || !dbSite.Url.Equals(chSite.Url))    //If it is completely another place with same name we don't need rename
+                                        RenameSite(dbSite.Name, newLocalName, dbSite.Url, chSite.Url);
 
                                     // Remove from both handlers under the current name before any
                                     // fields change, because the name may be replaced below.
@@ -182,7 +183,7 @@ namespace DorviVio.Windows.Sync.Services
                                         // The local name is chosen again only when the remote name
                                         // changed. It must not collide with other storages or
                                         // existing folders.
-                                        dbSite.Name = FindStorageName(dbSite.RemoteName, dbSite.IsShared, "", spSites);
+                                        dbSite.Name = newLocalName;
                                     }
 
                                     _storageSoapHandler.AddStorage(dbSite.ToStorageInfo());
@@ -365,10 +366,9 @@ namespace DorviVio.Windows.Sync.Services
                 catch { }
 
                 _spSites.Remove(dbSite);
-                // Handlers are removed by the name in the change, not by the local name of the
-                // matched entry.
-                _storageSoapHandler.RemoveStorage(chSite.NewSiteName);
-                _apiDrivesProvider.RemoveStorage(chSite.NewSiteName);
+                // Handlers are removed by the local name of the matched entry.
+                _storageSoapHandler.RemoveStorage(dbSite.Name);
+                _apiDrivesProvider.RemoveStorage(dbSite.Name);
 
                 return true;
             }
