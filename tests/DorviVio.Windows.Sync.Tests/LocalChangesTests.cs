@@ -85,5 +85,36 @@ namespace DorviVio.Windows.Sync.Tests
             Assert.Equal(typeof(Local.DeleteFileSyncTask), queued.TaskType);
             Assert.Equal(@"Docs\Drafts\notes.txt", queued.ESFile.Name);
         }
+
+        [Fact]
+        public void RenameOfAFileWithAQueuedChangeIsSentAndTheChangeUploadedUnderTheNewName()
+        {
+            Known(@"Docs\Notes\draft.txt");
+            Hand(Seen(FilesInProgressAction.Changed, QueueFileAction.BeforeUpload, @"Docs\Notes\draft.txt"));
+
+            Hand(Seen(FilesInProgressAction.RenamedMoved, QueueFileAction.Rename, @"Docs\Notes\final.txt", @"Docs\Notes\draft.txt"));
+
+            var queued = _host.Queue.Queued;
+            Assert.Equal(new[] { typeof(Local.RenameFileSyncTask), typeof(Local.UploadStorageFileSyncTask) }, queued.Select(i => i.TaskType));
+            Assert.All(queued, i => Assert.Equal(@"Docs\Notes\final.txt", i.ESFile.Name));
+        }
+
+        [Fact]
+        public void RenameOfAFolderKeepsEachChangeQueuedUnderItUnderTheNewName()
+        {
+            _host.Db.AddFile(new Files { Name = @"Docs\Reports", FileName = "Reports", IsFolder = true });
+            Hand(Seen(FilesInProgressAction.Added, QueueFileAction.BeforeUpload, @"Docs\Reports\may.txt"),
+                 Seen(FilesInProgressAction.Added, QueueFileAction.BeforeUpload, @"Docs\Reports\june.txt"));
+
+            var rename = Seen(FilesInProgressAction.RenamedMoved, QueueFileAction.Rename, @"Docs\Reports 2024", @"Docs\Reports");
+            rename.Type = (int)EsFileType.Folder;
+            Hand(rename);
+
+            var queued = _host.Queue.Queued;
+            Assert.Equal(new[] { typeof(Local.RenameFolderSyncTask), typeof(Local.UploadStorageFileSyncTask), typeof(Local.UploadStorageFileSyncTask) },
+                         queued.Select(i => i.TaskType));
+            Assert.Equal(new[] { @"Docs\Reports 2024", @"Docs\Reports 2024\may.txt", @"Docs\Reports 2024\june.txt" },
+                         queued.Select(i => i.ESFile.Name));
+        }
     }
 }

@@ -500,8 +500,7 @@ namespace DorviVio.Windows.Sync.Services
                         }
 
                         item.RequestCancel();
-                        newItem.ESFile = esfile;
-                        itemsToAdd.Insert(0, newItem);
+                        itemsToAdd.Insert(0, CreateFSWItem(item.TaskType, item.StorageItem, esfile));
                     }
                 }
             }
@@ -546,9 +545,7 @@ namespace DorviVio.Windows.Sync.Services
                     esfile.Type = Directory.Exists(_rootPath + relpath) ? (int)EsFileType.Folder : (int)EsFileType.File;
                     esfile.Error = false;
                     esfile.ErrorAttempts = 0;
-                    newItem.ESFile = esfile;
-                    newItem.TaskType = relItem.TaskType;
-                    itemsToAdd.Insert(0, newItem);
+                    itemsToAdd.Insert(0, CreateFSWItem(relItem.TaskType, newItem.StorageItem, esfile));
                 }
             }
 
@@ -599,6 +596,15 @@ namespace DorviVio.Windows.Sync.Services
 
             }
             return retVal;
+        }
+
+        private FileActivitySyncItem CreateFSWItem(Type taskType, StorageItem storageItem, ESFiles esfile)
+        {
+            var fswItem = new FileActivityFSWSyncItem(taskType, storageItem);
+            fswItem.ESFile = esfile;
+            fswItem.LocalPath = Path.Combine(_rootPath, esfile.Name);
+            fswItem.SyncType = SyncType.FSW;
+            return fswItem;
         }
     }
 }
