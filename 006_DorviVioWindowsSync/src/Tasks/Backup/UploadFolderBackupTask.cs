@@ -57,7 +57,7 @@ namespace DorviVio.Windows.Sync.Tasks.Backup
                 string parentPath = "";
                 if (dir != -1)
                 {
-                    parentPath = esFile.FileURL.Substring(0, dir - 1);
+                    parentPath = esFile.FileURL.Substring(0, dir);
                 }
 
                 this.DriveFilesApi.CreateFolder(((FileActivity.ViewModel.Main.StorageItem)(this.Item.StorageItem.Root)).Title, parentPath, this.Item.StorageItem.Title).Wait();
