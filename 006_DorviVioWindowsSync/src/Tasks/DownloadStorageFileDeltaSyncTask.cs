@@ -80,11 +80,9 @@ namespace DorviVio.Windows.Sync.Tasks
                     throw new FileNotFoundException("Temp file not found !", tempPath);
                 }
 
-                // The original is deleted before the move because File.Move fails when the target
-                // exists; a failure between the two leaves only the temp file, which the cleanup
-                // below deletes.
-                File.Delete(path);
-                File.Move(tempPath, path);
+                // The temp file replaces the original in one step, so a failure leaves the
+                // original in place; the cleanup below deletes the temp file.
+                File.Replace(tempPath, path, null);
             }
             finally
             {
