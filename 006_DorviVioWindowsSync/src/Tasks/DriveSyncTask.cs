@@ -314,8 +314,7 @@ namespace DorviVio.Windows.Sync.Tasks
                 if (!Directory.Exists(driveFullPath))
                 {
                     // The folder is marked as in progress so that local file watchers ignore the
-                    // creation. The mark is added with a path relative to RootPath, but it is
-                    // removed with the full path.
+                    // creation. The mark is added and removed with a path relative to RootPath.
                     FilesInProgressUtil.Instance.AddFileInProgress(driveFullPath.Substring(RootPath.Length));
                     try
                     {
@@ -324,7 +323,7 @@ namespace DorviVio.Windows.Sync.Tasks
                     }
                     finally
                     {
-                        FilesInProgressUtil.Instance.RemoveFileInProgress(driveFullPath);
+                        FilesInProgressUtil.Instance.RemoveFileInProgress(driveFullPath.Substring(RootPath.Length));
                     }
                 }
             }
