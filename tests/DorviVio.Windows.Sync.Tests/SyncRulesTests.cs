@@ -147,6 +147,29 @@ namespace DorviVio.Windows.Sync.Tests
         }
 
         [Fact]
+        public void OnTheEventApiAChangeAfterTheStoredCursorIsApplied()
+        {
+            // A server of the event API (7.2.2), and a folder synced before up to event 40: the
+            // server answers the event after it, with its own latest id.
+            using (var server = new LocalServer())
+            {
+                server.On("dorviviows.asmx", "GetVersion", $"<GetVersionResponse{Tempuri}><GetVersionResult>7.2.2.0</GetVersionResult></GetVersionResponse>");
+                _host.SignIn(server);
+                var folderItem = _host.SyncedFolder("Tasks");
+                _host.Db.AddFolderSettings(new FolderSettings { FolderUrl = folderItem.FileUrl, LastSyncTime = Synced, LastEventId = 40 });
+                server.On("storage.asmx", "GetFiles",
+                    $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result>{Item("Tasks", "todo.txt", 5, Edited, "<eventId>41</eventId>")}</Result>" +
+                    "<LastEventId>41</LastEventId></GetFilesResult></GetFilesResponse>");
+
+                _host.Run(new FileActivitySyncItem(typeof(FolderSyncTask), folderItem));
+
+                var queued = Assert.Single(_host.Queue.Queued);
+                Assert.Equal("todo.txt", queued.StorageItem.Title);
+                Assert.Equal(typeof(DownloadStorageFileSyncTask), queued.TaskType);
+            }
+        }
+
+        [Fact]
         public void QueuedDownloadWritesTheServerCopyAndRecordsItAsInStep()
         {
             // A file new on the server: replacing an existing local file goes through the Windows

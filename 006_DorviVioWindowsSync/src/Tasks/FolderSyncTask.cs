@@ -69,6 +69,10 @@ namespace DorviVio.Windows.Sync.Tasks
         /// </summary>
         protected  int                                  _lastEventId;
         /// <summary>
+        /// Event id the server was asked to send changes after; 0 when none was sent.
+        /// </summary>
+        private    int                                  _sinceEventId;
+        /// <summary>
         /// True when no usable stored cursor exists, in trace mode, or after server error -874; it
         /// makes the filter compare against every cached client file so missing ones become
         /// deletes.
@@ -859,7 +863,7 @@ namespace DorviVio.Windows.Sync.Tasks
             long maxServerTime = 0;
 
             // lastEventId for filter on folder processing only with event api
-            int lastProccessedEventId = _lastEventId;
+            int lastProccessedEventId = _sinceEventId;
 
             string localPath = Settings.GetSiteByUrl(CurrentFolderUrl)
                                                .GetLocalRelativePath(CurrentFolderUrl);
@@ -1584,6 +1588,7 @@ namespace DorviVio.Windows.Sync.Tasks
         /// </summary>
         private List<ESFileInfo> GetFiles(string storageName, string path, bool isRecursive, DateTime lastSiteSync, int lastXSecDeviation, bool returnLastEventId, int? sinceEventId)
         {
+            _sinceEventId = sinceEventId ?? 0;
             if (CancellationToken.IsCancellationRequested)
             {
                 Logger.Error(" +++++ IsSyncAborted = true, returning...");
