@@ -55,8 +55,8 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                     {
                         // if File is in root folder - second paramter in create file API call should 
                         // be "" - empty string, not '/' character
-                        parentURL = ESFile.FileURL.Substring(0, pos - 1);
-                        title = ESFile.FileURL.Substring(pos);
+                        parentURL = ESFile.FileURL.Substring(0, pos);
+                        title = ESFile.FileURL.Substring(pos + 1);
                     }
 
                     var soapResult = DriveFilesApi.CreateFolder(rootItem.Title, parentURL, title).Result;
