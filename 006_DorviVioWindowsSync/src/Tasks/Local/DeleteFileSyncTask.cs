@@ -52,13 +52,15 @@ namespace DorviVio.Windows.Sync.Tasks.Local {
 					var res = DriveFilesApi.GetFileInfo(Item.StorageItem.Root.Title, ESFile.FileURL).Result;
 				}
 				catch (Exception ex2) {
-					ignoreError = ex2 is SoapHandlerException shEx && 
+					ignoreError = (ex2 is AggregateException ? ex2.InnerException : ex2) is SoapHandlerException shEx && 
 						(shEx.ErrorCode == -619 || shEx.ErrorCode == -621 || shEx.ErrorCode == -622);
 					if(ignoreError)
 						Logger.Warn("After unsuccessful delete attempt file is not on server anyway.");
 					else
 						Logger.Warn("After unsuccessful delete attempt cannot check file not exist on server.", ex2);
 				}
+				if (ex is AggregateException aggEx && aggEx.InnerException != null)
+					ex = aggEx.InnerException;
 				// A file-activity failure is unwrapped into a SoapHandlerException. A missing
 				// ResultCode becomes -10004, so the code checks below still apply.
 				if (ex is FileActivityException && ex.InnerException is FileOperationException ex1) {
