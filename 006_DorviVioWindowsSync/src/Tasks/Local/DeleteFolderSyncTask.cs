@@ -68,8 +68,8 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                     return false;
                 };
 
-                // Stays null when a handled -848 error is swallowed, which skips the
-                // background-operation step below.
+                // Stays null until a delete call succeeds; a handled -848 error retries the
+                // call.
                 DeleteSoapResult res = null;
                 var retryApi = false;
                 do
@@ -87,12 +87,14 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                         {
                             throw;
                         }
+                        retryApi = true;
                     }
                     catch (AggregateException ex)
                     {
                         // Handle rethrows a new AggregateException holding any inner exception the
                         // predicate rejects, so only -848 faults are absorbed here.
                         ex.Handle(_ex => _ex is SoapHandlerException shex && handleApiError(shex));
+                        retryApi = true;
                     }
                 }
                 while (retryApi);
