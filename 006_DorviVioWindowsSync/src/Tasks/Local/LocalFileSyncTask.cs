@@ -198,6 +198,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                     }
                     return true;
                 });
+                isSuccess = true;
             }
             finally
             {
