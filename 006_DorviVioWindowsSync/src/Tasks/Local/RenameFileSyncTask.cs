@@ -62,9 +62,9 @@ namespace DorviVio.Windows.Sync.Tasks.Local
 
             try
             {
-                // Blocking on Result wraps server faults in AggregateException. The
-                // SoapHandlerException checks below then do not match them, so they are rethrown.
-                soapResult = DriveFilesApi.Rename(site.Name, srcFileUrl, fileUrl).Result;
+                // Blocking through the awaiter surfaces server faults unwrapped, so the
+                // SoapHandlerException checks below can match them.
+                soapResult = DriveFilesApi.Rename(site.Name, srcFileUrl, fileUrl).GetAwaiter().GetResult();
                 if (soapResult.BackgroundOperationId != Guid.Empty)
                 {
                     ProcessOperation(soapResult.BackgroundOperationId);
