@@ -61,9 +61,9 @@ namespace DorviVio.Windows.Sync.Tasks.Local
 
             try
             {
-                // Blocking on Result wraps server faults in AggregateException. The
-                // SoapHandlerException checks below then do not match them, so they are rethrown.
-                soapResult = DriveFilesApi.Rename(site.Name, srcFolderUrl, folderUrl).Result;
+                // Blocking with GetAwaiter().GetResult() rethrows server faults unwrapped, so the
+                // SoapHandlerException checks below can match them.
+                soapResult = DriveFilesApi.Rename(site.Name, srcFolderUrl, folderUrl).GetAwaiter().GetResult();
 
                 // The result is null-checked here, unlike in the file rename task.
                 if (soapResult != null && soapResult.BackgroundOperationId != Guid.Empty)
@@ -146,9 +146,8 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                                 Source = Item
                             });
 
-                            // The last argument, true, is not forwarded to
-                            // InsertUploadOfContentForExistingFolder, so that call still uses its
-                            // default.
+                            // The last argument, true, is forwarded to
+                            // InsertUploadOfContentForExistingFolder, so the old folder is kept.
                             InsertUploadForNonExistingFolder(srcFolderUrl, folderUrl, site, true);
 
                             goodResult = true;
@@ -280,7 +279,7 @@ namespace DorviVio.Windows.Sync.Tasks.Local
                 EventSource = (int)EventSource.SyncEngine
             };
 
-            var listOfFiles = InsertUploadOfContentForExistingFolder(OldPath, NewPath, site);
+            var listOfFiles = InsertUploadOfContentForExistingFolder(OldPath, NewPath, site, skipDeleteSource);
             // The destination folder is queued first, so it exists before its children are
             // uploaded.
             listOfFiles.Insert(0, ESFile);
