@@ -63,9 +63,8 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
                             newFile.Action = 2;
                             newFile.FileAction = QueueFileAction.FILE_ACTION_DELETED_DIRECTORY;
                             newFile.EventSource = 200;
-                            // The loop passes ESFile rather than newFile, so each pass runs the
-                            // base file deletion on the folder record itself.
-                            base.ProcessSyncFile(ESFile, dFiles);
+                            // Each pass runs the base file deletion on the child record.
+                            base.ProcessSyncFile(newFile, dFiles);
                         }
                         return FileProcessResult.SUCCESS;
                 }
