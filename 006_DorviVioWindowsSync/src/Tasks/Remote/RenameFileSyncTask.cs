@@ -75,7 +75,8 @@ namespace DorviVio.Windows.Sync.Tasks.Remote
                 }
                 Logger.LogW($"!!! Error rename '{oldLocalPath}' to '{localPath}' - source not found!");
                 _messenger.Send(new NotificationMessage(NotificationLevel.Warning, "Error renaming local file '" + ESFile.OldName + "' to '" + ESFile.Name + "'. File not found!") { Source = Item });
-                InsertDownloadForNonExistingFile(ESFile.Name);
+                var missingRelPath = localPath.Substring(RootPath.Length);
+                InsertDownloadForNonExistingFile(SettingsBase<Common.Config.Configuration>.Instance.GetSiteByRelativePath(missingRelPath).GetServerPath(missingRelPath, false));
                 return FileProcessResult.SUCCESS;
             }
 

@@ -73,7 +73,8 @@ namespace DorviVio.Windows.Sync.Tasks.Remote {
 				});
 				Logger.LogW($"!!! Error rename '{oldLocalPath}' to '{localPath}' - source not found!");
 				_messenger.Send(new NotificationMessage(NotificationLevel.Warning, $"Error renaming local folder '{ESFile.OldName}' to '{ESFile.Name}'. Folder not found!") { Source = Item });
-				InsertDownloadForNonExistingFolder(ESFile.OldName, ESFile.Name);
+				var missingSite = SettingsBase<Configuration>.Instance.GetSiteByRelativePath(ESFile.Name);
+				InsertDownloadForNonExistingFolder(missingSite.GetServerPath(ESFile.OldName), missingSite.GetServerPath(ESFile.Name));
 				return FileProcessResult.SUCCESS;
 			}
 			var oldOnlineName = oldLocalPath.Substring(RootPath.Length);
