@@ -113,7 +113,7 @@ namespace DorviVio.Windows.Sync.Tasks.Remote {
 					// On failure the old folder is marked locked and the call repeats. Because of
 					// the added entry, the retry takes the per-child branch instead of this one.
 					lockedFiles.Add(new FileInfo(oldLocalPath));
-					return ProcessRenameFolder(oldLocalPath, localPath, ESFile, dFiles, lockedFiles);
+					return ProcessRenameFolder(oldLocalPath, localPath, ESFile, dFiles, lockedFiles, doCommit);
 				}
 				finally {
 					FilesInProgressUtil.Instance.RemoveFileInProgress(oldOnlineName);
