@@ -370,8 +370,9 @@ namespace DorviVio.Windows.Sync.Tasks.Service
             StorageSettings matchingLocalStorage = null;
             if (_apiVersionProvider.IsVersion_7_1_1() && policyStorage.Id > 0)
             {
-                // A policy Id greater than zero that matches no local drive falls through to the
-                // new site case below, so it becomes an Add.
+                // A policy Id greater than zero that matches no local drive by Id, StorageSpaceId,
+                // or (for drives saved without Id) name or URL falls through to the new site case
+                // below, so it becomes an Add.
                 matchingLocalStorage = localStorages.Find(s => s.Id == policyStorage.Id && !s.IsShared);
 
                 if(matchingLocalStorage == null && policyStorage.StorageSpaceId > 0)
@@ -379,11 +380,17 @@ namespace DorviVio.Windows.Sync.Tasks.Service
                     matchingLocalStorage = localStorages.Find(s => s.StorageSpaceId == policyStorage.StorageSpaceId && !s.IsShared);
                 }
 
+                if (matchingLocalStorage == null)
+                {
+                    matchingLocalStorage = localStorages.Find(s => s.Id == 0 && (s.RemoteName == policyStorage.Name || s.Url == policyStorage.Url) && !s.IsShared);
+                }
+
                 if (matchingLocalStorage != null)
                 {
                     bool fixDriveId = false;
 
-                    // Can only differ when the match came through StorageSpaceId.
+                    // Can only differ when the match came through StorageSpaceId, or through the
+                    // name or URL of a drive saved without Id.
                     if (matchingLocalStorage.Id != policyStorage.Id)
                     {
                         Logger.Warn("DriveId changed - {0}", matchingLocalStorage);
@@ -409,7 +416,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
                         }
                     }
 
-                    if (fixDriveId || matchingLocalStorage.DriveId != policyStorage.DriveId ||
+                    if (fixDriveId || matchingLocalStorage.Id == 0 || matchingLocalStorage.DriveId != policyStorage.DriveId ||
                         matchingLocalStorage.CheckOutSupported != policyStorage.CheckOutSupported ||
                         matchingLocalStorage.VersioningSupported != policyStorage.VersioningSupported ||
                         matchingLocalStorage.RecycleBinSupported != policyStorage.RecycleBinSupported ||
