@@ -66,7 +66,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
 						return;
 					}
 
-					if(_backupService.AdminFolders.Count == 0 || _backupService.UserFolders.Count == 0)
+					if(_backupService.AdminFolders.Count == 0 && _backupService.UserFolders.Count == 0)
 					{
 						_logger.LogDebug("No paths for backup configured!");
 						Item.StorageItem.Title = "No folders to backup configured.";
