@@ -229,7 +229,7 @@ namespace DorviVio.Windows.Sync.Tasks.Service
                                     && localStor.IsAllowWebEdit == sharedStor.IsAllowWebEdit
                                     && localStor.CheckOutSupported == sharedStor.IsCheckOutSupported
                                     && localStor.VersioningSupported == sharedStor.IsVersionsSupported
-                                    && (localStor.ShareGuid.HasValue && localStor.ShareGuid.Equals(sharedStor?.ShareGuid))
+                                    && (localStor.ShareGuid == sharedStor?.ShareGuid)
                                     && localStor.StorageSpaceId == sharedStor.StorageSpaceId
                                     && localStor.SharedStorageOwner == sharedStor.SharedStorageOwner
                                     && localStor.IsBackgroundOperationsRequired == sharedStor.IsBackgroundOperationsRequired
