@@ -180,9 +180,13 @@ namespace DorviVio.Windows.Sync.Timers
         {
             lock (this)
             {
+                if (_isPaused > 0)
+                {
+                    return;
+                }
                 if (_timer != default)
                 {
-                    // Restart always waits a full interval, ignoring the pause count.
+                    // Restart always waits a full interval and does nothing while paused.
                     _nextTimerRun = DateTime.Now.AddMilliseconds(_interval);
                     _timer.Change(_interval, _interval);
                     _isTimerRunning = true;
@@ -203,8 +207,7 @@ namespace DorviVio.Windows.Sync.Timers
                     var start = _interval;
                     // Each Resume undoes one Pause; only the last one restores the time left of
                     // the interrupted wait, e.g. paused 3 s before a run due in 10 s resumes with
-                    // 7 s. An overdue run starts after 100 ms. Earlier Resumes still restart the
-                    // timer with the full interval.
+                    // 7 s. An overdue run starts after 100 ms. Earlier Resumes leave it paused.
                     if (_isPaused > 0)
                     {
                         _isPaused--;
@@ -212,6 +215,10 @@ namespace DorviVio.Windows.Sync.Timers
                         {
                             var dt = DateTime.Now;
                             start = _nextTimerRun > dt ? (int)_nextTimerRun.Subtract(dt).TotalMilliseconds : 100;
+                        }
+                        else
+                        {
+                            return;
                         }
                     }
                     _nextTimerRun = DateTime.Now.AddMilliseconds(start);
