@@ -149,6 +149,17 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Tests
         }
 
         [Fact]
+        public async Task DriveListingOfAFolderWithAHashInItsNameAsksForThatFolder()
+        {
+            _container.Resolve<ITokenStore>().AccessToken = "access-1";
+            _server.On("GET", "drive/" + DriveId + "/items/list/Docs/Project #2", 200, "{\"result\":[{\"name\":\"plan.docx\"}]}");
+
+            var item = (await _container.Resolve<IDriveApiClient>().GetFiles(DriveId, "Docs/Project #2")).Single();
+
+            Assert.Equal("plan.docx", item.Name);
+        }
+
+        [Fact]
         public async Task FileVersionsAreListed()
         {
             _container.Resolve<ITokenStore>().AccessToken = "access-1";

@@ -71,7 +71,10 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Tests
                 string body;
                 using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                     body = reader.ReadToEnd();
-                var path = Uri.UnescapeDataString(request.Url.AbsolutePath);
+                // The raw path up to a query or a fragment (Mono's client sends one, a server drops
+                // it): Mono's HttpListener builds Url from the unescaped path, where an escaped '#'
+                // or '?' would end it.
+                var path = Uri.UnescapeDataString(request.RawUrl.Split('?', '#')[0]);
                 lock (Requests)
                     Requests.Add(new Request { Method = request.HttpMethod, Path = path, Query = request.Url.Query, Authorization = request.Headers["Authorization"], Body = body });
 

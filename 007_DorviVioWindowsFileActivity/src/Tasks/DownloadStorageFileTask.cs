@@ -237,6 +237,7 @@ namespace DorviVio.Windows.FileActivity.Tasks
                 }
                 string driveAlias = _soapManager.ApiDrivesProvider.GetDriveId(info.StorageName);
                 string serverPath = Regex.Replace(info.ServerPath, "^" + driveAlias + "://", "");
+                serverPath = Uri.EscapeDataString(serverPath).Replace("%2F", "/");
                 if (fileInfo.ZipGuid != Guid.Empty)
                 {
                     destUrl = $"operations/{fileInfo.ZipGuid}/result/download";

@@ -39,8 +39,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
             CancellationToken cancellationToken)
         {
             // The last capture group of each pattern is the item path after the drive or version
-            // id. The path is escaped while the URL is built and is unescaped again here so the
-            // server gets the literal path.
+            // id. The path is escaped while the URL is built; only its slashes are unescaped again
+            // here, so the server gets the path's folders and the rest stays escaped.
             var patterns = new[] { @"^/drive/([0-9a-z]{8}(-[0-9a-f]{4}){3}-[0-9a-z]{12})/items/(list|info|validate|folder|delete|upload|download|policy|tags|partial/upload|partial/finish|partial/list|partial/delete|checkout)/(.*)$",
                                    @"^/drive/([0-9a-z]{8}(-[0-9a-f]{4}){3}-[0-9a-z]{12})/thumbnails(/status)?/(.*)$",
                                    @"^/versions/([0-9a-z]{8}(-[0-9a-f]{4}){3}-[0-9a-z]{12})/list/(.*)$" };
@@ -56,7 +56,7 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
                     // The trailing (.*) group is always the last group, whatever optional groups
                     // come before it.
                     var group = match.Groups[match.Groups.Count - 1];
-                    var value = Uri.UnescapeDataString(group.Value);
+                    var value = group.Value.Replace("%2F", "/");
                     var decodedUrl = BaseUrl.TrimEnd('/') + relativeUrl.Substring(0, group.Index) + value;
                     request.RequestUri = new Uri(decodedUrl);
                     // Only the first matching pattern is applied, so the path is never unescaped
