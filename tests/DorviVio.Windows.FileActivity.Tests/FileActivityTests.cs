@@ -8,6 +8,7 @@ using Autofac;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity.Parameters;
+using DorviVio.Windows.LocalStore;
 using Xunit;
 
 namespace DorviVio.Windows.FileActivity.Tests
@@ -62,6 +63,25 @@ namespace DorviVio.Windows.FileActivity.Tests
             var request = _server.Requests.Single(r => r.Path.EndsWith("/DownloadStorageFile.ashx"));
             Assert.Contains("path=" + Uri.EscapeDataString("https://files.example/docs/report.txt"), request.Query);
             Assert.Contains("token=" + ProgramHost.StorageToken, request.Query);
+        }
+
+        [Fact]
+        public void DownloadInPartsResumesWhereAFinishedPartLeftOff()
+        {
+            // Three parts of 400,000 bytes; the first was written before the interruption.
+            var content = new byte[1200000];
+            new Random(7).NextBytes(content);
+            var item = new FileActivityItem(ProgramHost.File("survey.bin", content.Length)) { LocalPath = Path.Combine(_host.Downloads, "survey.bin") };
+            item.Action = FileActivityAction.Download;
+            File.WriteAllBytes(item.LocalPath + GalsaRio.Common.Constants.EXT_ESTEMP, content.Take(400000).ToArray());
+            _host.Db.AddFileInProgress(new ESFiles { Name = @"Docs\survey.bin", FileName = "survey.bin", FileURL = "https://files.example/docs/survey.bin", OldName = "400000_0_0" });
+            _server.OnPage("DownloadStorageFile.ashx", LocalServer.Content(content));
+
+            TaskFor<DownloadStorageFileTask>(item).ProcessMain();
+
+            Assert.Equal(FileActivityStatus.Completed, item.Status);
+            Assert.Equal(content, File.ReadAllBytes(item.LocalPath));
+            Assert.Equal(2, _server.Requests.Count(r => r.Path.EndsWith("/DownloadStorageFile.ashx")));
         }
 
         [Fact]

@@ -409,7 +409,7 @@ namespace DorviVio.Windows.FileActivity.Tasks
             if (cancellationTokenSource.Token.IsCancellationRequested)
                 return;
 
-            if (filePartInfo.Length == 0)
+            if (filePartInfo.Length == 0 || filePartInfo.CurrentLength >= filePartInfo.Start + filePartInfo.Length)
             {
                 filePartInfo.IsSuccess = true;
                 return;
@@ -609,7 +609,7 @@ namespace DorviVio.Windows.FileActivity.Tasks
         /// <summary>
         /// Opens one ranged request and passes the open response stream to streamingHandler. The
         /// stream is valid only during that call. Errors are logged and not rethrown. A range with
-        /// only To given starts from byte 0.
+        /// only To given requests the last To bytes.
         /// </summary>
         public void StartStreaming(int conIndex, RangeItemHeaderValue rangeItem, StreamingHandler streamingHandler)
         {
@@ -633,6 +633,10 @@ namespace DorviVio.Windows.FileActivity.Tasks
                         else if (rangeItem.To == null)
                         {
                             req.AddRange(rangeItem.From.Value);
+                        }
+                        else if (rangeItem.From == null)
+                        {
+                            req.AddRange(-rangeItem.To.Value);
                         }
                         else
                         {
