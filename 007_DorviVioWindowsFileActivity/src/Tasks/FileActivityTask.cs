@@ -402,7 +402,8 @@ namespace DorviVio.Windows.FileActivity.Tasks
         /// <param name="ex">Exception</param>
         public static void SetFailureStatus(FileActivityItem item, Exception ex)
         {
-            item.Status = (ex as FileActivityException)?.Status ?? FileActivityStatus.Failed;
+            var exceptionStatus = (ex as FileActivityException)?.Status;
+            item.Status = exceptionStatus ?? FileActivityStatus.Failed;
             item.ErrorMessage = GetExceptionMessage(ex);
             item.Error = ex;
 
@@ -447,8 +448,8 @@ namespace DorviVio.Windows.FileActivity.Tasks
             {
                 // Set last processing time
                 item.LastFailedAttemptTime = DateTime.Now;
-                // Final status - failed
-                item.Status = FileActivityStatus.Failed;
+                // Final status - failed unless expired
+                item.Status = exceptionStatus == FileActivityStatus.Expired ? FileActivityStatus.Expired : FileActivityStatus.Failed;
             }
         }
 
