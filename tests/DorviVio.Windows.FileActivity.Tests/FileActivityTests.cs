@@ -131,6 +131,28 @@ namespace DorviVio.Windows.FileActivity.Tests
         }
 
         [Fact]
+        public void UploadOfANewVersionRefusedAgainWithTheRenewedTokenFails()
+        {
+            var content = Encoding.UTF8.GetBytes("Agenda for Friday, v2.");
+            var local = Path.Combine(_host.Uploads, "agenda.txt");
+            File.WriteAllBytes(local, content);
+            // The server holds the previous version, of the same size.
+            string oldHash;
+            using (var md5 = MD5.Create())
+                oldHash = Convert.ToBase64String(md5.ComputeHash(Encoding.UTF8.GetBytes("Agenda for Friday, v1.")));
+            _server.On("storage.asmx", "GetFileInfo", FileInfoAnswer($"<ResultCode>0</ResultCode><Result><fileUrl>https://files.example/docs/agenda.txt</fileUrl><fileName>agenda.txt</fileName><fileSize>{content.Length}</fileSize></Result>"))
+                   .On("dorviviomobile.asmx", "GetFileHash", $"<GetFileHashResponse{Tempuri}><GetFileHashResult><ResultCode>0</ResultCode><Result><EntireHash>{oldHash}</EntireHash></Result></GetFileHashResult></GetFileHashResponse>")
+                   .OnPage("UploadStorageFile.ashx", LocalServer.Status(401));
+            var item = new FileActivityItem(ProgramHost.File("agenda.txt")) { LocalPath = local };
+            item.Action = FileActivityAction.Upload;
+
+            TaskFor<UploadStorageFileTask>(item).ProcessMain();
+
+            Assert.Equal(FileActivityStatus.Failed, item.Status);
+            Assert.Equal(2, _server.Requests.Count(r => r.Path.EndsWith("/UploadStorageFile.ashx")));
+        }
+
+        [Fact]
         public void DownloadRefusedForAnExpiredTokenIsRetriedOnceWithTheRenewedToken()
         {
             var content = Encoding.UTF8.GetBytes("Signed contract.");

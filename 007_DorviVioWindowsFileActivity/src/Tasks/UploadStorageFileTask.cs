@@ -837,8 +837,8 @@ namespace DorviVio.Windows.FileActivity.Tasks
         {
             var uploadResult = new UploadResult();
             int retries;
-            // A part is tried up to 3 times, but only after network errors. After 3 failures an
-            // empty result is returned and no exception is raised.
+            // A part is tried up to 3 times, but only after network errors. After 3 failures the
+            // last error is rethrown.
             for (retries = 0; retries < 3; ++retries)
             {
                 try
@@ -848,7 +848,7 @@ namespace DorviVio.Windows.FileActivity.Tasks
                 }
                 catch (FileUploadException e)
                 {
-                    if (e.IsNetworkError)
+                    if (e.IsNetworkError && retries < 2)
                     {
                         Logger.LogWarning(e, "Attempt - {retries}", retries + 1);
                     }
@@ -1176,6 +1176,10 @@ namespace DorviVio.Windows.FileActivity.Tasks
                             if (code == HttpStatusCode.Unauthorized || descr.ToLower().Contains("invalid token"))
                             {
                                 Logger.LogWarning(" +++++ Got 401 from UploadStorageFile, need to renew Token!");
+                                if (tryCnt >= 1)
+                                {
+                                    throw new FileUploadException("Unauthorized: " + we.Message);
+                                }
 
                                 _driveFilesApi.GetFileInfo(storageName, string.Empty).Wait();
                                 accessToken = _soapManager.IsV12 ? StorageSoapHandler.Instance.GetTokenForStorage(storageName) : _soapManager.AccessToken;
