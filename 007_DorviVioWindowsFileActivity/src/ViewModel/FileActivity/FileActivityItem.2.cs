@@ -63,7 +63,7 @@ public partial class FileActivityItem
     /// </summary>
     public bool IsBroken => Status is FileActivityStatus.Cancelled or FileActivityStatus.Retrying or FileActivityStatus.Expired or FileActivityStatus.Failed;
 
-    public bool IsFinished => IsCompleted || Status == FileActivityStatus.Cancelled || Status == FileActivityStatus.Failed;
+    public bool IsFinished => IsCompleted || Status == FileActivityStatus.Cancelled || Status == FileActivityStatus.Expired || Status == FileActivityStatus.Failed;
 
     public bool IsCancellable => IsQueue || IsProgress || IsRetrying;
 
