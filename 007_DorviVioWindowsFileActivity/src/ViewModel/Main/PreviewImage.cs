@@ -116,6 +116,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
                             }
 
                             thumbnailImageData = data.ToArray();
+                            thumbnailImage = null;
                         }
                         NotifyPropertyChangedServices.SignalPropertyChanged(this, nameof(ThumbnailImage));
                     }
@@ -281,6 +282,10 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
                 // be true with no image.
                 if (message.IsAvailable)
                 {
+                    if (cancellationTokenSource.IsCancellationRequested)
+                    {
+                        cancellationTokenSource = new CancellationTokenSource();
+                    }
                     TaskFactory.StartNew(LoadThumbnailSource, cancellationTokenSource.Token);
                 }
 
