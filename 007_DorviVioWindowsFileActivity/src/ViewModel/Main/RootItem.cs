@@ -309,9 +309,9 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main {
 				if (StorageInfo.Id == storageInfo.Id) {
 					Title = storageInfo.Name;
 
-					// FileUrl is built from the current StorageInfo before it is replaced, so it
-					// reflects the previous Url, trimmed of trailing separator characters.
-					FileUrl     = StorageInfo.Url.TrimEnd(StorageInfo.PathSeparator.ToCharArray());
+					// FileUrl is built from the incoming info, so it reflects the new Url, trimmed
+					// of trailing separator characters.
+					FileUrl     = storageInfo.Url.TrimEnd(storageInfo.PathSeparator.ToCharArray());
 					// A clone is kept so later changes to the caller's object do not alter this
 					// item.
 					StorageInfo = (StorageInfo)storageInfo.Clone();
