@@ -102,7 +102,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
         {
             get
             {
-                return !string.IsNullOrEmpty(_errorMessage);
+                return !string.IsNullOrEmpty(ErrorMessage);
             }
         }
 
