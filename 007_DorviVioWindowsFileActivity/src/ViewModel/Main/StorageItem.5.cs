@@ -19,7 +19,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
     /// construction.
     /// </summary>
     [NotifyPropertyChanged]
-    public class StorageItem
+    public partial class StorageItem
     {
         public TaskFactory TaskFactory { get; set; }
         public FolderItem Parent { get; set; }
