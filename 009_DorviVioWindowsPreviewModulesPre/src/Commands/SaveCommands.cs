@@ -38,8 +38,8 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument.Commands
         }
 
         /// <summary>
-        /// async void command. Exceptions after the await, such as a missing BrowserHelper or a
-        /// write failure, are not caught here.
+        /// async void command. Exceptions after the await, such as a write failure, are not
+        /// caught here. Nothing happens when the window has no BrowserHelper.
         /// </summary>
         public async void Execute(object parameter)
         {
@@ -47,7 +47,8 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument.Commands
 
             // The markup is fetched before the dialog opens, so it reflects the page at the moment
             // of the click.
-            var htmlText = await window.BrowserHelper?.GetHtmlContent();
+            if (window.BrowserHelper == null) return;
+            var htmlText = await window.BrowserHelper.GetHtmlContent();
             Logger.Debug("Preview Html: \n" + htmlText);
 
             // Create SaveFileDialog 
