@@ -150,9 +150,15 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument
         private async Task BrowserLoaded()
         {
             // Polls every 500 ms until the helper reports itself ready, because the Edge engine
-            // finishes initializing asynchronously. There is no timeout.
+            // finishes initializing asynchronously. There is no timeout; a helper that drops its
+            // control because initialization failed closes the window.
             while (!BrowserHelper.IsInitialized)
             {
+                if (!IsBrowserControlCreated)
+                {
+                    Close();
+                    return;
+                }
                 await Task.Delay(500);
             }
             

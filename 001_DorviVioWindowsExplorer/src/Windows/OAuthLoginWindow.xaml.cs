@@ -112,9 +112,17 @@ namespace DorviVio.Windows.Explorer.Windows
 
         private async Task BrowserLoaded()
         {
-            // Waiting for the browser to initialize
+            // Waiting for the browser to initialize; a helper that drops its control because
+            // initialization failed closes the window.
             while (!_browserHelper.IsInitialized)
+            {
+                if (!_isBrowserControlCreated)
+                {
+                    Close();
+                    return;
+                }
                 await Task.Delay(500);
+            }
 
             _browserHelper.Navigate(_loginUrl);
         }

@@ -82,7 +82,8 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument.Helpers
 				_wbEdge.NavigationCompleted += WebView2_NavigationCompleted;
 
 				// Fire-and-forget: this returns before the engine is ready, and callers wait on
-				// IsInitialized. Exceptions inside it are not observed.
+				// IsInitialized. Exceptions inside it are logged, the control is released and the
+				// error is reported through OnError.
 				InitializeEdgeEngine();
 			}
 			else
@@ -152,10 +153,19 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument.Helpers
 			var userDataFolder = System.IO.Path.Combine(
 			  System.Environment.GetFolderPath(
 				System.Environment.SpecialFolder.LocalApplicationData), "MELNOLIX Share");
-			var wbEdgeEnvironment = await CoreWebView2Environment.CreateAsync(null, userDataFolder);
-			await _wbEdge.EnsureCoreWebView2Async(wbEdgeEnvironment);
+			try
+			{
+				var wbEdgeEnvironment = await CoreWebView2Environment.CreateAsync(null, userDataFolder);
+				await _wbEdge.EnsureCoreWebView2Async(wbEdgeEnvironment);
 
-			IsInitialized = true;
+				IsInitialized = true;
+			}
+			catch (Exception ex)
+			{
+				Logger.Warn("Edge Browser initialization failed.", ex);
+				DisposeBrowser();
+				OnError?.Invoke("The Microsoft Edge WebView2 engine could not be initialized.", () => { });
+			}
 		}
 
 		/// <summary>
