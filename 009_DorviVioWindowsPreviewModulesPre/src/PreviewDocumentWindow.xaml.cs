@@ -73,8 +73,8 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument
 
             UIElement ctlBrowser = null;
             // Find returns a default pair with a null Type when no key matches, so the ?? falls
-            // back to the first supported browser. First throws if the list is empty.
-            var typeBrowser = BrowsersList.SupportedBrowsers.Find(b => b.Key == BrowserControlName).Value ?? BrowsersList.SupportedBrowsers.First().Value;
+            // back to the first supported browser, or to null if the list is empty.
+            var typeBrowser = BrowsersList.SupportedBrowsers.Find(b => b.Key == BrowserControlName).Value ?? BrowsersList.SupportedBrowsers.FirstOrDefault().Value;
             // Any failure while creating the browser is shown to the user instead of thrown.
             // ctlBrowser then stays null, and Loaded closes the window.
             try

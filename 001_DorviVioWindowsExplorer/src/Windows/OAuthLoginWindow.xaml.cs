@@ -44,9 +44,9 @@ namespace DorviVio.Windows.Explorer.Windows
 
             UIElement browserControl = null;
 
-            // An unknown BrowserControlName falls back to the first supported browser, so the list
-            // must never be empty.
-            var browserName = BrowsersList.SupportedBrowsers.Find(b => b.Key == BrowserControlName).Value ?? BrowsersList.SupportedBrowsers.First().Value;
+            // An unknown BrowserControlName falls back to the first supported browser, or to null
+            // if the list is empty.
+            var browserName = BrowsersList.SupportedBrowsers.Find(b => b.Key == BrowserControlName).Value ?? BrowsersList.SupportedBrowsers.FirstOrDefault().Value;
             // A browser that fails to load is reported and the window then closes itself on Loaded
             // instead of throwing from the constructor.
             try

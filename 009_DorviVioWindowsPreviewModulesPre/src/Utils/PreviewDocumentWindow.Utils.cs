@@ -11,7 +11,7 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument.Utils
 {
     /// <summary>
     /// Lists the browser types that are configured and report themselves installed, in
-    /// configuration order; the first entry is the default.
+    /// configuration order; the first entry is the default (an empty pair when there is none).
     /// </summary>
     public static class BrowsersList
     {
@@ -19,7 +19,7 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument.Utils
 
         private static List<KeyValuePair<string, Type>> sSupportedBrowsers;
 
-        public static KeyValuePair<string, Type> DefaultBrowser => SupportedBrowsers.First();
+        public static KeyValuePair<string, Type> DefaultBrowser => SupportedBrowsers.FirstOrDefault();
 
         public static List<KeyValuePair<string, Type>> SupportedBrowsers
         {
