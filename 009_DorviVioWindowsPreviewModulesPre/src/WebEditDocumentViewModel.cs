@@ -64,12 +64,12 @@ namespace DorviVio.Windows.Preview.Modules.PreviewDocument
                     var operationGuidPattern = @"\sdata-operation-guid=['""]([^'""]+)['""]";
                     var operationGuidMatch = Regex.Match(iFrameString, operationGuidPattern);
 
-                    if (operationGuidMatch.Success)
+                    if (operationGuidMatch.Success && Guid.TryParse(operationGuidMatch.Groups[1].Value, out var operationGuid))
                     {
-                        // Guid.Parse throws FormatException when the attribute is not a GUID, and
-                        // that exception leaves Loaded. OperationGuid is set before the src check,
-                        // so it can hold a value while DocumentUri stays unset.
-                        OperationGuid = Guid.Parse(operationGuidMatch.Groups[1].Value);
+                        // An attribute that is not a GUID is handled like a missing one. OperationGuid
+                        // is set before the src check, so it can hold a value while DocumentUri stays
+                        // unset.
+                        OperationGuid = operationGuid;
 
                         if (srcMatch.Success)
                         {
