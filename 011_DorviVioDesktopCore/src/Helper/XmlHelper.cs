@@ -50,7 +50,7 @@ namespace DorviVio.Desktop.Core.Helper
             var xmlSerializer = new XmlSerializer(objToXml.GetType());
             var xmlWriterSettings = new XmlWriterSettings
             {
-                Encoding = Encoding.UTF8,
+                Encoding = new UTF8Encoding(false),
                 OmitXmlDeclaration = true
             };
             // The writer is never flushed or disposed here, so output still held in its buffer may
