@@ -39,7 +39,7 @@ namespace DorviVio.Desktop.Core.IO
             _partLength = partLength;
             // Moves the inner stream to the start of the window so the first Read begins at
             // relative position 0.
-            Seek(_partBegin, SeekOrigin.Begin);
+            Seek(0, SeekOrigin.Begin);
         }
 
         private void UpdateProgress()
@@ -73,9 +73,20 @@ namespace DorviVio.Desktop.Core.IO
 
         public override long Seek(long offset, SeekOrigin origin)
         {
-            // The offset goes to the inner stream as is, so it is an absolute position and not
-            // relative to the window.
-            long seekResult = _originalStream.Seek(offset, origin);
+            // The offset is relative to the window, like Position, and so is the returned value.
+            long seekResult;
+            if (origin == SeekOrigin.Begin)
+            {
+                seekResult = _originalStream.Seek(offset + _partBegin, SeekOrigin.Begin) - _partBegin;
+            }
+            else if (origin == SeekOrigin.End)
+            {
+                seekResult = _originalStream.Seek(offset + _partBegin + _partLength, SeekOrigin.Begin) - _partBegin;
+            }
+            else
+            {
+                seekResult = _originalStream.Seek(offset, origin) - _partBegin;
+            }
             UpdateProgress();
             return seekResult;
         }
