@@ -101,7 +101,7 @@ namespace DorviVio.Windows.ContextMenuEx
         private DrivePolicySettings GetPolicySettingsForPath(string relPath)
         {
             var driveName = relPath.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries)[0];
-            var drive = _esDrives?.Find(s => s.Name.Equals(driveName));
+            var drive = _esDrives?.Find(s => s.Name.Equals(driveName, StringComparison.CurrentCultureIgnoreCase));
             return drive?.PolicySettings;
         }
 
@@ -134,6 +134,7 @@ namespace DorviVio.Windows.ContextMenuEx
             {
                 SettingsBase<Configuration>.Reload();
                 FullAccessSites = new List<StorageSettings>(SettingsBase<Configuration>.Instance.Storages);
+                _esDrives = FullAccessSites;
             }
 
             string targetFile0 = _displayedItems[0];
@@ -354,7 +355,7 @@ namespace DorviVio.Windows.ContextMenuEx
             // The segment after the cache root is the storage name. For example, cache "C:\X" and
             // path "C:\X\Docs\a.txt" split into 2 and 4 parts, so index 2 gives "Docs". Any other
             // path yields an empty string.
-            if (FilePath.Length > _esCacheFolderPath.Length && FilePath.StartsWith(_esCacheFolderPath))
+            if (FilePath.Length > _esCacheFolderPath.Length && FilePath.StartsWith(_esCacheFolderPath + "\\"))
             {
                 string[] CachePathArr = _esCacheFolderPath.Split("\\".ToCharArray());
                 string[] pathArr = FilePath.Split("\\".ToCharArray());

@@ -57,6 +57,14 @@ namespace DorviVio.Windows.ContextMenuEx.Tests
         }
 
         [Fact]
+        public void AFolderBesideTheSyncFolderWhoseNameBeginsWithItsNameIsOfferedLikeAnyFolderOutside()
+        {
+            var beside = _f.Make(_f.SyncFolder + @" Archive\");
+
+            Assert.Equal(_f.Menu(_f.Make(Path.Combine(_f.Root, "outside") + @"\")), _f.Menu(beside));
+        }
+
+        [Fact]
         public void AFileOrAKnownFolderOutsideGetsNoMenu()
         {
             Assert.Empty(_f.Menu(_f.Make(Path.Combine(_f.Root, "outside.txt"))));
