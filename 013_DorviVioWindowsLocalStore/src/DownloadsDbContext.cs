@@ -1473,7 +1473,8 @@ namespace DorviVio.Windows.LocalStore
             {
                 // The URL is compared ignoring case. Every matching row is removed, so duplicates
                 // go too.
-                var optionsForDel = SyncOptions.Where(f => fileUrl.Equals(f.FileUrl, StringComparison.InvariantCultureIgnoreCase));
+                string fileUrlLower = fileUrl.ToLower();
+                var optionsForDel = SyncOptions.Where(f => f.FileUrl.ToLower() == fileUrlLower);
                 SyncOptions options = null;
                 foreach (var option in optionsForDel)
                 {
@@ -1540,7 +1541,8 @@ namespace DorviVio.Windows.LocalStore
         {
             lock (oLock)
             {
-                var optionsFound = SyncOptions.Where(f => fileUrl.Equals(f.FileUrl, StringComparison.InvariantCultureIgnoreCase));
+                string fileUrlLower = fileUrl.ToLower();
+                var optionsFound = SyncOptions.Where(f => f.FileUrl.ToLower() == fileUrlLower);
 
                 return optionsFound.Count() > 0;
             }
@@ -1563,7 +1565,8 @@ namespace DorviVio.Windows.LocalStore
         {
             lock (oLock)
             {
-                var optionsFound = SyncOptions.Where(f => fileUrl.Equals(f.FileUrl, StringComparison.InvariantCultureIgnoreCase));
+                string fileUrlLower = fileUrl.ToLower();
+                var optionsFound = SyncOptions.Where(f => f.FileUrl.ToLower() == fileUrlLower);
 
                 return optionsFound.Count() > 0 ? optionsFound.First() : null;
             }
@@ -1685,8 +1688,9 @@ namespace DorviVio.Windows.LocalStore
                 // This works like the folder rename: an exact match, ignoring case, or a child
                 // below the separator. IsJustAddedToSync is cleared on every renamed entry.
                 // Nothing is saved here.
+                var oldUrlLower = oldUrl.ToLower();
                 var oldUrlLowerSep = oldUrl.ToLower() + separator;
-                var optionsFound = SyncOptions.Where(f => oldUrl.Equals(f.FileUrl, StringComparison.InvariantCultureIgnoreCase) || f.FileUrl.ToLower().StartsWith(oldUrlLowerSep));
+                var optionsFound = SyncOptions.Where(f => f.FileUrl.ToLower() == oldUrlLower || f.FileUrl.ToLower().StartsWith(oldUrlLowerSep));
 
                 foreach (var option in optionsFound)
                 {
