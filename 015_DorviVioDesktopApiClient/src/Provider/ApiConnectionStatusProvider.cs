@@ -45,6 +45,7 @@ namespace DorviVio.Desktop.ApiClient.Provider {
 		public void Receive(AuthApiStateChangedMessage message) {
 			bool changed = Status != message.Status;
 			Status = message.Status;
+			LoginStatus = message.LoginStatus;
 
 			if (Status == ApiConnectionStatus.LoggedIn) {
 				// Profile is only replaced on login, so after logout it still holds the last
