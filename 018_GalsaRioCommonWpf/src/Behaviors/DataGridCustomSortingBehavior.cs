@@ -91,6 +91,10 @@ namespace GalsaRio.Common.Wpf.Behaviors
             if (dataView is null)
                 return;
 
+            foreach (DataGridColumn otherColumn in dataGrid.Columns)
+                if (otherColumn != column)
+                    otherColumn.SortDirection = null;
+
             // This cycles the direction: none to Ascending, Ascending to Descending, Descending
             // back to Ascending. It never returns to unsorted.
             if (!column.SortDirection.HasValue)
