@@ -39,7 +39,7 @@ namespace GalsaRio.Common.Wpf.Utils
         {
             // Returns quietly if the window was never created or is already hidden, so repeated
             // calls do nothing.
-            if (splashWindow == null || (splashWindow.Visibility != Visibility.Visible))
+            if (splashWindow == null || !splashWindow.Dispatcher.Invoke(() => splashWindow.Visibility == Visibility.Visible))
             {
                 return;
             }
@@ -69,6 +69,7 @@ namespace GalsaRio.Common.Wpf.Utils
                 await closeTaskDelay;
                 Logger.Info("Close should happen now");
                 splashWindow.Dispatcher.Invoke(() => splashWindow.Close());
+                splashWindow.Dispatcher.InvokeShutdown();
                 Logger.Info("Close should happened now");
             }
             catch (TaskCanceledException tce)
