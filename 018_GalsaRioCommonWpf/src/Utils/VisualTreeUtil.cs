@@ -18,9 +18,9 @@ namespace GalsaRio.Common.Wpf.Utils
             DependencyObject parentObject = child;
             while (parentObject != null && !(parentObject is T))
             {
-                // A Run is not a Visual, and VisualTreeHelper.GetParent throws for it, so Run
-                // steps go through the logical-tree fallback instead.
-                if (parentObject is Run)
+                // Content elements such as Run are not Visuals, and VisualTreeHelper.GetParent throws
+                // for them, so those steps go through the logical-tree fallback instead.
+                if (parentObject is ContentElement)
                 {
                     parentObject = GetParent(parentObject);
                 }
@@ -41,7 +41,7 @@ namespace GalsaRio.Common.Wpf.Utils
             DependencyObject parentObject = child;
             while (parentObject != null && !func(parentObject))
             {
-                if (parentObject is Run)
+                if (parentObject is ContentElement)
                 {
                     parentObject = GetParent(parentObject);
                 }
