@@ -194,6 +194,11 @@ namespace DorviVio.Desktop.UI.Core.WindowController
 
         public virtual MessageBoxResult ShowDialog()
         {
+            if (Window.IsLoaded && Window.Visibility == Visibility.Visible)
+            {
+                Window.BringToUser();
+                return MessageBoxResult.None;
+            }
             if (Window.IsLoaded) Window.BringToUser();
             var result = Window.ShowDialog();
             // Null maps to None, false to No, true to Yes.
