@@ -6,6 +6,7 @@ using DorviVio.Windows.ThirdSight.Controls;
 using DorviVio.Windows.ThirdSight.Interfaces;
 using DorviVio.Windows.ThirdSight.Messages;
 using GalaSoft.MvvmLight.Messaging;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -50,8 +51,8 @@ namespace DorviVio.Windows.ThirdSight.Services
         }
 
         /// <summary>
-        /// Every open window is passed to InjectThirdSight, which adds a new panel to the main
-        /// window each time this message arrives.
+        /// Every open window is passed to InjectThirdSight, which adds the panel to the main
+        /// window only if it is not already there.
         /// </summary>
         private void ThirdSightSettingsChangeMessageHandler(ThirdSightSettingsChangeMessage message)
         {
@@ -87,6 +88,11 @@ namespace DorviVio.Windows.ThirdSight.Services
                 string windowTypeName = window.GetType().FullName;
                 if (MAIN_WINDOW_TYPE_NAME.Equals(windowTypeName))
                 {
+                    if (window.Content is Grid hostGrid && hostGrid.Children.OfType<ThirdSightUC>().Any())
+                    {
+                        return;
+                    }
+
                     var container = _resolver.Resolve<ThirdSightUC>(
                         new TypedParameter(typeof(IView), view));
 
