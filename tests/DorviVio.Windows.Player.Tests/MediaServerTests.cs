@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading;
 using System.Threading.Tasks;
 using DorviVio.Windows.FileActivity.Interfaces;
 using DorviVio.Windows.Player.Modules.MediaPlayer.Services;
@@ -108,6 +109,23 @@ namespace DorviVio.Windows.Player.Tests
             await Assert.ThrowsAsync<HttpRequestException>(() => Get());
         }
 
+        [Fact]
+        public async Task PlayerClosedMidStreamEndsTheSendWithoutAnError()
+        {
+            var task = new FileStreamingTask(@"Movies\clip.mp4", 300 * 1024) { PauseAfterFirstPart = true };
+            _server.AddStreamingTask(task);
+
+            using (await _client.GetAsync(new Uri(_server.EndpointUri + task.RelativePath), HttpCompletionOption.ResponseHeadersRead))
+            {
+                Assert.True(task.Paused.Wait(TimeSpan.FromSeconds(10)));
+                // The player window closes and removes its task while the rest is still to be sent.
+                _server.RemoveStreamingTask(task);
+                task.Resume.Set();
+
+                Assert.Null(await task.Streamed.Task);
+            }
+        }
+
         /// <summary>
         /// A streamed file on this machine, answering as the program's preview tasks do: the asked
         /// range (or the whole file) as a stream, its length and the Content-Range of a range.
@@ -128,18 +146,63 @@ namespace DorviVio.Windows.Player.Tests
 
             public List<RangeItemHeaderValue> Ranges { get; } = new List<RangeItemHeaderValue>();
 
+            /// <summary>When set, the whole-file stream stops after its first part until Resume is set.</summary>
+            public bool PauseAfterFirstPart { get; set; }
+
+            public ManualResetEventSlim Paused { get; } = new ManualResetEventSlim();
+
+            public ManualResetEventSlim Resume { get; } = new ManualResetEventSlim();
+
+            /// <summary>What the server's send of the whole file threw back to the task, or null.</summary>
+            public TaskCompletionSource<Exception> Streamed { get; } = new TaskCompletionSource<Exception>();
+
             public void StartStreaming(int conIndex, RangeItemHeaderValue rangeItem, StreamingHandler streamingHandler)
             {
                 Ranges.Add(rangeItem);
                 if (rangeItem == null)
                 {
-                    streamingHandler(new MemoryStream(Content), ReportedLength ?? Content.Length, null);
+                    Stream stream = PauseAfterFirstPart ? new PausingStream(this) : new MemoryStream(Content);
+                    try
+                    {
+                        streamingHandler(stream, ReportedLength ?? Content.Length, null);
+                        Streamed.TrySetResult(null);
+                    }
+                    catch (Exception e)
+                    {
+                        Streamed.TrySetResult(e);
+                    }
                     return;
                 }
                 long from = rangeItem.From ?? 0;
                 long to = rangeItem.To ?? Content.Length - 1;
                 var part = new MemoryStream(Content, (int)from, (int)(to - from + 1));
                 streamingHandler(part, part.Length, $"bytes {from}-{to}/{Content.Length}");
+            }
+        }
+
+        /// <summary>
+        /// The file's content, read as a slow source reads it: the first read hands over a part,
+        /// the next waits until the task is resumed.
+        /// </summary>
+        private class PausingStream : MemoryStream
+        {
+            private readonly FileStreamingTask _task;
+            private bool _firstPartRead;
+
+            public PausingStream(FileStreamingTask task) : base(task.Content)
+            {
+                _task = task;
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (_firstPartRead)
+                {
+                    _task.Paused.Set();
+                    _task.Resume.Wait();
+                }
+                _firstPartRead = true;
+                return base.Read(buffer, offset, count);
             }
         }
     }

@@ -68,6 +68,7 @@ namespace DorviVio.Windows.Player.Modules.MediaPlayer.Services
 
 		void Run()
 		{
+			var listener = _listener;
 			ThreadPool.QueueUserWorkItem((o) =>
 			{
 				try
@@ -144,7 +145,7 @@ namespace DorviVio.Windows.Player.Modules.MediaPlayer.Services
 										}
 										outStream.Write(buffer, 0, read);
 										processed += read;
-										if (!_listener.IsListening)
+										if (!listener.IsListening)
 										{
 											break;
 										}
@@ -159,7 +160,7 @@ namespace DorviVio.Windows.Player.Modules.MediaPlayer.Services
 									GalsaRio.Log.Logger.Debug("{0}: --- Processed bytes - {1}, Length - {2}", conIndex, processed, length);
 									// Once the listener has stopped, the response is aborted
 									// rather than closed, because a clean close cannot complete.
-									if (_listener.IsListening)
+									if (listener.IsListening)
 									{
 										outStream.Close();
 									}
