@@ -123,6 +123,10 @@ namespace DorviVio.Windows.Common.Config
                 return serverPath;
 
             string relPath = serverPath.Substring(Url.Length);
+            if (relPath.StartsWith(separator))
+            {
+                relPath = relPath.Substring(separator.Length);
+            }
             if (!IsCifs)
             {
                 relPath = relPath.Replace("/", "\\");
