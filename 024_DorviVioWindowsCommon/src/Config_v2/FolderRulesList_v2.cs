@@ -192,7 +192,8 @@ namespace DorviVio.Windows.Common.Config_v2
 
         /// <summary>
         /// Any existing entries at the target path are removed first so the renamed entries do not
-        /// end up as duplicates. oLock is a Monitor lock and can be taken again by the same thread,
+        /// end up as duplicates, unless the target differs from the old path only in letter case.
+        /// oLock is a Monitor lock and can be taken again by the same thread,
         /// so the nested delete does not deadlock. That nested call saves and may notify as well.
         /// </summary>
         public void RenameItemRule(DorviVio.Windows.Common.Config.StorageSettings site, string oldPath, string path, bool skipNotify)
@@ -204,7 +205,10 @@ namespace DorviVio.Windows.Common.Config_v2
                 ss = SiteFoldersList_v2.Instance.Sites.Find(s => s.Name == site.Name);
                 if (ss != null)
                 {
-                    DeleteItemRule(site, path, skipNotify);
+                    if (!oldPath.Equals(path, StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        DeleteItemRule(site, path, skipNotify);
+                    }
 
                     ss.SiteItems
                         .FindAll(i => i.Path.Equals(oldPath, StringComparison.CurrentCultureIgnoreCase))
@@ -303,15 +307,18 @@ namespace DorviVio.Windows.Common.Config_v2
         }
 
         /// <summary>
-        /// Before deleting, any pending .temp or .bak copy is moved into place. The main file is
-        /// then deleted, and the .bak made by that step is left behind.
+        /// Before deleting, a pending .temp copy is moved into place. The main file is then
+        /// deleted, and any .bak is left behind.
         /// </summary>
         public static void Delete()
         {
             string FullName = Path.Combine(ConfigPath, FileName);
             if (File.Exists(FullName))
             {
-                SaveSuccess(FullName);
+                if (File.Exists(FullName + ".temp"))
+                {
+                    SaveSuccess(FullName);
+                }
                 WinApiProvider.DeleteFile(FullName);
             }
         }
@@ -332,38 +339,40 @@ namespace DorviVio.Windows.Common.Config_v2
         /// <summary>
         /// Read order is .temp first, since it holds the newest complete write; then .bak when the
         /// main file is missing; then the main file; then .bak again. If all fail, an empty list is
-        /// used. The previous instance is not cleared, so on Reload this chain only runs if it is
-        /// still null.
+        /// used. On Reload the whole chain runs again and its result replaces the previous
+        /// instance.
         /// </summary>
         private static void LoadFromFile(string FullName)
         {
             string bakName = FullName + ".bak";
             string tempName = FullName + ".temp";
+            SiteFoldersList_v2 loaded = null;
 
             if (File.Exists(tempName))
             {
-                mInstanсe = TryToDeserialize(tempName);
+                loaded = TryToDeserialize(tempName);
             }
 
-            if (mInstanсe == null && !File.Exists(FullName) && File.Exists(bakName))
+            if (loaded == null && !File.Exists(FullName) && File.Exists(bakName))
             {
-                mInstanсe = TryToDeserialize(bakName);
+                loaded = TryToDeserialize(bakName);
             }
 
-            if (mInstanсe == null && File.Exists(FullName))
+            if (loaded == null && File.Exists(FullName))
             {
-                mInstanсe = TryToDeserialize(FullName);
+                loaded = TryToDeserialize(FullName);
             }
 
-            if (mInstanсe == null && File.Exists(bakName))
+            if (loaded == null && File.Exists(bakName))
             {
-                mInstanсe = TryToDeserialize(bakName);
+                loaded = TryToDeserialize(bakName);
             }
 
-            if (mInstanсe == null)
+            if (loaded == null)
             {
-                mInstanсe = new SiteFoldersList_v2();
+                loaded = new SiteFoldersList_v2();
             }
+            mInstanсe = loaded;
         }
 
         /// <summary>
