@@ -210,9 +210,9 @@ namespace DorviVio.Windows.Common.Data
             RelativePath = f.RelativePath;
             ServerPath = f.ServerPath;
             OldFileName = f.OldFileName;
-            // OldRelativePath copies the current RelativePath, not f.OldRelativePath, so it always
-            // equals RelativePath after this copy.
-            OldRelativePath = f.RelativePath;
+            // OldRelativePath keeps the record's original location, which differs from RelativePath
+            // after a rename or move.
+            OldRelativePath = f.OldRelativePath;
             // The sync record keeps the old server location in OldUrl, which maps here onto
             // OldServerPath.
             OldServerPath = f.OldUrl;
