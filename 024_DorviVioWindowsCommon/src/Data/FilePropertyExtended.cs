@@ -289,10 +289,9 @@ namespace DorviVio.Windows.Common.Data
         /// <param name="item">SharedOutItem to be converted</param>
         public FilePropertyExtended(SharedOutItemModel item)
         {
-            // The offset's DateTime is taken unconverted, whereas shared-in items use
-            // LocalDateTime.
-            expire_at = item.ExpireAt.HasValue ? item.ExpireAt.GetValueOrDefault().DateTime : DateTime.MinValue;
-            file_modified = item.Modified.DateTime;
+            // Dates are converted to local time, as for shared-in items.
+            expire_at = item.ExpireAt.HasValue ? item.ExpireAt.GetValueOrDefault().LocalDateTime : DateTime.MinValue;
+            file_modified = item.Modified.LocalDateTime;
             file_name = item.Name;
             file_size = item.Size;
             // bool.ToString gives "True" or "False"; _IsFolder and _IsExternal lower-case the text
@@ -313,7 +312,7 @@ namespace DorviVio.Windows.Common.Data
             recipientNumber = item.Recipient.Mobile;
             GroupChar = ownerFullName.ToUpper()[0];
             share_id = item.ShareId.ToString();
-            shared_at = item.SharedAt.DateTime;
+            shared_at = item.SharedAt.LocalDateTime;
             noExpiry = item.NoExpiry;
             shareGroup = item.ShareGroup;
             IsCached = false;
