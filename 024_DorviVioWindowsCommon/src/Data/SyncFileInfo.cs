@@ -33,8 +33,8 @@ namespace DorviVio.Windows.Common.Data
             RelativePath = f.RelativePath;
             ServerPath = f.ServerPath;
             OldFileName = f.OldFileName;
-            // As in the reverse copy, OldRelativePath takes the current RelativePath.
-            OldRelativePath = f.RelativePath;
+            // OldRelativePath keeps the entry's previous relative path.
+            OldRelativePath = f.OldRelativePath;
             OldServerPath = f.OldServerPath;
             // OldUrl mirrors OldServerPath, so converting to ESFileInfo and back keeps the old
             // address.
