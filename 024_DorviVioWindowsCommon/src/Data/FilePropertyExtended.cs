@@ -399,14 +399,14 @@ namespace DorviVio.Windows.Common.Data
         #region IEqualityComparer<File> Members
         public bool Equals(FilePropertyExtended file1, FilePropertyExtended file2)
         {
-            // Equality ignores case, but the hash below is case-sensitive, so links differing only
-            // in case may land in separate buckets of a hash-based set.
+            // Like the hash below, equality ignores case, so links differing only in case fall
+            // into the same bucket of a hash-based set.
             return (file1.link.Equals(file2.link, StringComparison.CurrentCultureIgnoreCase));
         }
 
         public int GetHashCode(FilePropertyExtended item)
         {
-            return (item.link.GetHashCode());
+            return (StringComparer.CurrentCultureIgnoreCase.GetHashCode(item.link));
         }
         #endregion
     }

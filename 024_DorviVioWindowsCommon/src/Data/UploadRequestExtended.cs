@@ -199,12 +199,12 @@ namespace DorviVio.Windows.Common.Data
         }
 
         /// <summary>
-        /// Equals ignores case but this hash does not, so "A" and "a" compare equal yet can hash
-        /// differently. This breaks hash-based lookups such as Distinct.
+        /// Like Equals, this hash ignores case, so "A" and "a" compare equal and hash alike.
+        /// This keeps hash-based lookups such as Distinct consistent.
         /// </summary>
         public int GetHashCode(UploadRequestExtended item)
         {
-            return item.Path.GetHashCode();
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(item.Path);
         }
     }
 }
