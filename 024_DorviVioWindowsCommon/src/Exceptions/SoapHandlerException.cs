@@ -27,7 +27,7 @@ namespace DorviVio.Windows.Common.Exceptions
         {
         }
         public DorviVioRestrictedFolderException(SoapHandlerException shex)
-            : base(shex.Text, ERROR_CODE_RESTRICTED_BY_IP, shex.Message, shex.ErrorDetails)
+            : base(shex.Text, ERROR_CODE_RESTRICTED_BY_IP, shex.ErrorMessage, shex.ErrorDetails)
         {
         }
         /// <summary>
@@ -35,7 +35,7 @@ namespace DorviVio.Windows.Common.Exceptions
         /// dropping Result and any inner exception.
         /// </summary>
         public SoapHandlerException BaseException =>
-            new SoapHandlerException(Text, ERROR_CODE_RESTRICTED_BY_IP, Message, ErrorDetails);
+            new SoapHandlerException(Text, ERROR_CODE_RESTRICTED_BY_IP, ErrorMessage, ErrorDetails);
     }
 
     /// <summary>
