@@ -84,6 +84,7 @@ namespace DorviVio.Windows.Common.Provision
             this.ShareFolderFileExtensionsWhiteList = drivePolicy.ShareFolderFileExtensionsWhiteList;
             this.ShareFolderFileExtensions = drivePolicy.ShareFolderFileExtensions;
             this.RequestForFileUpload = drivePolicy.RequestForFileUpload;
+            this.TrackChanges = drivePolicy.TrackChanges;
         }
 
         /// <summary>
