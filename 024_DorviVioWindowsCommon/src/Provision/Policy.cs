@@ -126,7 +126,10 @@ namespace DorviVio.Windows.Common.Provision
 
             // Every storage name passes through ValidateStorageName once loaded. A document with
             // no Storages element leaves the list null here.
-            policy.Storages.ForEach(s => s.Name = Constants.ValidateStorageName(s.Name));
+            if (policy.Storages != null)
+            {
+                policy.Storages.ForEach(s => s.Name = Constants.ValidateStorageName(s.Name));
+            }
             return policy;
         }
 
