@@ -72,10 +72,13 @@ namespace DorviVio.Windows.Common.Provision
                 }
                 if (pol.Settings.SupportedStorages != null)
                 {
+                    if (this.Settings.SupportedStorages == null)
+                    {
+                        this.Settings.SupportedStorages = new List<StorageProp>();
+                    }
                     foreach (StorageProp sp in pol.Settings.SupportedStorages)
                     {
-                        // Matches on StorageType. This expects this.Settings.SupportedStorages to
-                        // already be a list.
+                        // Matches on StorageType.
                         this.Settings.SupportedStorages.RemoveAll(delegate (StorageProp s)
                         {
                             return s.StorageType == sp.StorageType;
@@ -86,9 +89,17 @@ namespace DorviVio.Windows.Common.Provision
             }
             if (pol.DorviVio != null)
             {
-                // This.DorviVio and its URL must already exist.
+                // This.DorviVio and its URL are created when they are absent.
+                if (this.DorviVio == null)
+                {
+                    this.DorviVio = new DorviVio();
+                }
                 if (pol.DorviVio.URL != null)
                 {
+                    if (this.DorviVio.URL == null)
+                    {
+                        this.DorviVio.URL = new Url();
+                    }
                     this.DorviVio.URL.Editable = pol.DorviVio.URL.Editable;
                     this.DorviVio.URL.Value = pol.DorviVio.URL.Value;
                 }

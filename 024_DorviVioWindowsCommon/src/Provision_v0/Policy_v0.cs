@@ -95,10 +95,12 @@ namespace DorviVio.Windows.Common.Provision_v0
                     // Entries are matched on StorageType, and an incoming entry replaces the
                     // existing one. For example, existing [SP, CIFS] merged with [CIFS'] gives
                     // [SP, CIFS'].
+                    if (this.Settings.SupportedStorages == null)
+                    {
+                        this.Settings.SupportedStorages = new List<Windows.Common.Provision.StorageProp>();
+                    }
                     foreach (Windows.Common.Provision.StorageProp sp in pol.Settings.SupportedStorages)
                     {
-                        // This expects this.Settings.SupportedStorages to already hold a list.
-                        // Unlike the other sections, no list is created here.
                         this.Settings.SupportedStorages.RemoveAll(delegate (Windows.Common.Provision.StorageProp s)
                         {
                             return s.StorageType == sp.StorageType;
@@ -107,12 +109,19 @@ namespace DorviVio.Windows.Common.Provision_v0
                     }
                 }
             }
-            // This block writes into this.DorviVio and its URL without creating them, so both
-            // must already exist.
+            // This block writes into this.DorviVio and its URL, creating them when they are absent.
             if (pol.DorviVio != null)
             {
+                if (this.DorviVio == null)
+                {
+                    this.DorviVio = new Windows.Common.Provision.DorviVio();
+                }
                 if (pol.DorviVio.URL != null)
                 {
+                    if (this.DorviVio.URL == null)
+                    {
+                        this.DorviVio.URL = new Windows.Common.Provision.Url();
+                    }
                     this.DorviVio.URL.Editable = pol.DorviVio.URL.Editable;
                     this.DorviVio.URL.Value = pol.DorviVio.URL.Value;
                 }
