@@ -32,16 +32,15 @@ namespace DorviVio.Windows.Common.ResultHandlers
                 if (stringResult[0] == "1")
                 {
                     // In mode "2" each entry uses a blank full name or user name to fall back to
-                    // the field before it. The loop reads index+2 while stepping by two, so the
-                    // final pair can read past the array and throw.
+                    // the field before it. A missing field after the final pair counts as blank.
                     if (stringResult[1] == "2")
                     {
-                        for (int index = 2; index < stringResult.Length; index += 2)
+                        for (int index = 2; index + 1 < stringResult.Length; index += 2)
                         {
                             userList.Add(new UserData
                             {
                                 Fullname = (!string.IsNullOrEmpty(stringResult[index + 1]) ? stringResult[index + 1] : stringResult[index]),
-                                Username = (!string.IsNullOrEmpty(stringResult[index + 2]) ? stringResult[index + 2] : stringResult[index + 1])
+                                Username = (index + 2 < stringResult.Length && !string.IsNullOrEmpty(stringResult[index + 2]) ? stringResult[index + 2] : stringResult[index + 1])
                             });
                         }
                     }
@@ -49,14 +48,14 @@ namespace DorviVio.Windows.Common.ResultHandlers
                     {
                         // Mode "1" is the same as mode "2" but skips entries whose first field is
                         // empty.
-                        for (int index = 2; index < stringResult.Length; index += 2)
+                        for (int index = 2; index + 1 < stringResult.Length; index += 2)
                         {
                             if (!string.IsNullOrEmpty(stringResult[index]))
                             {
                                 userList.Add(new UserData
                                 {
                                     Fullname = (!string.IsNullOrEmpty(stringResult[index + 1]) ? stringResult[index + 1] : stringResult[index]),
-                                    Username = (!string.IsNullOrEmpty(stringResult[index + 2]) ? stringResult[index + 2] : stringResult[index + 1])
+                                    Username = (index + 2 < stringResult.Length && !string.IsNullOrEmpty(stringResult[index + 2]) ? stringResult[index + 2] : stringResult[index + 1])
                                 });
                             }
                         }
