@@ -122,6 +122,26 @@ namespace DorviVio.Windows.Common.Tests
         }
 
         [Fact]
+        public void ListingAFolderOfADriveWhoseAddressHasCapitalsLeavesTheFolderItselfOut()
+        {
+            _server.On("share.asmx", "Login", LoginAnswer($"<ResultCode>0</ResultCode><Result>{Token}</Result>"))
+                   .On("storage.asmx", "Login", $"<LoginResponse{Tempuri}><LoginResult><ResultCode>0</ResultCode><Result>{StorageToken}</Result></LoginResult></LoginResponse>")
+                   .On("storage.asmx", "GetFiles", $"<GetFilesResponse{Tempuri}><GetFilesResult><ResultCode>0</ResultCode><Result>" +
+                       "<ESFileInfo><fileUrl>https://files.example/Docs/Reports</fileUrl><fileName>Reports</fileName><isDirectory>true</isDirectory></ESFileInfo>" +
+                       "<ESFileInfo><fileUrl>https://files.example/Docs/Reports/q1.xlsx</fileUrl><fileName>q1.xlsx</fileName><fileSize>10</fileSize></ESFileInfo>" +
+                       "</Result></GetFilesResult></GetFilesResponse>");
+            var config = Configuration.Instance;
+            config.Storages.Clear();
+            config.Storages.Add(new StorageSettings { Name = "Docs", Url = "https://files.example/Docs/", StorageType = StorageType.SP, PolicySettings = new DrivePolicySettings { OTPFormats = new List<OtpFormat>() } });
+            ReInit("secret-5", config.Storages.ConvertAll(s => s.ToStorageInfo()));
+
+            // As the explorer opens the folder "Reports" of the drive.
+            var files = StorageSoapHandler.Instance.GetFiles("Docs", "Reports").Result;
+
+            Assert.Equal(new[] { @"Docs\Reports\q1.xlsx" }, files.Files.Select(f => f.RelativePath).ToArray());
+        }
+
+        [Fact]
         public void FailedListingAnswerBecomesAnErrorWithTheServersCode()
         {
             _server.On("share.asmx", "Login", LoginAnswer($"<ResultCode>0</ResultCode><Result>{Token}</Result>"))

@@ -113,7 +113,7 @@ namespace DorviVio.Windows.Common.ResultHandlers
 				// Relative paths without the storage prefix are made full so the comparison
 				// matches the server's absolute URLs.
 				if (!string.IsNullOrEmpty(storageUrl) && !fileUrl.StartsWith(storageUrl.ToLower()))
-					fileUrl = storageUrl + fileUrl;
+					fileUrl = storageUrl.ToLower() + fileUrl;
 
                 if (resultFilesObj != null)
 				{
@@ -427,11 +427,10 @@ namespace DorviVio.Windows.Common.ResultHandlers
 				// A missing server version counts as 0.0, which matches neither marker rule, so
 				// the check is skipped.
 				System.Version wsVersion = fWsVersion != (System.Version)null ? fWsVersion : new System.Version(0, 0);
-				// The versions are compared as "major.minor" strings, ordinal by culture rules;
-				// "5.10" sorts below "5.2".
+				// The versions are compared numerically by their major and minor parts.
 				if (CheckEOFL &&
-					((wsVersion.ToString(2).CompareTo("5.2") >= 0 && !stringResponse.EndsWith(sEoflMark)) ||
-					 (wsVersion.ToString(2).CompareTo("5.1") == 0 && !stringResponse.EndsWith(sEoflMark51))))
+					((new System.Version(wsVersion.Major, wsVersion.Minor) >= new System.Version(5, 2) && !stringResponse.EndsWith(sEoflMark)) ||
+					 (wsVersion.Major == 5 && wsVersion.Minor == 1 && !stringResponse.EndsWith(sEoflMark51))))
 				{
 					// A missing marker means a truncated list; throwing keeps a partial listing
 					// from being taken as complete.
@@ -504,7 +503,7 @@ namespace DorviVio.Windows.Common.ResultHandlers
 								// deleted flag and the result starts with the lower-cased storage
 								// URL; then one more field is consumed.
 								if (fileInfo[6] != "true" && !combinedServerUrl.EndsWith(":") &&
-									combinedServerUrl.ToLower().StartsWith(storageUrl))
+									combinedServerUrl.ToLower().StartsWith(storageUrl.ToLower()))
 								{
 									serverFile.ServerPath = Uri.UnescapeDataString(combinedServerUrl);
 									i++;
@@ -527,7 +526,7 @@ namespace DorviVio.Windows.Common.ResultHandlers
 										// server path and is rejoined under the same rule.
 										string combinedNewUrl = fileInfo[i] + ":" + fileInfo[i + 1];
 										if (!combinedNewUrl.EndsWith(":") &&
-											combinedNewUrl.ToLower().StartsWith(storageUrl))
+											combinedNewUrl.ToLower().StartsWith(storageUrl.ToLower()))
 										{
 											serverFile.AFSNewUrl = combinedNewUrl;
 										}
