@@ -9,6 +9,12 @@ namespace DorviVio.Windows.Common.ResultHandlers
             var result = new SoapResults.EventIdSoapResult();
 
             var csResult = serverResponse as EsStorage.CreateFolderResult;
+            if (csResult == null)
+            {
+                result.ErrorCode = Soap.SoapHandler.EXCEPTION_CODE_CALL_SOAP_ERROR;
+                result.ErrorMessage = "Unexpected server response.";
+                return result;
+            }
             if (csResult.ResultCode == 0)
             {
                 // A missing background operation id becomes Guid.Empty, so callers test for

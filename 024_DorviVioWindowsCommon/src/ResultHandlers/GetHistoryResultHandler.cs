@@ -10,6 +10,12 @@ namespace DorviVio.Windows.Common.ResultHandlers
             var result = new SoapResult();
 
             var csResult = serverResponse as EsHistory.GetHistoryResult;
+            if (csResult == null)
+            {
+                result.ErrorCode = Soap.SoapHandler.EXCEPTION_CODE_CALL_SOAP_ERROR;
+                result.ErrorMessage = "Unexpected server response.";
+                return result;
+            }
             if (csResult.ResultCode == 0)
             {
                 // LastAccessedAt is converted to local time in place on the server's items before
