@@ -9,6 +9,12 @@ namespace DorviVio.Windows.Common.ResultHandlers
             var result = new SoapResult();
 
             var csResult = serverResponse as EsSearch.SearchResult;
+            if (csResult == null)
+            {
+                result.ErrorCode = Soap.SoapHandler.EXCEPTION_CODE_CALL_SOAP_ERROR;
+                result.ErrorMessage = "Unexpected server response.";
+                return result;
+            }
             if (csResult.ResultCode == 0)
                 result.Result = csResult;
             else
