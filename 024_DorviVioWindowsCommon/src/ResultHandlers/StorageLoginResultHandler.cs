@@ -92,6 +92,12 @@ namespace DorviVio.Windows.Common.ResultHandlers
             {
                 // Any other reply type is cast to string, and a non-string value throws here.
                 string resString = (string)serverResponse;
+                if (resString == null)
+                {
+                    res.ErrorCode = SoapHandler.EXCEPTION_CODE_CALL_SOAP_ERROR;
+                    res.Result = StorageLoginStatus.Unknown;
+                    return res;
+                }
                 // Codes -1 and -3 mean the share token used for storage login was rejected.
                 if (resString.StartsWith("-1;") || resString.StartsWith("-3;"))
                 {
@@ -129,7 +135,7 @@ namespace DorviVio.Windows.Common.ResultHandlers
                     {
                         res.Result = StorageLoginStatus.InvalidUsernameOrPassword;
                     }
-                    else
+                    else if (res.Result != StorageLoginStatus.InvalidESToken)
                     {
                         res.Result = StorageLoginStatus.Unknown;
                     }
