@@ -18,6 +18,9 @@ namespace DorviVio.Windows.Common.Services
     {
         private IMessenger _messenger;
 
+        // Web-edit flag from the last loaded policy, kept until the server version is known.
+        private bool? _policyWebEdit;
+
         public LoginStatusProvider(IMessenger messenger)
         {
             _messenger = messenger;
@@ -67,6 +70,7 @@ namespace DorviVio.Windows.Common.Services
         /// </summary>
         private void PolicyLoadedMessageHandler(PolicyLoadedMessage message)
         {
+            _policyWebEdit = message.Policy.Settings.IsWebEditEnabled;
             if (IsV13)
             {
                 LoginFeatures = new LoginFeaturesModel(
@@ -97,7 +101,7 @@ namespace DorviVio.Windows.Common.Services
             {
                 // Keeps the web-edit flag set by policy so a later features message doesn't reset
                 // it, whatever order the two messages arrive in.
-                bool isSupportWebEdit = LoginFeatures.IsSupportWebEdit;
+                bool isSupportWebEdit = _policyWebEdit ?? LoginFeatures.IsSupportWebEdit;
                 LoginFeatures = new LoginFeaturesModel(
                     message.LoginFeatures.IsSupportUniversalSearch,
                     message.LoginFeatures.IsSupportFavourites,
