@@ -110,11 +110,12 @@ namespace DorviVio.Windows.Common.Soap
 
         public override SoapResult ProcessException(string actionName, object[] paramValues, object extraValue, ISoapRequestParameters requestParams, SoapResultHandlerDelegate resultHandler, int subcallNo, Exception ex)
         {
-            // Only the four login actions map an "Unauthorized." response to an
+            // Only the five login actions map an "Unauthorized." response to an
             // invalid-credentials result. Every other exception falls through to the base
             // classification.
             if (actionName == METHOD_LOGIN_WS || actionName == METHOD_AD2_LOGIN_WS || 
-                actionName == METHOD_LOGIN_MOBILE || actionName == METHOD_LOGIN_MOBILE2)
+                actionName == METHOD_LOGIN_MOBILE || actionName == METHOD_LOGIN_MOBILE2 ||
+                actionName == METHOD_AD2_LOGIN_STORAGE)
             {
                 // Catch wrong username/password exception.
                 if (ex is TargetInvocationException && ex.InnerException is WebException && ex.InnerException.Message.Contains("Unauthorized."))
