@@ -211,6 +211,7 @@ namespace DorviVio.Windows.Common.Soap
     private bool fNoFindUsers2;
     private bool fNoOperationResult;
     private bool fNoOAuthSupported;
+    private string fClientPublicKey;
 
     private TLSProtocolForClientAppsType fTlsProtocolConfigured;
 
@@ -1957,6 +1958,7 @@ namespace DorviVio.Windows.Common.Soap
           var tupleKey = RSAHelper.CreateKeyPair();
           string clientKey = tupleKey.Item2;
           ClientKey = tupleKey.Item1;
+          fClientPublicKey = clientKey;
 
           var options = new GetOAuthProvidersOptions()
           {
@@ -1993,7 +1995,7 @@ namespace DorviVio.Windows.Common.Soap
 
       var options = new CompleteOAuthLoginOptions();
 
-      SetLoginOptions(options, ClientKey, token);
+      SetLoginOptions(options, fClientPublicKey, token);
 
       var shareLoginResultHandler = new ShareLoginResultHandler (true, this);
       shareLoginResultHandler.ClientKey = ClientKey;
@@ -2176,7 +2178,10 @@ namespace DorviVio.Windows.Common.Soap
         }
       }
 
-      tlsProtocolErrorThrownLastTime = DateTime.MinValue;
+      if (TlsProtocolUse == TlsProtocolConfigured)
+      {
+        tlsProtocolErrorThrownLastTime = DateTime.MinValue;
+      }
       SetServicePointManagerTlsProtocol(TlsProtocolUse, SoapUrl);
     }
 
@@ -2258,7 +2263,7 @@ namespace DorviVio.Windows.Common.Soap
     {
       if (tlsProtocol == TLSProtocolForClientAppsType.Auto)
       {
-        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
       }
       else if (tlsProtocol == TLSProtocolForClientAppsType.TLS10)
       {
