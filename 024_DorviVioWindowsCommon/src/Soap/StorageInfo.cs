@@ -324,14 +324,14 @@ namespace DorviVio.Windows.Common.Soap
                 this.IsBackgroundOperationsRequired == other.IsBackgroundOperationsRequired &&
                 this.IsDeltaSyncSupported == other.IsDeltaSyncSupported &&
                 this.DeltaSyncSizeLimit == other.DeltaSyncSizeLimit &&
-                (this.PolicySettings?.Equals(other.PolicySettings) ?? false) &&
-                (this.UserStorageProperties?.Equals(other.UserStorageProperties) ?? false) &&
-                (this.StorageProperties?.Equals(other.StorageProperties) ?? false);
+                object.Equals(this.PolicySettings, other.PolicySettings) &&
+                object.Equals(this.UserStorageProperties, other.UserStorageProperties) &&
+                object.Equals(this.StorageProperties, other.StorageProperties);
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.Id.GetHashCode() ^ this.DriveId.GetHashCode();
         }
     }
 }
