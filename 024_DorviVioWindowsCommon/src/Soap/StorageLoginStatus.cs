@@ -12,10 +12,15 @@ namespace DorviVio.Windows.Common.Soap
         /// Unknown is zero so a missing value is not taken for Success; the numbers must stay in
         /// step with the service.
         /// </summary>
+        [EnumMember]
         Unknown = 0,
+        [EnumMember]
         Success = 1,
+        [EnumMember]
         InvalidUsernameOrPassword = 2,
+        [EnumMember]
         InvalidESToken = 3,
+        [EnumMember]
         NoPermissions = 4
     }
 }
