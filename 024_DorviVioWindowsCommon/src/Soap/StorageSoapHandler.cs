@@ -815,7 +815,7 @@ namespace DorviVio.Windows.Common.Soap
 
                     // Alternate-auth storages are blocked at once on a bad password so that stored
                     // credentials are not retried. System-auth storages retry once with a new
-                    // share token. Both branches then throw.
+                    // share token. Both branches then throw, unless that retry succeeds.
                     if (storInfo.LoginStatus == StorageLoginStatus.InvalidUsernameOrPassword)
                     {
                         this.LogI("Storage - {0}, IsAlterAuth - {1}", storInfo.Name, storInfo.IsAlterAuth);
@@ -845,11 +845,11 @@ namespace DorviVio.Windows.Common.Soap
 
                         if (storInfo.BlockLogin)
                         {
-                            // This throw also runs after a successful re-login retry, because rc
-                            // and the status are not rechecked here.
+                            // This throw runs for alternate-auth storages, which are blocked above
+                            // and not retried.
                             ThrowDorviVioError(METHOD_LOGIN, new StorageLoginSoapResult { ErrorCode = -11, ErrorMessage = string.Format(LocaleStrings.Instance.LoginStorageBlocked, storInfo.Name), Result = storInfo.LoginStatus });
                         }
-                        else
+                        else if (rc != 0)
                         {
                             ThrowDorviVioError(METHOD_LOGIN, new StorageLoginSoapResult { ErrorCode = -12, ErrorMessage = LocaleStrings.Instance.LoginStatusInvalidPassword, Result = storInfo.LoginStatus });
                         }
@@ -1224,7 +1224,7 @@ namespace DorviVio.Windows.Common.Soap
             if (fNoStorageGetFiles || (result.ErrorCode == EXCEPTION_CODE_NETWORK_ERROR && result.ErrorMessage != null && (result.ErrorMessage.Contains("404: Not Found") || result.ErrorMessage.StartsWith("InvalidOperationException:"))))
             {
                 fNoStorageGetFiles = true;
-                var methodInfo = fNoGetFiles3 ? null : fSoapClient.GetType().GetMethod(METHOD_GET_FILES_3, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
+                var methodInfo = fNoGetFiles3 ? null : fSoapClient.SoapClientType.GetMethod(METHOD_GET_FILES_3, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
                 if (methodInfo != null)
                 {
                     result = CallSoapService(METHOD_GET_FILES_3, new object[] { IsSecureLogin ? null : storInfo.Token.ToString(), storFullPath, isRecursive, false }, storInfo.Name, new GetFilesRequestParameters(fGetFilesTimeout), handler.HandleResult);
@@ -1236,7 +1236,7 @@ namespace DorviVio.Windows.Common.Soap
                 if (methodInfo == null || (result.ErrorCode == EXCEPTION_CODE_NETWORK_ERROR && result.ErrorMessage != null && result.ErrorMessage.Contains(@"Server did not recognize the value of HTTP Header SOAPAction: http://tempuri.org/GetFiles3.")))
                 {
                     if (methodInfo != null) { fNoGetFiles3 = true; }
-                    methodInfo = fNoGetFiles2 ? null : fSoapClient.GetType().GetMethod(METHOD_GET_FILES_2, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
+                    methodInfo = fNoGetFiles2 ? null : fSoapClient.SoapClientType.GetMethod(METHOD_GET_FILES_2, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
                     if (methodInfo != null)
                     {
                         handler.IsResultString = true;
@@ -1293,7 +1293,7 @@ namespace DorviVio.Windows.Common.Soap
             if (fNoStorageGetFiles || (result.ErrorCode == EXCEPTION_CODE_NETWORK_ERROR && result.ErrorMessage != null && (result.ErrorMessage.Contains("404: Not Found") || result.ErrorMessage.StartsWith("InvalidOperationException:"))))
             {
                 fNoStorageGetFiles = true;
-                var methodInfo = fNoGetFileChangeInLastXSec3 ? null : fSoapClient.GetType().GetMethod(METHOD_GET_FILE_CHANGES_IN_LAST_X_SEC_3, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
+                var methodInfo = fNoGetFileChangeInLastXSec3 ? null : fSoapClient.SoapClientType.GetMethod(METHOD_GET_FILE_CHANGES_IN_LAST_X_SEC_3, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
                 if (methodInfo != null)
                 {
                     result = CallSoapService(METHOD_GET_FILE_CHANGES_IN_LAST_X_SEC_3, new object[] { IsSecureLogin ? null : storInfo.Token.ToString(), storFullPath, isRecursive, interval, false }, storInfo.Name, new GetFilesRequestParameters(fGetFilesTimeout), handler.HandleResult);
@@ -1302,7 +1302,7 @@ namespace DorviVio.Windows.Common.Soap
                 if (methodInfo == null || (result.ErrorCode == EXCEPTION_CODE_NETWORK_ERROR && result.ErrorMessage != null && result.ErrorMessage.Contains(@"Server did not recognize the value of HTTP Header SOAPAction: http://tempuri.org/GetFileChangesInLastXSec3.")))
                 {
                     if (methodInfo != null) { fNoGetFileChangeInLastXSec3 = true; }
-                    methodInfo = fNoGetFileChangeInLastXSec2 ? null : fSoapClient.GetType().GetMethod(METHOD_GET_FILE_CHANGES_IN_LAST_X_SEC_2, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
+                    methodInfo = fNoGetFileChangeInLastXSec2 ? null : fSoapClient.SoapClientType.GetMethod(METHOD_GET_FILE_CHANGES_IN_LAST_X_SEC_2, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
                     if (methodInfo != null)
                     {
                         handler.IsResultString = true;
@@ -1311,7 +1311,7 @@ namespace DorviVio.Windows.Common.Soap
 
                     if (methodInfo == null || (result.ErrorCode == EXCEPTION_CODE_NETWORK_ERROR && result.ErrorMessage != null && result.ErrorMessage.Contains(@"Server did not recognize the value of HTTP Header SOAPAction: http://tempuri.org/GetFileChangesInLastXSec2.")))
                     {
-                        methodInfo = fNoGetFileChangeInLastXSec ? null : fSoapClient.GetType().GetMethod(METHOD_GET_FILE_CHANGES_IN_LAST_X_SEC, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
+                        methodInfo = fNoGetFileChangeInLastXSec ? null : fSoapClient.SoapClientType.GetMethod(METHOD_GET_FILE_CHANGES_IN_LAST_X_SEC, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
                         if (methodInfo != null)
                         {
                             // The XSec2 flag is set only once the XSec method exists, unlike the
@@ -1495,7 +1495,7 @@ namespace DorviVio.Windows.Common.Soap
             if (fNoStorageGetFileInfo || (result.ErrorCode == EXCEPTION_CODE_NETWORK_ERROR && result.ErrorMessage != null && (result.ErrorMessage.Contains("404: Not Found") || result.ErrorMessage.StartsWith("InvalidOperationException:"))))
             {
                 fNoStorageGetFileInfo = true;
-                var methodInfo = fNoGetFileInfo3 ? null : fSoapClient.GetType().GetMethod(METHOD_GET_FILE_INFO_3, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
+                var methodInfo = fNoGetFileInfo3 ? null : fSoapClient.SoapClientType.GetMethod(METHOD_GET_FILE_INFO_3, BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod);
                 if (methodInfo != null)
                 {
                     result = CallSoapService(METHOD_GET_FILE_INFO_3, new object[] { IsSecureLogin ? null : storInfo.Token.ToString(), storFullPath }, storInfo.Name, null, handler.HandleResult);
