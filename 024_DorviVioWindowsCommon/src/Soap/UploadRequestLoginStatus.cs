@@ -12,9 +12,9 @@ namespace DorviVio.Windows.Common.Soap
         /// Unknown is zero so a missing value is not read as Success; keep the numbers matched to
         /// the service.
         /// </summary>
-        Unknown = 0,
-        Success = 1,
-        InvalidUploadRequestId = 2,
-        InvalidESToken = 3
+        [EnumMember] Unknown = 0,
+        [EnumMember] Success = 1,
+        [EnumMember] InvalidUploadRequestId = 2,
+        [EnumMember] InvalidESToken = 3
     }
 }
