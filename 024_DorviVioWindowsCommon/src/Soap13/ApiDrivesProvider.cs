@@ -65,9 +65,10 @@ namespace DorviVio.Windows.Common.Soap13
         }
 
         /// <summary>
-        /// Example: name "a.txt", url "/docs/a.txt", drive url "/" gives dir "&lt;id&gt;:///docs",
-        /// then location "&lt;id&gt;://docs". If the url doesn't end with the name, the url is used
-        /// unprefixed.
+        /// The item's folder relative to the drive url. Example: name "a.txt", url
+        /// "/docs/a.txt", drive url "/" gives dir "/docs", then location "/docs"; with drive url
+        /// "/team", url "/team/docs/a.txt" gives "/docs". If the url doesn't end with the name,
+        /// the whole url is cut instead.
         /// </summary>
         public static string GetItemLocation(string itemName, string itemUrl, Guid driveId, string driveUrl)
         {
@@ -76,7 +77,6 @@ namespace DorviVio.Windows.Common.Soap13
             if (fileDir.EndsWith(itemName))
             {
                 fileDir = fileDir.Substring(0, fileDir.Length - itemName.Length).TrimEnd('/');
-                fileDir = driveId.ToString() + "://" + fileDir;
             }
             // Returns an empty string when the drive url is empty or not shorter than the
             // directory.

@@ -59,7 +59,6 @@ namespace DorviVio.Windows.Common.Soap13
                     if (itemPath.EndsWith(rbii.Name))
                     {
                         itemPath = itemPath.Substring(0, itemPath.Length - rbii.Name.Length).TrimEnd('/');
-                        itemPath = drive.DriveId + "://" + itemPath;
                     }
 
                     if (!string.IsNullOrEmpty(drive?.Url))
