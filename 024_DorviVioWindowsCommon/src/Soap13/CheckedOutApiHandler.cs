@@ -62,9 +62,6 @@ namespace DorviVio.Windows.Common.Soap13
                     if (fileDir.EndsWith(item.Name))
                     {
                         fileDir = fileDir.Substring(0, fileDir.Length - item.Name.Length).TrimEnd('/');
-                        // Reaching here needs a non-null storage, because GetDriveById never
-                        // returns null.
-                        fileDir = storage.DriveId.ToString() + "://" + fileDir;
                     }
                     if (!string.IsNullOrEmpty(storage?.Url) && fileDir.Length > storage.Url.Length)
                     {
