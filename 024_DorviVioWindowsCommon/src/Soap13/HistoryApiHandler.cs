@@ -59,12 +59,11 @@ namespace DorviVio.Windows.Common.Soap13
 
                     var url = "";
                     var fileUrl = element.Url;
-                    // When the URL does not end with the name, fileUrl stays unprefixed, which
-                    // means the location below is cut from the raw URL instead.
+                    // When the URL does not end with the name, the location below is cut from the
+                    // raw URL instead of its folder.
                     if (fileUrl.EndsWith(element.Name))
                     {
                         fileUrl = fileUrl.Substring(0, fileUrl.Length - element.Name.Length).TrimEnd('/');
-                        fileUrl = drive?.DriveId + "://" + fileUrl;
                     }
                     if (!string.IsNullOrEmpty(drive?.Url))
                     {
@@ -101,7 +100,7 @@ namespace DorviVio.Windows.Common.Soap13
                             Access = (StorageAccess) drive.Access,
                             Id = drive.Id,
                             IsShared = drive.IsShared,
-                            Name = element.Name,
+                            Name = drive.Name,
                         },
                         LastAccessedAt = element.LastAccessedAt.DateTime,
                         ViewSupportStatus = element.FileViewSupportStatus == BaseDriveItemPreviewModelFileViewSupportStatus._2
