@@ -271,7 +271,7 @@ namespace DorviVio.Windows.Common.Soap13
         /// <summary>
         /// Builds the app model from a service monitor item. If the drive id is unknown to the
         /// provider, sInfo is null. In that case DriveInfo stays null, and no drive prefix is added
-        /// to fileUrl or the location.
+        /// to fileUrl. The location is the item's folder relative to the drive's URL.
         /// </summary>
         private TrackChangesItemInfo GetTrackChangesItemInfo(global::DorviVio.Desktop.ApiClient.OpenApi.Client.MonitorItemModel mItem)
         {
@@ -302,12 +302,10 @@ namespace DorviVio.Windows.Common.Soap13
             if (location.EndsWith(mItem.Name))
             {
                 location = location.Substring(0, location.Length - mItem.Name.Length).TrimEnd('/');
-                location = (sInfo != null ? sInfo.DriveId + "://" : "") + location;
             }
 
-            // The cut position is the length of the drive's URL, counted on the already prefixed
-            // location string. With a drive URL of "/Docs" (5 characters), the first 5 characters
-            // of location are removed.
+            // The cut position is the length of the drive's URL. With a drive URL of "/Docs" (5
+            // characters), "/Docs/Team" gives "/Team".
             if (!string.IsNullOrEmpty(sInfo?.Url) && location.Length > sInfo.Url.Length)
             {
                 var startIndex = sInfo.Url.Length;
