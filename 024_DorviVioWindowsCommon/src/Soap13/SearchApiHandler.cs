@@ -38,10 +38,11 @@ namespace DorviVio.Windows.Common.Soap13
             return searchRes.GetSoapResult<IEnumerable<ESFileInfo>, SearchForDriveItemsResult>(result =>
             {
                 var res = new List<ESFileInfo>();
+                var fixedDrive = drive;
 
                 foreach (var item in result.Result)
                 {
-                    drive = drive ?? _apiDrivesProvider.GetDriveById(item.DriveId);
+                    drive = fixedDrive ?? _apiDrivesProvider.GetDriveById(item.DriveId);
 
                     var tags = item.Tags == null ? null : item.Tags.Select(t => new DocumentTag
                     {
@@ -55,7 +56,6 @@ namespace DorviVio.Windows.Common.Soap13
                     if (itemPath.EndsWith(item.Name))
                     {
                         itemPath = itemPath.Substring(0, itemPath.Length - item.Name.Length).TrimEnd('/');
-                        itemPath = drive.DriveId + "://" + itemPath;
                     }
 
                     if (!string.IsNullOrEmpty(drive?.Url))
