@@ -76,7 +76,7 @@ namespace DorviVio.Windows.Common.Soap13
             {
                 Result = new ShareAccountStatus
                 {
-                    LoginStatus = userProfile.Status == SettingsProfileStatus.Normal ? Soap.ShareLoginStatus.SS_ERROR_NETWORK_ERROR :
+                    LoginStatus = userProfile.Status == SettingsProfileStatus.Normal ? Soap.ShareLoginStatus.SS_SUCCESS_LOGIN :
                     userProfile.Status == SettingsProfileStatus.PasswordExpired ? Soap.ShareLoginStatus.SS_ERROR_PASSWORD_EXPIRED :
                     userProfile.Status == SettingsProfileStatus.MustChangePassword ? Soap.ShareLoginStatus.SS_ERROR_MUST_CHANGE_PASSWORD :
                     userProfile.Status == SettingsProfileStatus.Disabled ? Soap.ShareLoginStatus.SS_ERROR_ACCOUNT_DISABLED :
@@ -268,8 +268,8 @@ namespace DorviVio.Windows.Common.Soap13
                 ErrorDetails = foRes.Details != null ? string.Join("\n", foRes.Details) : null,
                 Result = foRes.Result.Select(item =>
                 {
-                    // drive may be null here: link allows for it, but DriveInfo dereferences it
-                    // first, so an unknown DriveId throws before the null check is reached.
+                    // GetDriveById throws for an unknown DriveId, so drive is never null here and
+                    // the link's null check never takes its empty branch.
                     var drive = _apiDrivesProvider.GetDriveById(item.DriveId);
                     return new FilePropertyExtended(item)
                     {
