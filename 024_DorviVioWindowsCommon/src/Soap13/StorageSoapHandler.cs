@@ -218,11 +218,10 @@ namespace DorviVio.Windows.Common.Soap13
                 {
                     new CopyMoveItemInfo()
                     {
-                        // The move is sent with the paths exactly as passed in, without
-                        // GetServerPath. Only the first returned event id and item name are read
-                        // back.
-                        DestinationPath = newPath,
-                        SourcePath = oldPath,
+                        // The move is sent with both paths converted by GetServerPath. Only the
+                        // first returned event id and item name are read back.
+                        DestinationPath = ApiDrivesProvider.GetServerPath(newPath),
+                        SourcePath = oapath,
                     }
                 }
             });
@@ -269,7 +268,7 @@ namespace DorviVio.Windows.Common.Soap13
                 result.EventId = dRes.EventIds?.FirstOrDefault();
                 // Only the first entry of Prompts is read, and its messages are joined with
                 // newlines. Prompts under other keys are dropped.
-                result.PromptMessage = dRes.Prompts == null ? null :
+                result.PromptMessage = dRes.Prompts == null || !dRes.Prompts.Any() ? null :
                     string.Join("\n", dRes.Prompts.FirstOrDefault().Value?.ToList().ConvertAll(e => e.Message));
             });
         }
@@ -529,16 +528,15 @@ namespace DorviVio.Windows.Common.Soap13
             // source name at the destination. Only equal counts allow a rename per item.
             if(destNames==null || destNames.Count != files.Count)
             {
-                // With no files listed, the source folder itself is copied or moved. The caller's
-                // relative paths are used as given there, not the server paths used in the
-                // per-file branch.
+                // With no files listed, the source folder itself is copied or moved. The server
+                // paths are used there, as in the per-file branch.
                 items = files == null || files.Count <= 0 ?
                     new CopyMoveItemInfo[]
                     {
                         new CopyMoveItemInfo()
                         {
-                            DestinationPath = dstPath,
-                            SourcePath = srcPath,
+                            DestinationPath = dstServerPath,
+                            SourcePath = srcServerPath,
                         }
                     } :
                     files.Select(f => new CopyMoveItemInfo()
@@ -729,7 +727,9 @@ namespace DorviVio.Windows.Common.Soap13
 
                 FRFolderStatus = fi.FileRequestFolderStatus == DriveItemModelFileRequestFolderStatus._0
                     ? UploadRequestStatus.Active
-                    : UploadRequestStatus.Purging,
+                    : fi.FileRequestFolderStatus == DriveItemModelFileRequestFolderStatus._1
+                        ? UploadRequestStatus.Purging
+                        : (UploadRequestStatus?)null,
 
                 IsEditOnlineSupported = fi.IsEditOnlineSupported,
                 IsFolder = fi.IsDirectory,
