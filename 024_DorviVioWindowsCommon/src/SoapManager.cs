@@ -544,10 +544,10 @@ namespace DorviVio.Windows.Common
                 if (String.IsNullOrEmpty(password) && !useSso)
                     throw new Exception("Invalid Password, cannot be empty !");
 
-                // If the version string is null or unparsable, TryParse sets fVersion to null
-                // rather than leaving it unchanged. IsV12 and IsV13 would then throw until
-                // CheckWSVersion assigns a real version.
-                Version.TryParse(version, out fVersion);
+                // If the version string is null or unparsable, fVersion keeps its current value
+                // until CheckWSVersion assigns a real version.
+                if (Version.TryParse(version, out var parsedVersion))
+                    fVersion = parsedVersion;
 
                 var shareSoapHandler = this.fShareSoapHandler;
                 var sharewebServiceSoapClient = this.fStorageSoapHandler;
@@ -627,6 +627,7 @@ namespace DorviVio.Windows.Common
                 {
                     var apiDrivesProvider = _resolver.Resolve<IApiDrivesProvider>();
                     apiDrivesProvider.RemoveAllStorages();
+                    sharewebServiceSoapClient.RemoveAllStorages();
 
                     foreach (var item in storages)
                     {
