@@ -104,6 +104,7 @@ namespace DorviVio.Windows.Common.Utils
           {
             result.AddRange(GetExceptions(e));
           });
+          break;
         }
         else
         {
