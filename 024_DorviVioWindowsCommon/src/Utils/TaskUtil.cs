@@ -12,7 +12,8 @@ namespace DorviVio.Windows.Common.Utils
     public static Task Delay(int milliseconds)
     {
       var tcs = new TaskCompletionSource<object>();
-      var timer = new Timer((_) => tcs.SetResult(null));
+      Timer timer = null;
+      timer = new Timer((_) => { timer.Dispose(); tcs.SetResult(null); });
       timer.Change(milliseconds, Timeout.Infinite);
       return tcs.Task;
     }
