@@ -91,6 +91,22 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Tests
         }
 
         [Fact]
+        public async Task OauthLoginUrlCarriesTheClientKeyUnchanged()
+        {
+            _server.On("GET", "user/login/secure", 200, "{\"token\":\"session-1\",\"key\":\"server-key\"}");
+
+            var login = await _container.Resolve<IAuthApiClient>().GetOauthLogin("google");
+
+            // As the server reads the query of the page the sign-in window opens.
+            var query = new Uri(login.LoginUrl).Query.TrimStart('?').Split('&')
+                .Select(p => p.Split(new[] { '=' }, 2))
+                .ToDictionary(p => p[0], p => WebUtility.UrlDecode(p[1]));
+            Assert.Equal(new Crypto().EncodePublicKey(null), query["key"]);
+            Assert.Equal("session-1", query["sessionToken"]);
+            Assert.Equal("google", query["providerId"]);
+        }
+
+        [Fact]
         public async Task ExpiredTokenIsRefreshedAndTheRequestRetried()
         {
             var tokens = _container.Resolve<ITokenStore>();
@@ -223,7 +239,8 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Tests
             public RSAKeyFormat KeyFormat => RSAKeyFormat.PEM;
             public Tuple<string, string> CreateKeyPair() => Tuple.Create("client-private", "client-public");
             public byte[] Encrypt(string key, string data, RSAKeyFormat keyFormat = RSAKeyFormat.CSP) => Encoding.UTF8.GetBytes(data);
-            public string EncodePublicKey(string cspPublicKey) => cspPublicKey;
+            /// <summary>A PEM public key, as the program's provider encodes one.</summary>
+            public string EncodePublicKey(string cspPublicKey) => "-----BEGIN PUBLIC KEY-----\nMFwwDQYJKoZIhvcNAQEBBQADSwAwSAJBAL+7/zS1x9OZ2qLi0Bp4lKqv3tH1sF0D\ncQ4cV1xmA9uYkE8eQ+M/iN2wqK5pRzC3n0bYvJ7hT6dU2gXWfLoPaMsCAwEAAQ==\n-----END PUBLIC KEY-----";
             public string Decrypt(string key, byte[] data) => throw new NotSupportedException();
             public string Encrypt(string plainData) => throw new NotSupportedException();
             public string Decrypt(string encryptedData) => throw new NotSupportedException();

@@ -145,9 +145,9 @@ public class AuthApiClient : IAuthApiClient
         var keyPair = _cryptoProvider.CreateKeyPair();
         var publicKey = _cryptoProvider.EncodePublicKey(keyPair.Item2);
 
-        // Query values are inserted without URL encoding, so a provider id or key containing '&',
-        // '+' or '=' changes the query string.
-        var loginUrl = $"user/login/oauth?providerId={providerId}&key={publicKey}&deviceID={_deviceInfoProvider.DeviceId}&sessionToken={session.Item1}";
+        // Query values are URL-encoded, so a provider id or key containing '&', '+' or '=' keeps
+        // the query string intact.
+        var loginUrl = $"user/login/oauth?providerId={Uri.EscapeDataString(providerId)}&key={Uri.EscapeDataString(publicKey)}&deviceID={Uri.EscapeDataString(_deviceInfoProvider.DeviceId)}&sessionToken={Uri.EscapeDataString(session.Item1)}";
         // Combining with the base Uri drops the base's last path segment unless the base URL ends
         // with '/'.
         var loginUrlAbsolute = new Uri(new Uri(_apiClient.BaseUrl), loginUrl).AbsoluteUri;
@@ -195,8 +195,8 @@ public class AuthApiClient : IAuthApiClient
         var credentials = new Credentials {Username = _credentialsStore.Credentials.UserName, 
             Password = _credentialsStore.Credentials.Password};
         var credsXml = XmlHelper.SerializeToXml(credentials, false);
-        // The server key is always read as PEM here, whatever format CreateSession requested.
-        var credsXmlEnc = _cryptoProvider.Encrypt(csKey, credsXml, Core.Model.RSAKeyFormat.PEM);
+        // The server key is read in the crypto provider's format, matching what CreateSession requested.
+        var credsXmlEnc = _cryptoProvider.Encrypt(csKey, credsXml, _cryptoProvider.KeyFormat);
         // Create Request Body
         var req = new SecureLoginRequest
         {
