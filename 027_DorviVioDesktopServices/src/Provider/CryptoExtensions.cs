@@ -8,7 +8,7 @@ namespace DorviVio.Desktop.Services.Provider
     {
         public static IEnumerable<string> Split(this string str, int chunkSize)
         {
-            return Regex.Matches(str, string.Format(".{{1,{0}}}", chunkSize)).Cast<Match>().ToList().ConvertAll(m => m.Value);
+            return Regex.Matches(str, string.Format(".{{1,{0}}}", chunkSize), RegexOptions.Singleline).Cast<Match>().ToList().ConvertAll(m => m.Value);
         }
     }
 }
