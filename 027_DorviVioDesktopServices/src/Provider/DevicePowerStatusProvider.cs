@@ -64,7 +64,7 @@ namespace DorviVio.Desktop.Services.Provider
                     Status = DevicePowerStatus.Operating;
                 }
             }
-            else
+            else if (mode == PowerModes.Resume)
             {
                 try
                 {
