@@ -219,7 +219,7 @@ namespace DorviVio.Desktop.Services.Provider
         {
             if (tlsProtocol == TlsProtocolMode.Auto)
             {
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             }
             else if (tlsProtocol == TlsProtocolMode.TLS10)
             {
