@@ -14,7 +14,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
         /// </summary>
         private List<FileActivityItem> _childItems = new List<FileActivityItem>();
 
-        // Read and written by the accessor helpers of FileActivityItem.3.cs.
+        // Read and written by the accessor helpers of FileActivityItem.Accessors.cs.
         private string DisplayName;
         private string Description;
         private FileActivityItemParameters ItemParameters;

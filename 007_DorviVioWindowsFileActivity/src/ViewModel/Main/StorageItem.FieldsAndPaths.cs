@@ -30,7 +30,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.Main
 
         private bool isHidden;
 
-        // Read and written by the private accessors at the end of StorageItem.3.cs.
+        // Read and written by the private accessors at the end of StorageItem.Accessors.cs.
         private int sortOrder;
         private string fileUrl2;
         private bool checkedOutLock;

@@ -50,7 +50,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.ManagePermissions
         private bool AllowDelete;
         private Guid ShareId;
 
-        // Held by ManagePermissionsWindowState.6.cs (PostSharp-woven glue, left out of the build).
+        // Held by ManagePermissionsWindowState.PostSharpGlue.cs (PostSharp-woven glue, left out of the build).
         protected bool hasErrors;
         private EventHandler<DataErrorsChangedEventArgs> errorsChangedHandler;
         System.Collections.ObjectModel.ObservableCollection<UserItem> Users { get; set; }

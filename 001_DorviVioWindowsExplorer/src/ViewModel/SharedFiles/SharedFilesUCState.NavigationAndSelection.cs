@@ -71,7 +71,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.SharedFiles
         /// </summary>
         public async void LoadFiles()
         {
-            // The Loader-based LoadFilesAsync2 (SharedFilesUCState.4.cs) fetches the files of the
+            // The Loader-based LoadFilesAsync2 (SharedFilesUCState.ModesAndAccessors.cs) fetches the files of the
             // current path; they replace the list shown. No result (no loader, offline, or the
             // root, which the main window reloads itself) leaves the list as it is.
             var files = await LoadFilesAsync2();
