@@ -91,7 +91,7 @@ namespace DorviVio.Windows.Explorer.Tests
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "DorviVio.sln")))
                 dir = dir.Parent;
-            var src = Path.Combine(dir.FullName, "001_DorviVioWindowsExplorer", "src");
+            var src = Path.Combine(dir.FullName, "DorviVio.Windows.Explorer", "src");
             var app = XDocument.Load(Path.Combine(src, "App.xaml"));
             yield return app;
             foreach (var merged in app.Descendants().Where(e => e.Name.LocalName == "ResourceDictionary" && e.Attribute("Source") != null))
