@@ -89,7 +89,7 @@ namespace DorviVio.Windows.Common.Provision
             }
             if (pol.DorviVio != null)
             {
-                // This.DorviVio and its URL are created when they are absent.
+                // this.DorviVio and its URL are created when they are absent.
                 if (this.DorviVio == null)
                 {
                     this.DorviVio = new DorviVio();
