@@ -3,19 +3,19 @@ using DorviVio.Windows.Common.Config;
 namespace DorviVio.Windows.Common.Interfaces
 {
     /// <summary>
-    /// Every member is private and has no setter, so these values are only ever read through the
-    /// private getters.
+    /// An implementer supplies the four settings objects; the other members read their parts
+    /// from them.
     /// </summary>
     public abstract class IConfigHelper
     {
-        private Configuration Configuration { get; }
-        private CommonSettings CommonSettings { get; }
+        public abstract Configuration Configuration { get; }
+        public abstract CommonSettings CommonSettings { get; }
 
-        private DebugSettings DebugSettings => Configuration.Debug;
-        private ProxySettings ProxySettings => CommonSettings.Proxy;
-        private SyncStateSettings SyncStateSettings { get; }
-        private UserSettings UserSettings => Configuration.UserSettings;
-        private UiSettings UiSettings { get; }
-        private MainWindowUiSettings MainWindowUiSettings => UiSettings.MainUiSettings;
+        public DebugSettings DebugSettings => Configuration.Debug;
+        public ProxySettings ProxySettings => CommonSettings.Proxy;
+        public abstract SyncStateSettings SyncStateSettings { get; }
+        public UserSettings UserSettings => Configuration.UserSettings;
+        public abstract UiSettings UiSettings { get; }
+        public MainWindowUiSettings MainWindowUiSettings => UiSettings.MainUiSettings;
     }
 }
