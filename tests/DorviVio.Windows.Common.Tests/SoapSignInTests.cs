@@ -154,5 +154,18 @@ namespace DorviVio.Windows.Common.Tests
             Assert.Equal(-5, error.ErrorCode);
             Assert.Equal("Folder not found", error.ErrorMessage);
         }
+
+        [Fact]
+        public void ExternalGroupAnswerWithoutAResultIsReportedAsSuch()
+        {
+            _server.On("share.asmx", "Login", LoginAnswer($"<ResultCode>0</ResultCode><Result>{Token}</Result>"))
+                   .On("share.asmx", "CreateExternalGroup", $"<CreateExternalGroupResponse{Tempuri} />");
+            ReInit("secret-6");
+            Assert.True(_manager.Login());
+
+            var error = Assert.Throws<SoapHandlerException>(() => ShareSoapHandler.Instance.CreateExternalGroup("Partners", new EsShare2.ExternalRecipient[0]));
+
+            Assert.Equal("The response is null!", error.ErrorMessage);
+        }
     }
 }

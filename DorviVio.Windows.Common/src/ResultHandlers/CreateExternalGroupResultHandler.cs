@@ -5,8 +5,7 @@ using DorviVio.Windows.Common.SoapResults;
 namespace DorviVio.Windows.Common.ResultHandlers
 {
     /// <summary>
-    /// The reply is cast with "as", so a reply of another type, or null, gives null and then throws
-    /// on ResultCode.
+    /// A reply of another type, or null, becomes the wrong-response error (-10000).
     /// </summary>
     public class CreateExternalGroupResultHandler : SoapResultHandler
     {
@@ -15,6 +14,7 @@ namespace DorviVio.Windows.Common.ResultHandlers
             var swsResult = serverResponse as IntegerResult;
 
             var result = new SoapResult();
+            if (swsResult == null) return GetWrongSoapResult(result, serverResponse);
             // Result is set only when ResultCode is 0; otherwise only the error fields are filled.
             if (swsResult.ResultCode == 0)
             {
