@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Threading;
@@ -8,6 +10,7 @@ using Autofac;
 using DorviVio.Windows.Common.Config;
 using DorviVio.Windows.Explorer.Handlers;
 using DorviVio.Windows.Explorer.Tasks.FileOpen;
+using DorviVio.Windows.Explorer.Tasks.Models;
 using DorviVio.Windows.Explorer.ViewModel.FileActivity.Parameters;
 using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
@@ -112,6 +115,29 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.True(closeTask.Item.IsCompleted, closeTask.Item.ErrorMessage);
             Assert.Contains("https://files.example/docs/minutes.docx", _server.Requests.Single(r => r.Action == "UndoCheckOutFile").Text);
             Assert.False(_host.Db.ExistsOpenedFile(file.FileUrl));
+        }
+
+        [Fact]
+        public void The_close_of_the_old_name_after_a_save_as_keeps_the_opened_file_record_of_the_new_name()
+        {
+            var local = LocalFile("notes.docx", "Notes.");
+            var renamed = LocalFile("notes 2.docx", "Notes, saved under a new name.");
+            var handler = ActivityQueue.Run(_scope);
+            var finished = new ManualResetEventSlim();
+            handler.TaskFinished += task => finished.Set();
+            var wordTask = _scope.Resolve<MsWordOpenTask>(new TypedParameter(typeof(StorageItem), ProgramHost.File("notes.docx")), new TypedParameter(typeof(string), local),
+                new TypedParameter(typeof(FileActivityItemParameters), new OpenFileParameters { AssociatedAppName = "Microsoft Word" }),
+                new TypedParameter(typeof(ShellHookWindowHandler), null), new TypedParameter(typeof(WinEventHookHandler), null));
+            // Word's window stays open under the new name (its hooks are Windows-only); the save as
+            // is taken up as Word's and Excel's save-as handlers take it up.
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            ((Dictionary<IntPtr, OpenedFileWindowOptions>)typeof(FileOpenTask).GetProperty("FileWindowOptions", flags).GetValue(wordTask)).Add((IntPtr)1, new OpenedFileWindowOptions());
+            var relPath = @"Docs\notes 2.docx";
+            typeof(FileOpenTask).GetMethod("ProcessDocumentRename", flags).Invoke(wordTask, new object[] { "notes 2.docx", renamed, relPath, Configuration.Instance.GetSiteByRelativePath(relPath) });
+
+            // The close job of the old name ends; the new document is still open.
+            Assert.True(finished.Wait(TimeSpan.FromSeconds(20)));
+            Assert.True(_host.Db.ExistsOpenedFile(wordTask.StorageItem.FileUrl));
         }
 
         [Fact]

@@ -494,7 +494,7 @@ namespace DorviVio.Windows.Explorer.Tasks.FileOpen
                 item.Finished -= FileOpenTask_UploadCompleted;
             }
 
-            _dbContextHelper.DownloadsDb().RemoveOpenedFile(StorageItem.FileUrl);
+            _dbContextHelper.DownloadsDb().RemoveOpenedFile(item.StorageItem.FileUrl);
             FilesInProgressUtil.Instance.RemoveFileInProgressFullPath(item.LocalPath);
 
             var storageItem = item.StorageItem;
