@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Autofac;
+using DorviVio.Windows.FileActivity.Tasks;
 using DorviVio.Windows.FileActivity.Tests;
+using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.LocalStore;
 using DorviVio.Windows.Sync.Tasks;
 using DorviVio.Windows.Sync.Timers;
@@ -188,6 +191,21 @@ namespace DorviVio.Windows.Sync.Tests
             Assert.Equal(content.Length, record.LocalSize);
             Assert.Equal(GalsaRio.Common.Utils.DateTimeUtil.DateTimeToUnixTimestamp(Edited), record.ServerLMT);
             Assert.Equal(Edited, record.LocalLMT.ToUniversalTime());
+        }
+
+        [Fact]
+        public void CancelledDownloadIsNotRecordedAsInStep()
+        {
+            Sync("Reports", Item("Reports", "q1.txt", 7, Edited));
+            var item = Assert.Single(_host.Queue.Queued);
+            var task = (FileActivityTask)_host.Container.Resolve(item.TaskType, new TypedParameter(typeof(FileActivitySyncItem), item));
+
+            // The user cancels the sync before the download completes.
+            task.Cancel();
+            task.ProcessMain();
+
+            Assert.Equal(FileActivityStatus.Cancelled, item.Status);
+            Assert.Null(_host.Db.FindOneFileByName(@"Docs\Reports\q1.txt"));
         }
 
         [Fact]

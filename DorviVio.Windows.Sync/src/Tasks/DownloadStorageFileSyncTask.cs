@@ -1,3 +1,4 @@
+using DorviVio.Windows.Common.Exceptions;
 using DorviVio.Windows.Common.Services;
 using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.FileActivity.Exceptions.FileActivity;
@@ -58,11 +59,11 @@ namespace DorviVio.Windows.Sync.Tasks
             }
             else
             {
-                // A cancelled run reports success without touching the file, so the caller still
-                // persists the record and logs the server event.
+                // A cancelled run ends as an abort, so the caller neither persists the record nor
+                // logs the server event, and the file is synced again later.
                 if (cancellationTokenSource.IsCancellationRequested)
                 {
-                    return FileProcessResult.SUCCESS;
+                    throw new SyncAbortException();
                 }
 
                 string fullPath = Path.Combine(RootPath, ESFile.Name);
