@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Autofac;
+using DorviVio.Windows.Common;
+using DorviVio.Windows.Common.Soap;
 using DorviVio.Windows.Common.EsWorkflows;
 using DorviVio.Windows.Explorer.Commands.FileVersions;
 using DorviVio.Windows.Explorer.Commands.FileWatch;
@@ -116,6 +119,29 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.True(FileActivityStatus.Completed == item.Status, item.ErrorMessage);
             Assert.Equal(content, File.ReadAllBytes(item.LocalPath));
             Assert.Contains("shareId=42", _server.Requests.Single(r => r.Path.EndsWith("/GetFile.ashx")).Query);
+        }
+
+        [Fact]
+        public void SharedOutFileOnAV13ServerIsDownloadedFromItsDrive()
+        {
+            var shared = new SharedFileItem("minutes.txt", SharedFilesMode.SharedOut) { ShareId = "42" };
+            // As the shared-files loader fills it in from a V13 server: the link into the user's drive.
+            shared.File.FileUrl = shared.Link = "0b5c7d9e-1f2a-4b3c-8d4e-5f6a7b8c9d0e://Minutes/minutes.txt";
+            var item = new SharedDownload().Queued(shared, Path.Combine(_host.Downloads, "minutes.txt"));
+            var task = _scope.Resolve<DownloadSharedFileTask>(new TypedParameter(typeof(FileActivityItem), item));
+            var manager = _host.Container.Resolve<SoapManager>();
+            manager.ReInit(_server.BaseUrl, "jroe", "secret", false, false, new List<StorageInfo> { ProgramHost.Drive() }, "13.0");
+            try
+            {
+                var args = new object[] { new SharedFileDownloadInfo { ServerPath = "", LocalPath = item.LocalPath }, null, null, null };
+                typeof(DownloadSharedFileTask).GetMethod("BuildDownloadUrl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(task, args);
+
+                Assert.EndsWith("/drive/0b5c7d9e-1f2a-4b3c-8d4e-5f6a7b8c9d0e/items/download/Minutes/minutes.txt", (string)args[1]);
+            }
+            finally
+            {
+                manager.ReInit(_server.BaseUrl, "jroe", "secret", false, false, new List<StorageInfo> { ProgramHost.Drive() }, "7.2");
+            }
         }
 
         [Fact]

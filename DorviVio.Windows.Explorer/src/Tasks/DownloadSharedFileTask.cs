@@ -151,6 +151,14 @@ namespace DorviVio.Windows.Explorer.Tasks
                     // "operations/{guid}/result/download" after the server root.
                     destUrl = $"operations/{fileInfo.ZipGuid}/result/download";
                 }
+                else if (sharedFileActivityItem.SharedItem.Mode == SharedFilesMode.SharedOut)
+                {
+                    // A shared-out file is the user's own drive file ("driveId://path", the link a
+                    // double-click opens from the drive), so it comes from the drive's route.
+                    var fileUrl = sharedFileActivityItem.SharedItem.File.FileUrl;
+                    var driveAlias = fileUrl.Substring(0, fileUrl.IndexOf("://"));
+                    destUrl = $"drive/{driveAlias}/items/download/" + Uri.EscapeDataString(fileUrl.Substring(driveAlias.Length + 3)).Replace("%2F", "/");
+                }
                 else
                 {
                     destUrl = "shared/in/download/" + sharedFileActivityItem.SharedItem.ShareId + "/" + sharedFileActivityItem.SharedItem.DownloadPathWithTitle;
