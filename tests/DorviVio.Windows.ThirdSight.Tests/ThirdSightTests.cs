@@ -155,6 +155,21 @@ namespace DorviVio.Windows.ThirdSight.Tests
         }
 
         [Fact]
+        public void SendHandsTheBatchOnAtOnceWhenEveryFileIsSynced()
+        {
+            var command = Command(new TestView());
+            _host.Queue.Clear();
+            var synced = File("report.txt");
+            _host.Db.AddSyncOptions(new SyncOptions { FileUrl = synced.FileUrl, IsSynced = true });
+
+            command.Execute(new List<object> { synced });
+
+            var batch = Assert.IsType<MultiFileFileActivityItem>(Assert.Single(_host.Queue.QueueItems));
+            Assert.Equal(new StorageItem[] { synced }, batch.Files);
+            Directory.Delete(batch.LocalPath, true);
+        }
+
+        [Fact]
         public void SendRefusesAFileNameLeadingOutOfItsFolder()
         {
             var command = Command(new TestView());

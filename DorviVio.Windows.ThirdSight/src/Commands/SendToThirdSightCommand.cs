@@ -84,6 +84,7 @@ namespace DorviVio.Windows.ThirdSight.Commands
             // The list is shared with FaItem_Finished, so a new Execute discards tracking of any
             // earlier batch.
             fileActivityItems.Clear();
+            var isAnyDownload = false;
             // The cast throws if a selected item is not a FileItem.
             foreach (FileItem item in selectedItems)
             {
@@ -103,6 +104,7 @@ namespace DorviVio.Windows.ThirdSight.Commands
                     faItem.Finished += FaItem_Finished;
 
                     _fileActivityHandler.AddToQueue(faItem);
+                    isAnyDownload = true;
                 }
                 else
                 {
@@ -111,11 +113,18 @@ namespace DorviVio.Windows.ThirdSight.Commands
 
                 fileActivityItems.Add(faItem);
             }
+
+            // With every file synced no download raises Finished, so the batch is handed on here.
+            if (!isAnyDownload)
+            {
+                FaItem_Finished(null);
+            }
         }
 
         private void FaItem_Finished(FileActivityItem finishedItem)
         {
-            // Runs after every download; the batch is handed on only once no item is unfinished.
+            // Runs after every download, or once from Execute when none is queued; the batch is
+            // handed on only once no item is unfinished.
             var wrongFile = fileActivityItems.Find(item => !item.IsFinished);
             if (wrongFile == null)
             {
