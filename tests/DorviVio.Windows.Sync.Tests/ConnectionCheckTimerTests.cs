@@ -9,6 +9,7 @@ using DorviVio.Windows.FileActivity.Tests;
 using DorviVio.Windows.FileActivity.ViewModel.FileActivity;
 using DorviVio.Windows.Sync.Interfaces;
 using DorviVio.Windows.Sync.Tasks.Service;
+using DorviVio.Windows.Sync.Timers;
 using Xunit;
 
 namespace DorviVio.Windows.Sync.Tests
@@ -64,6 +65,22 @@ namespace DorviVio.Windows.Sync.Tests
 
             Assert.Equal(2, _server.Requests.Count(r => r.Action == "Login"));
             Assert.True(manager.IsLoginSuccess);
+        }
+
+        [Fact]
+        public void The_shared_in_count_reload_fails_its_item_when_the_server_answers_no_list()
+        {
+            // The reply carries no result, which the share handler cannot read.
+            _server.On("share.asmx", "GetSharedList", $"<GetSharedListResponse{Tempuri}/>");
+            _host.SignIn(_server);
+            var item = new FileActivityTimerItem(typeof(ReloadSharedInCountTask));
+
+            // As 001's FileActivityHandler runs the item that the start queues.
+            var task = (FileActivityTask)_host.Container.Resolve(item.TaskType, new TypedParameter(typeof(FileActivityItem), item));
+            task.ProcessMain();
+
+            Assert.True(item.IsBroken);
+            Assert.Contains(_server.Requests, r => r.Action == "GetSharedList");
         }
     }
 }

@@ -27,14 +27,16 @@ namespace DorviVio.Windows.Sync.Tasks.Service
         }
 
         /// <summary>
-        /// async void: exceptions after the first await are not seen by the caller, so everything
-        /// is caught here; only SoapHandlerException is handled.
+        /// Waits for the call, so any error other than SoapHandlerException, which is only logged
+        /// here, reaches ProcessMain and fails the item.
         /// </summary>
-        protected async override void Process()
+        protected override void Process()
         {
             try
             {
-                GetFileListSoapResult result = await _shareApi.GetSharedIn();
+                // GetAwaiter().GetResult() rethrows the call's error unwrapped, so the catch below
+                // still sees a SoapHandlerException.
+                GetFileListSoapResult result = _shareApi.GetSharedIn().GetAwaiter().GetResult();
                 if (result.IsSuccess && result.Result != null)
                 {
                     int count = result.Result.Count;
