@@ -167,5 +167,18 @@ namespace DorviVio.Windows.Common.Tests
 
             Assert.Equal("The response is null!", error.ErrorMessage);
         }
+
+        [Fact]
+        public void RemovingARecipientWhoseAnswerHasNoResultIsNoSuccess()
+        {
+            _server.On("share.asmx", "Login", LoginAnswer($"<ResultCode>0</ResultCode><Result>{Token}</Result>"))
+                   .On("share.asmx", "DeleteExternalRecipient", $"<DeleteExternalRecipientResponse{Tempuri} />");
+            ReInit("secret-7");
+            Assert.True(_manager.Login());
+
+            var error = Assert.Throws<SoapHandlerException>(() => ShareSoapHandler.Instance.DeleteExternalRecipient(7, EsShare2.ShareRecipientType.External));
+
+            Assert.Equal(SoapHandler.EXCEPTION_CODE_CALL_SOAP_ERROR, error.ErrorCode);
+        }
     }
 }

@@ -16,9 +16,8 @@ namespace DorviVio.Windows.Common.ResultHandlers
         public override SoapResult HandleResult(object serverResponse)
         {
             // An unknown reply type or null falls through every check and returns this default:
-            // code 0 with no error text and Result at its default. An unrecognised reply therefore
-            // looks like success.
-            YesNoSoapResult retYes = new YesNoSoapResult();
+            // the wrong-response error (-10000) with Result at its default.
+            YesNoSoapResult retYes = GetWrongSoapResult(new YesNoSoapResult(), serverResponse);
 
             // The types are unrelated, so one check cannot cover them all; a new service returning
             // its own YesNoResult needs its own branch here.
@@ -64,6 +63,27 @@ namespace DorviVio.Windows.Common.ResultHandlers
                     ErrorMessage = yesNoResult.ErrorMessage,
                     ErrorDetails = yesNoResult.ErrorDetails,
                     Result = yesNoResult.Result
+                };
+            }
+            else if (serverResponse is EsWorkflows.YesNoResult)
+            {
+                // This reply and the track-changes one carry no Result, so only the codes are copied.
+                EsWorkflows.YesNoResult yesNoResult = serverResponse as EsWorkflows.YesNoResult;
+                retYes = new YesNoSoapResult
+                {
+                    ErrorCode = yesNoResult.ResultCode,
+                    ErrorMessage = yesNoResult.ErrorMessage,
+                    ErrorDetails = yesNoResult.ErrorDetails
+                };
+            }
+            else if (serverResponse is EsTrackChanges.YesNoResult)
+            {
+                EsTrackChanges.YesNoResult yesNoResult = serverResponse as EsTrackChanges.YesNoResult;
+                retYes = new YesNoSoapResult
+                {
+                    ErrorCode = yesNoResult.ResultCode,
+                    ErrorMessage = yesNoResult.ErrorMessage,
+                    ErrorDetails = yesNoResult.ErrorDetails
                 };
             }
 
