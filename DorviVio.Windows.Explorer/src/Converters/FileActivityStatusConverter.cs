@@ -54,12 +54,13 @@ public class FileActivityStatusConverter : IValueConverter
 
     private Brush SelectBrush(FileActivityStatusData statusData)
     {
-        // Builds a throwaway item only to reuse its status flags; other fields keep their
-        // defaults.
+        // Builds a throwaway item only to reuse its status flags and failed-attempt count; other
+        // fields keep their defaults.
         var item = new FileActivityItem
         {
             Status = statusData.Status,
-            IsCanStartOffline = statusData.IsCanStartOffline
+            IsCanStartOffline = statusData.IsCanStartOffline,
+            FailedAttempts = statusData.FailedAttempts
         };
 
         // Checked first so an offline-blocked queued item never shows the queued colour.

@@ -303,7 +303,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
 
 		private FileActivityStatusData CreateStatusData()
 		{
-			return new FileActivityStatusData { Status = Status, IsCanStartOffline = IsCanStartOffline };
+			return new FileActivityStatusData { Status = Status, IsCanStartOffline = IsCanStartOffline, FailedAttempts = FailedAttempts };
 		}
 
 		/// <summary>

@@ -40,6 +40,7 @@ namespace DorviVio.Windows.FileActivity.ViewModel.FileActivity
     {
         public FileActivityStatus Status { get; set; }
         public bool IsCanStartOffline { get; set; }
+        public int FailedAttempts { get; set; }
     }
 
     public class FileActivityTaskDescription
