@@ -147,5 +147,20 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.True(panel.IsActive);
             Assert.Equal(new[] { "plan.docx" }, panel.SharedFiles.Select(f => f.FileTitle).ToArray());
         }
+
+        [Fact]
+        public void A_file_request_made_while_no_folder_is_open_adds_its_folder_to_the_tree()
+        {
+            // The tree lists the drive; no folder is open (as after the shared root was removed).
+            var drive = new RootItem(ProgramHost.Drive());
+            _window.FoldersTree = new ObservableCollection<RootItem> { drive };
+
+            // What the window's dispatcher runs for the FileRequestCreatedMessage that
+            // CreateFileRequestCommand sends.
+            typeof(MainWindowState).GetMethod("FileRequestCreatedMessageHandlerDelegate", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(_window, new object[] { new Messages.FileRequestCreatedMessage { FolderUrl = "https://files.example/docs/Invoices" } });
+
+            Assert.Equal("https://files.example/docs/Invoices", drive.Folders.Single(f => f.Title == "Invoices").FileUrl);
+        }
     }
 }

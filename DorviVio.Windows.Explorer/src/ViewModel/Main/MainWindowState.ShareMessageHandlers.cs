@@ -77,10 +77,10 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
         void FileRequestCreatedMessageHandlerDelegate(FileRequestCreatedMessage message)
         {
             FileRequestCreatedMessage body = message;
-            var fileSource = CurrentFolder.Root;
+            var fileSource = CurrentFolder?.Root;
             // When the file request root itself is shown, reloading the list is enough to pick up
             // the new request folder.
-            if (fileSource.Type == RootItemType.FileRequest && CurrentFolder is RootItem)
+            if (fileSource?.Type == RootItemType.FileRequest && CurrentFolder is RootItem)
             {
                 RefreshCurrentFolder(null);
             }
@@ -88,7 +88,7 @@ namespace DorviVio.Windows.Explorer.ViewModel.Main
             {
                 // Refreshes only when the new folder is a direct child of the current folder: it
                 // sits under the current path, and its last separator is right after that path.
-                if (fileSource.Type == RootItemType.Storage && fileSource.StorageInfo != null && body.FolderUrl.StartsWith(CurrentFolder.FileUrl + fileSource.StorageInfo.PathSeparator) && body.FolderUrl.LastIndexOf(fileSource.StorageInfo.PathSeparator) == CurrentFolder.FileUrl.Length)
+                if (fileSource?.Type == RootItemType.Storage && fileSource.StorageInfo != null && body.FolderUrl.StartsWith(CurrentFolder.FileUrl + fileSource.StorageInfo.PathSeparator) && body.FolderUrl.LastIndexOf(fileSource.StorageInfo.PathSeparator) == CurrentFolder.FileUrl.Length)
                     RefreshCurrentFolder(null);
                 else
                 {
