@@ -67,5 +67,28 @@ namespace DorviVio.Windows.Explorer.Tests
                 Assert.Equal("https://files.example/docs/Reports/plan.docx", upload.StorageItem.FileUrl);
             }
         }
+
+        [Fact]
+        public void A_file_of_a_drive_dropped_with_no_effect_on_a_folder_with_no_root_is_offered_as_a_copy()
+        {
+            using (var scope = StartLinkTests.MainWindowScope(_host, builder => builder.RegisterInstance(new Messenger()).As<IMessenger>()))
+            {
+                StartContainerTests.AppQueue(scope);
+                var view = new TestView { Answer = MessageBoxResult.No };
+                var window = StartLinkTests.MainWindow(scope, null, view);
+                // A file of the drive's folder "Reports", dropped on a folder that has no root.
+                var reports = new FolderItem("Reports") { Parent = new RootItem(ProgramHost.Drive()), IsFolder = true };
+                var file = new FileItem("plan.docx") { Parent = reports };
+                var archive = new FolderItem("Archive") { IsFolder = true };
+                var dropInfo = new DropInfo(file, null)
+                {
+                    TargetCollection = new System.Collections.ObjectModel.ObservableCollection<FolderItem> { archive },
+                    TargetItem = archive,
+                };
+                ((IDropTarget)window).Drop(dropInfo);
+
+                Assert.Equal(new[] { "You are going copy file(s) to Archive. Proceed ?" }, view.Messages);
+            }
+        }
     }
 }

@@ -190,7 +190,7 @@
       private DragDropEffects GetDragDropEffect(FolderItem folder0, RootItem rootItem)
       {
         DragDropEffects dropEffect = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl) ? DragDropEffects.Copy : DragDropEffects.Move;
-        if (folder0.Root == null || rootItem.Title != folder0.Root.Title)
+        if (folder0.Root == null || rootItem?.Title != folder0.Root.Title)
           dropEffect = DragDropEffects.Copy;
 
         return dropEffect;
