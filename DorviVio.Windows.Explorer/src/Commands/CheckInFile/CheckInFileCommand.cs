@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Threading;
 using DorviVio.Windows.Common.Data;
 using DorviVio.Windows.Common.Exceptions;
@@ -72,7 +73,7 @@ namespace DorviVio.Windows.Explorer.Commands.CheckInFile
                         }
 
                         // A thrown error skips the database update and leaves success false, so
-                        // the UI is left unchanged.
+                        // the error is shown and the item is left unchanged.
                         var apiResult = _driveFilesApi.CheckInFile(loginName, fileItem.FileUrl,
                             comments, isRetainCheckOut).Result;
                         fi = apiResult.Result;
@@ -99,7 +100,7 @@ namespace DorviVio.Windows.Explorer.Commands.CheckInFile
                     catch (Exception ex)
                     {
                         Logger.Error(ex, "CheckIn failed.");
-                        errorMessage = ex is SoapHandlerException ? (ex as SoapHandlerException).ErrorMessage : ex.Message;
+                        errorMessage = ex is SoapHandlerException ? (ex as SoapHandlerException).ErrorMessage : (ex.InnerException as SoapHandlerException)?.ErrorMessage ?? ex.Message;
                     }
 
                     return fi;
@@ -118,6 +119,10 @@ namespace DorviVio.Windows.Explorer.Commands.CheckInFile
                         fileItem.UpdateOverlayIcon(false);
                         _messenger.Send(new RefreshCurrentFolderMessage());
                         windowState.CloseTrigger = true;
+                    }
+                    else
+                    {
+                        View?.ShowMessageBox(errorMessage, fileItem.Title, MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
                     }
                 });
             }
