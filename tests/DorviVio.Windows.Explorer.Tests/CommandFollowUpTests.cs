@@ -166,8 +166,9 @@ namespace DorviVio.Windows.Explorer.Tests
         public void CancelInTheWorkflowDialogTellsTheWindowToClose()
         {
             var state = WorkflowWindow(_scope, _server, ProgramHost.File("policy.docx"));
-            var announced = new List<string>();
-            state.PropertyChanged += (s, e) => announced.Add(e.PropertyName);
+            // The window's loads still tell of their properties from other threads.
+            var announced = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            state.PropertyChanged += (s, e) => announced.Enqueue(e.PropertyName);
 
             Assert.False(state.CancelTrigger);
             state.CancelDialogCommand.Execute(null);
