@@ -121,7 +121,8 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Equal(typeof(FolderSyncTask), item.TaskType);
             Thread.Sleep(TimeSpan.FromSeconds(3));
             Assert.Equal(FileActivityStatus.InQueue, item.Status);
-            Assert.DoesNotContain(_server.Requests, r => r.Action == "GetFiles");
+            // Only the folder's own listing counts: an earlier test's window may still list the drive.
+            Assert.DoesNotContain(_server.Requests, r => r.Action == "GetFiles" && r.Text.Contains("Minutes"));
 
             _scope.Resolve<ResumeSyncCommand>().Execute(null);
 
