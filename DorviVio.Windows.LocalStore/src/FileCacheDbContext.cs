@@ -264,10 +264,10 @@ namespace DorviVio.Windows.LocalStore
                     // "Docs\A2" is not caught by the prefix.
                     f.Name = newName + f.Name.Substring(oldName.Length);
                     f.FileName = Path.GetFileName(f.Name);
-                    if (!String.IsNullOrEmpty(oldUrl) && !String.IsNullOrEmpty(newUrl))
+                    if (!String.IsNullOrEmpty(oldUrl) && !String.IsNullOrEmpty(newUrl) && f.FileURL.Length >= oldUrl.Length)
                     {
-                        // Unlike RenameAllFiles, there is no length check here, so every matched
-                        // FileURL must be at least as long as oldUrl.
+                        // As in RenameAllFiles, an entry whose FileURL is shorter than oldUrl, such
+                        // as one not yet uploaded, keeps its URL.
                         f.FileURL = newUrl + f.FileURL.Substring(oldUrl.Length);
                     }
 

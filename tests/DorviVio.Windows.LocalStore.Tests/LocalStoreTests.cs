@@ -124,6 +124,19 @@ namespace DorviVio.Windows.LocalStore.Tests
         }
 
         [Fact]
+        public void FilesInProgress_FolderRename_KeepsTheEmptyUrlOfAnEntryNotYetUploaded()
+        {
+            Db.AddFileInProgress(File(@"Docs\A\x.txt"));
+            Db.AddFileInProgress(File(@"Docs\A\new.txt", ""));
+
+            Db.RenameAllFilesInProgress(@"Docs\A", @"Docs\B", "http://host/Docs/A", "http://host/Docs/B", true);
+            Db.SaveChanges();
+
+            Assert.Equal("http://host/Docs/B/x.txt", Db.FindOneFileInProgressByName(@"Docs\B\x.txt").FileURL);
+            Assert.Equal("", Db.FindOneFileInProgressByName(@"Docs\B\new.txt").FileURL);
+        }
+
+        [Fact]
         public void Conflicts_KeepTheirTypeAndHashes_AndAreReplacedByName()
         {
             var conflict = new FilesConflict(File(@"Docs\c.txt")) { ConflictType = ConflictType.KeepBothConflict, LocalHash = "L", RemoteHash = "R" };
