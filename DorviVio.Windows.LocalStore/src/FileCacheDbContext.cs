@@ -792,7 +792,7 @@ namespace DorviVio.Windows.LocalStore
                     Logger.Error(dbUpdateConcurrencyException);
                     retry = true;
 
-                    ((IObjectContextAdapter)this).ObjectContext.Refresh(System.Data.Entity.Core.Objects.RefreshMode.ClientWins, dbUpdateConcurrencyException.Entries);
+                    ((IObjectContextAdapter)this).ObjectContext.Refresh(System.Data.Entity.Core.Objects.RefreshMode.ClientWins, dbUpdateConcurrencyException.Entries.Select(e => e.Entity));
                 }
 
             } while (retryCount > 0 && retry);

@@ -137,6 +137,21 @@ namespace DorviVio.Windows.LocalStore.Tests
         }
 
         [Fact]
+        public void SaveChanges_OfARemovalAnotherContextSavedFirst_EndsWithoutThrowing()
+        {
+            Db.AddFile(File(@"Docs\m.txt"));
+            Db.RemoveFile(@"Docs\m.txt", false);
+            using (var other = _helper.InitFileCacheContext<DownloadsDbContext>())
+            {
+                other.RemoveFile(@"Docs\m.txt");
+            }
+
+            Db.SaveChanges();
+
+            Assert.False(Db.HasUnsavedChanges());
+        }
+
+        [Fact]
         public void Conflicts_KeepTheirTypeAndHashes_AndAreReplacedByName()
         {
             var conflict = new FilesConflict(File(@"Docs\c.txt")) { ConflictType = ConflictType.KeepBothConflict, LocalHash = "L", RemoteHash = "R" };
