@@ -34,6 +34,8 @@ namespace DorviVio.Desktop.Services.Provider
 
             NetworkChange.NetworkAvailabilityChanged += NetworkAvailabilityChanged;
             NetworkChange.NetworkAddressChanged += NetworkAddressChanged;
+            // a change ignored while resuming is checked again when the resume ends and its power status is sent
+            _messenger.Register<DevicePowerStatusMessage>(this, message => { if (isSignalReady) SignalAvailabilityChange(); });
 
             IsAvailable = _networkStatusHelper.IsNetworkAvailable();
         }
