@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DorviVio.Desktop.UI.Support.Entity;
 using DorviVio.Desktop.UI.Support.Provider;
+using DorviVio.Desktop.UI.Support.ViewModel;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
@@ -82,6 +83,19 @@ namespace DorviVio.Desktop.UI.Support.Tests
             Assert.Same(second, Assert.Single(_provider.Drives));
             Assert.Empty(second.Items);
             Assert.Equal(new[] { first, second }, added);
+        }
+
+        [Fact]
+        public void WindowOfSecondDrive_ShowsNoFoldersOfTheFirst()
+        {
+            _provider.AddDrive(Drive("d1", "Docs"));
+            _provider.ProcessFolder("d1", Folder("Docs", new FileDataEntity { Url = "Docs/a" }));
+
+            // A row is posted to the application's dispatcher, which a test run has not: a row of
+            // the first drive would fail here.
+            var window = new SyncTraceViewModel(_provider, new DriveEntity { Id = "d2", Name = "Team" });
+
+            Assert.Empty(window.Items);
         }
 
         [Fact]

@@ -15,12 +15,11 @@ namespace DorviVio.Desktop.UI.Support.ViewModel
 
         public ObservableCollection<ItemViewModel> Items { get; } = new ObservableCollection<ItemViewModel>();
 
-        public SyncTraceViewModel(SyncTraceDataProvider dataProvider)
+        public SyncTraceViewModel(SyncTraceDataProvider dataProvider, DriveEntity driveEntity)
         {
             _dataProvider = dataProvider;
-            // Only the first stored drive is loaded here; the dictionary's order decides which one
-            // that is.
-            var drive = _dataProvider.Drives.FirstOrDefault();
+            // Only the window's own drive is loaded here, if it is stored already.
+            var drive = _dataProvider.Drives.FirstOrDefault(d => d.Drive.Id == driveEntity.Id);
             
             if (drive != null)
             {

@@ -22,6 +22,15 @@ namespace DorviVio.Desktop.UI.Support.WindowController
             Drive = drive;
         }
 
+        /// <summary>
+        /// The view model of the window is given the window's drive.
+        /// </summary>
+        protected override void CreateIocContainer(ContainerBuilder builder)
+        {
+            base.CreateIocContainer(builder);
+            builder.RegisterInstance(Drive);
+        }
+
         
     }
 }
