@@ -15,7 +15,7 @@ namespace DorviVio.Desktop.UI.Support.Tests
 
         public SyncTraceDataProviderTests()
         {
-            _provider.folderUpdated += _updated.Add;
+            _provider.folderUpdated += (driveId, folder) => _updated.Add(folder);
         }
 
         private static DriveDataEntity Drive(string id, string name) =>
@@ -94,6 +94,19 @@ namespace DorviVio.Desktop.UI.Support.Tests
             // A row is posted to the application's dispatcher, which a test run has not: a row of
             // the first drive would fail here.
             var window = new SyncTraceViewModel(_provider, new DriveEntity { Id = "d2", Name = "Team" });
+
+            Assert.Empty(window.Items);
+        }
+
+        [Fact]
+        public void ResultsOfOneDrive_ReachNoWindowOfAnother()
+        {
+            var window = new SyncTraceViewModel(_provider, new DriveEntity { Id = "d1", Name = "Docs" });
+            _provider.AddDrive(Drive("d1", "Docs"));
+            _provider.AddDrive(Drive("d2", "Team"));
+
+            // As above, a row posted to this window would fail here.
+            _provider.ProcessFolder("d2", Folder("Team", new FileDataEntity { Url = "Team/a" }));
 
             Assert.Empty(window.Items);
         }

@@ -25,7 +25,7 @@ namespace DorviVio.Desktop.UI.Support.Provider
         }
 
         public event Action<DriveDataEntity> driveAdded;
-        public event Action<FolderDataEntity> folderUpdated;
+        public event Action<string, FolderDataEntity> folderUpdated;
 
         public SyncTraceDataProvider(ILogger<SyncTraceDataProvider> logger)
         {
@@ -37,9 +37,9 @@ namespace DorviVio.Desktop.UI.Support.Provider
              driveAdded?.Invoke(drive);
         }
 
-        private void OnFolderUpdated(FolderDataEntity folder)
+        private void OnFolderUpdated(string driveId, FolderDataEntity folder)
         {
-            folderUpdated?.Invoke(folder);
+            folderUpdated?.Invoke(driveId, folder);
         }
 
         public void AddDrive(DriveDataEntity drive)
@@ -91,7 +91,7 @@ namespace DorviVio.Desktop.UI.Support.Provider
                     subFolder.Add(item);
                 });
 
-                OnFolderUpdated(subFolder);
+                OnFolderUpdated(driveId, subFolder);
             }
         }
 

@@ -12,12 +12,14 @@ namespace DorviVio.Desktop.UI.Support.ViewModel
         : ObservableObject
     {
         private readonly SyncTraceDataProvider _dataProvider;
+        private readonly string _driveId;
 
         public ObservableCollection<ItemViewModel> Items { get; } = new ObservableCollection<ItemViewModel>();
 
         public SyncTraceViewModel(SyncTraceDataProvider dataProvider, DriveEntity driveEntity)
         {
             _dataProvider = dataProvider;
+            _driveId = driveEntity.Id;
             // Only the window's own drive is loaded here, if it is stored already.
             var drive = _dataProvider.Drives.FirstOrDefault(d => d.Drive.Id == driveEntity.Id);
             
@@ -58,10 +60,13 @@ namespace DorviVio.Desktop.UI.Support.ViewModel
 
         /// <summary>
         /// Only the folder's direct children are added, not their subfolders. Entries already shown
-        /// are added again.
+        /// are added again. Folders of other drives are left to their own windows.
         /// </summary>
-        private void FolderUpdated(FolderDataEntity folder)
+        private void FolderUpdated(string driveId, FolderDataEntity folder)
         {
+            if (driveId != _driveId)
+                return;
+
             folder.Items.ToList().ForEach(item => {
                 Application.Current.Dispatcher.InvokeAsync(() =>
                     Items.Add(new ItemViewModel
