@@ -11,8 +11,11 @@ namespace DorviVio.Windows.Common.Soap
         /// <summary>
         /// Auto is zero, so an unset proxy type falls back to Auto.
         /// </summary>
+        [EnumMember]
         Auto = 0,
+        [EnumMember]
         UseSystemProxy = 1,
+        [EnumMember]
         UseCustomProxy = 2
     }
 }
