@@ -129,9 +129,9 @@ namespace DorviVio.Desktop.ApiClient.OpenApi.Client
             return SendAsync<DriveItemResult>("POST", Items(driveId, "partial/finish", path), body, cancellationToken);
         }
 
-        public virtual Task<YesNoResult> DriveItemsPartialDeleteAsync(string driveId, DeleteDriveUncommitedUploadsModel body, CancellationToken cancellationToken = default)
+        public virtual Task<YesNoResult> DriveItemsPartialDeleteAsync(string driveId, string path, DeleteDriveUncommitedUploadsModel body, CancellationToken cancellationToken = default)
         {
-            return SendAsync<YesNoResult>("POST", Items(driveId, "partial/delete", null), body, cancellationToken);
+            return SendAsync<YesNoResult>("POST", Items(driveId, "partial/delete", path), body, cancellationToken);
         }
 
         public virtual Task<FolderSizeResult> DriveItemsSizeAsync(string driveId, string path, CancellationToken cancellationToken = default)

@@ -346,9 +346,7 @@ namespace DorviVio.Windows.Common.Soap13
             var driveId = _drivesProvider.GetDriveId(driveName);
             var apath = ApiDrivesProvider.GetServerPath(relPath);
 
-            // The request carries neither apath nor a file name. Only the drive id narrows which
-            // uncommitted uploads the server discards.
-            var cpuRes = await _apiClient.DriveItemsPartialDeleteAsync(driveId, new DeleteDriveUncommitedUploadsModel());
+            var cpuRes = await _apiClient.DriveItemsPartialDeleteAsync(driveId, apath, new DeleteDriveUncommitedUploadsModel());
 
             return cpuRes.GetSoapResult<StringSoapResult>(result =>
             {
