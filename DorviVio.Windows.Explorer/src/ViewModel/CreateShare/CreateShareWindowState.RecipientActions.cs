@@ -33,13 +33,14 @@ public partial class CreateShareWindowState : INotifyDataErrorInfo, IWaitableVie
             Recipients.Remove(fd);
         }
 
-        // A fresh UserItem is stored because the fields of newRecipient are cleared just below.
+        // A fresh UserItem is stored because the fields of newRecipient are cleared just below; the
+        // options are a copy, as in Edit mode the window's options are those of the recipient picked.
         Recipients.Add(new ShareRecipientItem
         {
             User = new UserItem(OTPRegexps) { FullName = newRecipient.FullName, Email = newRecipient.Email,
                                               Mobile = newRecipient.Mobile, UserId = newRecipient.UserId,
                                               RecipientType = newRecipient.RecipientType },
-            Options = _shareOptions
+            Options = _shareOptions.Clone()
         });
         // Clearing the input item readies the editor for the next recipient.
         newRecipient.FullName      = "";

@@ -93,6 +93,14 @@ namespace DorviVio.Windows.Explorer.ViewModel.CreateShare
 
         #region Public Methods
 
+        /// <summary>
+        /// A copy with the same values (and type), for a recipient that keeps options of its own.
+        /// </summary>
+        public ShareOptionsItem Clone()
+        {
+            return (ShareOptionsItem)MemberwiseClone();
+        }
+
         protected void OnErrorsChanged(string propertyName)
         {
             if(ErrorsChanged != null)
