@@ -247,9 +247,9 @@ public class CreateShareCommand : ICommand
             {
                 // send msg
                 Messenger.Default.Send(new SharedOutItemUpdatedMessage());
-                // The files are marked unshared only when every original recipient was removed,
-                // e.g. 3 of 3 removed; removing 2 of 3 leaves them shared.
-                bool isDeleted = oldCount > 0 && oldCount == state.OriginalRecipients.Count;
+                // The files are marked unshared only when every original recipient was removed and
+                // none was added, e.g. 3 of 3 removed; removing 2 of 3 leaves them shared.
+                bool isDeleted = oldCount > 0 && oldCount == state.OriginalRecipients.Count && newCount == 0;
 
                 ObservableCollection<StorageItem> storageItems = state.Files;
 
