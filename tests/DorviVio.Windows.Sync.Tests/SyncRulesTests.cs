@@ -132,6 +132,18 @@ namespace DorviVio.Windows.Sync.Tests
         }
 
         [Fact]
+        public void ChangeOnBothSidesOfAFileWhoseNameEndsInDigitsIsAConflict()
+        {
+            // Not a local copy: the name carries no "_" and user name before its number.
+            SyncedFile("Board", "minutes07.txt", "v1");
+            EditLocally("Board", "minutes07.txt", "v2 local");
+
+            var queued = Sync("Board", Item("Board", "minutes07.txt", 9, Edited.AddHours(1)));
+
+            Assert.Equal(new[] { typeof(Remote.ConflictFileSyncTask) }, queued["minutes07.txt"]);
+        }
+
+        [Fact]
         public void ServerDeleteAndRenameAreRepeatedLocallyAndAFileGoneFromTheListIsDeleted()
         {
             SyncedFile("Archive", "removed.txt", "v1");

@@ -1450,14 +1450,22 @@ namespace DorviVio.Windows.Sync.Tasks
         /// <summary>
         /// Returns true when the file name (without extension) already ends in a local-copy suffix
         /// whose number has reached LOCALCOPY_MAX, so another conflict copy would not get a usable
-        /// name. With LOCALCOPY_REGEX_TMPL formatted as a pattern, a name like "report_copy05"
-        /// gives digit "05" → 5 ≥ 5 → critical. A suffix with no digits counts as 0. If the
-        /// template is used unformatted, "{0}" is matched as a regex quantifier-like literal, so
-        /// callers rely on the pattern as written.
+        /// name. LOCALCOPY_REGEX_TMPL gets the user name that local copies carry, taken as the
+        /// conflict list takes it, so for user "jdoe" a name like "report_jdoe05" gives digit
+        /// "05" → 5 ≥ 5 → critical. A suffix with no digits counts as 0.
         /// </summary>
         private bool CheckLocalcopyCritical(string fileName)
         {
-            Match match = Regex.Match(System.IO.Path.GetFileNameWithoutExtension(fileName), LOCALCOPY_REGEX_TMPL, RegexOptions.IgnoreCase);
+            string username = SoapManager.Instance.UserFullName;
+            if (string.IsNullOrEmpty(username))
+            {
+                var userSettings = Configuration.Instance.UserSettings;
+                username = userSettings.IsUsingAD ? ShareSoapHandler.Instance.SsoFqdnUsername : userSettings.UserName;
+                username = username?.Substring(username.IndexOf("\\") + 1).Split('@')[0];
+            }
+            if (string.IsNullOrEmpty(username))
+                username = System.Environment.UserName;
+            Match match = Regex.Match(System.IO.Path.GetFileNameWithoutExtension(fileName), LOCALCOPY_REGEX_TMPL.Replace("{0}", Regex.Escape(username)), RegexOptions.IgnoreCase);
             if (match.Success)
             {
                 string digit = match.Groups[1].Value;
