@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using Autofac;
 using DorviVio.Windows.FileActivity.Tasks;
@@ -235,6 +236,32 @@ namespace DorviVio.Windows.Sync.Tests
             Assert.Equal(SyncHost.DriveUrl + "Letters/sent.txt", _host.Db.FindOneFileByName(@"Docs\Letters\sent.txt").FileURL);
             // The renamed file is on the server, so no upload of it is queued.
             Assert.Empty(_host.Queue.Queued.Skip(1));
+        }
+
+        [DllImport("libc")]
+        private static extern int symlink(string target, string linkPath);
+
+        [Fact]
+        public void QueuedMappedFolderRenameRenamesTheRecordsUnderTheFolder()
+        {
+            // "Maps" is a folder mapped in from elsewhere (a link), with a file the last sync
+            // recorded, beside a folder "Maps old"; the server renamed "Maps" to "Charts". Off
+            // Windows, Path.Combine joins the new path's drive name with "/", so that folder is made.
+            var elsewhere = Path.Combine(ProgramHost.Dir, "elsewhere");
+            Directory.CreateDirectory(elsewhere);
+            Directory.CreateDirectory(Path.Combine(_host.Root, "Docs"));
+            Assert.Equal(0, symlink(elsewhere, _host.LocalPath(@"Docs\Atlas\Maps")));
+            SyncedFile(@"Atlas\Maps", "north.txt", "v1");
+            SyncedFile(@"Atlas\Maps old", "south.txt", "v1");
+            var record = _host.Db.FindOneFileByName(@"Docs\Atlas\Maps\north.txt");
+            var beside = _host.Db.FindOneFileByName(@"Docs\Atlas\Maps old\south.txt");
+
+            Sync("Atlas", $"<ESFileInfo><fileUrl>{SyncHost.DriveUrl}Atlas/Maps</fileUrl><fileName>Maps</fileName><isDirectory>true</isDirectory>" +
+                          $"<newFileUrl>{SyncHost.DriveUrl}Atlas/Charts</newFileUrl></ESFileInfo>");
+            _host.Run(_host.Queue.Queued.Single(i => i.TaskType == typeof(Remote.RenameMappedFolderSyncTask)));
+
+            Assert.Equal(Path.Combine("Docs", @"Atlas\Charts") + @"\north.txt", record.Name);
+            Assert.Equal(@"Docs\Atlas\Maps old\south.txt", beside.Name);
         }
     }
 }

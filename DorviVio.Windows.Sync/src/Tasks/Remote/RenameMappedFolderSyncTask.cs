@@ -42,10 +42,10 @@ namespace DorviVio.Windows.Sync.Tasks.Remote {
 			if (!Directory.Exists(oldLocalPath))
 				return FileProcessResult.SUCCESS;
 			if ((File.GetAttributes(oldLocalPath) & FileAttributes.ReparsePoint) != 0) {
-				// The substring starts at RootPath.Length - 1, so the relative name keeps its
-				// leading separator.
-				var path0 = oldLocalPath.Substring(RootPath.Length - 1);
-				var path1 = newLocalPath.Substring(RootPath.Length - 1);
+				// RootPath ends in a separator, so the relative names start without one, as the
+				// cached names do.
+				var path0 = oldLocalPath.Substring(RootPath.Length);
+				var path1 = newLocalPath.Substring(RootPath.Length);
 				FilesInProgressUtil.Instance.AddFileInProgress(path1);
 				try {
 					var mf = new ExplorerDataItem { Extra = Item.StorageItem.Root.Title, Files = new List<string> { oldLocalPath } };
@@ -61,7 +61,7 @@ namespace DorviVio.Windows.Sync.Tasks.Remote {
 					// The raw new path is sent, not strData. The second serialization result is
 					// not used.
 					WinApiProvider.SendMessageBool(WinApiProvider.FindWindow(null, "@@MELNOLIX ShareSyncWin@@"), 1032u, 0, newLocalPath);
-					var files = dFiles.FindAllFilesStartsWith(path0);
+					var files = dFiles.FindAllFiles(f => f.Name == path0 || f.Name.StartsWith(path0 + "\\"));
 					if (files != null) {
 						// Renaming the rows by plain string replace also changes any later
 						// occurrence of path0 inside a name. No SaveChanges happens here.
