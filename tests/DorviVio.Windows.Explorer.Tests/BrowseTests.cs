@@ -116,6 +116,30 @@ namespace DorviVio.Windows.Explorer.Tests
         }
 
         [Fact]
+        public void A_search_of_all_drives_shows_a_hit_of_a_shared_drive_under_it_and_leaves_out_a_hit_of_no_listed_drive()
+        {
+            _server.On("Search.asmx", "Search", Ok("Search", "<Result>" +
+                "<SearchFileInfo><fileUrl>https://files.example/docs/plan.docx</fileUrl><fileName>plan.docx</fileName></SearchFileInfo>" +
+                "<SearchFileInfo><fileUrl>https://files.example/other/plan.txt</fileUrl><fileName>plan.txt</fileName></SearchFileInfo>" +
+                "</Result>"));
+            // The tree as the window lists it: the Shared root first, then a drive shared with the user.
+            var info = ProgramHost.Drive();
+            info.IsShared = true;
+            var drive = new RootItem(info);
+            _window.FoldersTree = new ObservableCollection<RootItem> { new SharedRootItem("Shared"), drive };
+            _window.SearchModes = new List<SearchModeItem> { new SearchModeItem { Id = SearchMode.SearchAllDrives } };
+            _window.SearchText = "plan";
+            var helper = _scope.Resolve<LoadContentHelper>(new TypedParameter(typeof(MainWindowState), _window));
+
+            // As the search box starts a search of all drives.
+            helper.LoadSearchContent(null, "plan");
+
+            Assert.True(SpinWait.SpinUntil(() => _window.FilesList != null, 10000));
+            Assert.Equal(new[] { "plan.docx" }, _window.FilesList.Select(f => f.Title).ToArray());
+            Assert.Same(drive, _window.FilesList[0].Parent);
+        }
+
+        [Fact]
         public async Task Opening_the_Shared_root_shows_its_sections_files_in_the_shared_panel()
         {
             // The server's shared-out list: one file shared with a user.

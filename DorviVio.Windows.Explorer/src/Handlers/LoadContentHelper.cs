@@ -399,12 +399,15 @@ namespace DorviVio.Windows.Explorer.Handlers
 
                 if (sMainWindowState.IsAllDrivesSearchMode)
                 {
-                    // In all-drives search the parent is the first My or Shared root whose URL
-                    // prefixes the hit's server path. If none matches, root is null and the next
-                    // line throws.
+                    // In all-drives search the parent is the first My or Shared drive root whose
+                    // URL prefixes the hit's server path. A hit under no listed drive is left out.
                     var root = sMainWindowState.FoldersTree.FirstOrDefault(r =>
-                        (r.Type == RootItemType.Storage || r.Type == RootItemType.Shared) &&
+                        (r.Type == RootItemType.Storage || r.Type == RootItemType.SharedStorage) &&
                         f.ServerPath.StartsWith(r.StorageInfo?.Url));
+                    if (root == null)
+                    {
+                        return;
+                    }
 
                     folder = root;
                     storageInfo = root.StorageInfo;
