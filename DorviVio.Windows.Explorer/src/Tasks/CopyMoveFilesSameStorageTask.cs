@@ -168,8 +168,19 @@ namespace DorviVio.Windows.Explorer.Tasks
                         GuidSoapResult response = null;
                         if (move)
                         {
-                            _storageSoapHandler.MoveFiles([srcFile.Title], srcFile.Parent.FileUrl,
-                                destFolder.FileUrl, root.StorageInfo.Name);
+                            // A rename target moves the file to the full destination URL, as the
+                            // copy below does; without one the file keeps its name.
+                            if (_cmItem.DestinationNames == null || _cmItem.DestinationNames.Count <= i)
+                            {
+                                _storageSoapHandler.MoveFiles([srcFile.Title], srcFile.Parent.FileUrl,
+                                    destFolder.FileUrl, root.StorageInfo.Name);
+                            }
+                            else
+                            {
+                                destUrl = destFolder.FileUrl.EndsWith(pathSeparator) ? destFolder.FileUrl : destFolder.FileUrl + pathSeparator;
+                                _storageSoapHandler.MoveFile(srcFile.FileUrl, destUrl + _cmItem.DestinationNames[i],
+                                    root.StorageInfo.Name);
+                            }
                         }
                         else
                         {
