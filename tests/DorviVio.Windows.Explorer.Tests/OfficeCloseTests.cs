@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Windows.Threading;
@@ -115,6 +116,28 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.True(closeTask.Item.IsCompleted, closeTask.Item.ErrorMessage);
             Assert.Contains("https://files.example/docs/minutes.docx", _server.Requests.Single(r => r.Action == "UndoCheckOutFile").Text);
             Assert.False(_host.Db.ExistsOpenedFile(file.FileUrl));
+        }
+
+        [Fact]
+        public void A_document_with_a_long_path_is_recorded_as_opened_under_its_own_relative_path()
+        {
+            var name = new string('n', 240) + ".txt";
+            var local = LocalFile(name, "Notes.");
+            var file = ProgramHost.File(name);
+            // As OpenedFilesHandler makes the task of the default editor; the shell's window hook
+            // (Windows only) is one that reports no window, so the wait for one ends after 10 s.
+            var hooks = (ShellHookWindowHandler)FormatterServices.GetUninitializedObject(typeof(ShellHookWindowHandler));
+            var task = _scope.Resolve<FileOpenTask>(new TypedParameter(typeof(StorageItem), file), new TypedParameter(typeof(string), local),
+                new TypedParameter(typeof(FileActivityItemParameters), new OpenFileParameters()),
+                new TypedParameter(typeof(ShellHookWindowHandler), hooks), new TypedParameter(typeof(WinEventHookHandler), null));
+
+            var completed = new ManualResetEventSlim();
+            task.Completed += t => completed.Set();
+
+            task.Run();
+
+            Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(Path.Combine("Docs", name), _host.Db.FindOneOpenedFileByUrl(file.FileUrl).RelPath);
         }
 
         [Fact]

@@ -1209,17 +1209,18 @@ namespace DorviVio.Windows.Explorer.Tasks.FileOpen
                         try
                         {
                             Logger.Debug("++ Starting process for - {0}", LocalPath);
-                            // Paths longer than 240 characters get the extended-length prefix.
-                            // LocalPath itself is changed, so later comparisons and titles use the
-                            // prefixed form.
+                            // Paths longer than 240 characters are started with the
+                            // extended-length prefix. LocalPath itself keeps its plain form, which
+                            // the relative path, the in-progress mark and the titles use.
+                            var startPath = LocalPath;
                             if (LocalPath.Length > 240)
                             {
-                                LocalPath = @"\\?\" + LocalPath; // Use long paths 
+                                startPath = @"\\?\" + LocalPath; // Use long paths 
                             }
                             // Process.Start may return null when the document is handed to an
                             // application instance that is already running. The window search
                             // below covers that case.
-                            appProcess = Process.Start(LocalPath);
+                            appProcess = Process.Start(startPath);
                             processId = appProcess?.Id ?? 0;
                             associatedExe = appProcess?.MainModule?.FileName;
                         }
