@@ -90,5 +90,24 @@ namespace DorviVio.Windows.Explorer.Tests
                 Assert.Equal(new[] { "You are going copy file(s) to Archive. Proceed ?" }, view.Messages);
             }
         }
+
+        [Fact]
+        public void A_folder_dropped_with_no_effect_onto_itself_is_not_offered_for_a_paste()
+        {
+            using (var scope = StartLinkTests.MainWindowScope(_host, builder => builder.RegisterInstance(new Messenger()).As<IMessenger>()))
+            {
+                StartContainerTests.AppQueue(scope);
+                var view = new TestView { Answer = MessageBoxResult.No };
+                var window = StartLinkTests.MainWindow(scope, null, view);
+                // "Reports", a folder in the drive's tree, dragged and dropped onto itself.
+                var drive = new RootItem(ProgramHost.Drive());
+                var reports = new FolderItem("Reports") { Parent = drive, FileUrl = "https://files.example/docs/Reports", IsFolder = true };
+                drive.Folders.Add(reports);
+                window.FoldersTree.Add(drive);
+                ((IDropTarget)window).Drop(new DropInfo(reports, null) { TargetCollection = drive.Folders, TargetItem = reports });
+
+                Assert.Empty(view.Messages);
+            }
+        }
     }
 }

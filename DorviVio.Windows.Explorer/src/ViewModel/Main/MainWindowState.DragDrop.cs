@@ -307,7 +307,8 @@
               else if (dropInfo.Data is List<FolderItem>)
                 items = (dropInfo.Data as List<FolderItem>).ConvertAll(f => (StorageItem)f);
               FolderItem sourceFolder = items.Count > 0 ? items[0].Parent : null;
-              if (sourceFolder != null && sourceFolder.RelativePath != folderItem.RelativePath)
+              if (sourceFolder != null && sourceFolder.RelativePath != folderItem.RelativePath &&
+                  !items.Exists(f => f.RelativePath == folderItem.RelativePath))
               {
                 // If the drop comes with no effect, it is worked out again from the keyboard state
                 // and the source root, the same way DragOver does it.
