@@ -109,5 +109,28 @@ namespace DorviVio.Windows.Explorer.Tests
                 Assert.Empty(view.Messages);
             }
         }
+
+        [Fact]
+        public void Files_dropped_with_no_effect_on_a_folder_of_a_backup_drive_are_not_offered_for_upload()
+        {
+            var plan = Path.Combine(_host.Uploads, "plan.docx");
+            File.WriteAllText(plan, "plan");
+            using (var scope = StartLinkTests.MainWindowScope(_host, builder => builder.RegisterInstance(new Messenger()).As<IMessenger>()))
+            {
+                StartContainerTests.AppQueue(scope);
+                var view = new TestView { Answer = MessageBoxResult.No };
+                var window = StartLinkTests.MainWindow(scope, null, view);
+                // The drive is the user's backup; "Reports" is a folder in its tree.
+                var info = ProgramHost.Drive();
+                info.IsUserBackup = true;
+                var drive = new RootItem(info);
+                var reports = new FolderItem("Reports") { Parent = drive, FileUrl = "https://files.example/docs/Reports", IsFolder = true };
+                drive.Folders.Add(reports);
+                window.FoldersTree.Add(drive);
+                ((IDropTarget)window).Drop(new DropInfo(new DataObject(DataFormats.FileDrop, new[] { plan }), null) { TargetCollection = drive.Folders, TargetItem = reports });
+
+                Assert.Empty(view.Messages);
+            }
+        }
     }
 }

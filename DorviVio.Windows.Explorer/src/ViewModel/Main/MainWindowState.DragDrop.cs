@@ -219,7 +219,8 @@
             rootItem = folderItem.Root;
 
           // This also accepts a target folder that has no root, which DragOver never lights up.
-          if ((rootItem != null && (rootItem.Type == RootItemType.Storage || rootItem.Type == RootItemType.SharedStorage)) ||
+          // User backup roots are refused, as in DragOver.
+          if ((rootItem != null && (rootItem.Type == RootItemType.Storage || rootItem.Type == RootItemType.SharedStorage) && rootItem.StorageInfo?.IsUserBackup != true) ||
               (rootItem == null && folderItem != null))
           {
             RootItem reordering = dropInfo.Data as RootItem;
