@@ -143,7 +143,7 @@ namespace DorviVio.Windows.Explorer.Tests
         }
 
         [Fact]
-        public void An_edited_share_opens_with_its_recipient_and_sends_the_one_added()
+        public void An_edited_share_opens_with_its_recipient_and_sends_the_one_added_with_its_own_expiry()
         {
             _server.On("share.asmx", "ShareItems", Ok("ShareItems", ""))
                    .On("share.asmx", "UpdateSharedInfo", Ok("UpdateSharedInfo", "<Result>true</Result>"));
@@ -163,39 +163,19 @@ namespace DorviVio.Windows.Explorer.Tests
             Assert.Equal("bray@example.org", state.Recipients.Single().User.Email);
             Assert.Equal(12, state.OriginalRecipients.Single().Options.ShareId);
             state.AddRecipientCommand.Execute(new UserItem { FullName = "Ann Lee", Email = "alee@example.org", RecipientType = RecipientType.External });
+            // The added recipient picked in the grid, and its own expiry set.
+            state.SelectedUsersChanged.Execute(state.Recipients.Last());
+            state.ShareOptions.ExpireAt = DateTime.Now.AddDays(10);
             Assert.True(state.Validate());
             Share(state);
 
             var shared = _server.Requests.Single(r => r.Action == "ShareItems").Text;
             Assert.Contains("alee@example.org", shared);
             Assert.DoesNotContain("bray@example.org", shared);
-            Assert.Contains("<ShareId>12</ShareId>", _server.Requests.Single(r => r.Action == "UpdateSharedInfo").Text);
-        }
-
-        [Fact]
-        public void A_recipient_added_to_an_edited_share_takes_its_own_expiry()
-        {
-            _server.On("share.asmx", "ShareItems", Ok("ShareItems", ""))
-                   .On("share.asmx", "UpdateSharedInfo", Ok("UpdateSharedInfo", "<Result>true</Result>"));
-            var share = new SharedFileItem("report.docx", SharedFilesMode.SharedOut)
-            {
-                ShareId = "12",
-                ExpireAt = DateTime.Now.AddDays(3),
-                User = new UserItem { UserId = 31, FullName = "Bob Ray", Email = "bray@example.org", RecipientType = RecipientType.UserMode }
-            };
-            share.File.FileUrl = "https://files.example/docs/report.docx";
-            var state = NewShare(share.File, CreateShareWindowMode.Edit);
-            state.LoadShareInfo(share);
-            Open(state);
-
-            state.AddRecipientCommand.Execute(new UserItem { FullName = "Ann Lee", Email = "alee@example.org", RecipientType = RecipientType.External });
-            // The added recipient picked in the grid, and its expiry set.
-            state.SelectedUsersChanged.Execute(state.Recipients.Last());
-            state.ShareOptions.ExpireAt = DateTime.Now.AddDays(10);
-            Share(state);
-
-            Assert.Contains("<ExpiryDate>" + DateTime.Now.AddDays(10).ToUniversalTime().ToString("yyyy-MM-dd"), _server.Requests.Single(r => r.Action == "ShareItems").Text);
-            Assert.Contains("<ExpireDate>" + DateTime.Now.AddDays(3).ToUniversalTime().ToString("yyyy-MM-dd"), _server.Requests.Single(r => r.Action == "UpdateSharedInfo").Text);
+            Assert.Contains("<ExpiryDate>" + DateTime.Now.AddDays(10).ToUniversalTime().ToString("yyyy-MM-dd"), shared);
+            var updated = _server.Requests.Single(r => r.Action == "UpdateSharedInfo").Text;
+            Assert.Contains("<ShareId>12</ShareId>", updated);
+            Assert.Contains("<ExpireDate>" + DateTime.Now.AddDays(3).ToUniversalTime().ToString("yyyy-MM-dd"), updated);
         }
 
         /// <summary>
